@@ -1,0 +1,11 @@
+namespace pocketerp
+{
+	/// <summary>
+	/// Μορφές τιμολογιακής πολιτικής
+	/// </summary>
+	enum PricingPolicyType
+	{
+		Teldarel,
+		Bravoto
+	}
+}
