@@ -44,6 +44,7 @@ namespace com.bratanix
 
 		/* Succeeded */
 		public bool Succeeded { get { return succeeded; } }
+		public bool Ret { get { return succeeded; } }
 		public string Mesg { get { return mesg; } }
 		public DateTime ServerTime { get { return srvtime; } }
 

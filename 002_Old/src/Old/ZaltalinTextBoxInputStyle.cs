@@ -1,7 +1,7 @@
-namespace com.bratanix.ZaltalinControls
+namespace com.bratanix.IncaControls
 {
 	// WARNING: do not add here because of embedded coding (ZaltalinTextBox.cs)
-	public enum ZaltalinTextBoxInputStyle
+	public enum IncaTextBoxInputStyle
 	{
 		Normal,
 		Caps,

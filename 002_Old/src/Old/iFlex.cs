@@ -8,7 +8,7 @@ using System.Text;
 using System.Windows.Forms;
 using System.Xml;
 
-namespace com.bratanix.ZaltalinControls
+namespace com.bratanix.IncaControls
 {
 	/// <summary>
 	/// Summary description for iFlex.

@@ -9,10 +9,10 @@ using System.Text;
 
 namespace com.bratanix
 {
-    public class GarreTec {
+    public class IncaGlobal {
         static string m_AppPath = null;
 
-        private GarreTec(){}
+        private IncaGlobal(){}
 
         private static string adsc = new string( Path.AltDirectorySeparatorChar, 1 );
         private static string dsc = new string( Path.DirectorySeparatorChar, 1 );

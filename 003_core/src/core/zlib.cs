@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 namespace com.bratanix {
-    public sealed class cfnetzl
+    public sealed class ZlibNative
     {
         public const int Z_OK = 0;
         // utility functions
@@ -55,7 +55,7 @@ namespace com.bratanix {
 
         [DllImport( "zlibce1.dll", EntryPoint = "gzerror" )]
         public static extern string gzerror( IntPtr file, ref int errnum );
-        private cfnetzl(){}
+        private ZlibNative(){}
 
         public static void cTest()
         {

@@ -98,6 +98,7 @@ public class ServerQueryClient
 {
 	private const int DEFAULT_TIMEOUT = 60000;
 	public bool Succeeded;	// result of the last command
+	public bool ret { get { return Succeeded; } }
 	public string mesg;	// message of the last command
 	public bool Transact;// transaction
 
