@@ -19,6 +19,8 @@ using Microsoft.WindowsCE.Forms;
 using System.ComponentModel;
 using com.bratanix;
 using com.bratanix.IncaControls;
+using of_license;
+using iADO = ServerQueryClient;
 namespace pocketerp
 {
 	/// <summary>
@@ -2209,7 +2211,7 @@ namespace pocketerp
 				new cISHOP1(iFunc.RemoteDB, iFunc.AlternateDB, iFunc.Cishop, iFunc.Gzip, iFunc.TimeoutPeriod);
 
 			x.ResellerId = this.ReselID;
-			x.ToDo = se == SyncEnum.GetG11 ? OrderHowTo.Ktllg : OrderHowTo.Kst;
+			x.ToDo = se == SyncEnum.GetG11 ? OrderHowTo.GetGLKartela : OrderHowTo.GetStockKartela;
 			x.PageSize = iFunc.RecordChunk;
 			x.RequestedPage = reqpage;
 			DateTime kd = iFunc.GetLastUpdDate(se == SyncEnum.GetG11 ? "G1100":"S8000", this.AgentID);
@@ -2327,7 +2329,7 @@ namespace pocketerp
 						rq.AddDataSet(x);
 
 						rq.ToDo = (int)r["DOCID"] == 0
-							? OrderHowTo.OrderHeader : OrderHowTo.InvoiceMulti;
+							? OrderHowTo.Backorder : OrderHowTo.Invoicing;
 
 						rq.ExecuteSync();
 
@@ -2365,7 +2367,7 @@ namespace pocketerp
 			rq = new cISHOP1(iFunc.RemoteDB, iFunc.AlternateDB, iFunc.Cishop, iFunc.Gzip, iFunc.TimeoutPeriod);
 			rq.ResellerId = ReselID;
 			rq.AddDataSet(x);
-			rq.ToDo = OrderHowTo.Inventory;
+			rq.ToDo = OrderHowTo.Transactions;
 			rq.ExecuteSync();
 
 			if (rq.ret && rq.nQueries > 0 && rq[0].Ret)
@@ -2409,7 +2411,7 @@ namespace pocketerp
 					rq = new cISHOP1(iFunc.RemoteDB, iFunc.AlternateDB, iFunc.Cishop, iFunc.Gzip, iFunc.TimeoutPeriod);
 					rq.ResellerId = ReselID;
 					rq.AddDataSet(x);
-					rq.ToDo = OrderHowTo.Receipts;
+					rq.ToDo = OrderHowTo.Receipt;
 					rq.ExecuteSync();
 					if (rq.ret && rq.nQueries > 0 && rq[0].Ret)
 						iFunc.MarkReceiptAsSent(null, rl);
@@ -2472,7 +2474,7 @@ namespace pocketerp
 				rq = new cISHOP1(iFunc.RemoteDB, iFunc.AlternateDB, iFunc.Cishop, iFunc.Gzip, iFunc.TimeoutPeriod);
 				rq.ResellerId = ReselID;
 				rq.AddDataSet(x);
-				rq.ToDo = OrderHowTo.Visits;
+				rq.ToDo = OrderHowTo.Visit;
 				rq.ExecuteSync();
 				if (rq.ret && rq.nQueries > 0 && rq[0] != null && rq[0].Ret)
 					iFunc.MarkVisitsAsSent(x.Tables[0]);

@@ -12,7 +12,7 @@ using System.Windows.Forms;
 using System.Xml;
 
 using com.bratanix;
-using com.bratanix.ZaltalinControls;
+using com.bratanix.IncaControls;
 using OpenNETCF.IO;
 
 namespace pocketerp
@@ -583,7 +583,7 @@ namespace pocketerp
 					{
 						cISHOP1 sign=new cISHOP1(iFunc.Eafdss, null, 1, iFunc.Gzip, iFunc.TimeoutPeriod);
 						sign.ResellerId = mf.ReselID;
-						sign.ToDo = OrderHowTo.Sign;
+						sign.ToDo = OrderHowTo.GetSignature;
 						sign.AddSigString(final_output);
 						sign.ExecuteSync();
 						if(sign.SignError==0)

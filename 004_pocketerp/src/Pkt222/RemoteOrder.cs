@@ -8,7 +8,7 @@ using com.bratanix;
 
 namespace pocketerp
 {
-	public class RemoteOrder : System.Windows.Forms.Form,com.bratanix.IIncaForm
+	public class RemoteOrder : System.Windows.Forms.Form,IIncaForm
 	{
 		FormHelper fh;
 		private ColumnHeader columnHeader1;

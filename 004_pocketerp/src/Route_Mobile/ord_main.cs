@@ -436,11 +436,11 @@ namespace pocketerp
 					rq.ExecuteSync();
 					if (!rq.ret || rq.nQueries == 0 || !rq[0].Ret)
 					{
-						if (orderflag == OrderHowTo.Both || orderflag == OrderHowTo.Direct)
+						if (orderflag == OrderHowTo.AllOrNothing || orderflag == OrderHowTo.Available)
 						{
 							if (fh.ShowMsg(String.Format("{0}\r\n{1}",nocomm_str,nocomm_wantbackorder_query),
 								"Ερώτηση",MessageBoxButtons.YesNo,MessageBoxIcon.Question,MessageBoxDefaultButton.Button1) == DialogResult.Yes)
-								orderflag = OrderHowTo.BackOrder;
+								orderflag = OrderHowTo.Backorder;
 							else
 								throw new Exception("Απορρίφθηκε");
 						}
@@ -451,12 +451,12 @@ namespace pocketerp
 					{
 						bool test = true;
 
-						if (orderflag == OrderHowTo.Both)
+						if (orderflag == OrderHowTo.AllOrNothing)
 						{
 							if(!rq.Done)
 								throw new Exception("Δεν μπόρεσε να εκτελεστεί ολόκληρη η παραγγελία");
 						}
-						else if (orderflag == OrderHowTo.Direct)
+						else if (orderflag == OrderHowTo.Available)
 						{
 							needs_fix = true;
 							if (iFunc.UpdateQuantities(tx,new_order_id,rq[0].DataSet) == 0)

@@ -9,7 +9,7 @@ using OpenNETCF.Windows.Forms;
 using OpenNETCF.Drawing;
 using com.bratanix;
 
-public class BoxTest : System.Windows.Forms.Form, IZaltalinBox, IZaltalinForm
+public class BoxTest : System.Windows.Forms.Form, IIncaBox, IIncaForm
 	{
 		private System.Windows.Forms.Timer timer1;
 		private System.Windows.Forms.Label label1;
@@ -26,7 +26,7 @@ public class BoxTest : System.Windows.Forms.Form, IZaltalinBox, IZaltalinForm
 			fh = new FormHelper(this);
 		}
 		#region Incacontrols implementations
-		public void ZaltalinInit()
+		public void IncaInit()
 		{
 			Form1 mf = FormHelper.MainForm;
 		}

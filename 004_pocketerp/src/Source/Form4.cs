@@ -10,7 +10,7 @@ using OpenNETCF.Windows.Forms;
 using OpenNETCF.Drawing;
 using com.bratanix;
 
-public class Form4 : System.Windows.Forms.Form, IZaltalinForm
+public class Form4 : System.Windows.Forms.Form, IIncaForm
 	{
 		private FormHelper fh;
 		internal System.Windows.Forms.RadioButton stockon_grp;
@@ -196,7 +196,7 @@ public class Form4 : System.Windows.Forms.Form, IZaltalinForm
 			BTool.PopState();
 		}
 		#region Incacontrols implementations
-		public void ZaltalinInit()
+		public void IncaInit()
 		{
 			Form1 mf = FormHelper.MainForm;
 			this.Prev.ImageAlign = ContentAlignment2.MiddleLeft;

@@ -6,11 +6,7 @@ using System.Data;
 using System.Data.SqlServerCe;
 using OpenNETCF.Windows.Forms;
 using com.bratanix.IncaControls;
-using com.bratanix.Data;
 using com.bratanix;
-using PocketPC2005;
-using PocketPC2005Classes;
-using InCA.PockErp2008.Definitions;
 
 namespace pocketerp {
 	public partial class Invoice : Form, IIncaForm {

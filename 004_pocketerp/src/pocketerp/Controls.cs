@@ -11,8 +11,6 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 using OpenNETCF.Windows.Forms;
 using OpenNETCF.Logging;
-using IncaUtils;
-using IncaGlobal;
 using com.bratanix.IncaControls;
 using pocketerp;
 

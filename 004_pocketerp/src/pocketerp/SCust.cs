@@ -141,7 +141,7 @@ namespace pocketerp {
 			// PropText
 			// 
 			this.PropText.AcceptsTab = true;
-			this.PropText.InputStyle = IncaTextBoxInputStyle.AlphaNumeric;
+			this.PropText.InputStyle = IncaTextBoxInputStyle.Normal;
 			this.PropText.Location = new System.Drawing.Point(104, 48);
 			this.PropText.MaxLength = 20;
 			this.PropText.Size = new System.Drawing.Size(72, 20);
@@ -724,7 +724,7 @@ namespace pocketerp {
 			All.Checked = !fm.SyncCustomer; // ανατροπή της επιλογής της μεθόδου
 
 			// αφαίρεση του melsatix εαν δεν υπάρχει στο παρόν customerinfo
-			if (!iFunc.MelsatixEcon && lv.Columns.Count > 5)
+			if (!iFunc.MegatronEcon && lv.Columns.Count > 5)
 			{
 				for (int i = 0; i < 3; i++)
 					lv.Columns.RemoveAt(lv.Columns.Count - 1);

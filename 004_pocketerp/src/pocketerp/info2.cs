@@ -193,7 +193,7 @@ namespace pocketerp {
 			// 
 			this.Login.AcceptsTab = true;
 			this.Login.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F);
-			this.Login.InputStyle = com.bratanix.IncaControls.IncaTextBoxInputStyle.User1;
+			this.Login.InputStyle = com.bratanix.IncaControls.IncaTextBoxInputStyle.Caps;
 			this.Login.Location = new System.Drawing.Point(64, 24);
 			this.Login.MaxLength = 20;
 			this.Login.Size = new System.Drawing.Size(64, 20);

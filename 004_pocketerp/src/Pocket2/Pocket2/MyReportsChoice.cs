@@ -449,7 +449,7 @@ namespace pocketerp
 				{
 					typ = (int)dv[RowEdit]["PTYPE"];
 					if (typ == 0) PValue.InputStyle = IncaTextBoxInputStyle.Normal;
-					else PValue.InputStyle = IncaTextBoxInputStyle.Decimal;
+					else PValue.InputStyle = IncaTextBoxInputStyle.NumericDecimal;
 					PValue.Text = ((string)dg1[RowEdit, 1]).Trim();
 					PValue.Focus();
 				}

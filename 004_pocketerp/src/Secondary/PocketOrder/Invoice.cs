@@ -359,7 +359,7 @@ namespace pocketerp
 			cISHOP1 ish = new cISHOP1(iFunc.RemoteDB,iFunc.AlternateDB,
 										iFunc.Cishop,iFunc.Gzip,iFunc.TimeoutPeriod);
 			ish.ResellerId = FormHelper.MainForm.ReselID;
-			ish.ToDo = OrderHowTo.TestOrder;
+			ish.ToDo = OrderHowTo.TestOnly;
 
 			foreach (ItemLine r in ItemLines)
 				ish.AddQuantity(r.code,r.subcode,r.qua);
@@ -420,7 +420,7 @@ namespace pocketerp
 				cISHOP1 ish = new cISHOP1(iFunc.RemoteDB,iFunc.AlternateDB,iFunc.Cishop,
 					iFunc.Gzip,iFunc.TimeoutPeriod);
 				ish.ResellerId = FormHelper.MainForm.ReselID;
-				ish.ToDo = OrderHowTo.Cancel;
+				ish.ToDo = OrderHowTo.CancelOrder;
 				ish.AddOrderToCancel(dispOrderSent);
 				ish.ExecuteSync();
 				if (!ish.ret)
@@ -466,7 +466,7 @@ namespace pocketerp
 		
 		private void CancelDisplayedInvoice()
 		{
-			orderflag = OrderHowTo.CancelInvFinish;
+			orderflag = OrderHowTo.Invoicing;
 
 			if (IncaGlobal.Confirm("Οριστική καταχώρηση")
 				!= DialogResult.Yes) return;

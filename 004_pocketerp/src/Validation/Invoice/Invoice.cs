@@ -6,7 +6,7 @@ using System.Data;
 using System.Xml.XPath;
 
 using com.bratanix;
-using com.bratanix.ZaltalinControls;
+using com.bratanix.IncaControls;
 
 namespace pocketerp
 {
@@ -14,7 +14,7 @@ namespace pocketerp
 	/// Summary description for Invoice.
 	/// </summary>
 	[CLSCompliant(false)]
-	public partial class Invoice : Form, IZaltalinForm
+	public partial class Invoice : Form, IIncaForm
 	{
 		private const string backorder_query = "Θέλετε να μπούν σε backorder οι μη διαθέσιμες ποσότητες;";
 		private const string allornothing_query = "Επιτρέπεται μερική εκτέλεση της παραγγελίας;";
@@ -31,47 +31,13 @@ namespace pocketerp
 		private DataSet itemDS;
 
 		#region components
-		private System.Windows.Forms.TabControl tabControl1;
-		private TabPage tabPage0;
-		private TabPage tabPage1;
-		private TabPage tabPage2;
-		private TabPage tabPage5;
-		private System.Windows.Forms.Label Customer;
-		private System.Windows.Forms.Label label1;
-		private System.Windows.Forms.Label label7;
-		private System.Windows.Forms.Label label8;
-		private System.Windows.Forms.ContextMenu contextMenu1;
-		private System.Windows.Forms.MenuItem DelChecked;
-		public ZaltalinControls.ZaltalinTextBox2 Login;
-		private ZaltalinControls.ZaltalinTextBox2 CustomerData;
-		private ZaltalinControls.ZaltalinTextBox2 VatNo;
-		private ZaltalinControls.ZaltalinTextBox2 Doy;
-		private System.Windows.Forms.Label label13;
-		private System.Windows.Forms.ComboBox DlvReason;
-		private System.Windows.Forms.Label Customer2;
-		private System.Windows.Forms.Label label17;
-		private ZaltalinControls.ZaltalinTextBox2 DlvCost;
 		private ArrayList FItemLines;
 		private ItemLine cil;
 		private int ord_creditdays;
-		private ZaltalinControls.ZaltalinTextBox2 DlvAddr1;
-		private System.Windows.Forms.Label Customer3;
-		private System.Windows.Forms.Label label19;
-		private ZaltalinControls.ZaltalinTextBox2 CreditDays;
-		private ZaltalinControls.ZaltalinTextBox2 Comments;
-		private System.Windows.Forms.Label label12;
-		private ZaltalinControls.ZaltalinTextBox2 DlvAddr2;
-		private ZaltalinControls.ZaltalinTextBox2 DlvZip;
-		private ZaltalinControls.ZaltalinTextBox2 DlvCity;
-		private ZaltalinControls.ZaltalinTextBox2 DlvPhone;
-		private ZaltalinControls.ZaltalinTextBox2 DlvFax;
 		private bool isEntyp;
 		private Form1.EntypAllowed entypon;
 		private object[,] DlvTb;
-		private OpenNETCF.Windows.Forms.Button2 EmpPolBtn;
 
-		private System.Windows.Forms.MenuItem menuItem1;
-		private System.Windows.Forms.MenuItem menuItem2;
 		private System.Windows.Forms.Cursor c1;
 		#endregion
 
@@ -119,82 +85,10 @@ namespace pocketerp
 
 		private System.Windows.Forms.Label docstr = null;
 		private System.Windows.Forms.Label dlvr = null;
-		private System.Windows.Forms.Label DocLabel;
 
-		private System.Windows.Forms.ComboBox DlvCb;
-		private System.Windows.Forms.ComboBox DocID;
-		private System.Windows.Forms.Label label11;
-		private OpenNETCF.Windows.Forms.Button2 CancelOrder;
-		private OpenNETCF.Windows.Forms.Button2 Cancel;
-		private OpenNETCF.Windows.Forms.Button2 OrdTest;
-		private OpenNETCF.Windows.Forms.Button2 Finish;
-		private OpenNETCF.Windows.Forms.Button2 button3;
-		private System.Windows.Forms.Label label25;
-		private System.Windows.Forms.Label Customer5;
-		private ZaltalinControls.ZaltalinTextBox2 Total;
-		private ZaltalinControls.ZaltalinTextBox2 TotalVAT;
-		private ZaltalinControls.ZaltalinTextBox2 GrandTotal;
-		private System.Windows.Forms.ListView lv;
-		private System.Windows.Forms.ColumnHeader columnHeader1;
-		private System.Windows.Forms.ColumnHeader columnHeader2;
-		private System.Windows.Forms.ColumnHeader columnHeader3;
-		private System.Windows.Forms.ColumnHeader columnHeader4;
-		private System.Windows.Forms.ColumnHeader columnHeader5;
-		private System.Windows.Forms.Label label2;
-		private System.Windows.Forms.Label Customer4;
-		private OpenNETCF.Windows.Forms.Button2 button2;
-		private ZaltalinControls.ZaltalinTextBox2 ItemData;
-		private System.Windows.Forms.Label label3;
-		private OpenNETCF.Windows.Forms.Button2 button1;
-		private ZaltalinControls.ZaltalinTextBox2 Depart;
-		private OpenNETCF.Windows.Forms.Button2 buttonEx1;
-		private OpenNETCF.Windows.Forms.Signature signature1;
-		private System.Windows.Forms.Label label26;
-		private System.Windows.Forms.DomainUpDown Subcode;
-		private System.Windows.Forms.Label label4;
 
-		private System.Windows.Forms.ColumnHeader columnHeader6;
-		private System.Windows.Forms.Label AvailQua;
-		private System.Windows.Forms.Label AvailQuaLabel;		
-		private ZaltalinControls.ZaltalinTextBox2 Quantity;
-		private ZaltalinControls.ZaltalinTextBox2 Discount;
-		public ZaltalinControls.ZaltalinTextBox2 Code;
-		private ZaltalinControls.ZaltalinTextBox2 tvolume;
-		private ZaltalinControls.ZaltalinTextBox2 tweight;
-		private ZaltalinControls.ZaltalinTextBox2 tdiscount;
 		private Invoice.DataSnapshot InitSnapshot;
 		private Invoice.DataSnapshot FinishSnapshot;
-		private ZaltalinControls.ZaltalinTextBox2 PaymentText;
-		private System.Windows.Forms.ComboBox Payment;
-		private System.Windows.Forms.ComboBox DlvMode;
-		private ZaltalinControls.ZaltalinTextBox2 DlvModeText;
-		private System.Windows.Forms.ColumnHeader columnHeader7;
-		private System.Windows.Forms.ColumnHeader columnHeader8;
-		private MenuItem ChQuaCurr;
-		private MenuItem ChQuaChecked;
-		private System.Windows.Forms.TabPage tabPage3;
-		private System.Windows.Forms.TabPage tabPage4;
-		private System.Windows.Forms.ImageList imageList1;
-		private OpenNETCF.Windows.Forms.Button2 ClearSig;
-		private System.Windows.Forms.Label ReasonLabel;
-		private System.Windows.Forms.Label DoyLabel;
-		private System.Windows.Forms.Label VATLabel;
-		private System.Windows.Forms.Label TotalLabel;
-		private System.Windows.Forms.Label GrandTotalLabel;
-		private System.Windows.Forms.Label TotalVATLabel;
-		private System.Windows.Forms.Label tdiscLabel;
-		private System.Windows.Forms.Label twLabel;
-		private System.Windows.Forms.Label tvolLabel;
-		private System.Windows.Forms.Label PayLabel;
-		private System.Windows.Forms.Label DepartLabel;
-		private System.Windows.Forms.Label CreditLabel;
-		private System.Windows.Forms.Label DlvLabel;
-		private System.Windows.Forms.Label TelLabel;
-		private System.Windows.Forms.Label CityLabel;
-		private MenuItem menuItem3;
-		private MenuItem menuItem4;
-		private MenuItem Stock;
-		private ImageList imageList2;
 		private ContextMenu CancelMenu;
 		private SqlCeCommand lacmd;
 		private static SqlCeCommand fpcmd;

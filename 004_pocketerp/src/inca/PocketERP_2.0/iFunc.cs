@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Text;
 using System.Data.SqlServerCe;
 using System.Windows.Forms;
-using com.ixnolia;
 using com.bratanix;
 using pocketerp;
 

@@ -5,18 +5,18 @@ using System.Data.SqlServerCe;
 using System.Data;
 using OpenNETCF.Drawing;
 using com.bratanix;
-using com.bratanix.ZaltalinControls;
+using com.bratanix.IncaControls;
 using w = OpenNETCF.Windows.Forms;
 
 namespace pocketerp
 {
 	[System.CLSCompliant(false)]
-	public class Info3 : Form,IZaltalinForm
+	public class Info3 : Form,IIncaForm
 	{
 		private System.Windows.Forms.Label Header;
 		private w.Button2 ItemButton;
 		private w.Button2 KartButton;
-		public com.bratanix.ZaltalinControls.ZaltalinTextBox2 Code;
+		public com.bratanix.IncaControls.IncaTextBox2 Code;
 		private System.Windows.Forms.Label label8;
 		private System.Windows.Forms.Label Item;
 		private System.Windows.Forms.ListView lv3;
@@ -62,7 +62,7 @@ namespace pocketerp
 			this.Header = new System.Windows.Forms.Label();
 			this.ItemButton = new w.Button2();
 			this.KartButton = new w.Button2();
-			this.Code = new com.bratanix.ZaltalinControls.ZaltalinTextBox2();
+			this.Code = new com.bratanix.IncaControls.IncaTextBox2();
 			this.label8 = new System.Windows.Forms.Label();
 			this.Item = new System.Windows.Forms.Label();
 			this.lv3 = new System.Windows.Forms.ListView();
@@ -101,7 +101,7 @@ namespace pocketerp
 			this.KartButton.Click += new System.EventHandler(this.KartButton_Click);
 			this.Code.AcceptsTab = true;
 			this.Code.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular);
-			this.Code.InputStyle = com.bratanix.ZaltalinControls.ZaltalinTextBoxInputStyle.Alphanumeric;
+			this.Code.InputStyle = com.bratanix.IncaControls.IncaTextBoxInputStyle.Normal;
 			this.Code.Location = new System.Drawing.Point(64, 24);
 			this.Code.Size = new System.Drawing.Size(128, 20);
 			this.Code.Text = "";
@@ -193,7 +193,7 @@ namespace pocketerp
 
 		#region IZaltalinForm Members
 
-		public void ZaltalinInit()
+		public void IncaInit()
 		{
 			Form1 F = FormHelper.MainForm;
 		
@@ -237,7 +237,7 @@ namespace pocketerp
       if (inItemChanged) return;
       inItemChanged = true;
 
-      ZaltalinTextBox2 I = sender as ZaltalinTextBox2;
+      IncaTextBox2 I = sender as IncaTextBox2;
 			string cd = String.Empty;
 			if (I != null)
 			{

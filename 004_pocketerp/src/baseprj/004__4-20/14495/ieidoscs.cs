@@ -8,12 +8,12 @@ using System.Data.SqlServerCe;
 using System.Text;
 using OpenNETCF.Windows.Forms;
 using com.bratanix;
-using com.bratanix.ZaltalinControls;
+using com.bratanix.IncaControls;
 
 namespace pocketerp
 {
 	[CLSCompliant(false)]
-	public class SItem : System.Windows.Forms.Form, IZaltalinForm
+	public class SItem : System.Windows.Forms.Form, IIncaForm
 	{
 		private System.Windows.Forms.ListView lv;
 		private System.Windows.Forms.ColumnHeader columnHeader1;
@@ -21,7 +21,7 @@ namespace pocketerp
 		private System.Windows.Forms.ColumnHeader columnHeader3;
 		private System.Windows.Forms.Label label1;
 		private System.Windows.Forms.ColumnHeader columnHeader4;
-		private com.bratanix.ZaltalinControls.ZaltalinTextBox2 Code;
+		private com.bratanix.IncaControls.IncaTextBox2 Code;
 		private FormHelper fh;
 		private System.Windows.Forms.Label label2;
 		private System.Windows.Forms.ContextMenu contextMenu1;
@@ -126,7 +126,7 @@ namespace pocketerp
 			this.columnHeader5 = new System.Windows.Forms.ColumnHeader();
 			this.contextMenu1 = new System.Windows.Forms.ContextMenu();
 			this.menuItem1 = new System.Windows.Forms.MenuItem();
-			this.Code = new com.bratanix.ZaltalinControls.ZaltalinTextBox2();
+			this.Code = new com.bratanix.IncaControls.IncaTextBox2();
 			this.label1 = new System.Windows.Forms.Label();
 			this.label2 = new System.Windows.Forms.Label();
 			this.Field = new System.Windows.Forms.DomainUpDown();
@@ -201,7 +201,7 @@ namespace pocketerp
 			// 
 			this.Code.AcceptsTab = true;
 			this.Code.FocusedForeColor = System.Drawing.SystemColors.WindowText;
-			this.Code.InputStyle = com.bratanix.ZaltalinControls.ZaltalinTextBoxInputStyle.Upper;
+			this.Code.InputStyle = com.bratanix.IncaControls.IncaTextBoxInputStyle.Caps;
 			this.Code.Location = new System.Drawing.Point(104, 72);
 			this.Code.MaxLength = 20;
 			this.Code.Size = new System.Drawing.Size(80, 20);
@@ -360,7 +360,7 @@ namespace pocketerp
 
 		#region IZaltalinForm Members
 
-		public void ZaltalinInit()
+		public void IncaInit()
 		{
 			Form1 MainForm=FormHelper.MainForm;
 			BTool.PushState();

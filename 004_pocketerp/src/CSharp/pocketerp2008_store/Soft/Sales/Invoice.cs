@@ -2,12 +2,8 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Data.SqlServerCe;
-using OpenNETCF.WindowsCE.Forms;
+using OpenNETCF.Windows.Forms;
 using System.Xml.Serialization;
-using com.bratanix.IncaSQLClient;
-using com.bratanix.utils.xml;
-using pocketerp.Items;
-using pocketerp.DataSets;
 using com.bratanix.IncaControls;
 
 namespace pocketerp
@@ -360,7 +356,7 @@ namespace pocketerp
             // Login
             // 
             this.Login.AcceptsTab = true;
-            this.Login.InputStyle = com.bratanix.IncaControls.IncaTextBoxInputStyle.UpperCaseLatin0;
+            this.Login.InputStyle = com.bratanix.IncaControls.IncaTextBoxInputStyle.Caps;
             this.Login.Location = new System.Drawing.Point(64, 16);
             this.Login.MaxLength = 20;
             this.Login.Size = new System.Drawing.Size(112, 20);
@@ -424,7 +420,7 @@ namespace pocketerp
             // Code
             // 
             this.Code.AcceptsTab = true;
-            this.Code.InputStyle = com.bratanix.IncaControls.IncaTextBoxInputStyle.UpperCaseLatin0;
+            this.Code.InputStyle = com.bratanix.IncaControls.IncaTextBoxInputStyle.Caps;
             this.Code.Location = new System.Drawing.Point(72, 16);
             this.Code.MaxLength = 50;
             this.Code.Size = new System.Drawing.Size(104, 20);
@@ -959,7 +955,7 @@ namespace pocketerp
             // CreditDays
             // 
             this.CreditDays.AcceptsTab = true;
-            this.CreditDays.InputStyle = com.bratanix.IncaControls.IncaTextBoxInputStyle.UpperCaseLatin;
+            this.CreditDays.InputStyle = com.bratanix.IncaControls.IncaTextBoxInputStyle.Numeric;
             this.CreditDays.Location = new System.Drawing.Point(120, 80);
             this.CreditDays.MaxLength = 4;
             this.CreditDays.Multiline = true;

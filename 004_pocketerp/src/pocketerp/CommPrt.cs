@@ -1,0 +1,19 @@
+namespace pocketerp
+{
+	/// <summary>
+	/// Εκτύπωση σε σειριακό εκτυπωτή
+	/// </summary>
+	public class CommPrt
+	{
+		public int Delay;
+		public string Text2Print;
+
+		public CommPrt(int port)
+		{
+		}
+
+		public void Work()
+		{
+		}
+	}
+}
