@@ -1,14 +1,17 @@
 // Stand-in for OpenNETCF.Threading NamedMutex and Thread2 (Smart Device Framework).
 using System;
+using System.IO;
 using System.Threading;
 
 namespace OpenNETCF.Threading
 {
 	// A named system mutex taken at creation; throws when another holder already has the name,
-	// which is how the program finds that it runs already.
+	// which is how the program finds that it runs already. Mono keeps named mutexes inside one process,
+	// so a locked file of the same name in the temp folder guards across processes.
 	public class NamedMutex
 	{
 		private Mutex m_Mutex;
+		private FileStream m_Lock;
 
 		public NamedMutex(bool initiallyOwned, string name)
 		{
@@ -19,12 +22,25 @@ namespace OpenNETCF.Threading
 				m.Close();
 				throw new ApplicationException(name + " is held already");
 			}
+			try
+			{
+				m_Lock = new FileStream(Path.Combine(Path.GetTempPath(), name + ".lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
+				m_Lock.Lock(0, 1);
+			}
+			catch
+			{
+				if (m_Lock != null) m_Lock.Close();
+				m.ReleaseMutex();
+				m.Close();
+				throw;
+			}
 			m_Mutex = m;
 		}
 
 		public void Close()
 		{
 			if (m_Mutex == null) return;
+			m_Lock.Close();
 			try { m_Mutex.ReleaseMutex(); } catch { }
 			m_Mutex.Close();
 			m_Mutex = null;
