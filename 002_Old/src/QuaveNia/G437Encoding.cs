@@ -6,13 +6,13 @@ namespace com.bratanix {
   protected override byte FromUnicode(char c) {
    byte val;
    if (c>=0 && c<128) val=(byte)c;
-   else if (c>=0x0391 && c<=0x03a9) val=(byte)(128+c-0x0391);
+   else if (c>=0x0391 && c<=0x03a9) val=(byte)(128+c-0x0391-(c>0x03a1?1:0));
    else if (c>=0x03b1 && c<=0x03c8 && c!=0x03c2 && c!=0x03c3) val=(byte)(152+(byte)(c-0x03b1));
    else if (c==0x03c2) val=170;
    else if (c==0x03c3) val=169;
    else if (c==0x03c9) val=224;
    else if (c==0x0386) val=234;
-   else if (c>=0x0388 && c<=0x038f) val=(byte)(235+c-0x0388);
+   else if (c>=0x0388 && c<=0x038f) val=(byte)(235+c-0x0388-(c>0x038a?1:0)-(c>0x038c?1:0));
    else if (c>=0x03aa && c<=0x03ab) val=(byte)(244+c-0x03aa);
    else if (c>=0x03ac && c<=0x03ae) val=(byte)(225+c-0x03ac);
    else if (c==0x03af) val=229;

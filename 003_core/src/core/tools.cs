@@ -23,6 +23,7 @@ namespace com.bratanix
 
         ~BTool()
         {
+            if( BTool.All[Type] == this )
             BTool.All.Remove( Type );
         }
 

@@ -1,0 +1,198 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using com.bratanix;
+using com.bratanix.IncaControls;
+using Xunit;
+
+public class CoreTests
+{
+	[Fact]
+	public void UrlEncodeGreekAndReservedBytes()
+	{
+		Assert.Equal("%CE%9A%CE%B1%CF%86%CE%AD%CF%82%20%26%201%2B1%3D2%2F%25aZ09",
+			Encoding.ASCII.GetString(IncaGlobal.URL_Encode("Καφές & 1+1=2/%aZ09")));
+	}
+
+	[Fact]
+	public void Gr2EngAndBack()
+	{
+		// Greek capitals that look Latin (as typed on a Greek keyboard) become Latin; others stay
+		Assert.Equal("TITLE KAΦEΣ o", IncaGlobal.Gr2Eng("ΤΙΤLΕ ΚΑΦΕΣ ο"));
+		Assert.Equal("ΚΑΦΕΣ ο", IncaGlobal.Eng2Gr("KAΦEΣ o"));
+	}
+
+	[Fact]
+	public void ConfigLinesAndBadValues()
+	{
+		int timeout = 0, chunk = 0;
+		bool gzip = false, autoKeyboard = false;
+		foreach (string line in new string[] { " timeoutperiod = 30", "RecordChunk=abc", "Gzip=1", "AutoKeyboard=ναι" })
+		{
+			// split as iFunc.LoadConfig does
+			string[] ta = line.Trim().Split('=');
+			string n = ta[0].Trim(), v = ta[1].Trim();
+			IncaGlobal.LoadIntParam(n, v, "TimeoutPeriod", ref timeout, 60);
+			IncaGlobal.LoadIntParam(n, v, "RecordChunk", ref chunk, 300);
+			IncaGlobal.LoadBoolParam(n, v, "Gzip", ref gzip, false);
+			IncaGlobal.LoadBoolParam(n, v, "AutoKeyboard", ref autoKeyboard, true);
+		}
+		Assert.Equal(30, timeout);
+		Assert.Equal(300, chunk);
+		Assert.True(gzip);
+		Assert.True(autoKeyboard);
+	}
+
+	[Fact]
+	public void GreekEncodingsRoundTrip()
+	{
+		const string s = "Καλημέρα ΣΩΤΗΡΗ, άέήίόύώ ϊϋ ΪΫ Άρτα Έδεσσα Ήπειρος Ίος Όλυμπος Ύδρα Ώρα 12,50";
+		G437Encoding g437 = new G437Encoding();
+		G928Encoding g928 = new G928Encoding();
+		Assert.Equal(s, g437.GetString(g437.GetBytes(s)));
+		Assert.Equal(s + " €", g928.GetString(g928.GetBytes(s + " €")));
+		// code page 737 and ISO 8859-7 bytes
+		Assert.Equal(new byte[] { 0x91, 0x97, 0xA9, 0xAA, 0xE0, 0xEE }, g437.GetBytes("ΣΩσςωΌ"));
+		Assert.Equal(new byte[] { 0xD3, 0xD9, 0xF3, 0xF2, 0xF9, 0xBC }, g928.GetBytes("ΣΩσςωΌ"));
+	}
+
+	[Fact]
+	public void FlexTurnsLayoutAndDataIntoPrinterText()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+		Directory.CreateDirectory(dir);
+		string flex = Path.Combine(dir, "inv.xml"), data = Path.Combine(dir, "data.xml"),
+			codes = Path.Combine(dir, "codes.xml"), output = Path.Combine(dir, "out.txt");
+		File.WriteAllText(codes, "<codes><code x=\"27\" b=\"27 64\"/></codes>");
+		File.WriteAllText(flex, "<flex><header><fixedlines>\n@027\nΠΕΛΑΤΗΣ:\n</fixedlines>"
+			+ "<spec><field>custName</field><row>2</row><col>10</col><width>12</width></spec></header>"
+			+ "<line max=\"3\"><spec><field>item/Desc</field><row>1</row><col>1</col><width>10</width></spec>"
+			+ "<spec><field>item/Quantity</field><row>1</row><col>12</col><width>6</width><num>1</num><dec>2</dec><accidx>1</accidx></spec></line>"
+			+ "<reportfooter><fixedlines>ΣΥΝΟΛΟ</fixedlines>"
+			+ "<spec><field>##ACC1</field><row>1</row><col>12</col><width>6</width><num>1</num><dec>2</dec></spec></reportfooter></flex>");
+		File.WriteAllText(data, "<order><custName>Παπαδόπουλος</custName>"
+			+ "<item><Desc>Καφές</Desc><Quantity>2.5</Quantity></item>"
+			+ "<item><Desc>Ζάχαρη</Desc><Quantity>1</Quantity></item></order>");
+
+		iFlex f = new iFlex();
+		f.CodesFile = codes;
+		Assert.True(f.ProcessFile(flex, data, output));
+		string[] lines = File.ReadAllLines(output, Encoding.GetEncoding(1253));
+		Directory.Delete(dir, true);
+
+		Assert.Equal(new string[] { "\x1b@", "ΠΕΛΑΤΗΣ: Παπαδόπουλος", "Καφές        2.50", "Ζάχαρη       1.00",
+			"", "ΣΥΝΟΛΟ       3.50" }, new ArraySegment<string>(lines, 0, 6));
+		Assert.Equal(66, lines.Length);
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	static void RegisterOldTool()
+	{
+		new BTool(new ToolBarButton(), BToolType.OK);
+	}
+
+	[Fact]
+	public void BToolPopStateRestoresHandlers()
+	{
+		ToolBar bar = new ToolBar();
+		ToolBarButton okButton = new ToolBarButton(), cancelButton = new ToolBarButton();
+		bar.Buttons.Add(okButton);
+		bar.Buttons.Add(cancelButton);
+		RegisterOldTool();
+		BTool ok = new BTool(okButton, BToolType.OK), cancel = new BTool(cancelButton, BToolType.Cancel);
+		// the replaced tool's finalizer must not unregister its successor
+		GC.Collect();
+		GC.WaitForPendingFinalizers();
+		Assert.Same(ok, BTool.All[BToolType.OK]);
+
+		EventHandler main = delegate { };
+		ok.Handler = main;
+		ok.Enabled = true;
+		cancel.Handler = null;
+
+		// a form's IncaInit takes over the toolbar, its Closing gives it back
+		BTool.PushState();
+		BTool.ClearAllHandlers();
+		BTool.All[BToolType.Save].Handler = delegate { };
+		cancel.Handler = delegate { };
+		cancel.Enabled = true;
+		BTool.PopState();
+
+		Assert.Same(main, ok.Handler);
+		Assert.True(ok.Enabled);
+		Assert.Null(cancel.Handler);
+		Assert.False(cancel.Enabled);
+	}
+
+	const string Answer = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><root><query><ret>1</ret><srvtime>2008-03-14 10:22:05</srvtime>"
+		+ "<fields total=\"6\"><fx0><name>logtime</name><type>datetime</type><max_length>19</max_length><meta>D</meta></fx0>"
+		+ "<fx1><name>AGENTID</name><type>int</type><max_length>11</max_length><meta>I</meta></fx1>"
+		+ "<fx2><name>QUA2</name><type>decimal</type><max_length>18</max_length><meta>N</meta></fx2>"
+		+ "<fx3><name>PLANTIME</name><type>time</type><max_length>8</max_length><meta>T</meta></fx3>"
+		+ "<fx4><name>LASTUPDATE</name><type>timestamp</type><max_length>14</max_length><meta>T</meta></fx4>"
+		+ "<fx5><name>RE_NAME</name><type>varchar</type><max_length>40</max_length><meta>C</meta></fx5></fields>"
+		+ "<records total=\"1\" totalpages=\"1\"><rec><fx0>2008-03-14 10:22:05</fx0><fx1>5</fx1><fx2>2.50</fx2>"
+		+ "<fx3>09:30:15</fx3><fx4>20080314102205</fx4><fx5>Παπαδόπουλος &amp; Σια</fx5></rec></records></query></root>";
+
+	[Fact]
+	public void QueryClientReadsTypedAnswer()
+	{
+		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+		free.Start();
+		int port = ((IPEndPoint)free.LocalEndpoint).Port;
+		free.Stop();
+		HttpListener server = new HttpListener();
+		server.Prefixes.Add("http://127.0.0.1:" + port + "/");
+		server.Start();
+		string body = null, path = null;
+		server.BeginGetContext(delegate (IAsyncResult ar)
+		{
+			HttpListenerContext c = server.EndGetContext(ar);
+			path = c.Request.Url.AbsolutePath;
+			body = new StreamReader(c.Request.InputStream, Encoding.UTF8).ReadToEnd();
+			byte[] b = Encoding.UTF8.GetBytes(Answer);
+			c.Response.ContentType = "text/xml";
+			c.Response.OutputStream.Write(b, 0, b.Length);
+			c.Response.Close();
+		}, null);
+
+		// as Form1.TryLoginOnServer
+		ServerQueryClient q = new ServerQueryClient("127.0.0.1:" + port, null, false, 10);
+		q.AddQuery("SELECT * FROM RESELLER WHERE RESELID=? AND PASSWD=?");
+		q.AddParam(17);
+		q.AddParam("s cret");
+		bool done = false;
+		Form form = new Form();
+		IntPtr h = form.Handle;
+		q.ExecuteAsync(form, null, new EventHandler(delegate { done = true; }));
+		for (int i = 0; !done && i < 2000; i++)
+		{
+			Application.DoEvents();
+			Thread.Sleep(10);
+		}
+		server.Close();
+		form.Dispose();
+
+		Assert.True(done);
+		Assert.Equal("/pda/cedata.php", path);
+		Assert.Equal("NULL=0&PAGENO=0&PGSIZE=0&QUERY0=SELECT * FROM RESELLER WHERE RESELID=? AND PASSWD=?&DATA0_0=17&DATA0_1=s%20cret", body);
+		Assert.True(q.ret);
+		Assert.True(q[0].Ret);
+		Assert.Equal(new DateTime(2008, 3, 14, 10, 22, 5), q[0].ServerTime);
+		Assert.Equal(5, Convert.ToInt32(q[0][0]["AGENTID"]));
+		DataTable t = q[0].DataSet.Tables[0];
+		object[] want = { new DateTime(2008, 3, 14, 10, 22, 5), 5, 2.5m, 93015, new DateTime(2008, 3, 14, 10, 22, 5), "Παπαδόπουλος & Σια" };
+		Assert.Equal("LOGTIME", t.Columns[0].ColumnName);
+		for (int i = 0; i < want.Length; i++)
+		{
+			Assert.Equal(want[i].GetType(), t.Columns[i].DataType);
+			Assert.Equal(want[i], t.Rows[0][i]);
+		}
+	}
+}
