@@ -1,0 +1,80 @@
+using System;
+using System.IO;
+using System.Xml;
+using System.Data.SqlServerCe;
+using Xunit;
+using com.bratanix;
+using pocketerp;
+
+// Start-up, login and the main choice (jobs J01-J03)
+[Collection("App")]
+public class AppTests
+{
+	readonly AppFixture F;
+	public AppTests(AppFixture f) { F = f; }
+
+	int Count(string sql)
+	{
+		return F.Ui(() => Convert.ToInt32(new SqlCeCommand(sql, iFunc.DB).ExecuteScalar()));
+	}
+
+	[Fact]
+	public void StartShowsLoginOnDatabaseFromChktable()
+	{
+		Assert.IsType<Login>(F.FirstScreen);
+		Assert.True(File.Exists(Path.Combine(F.DbDir, "incadb.sdf")));
+		XmlDocument x = new XmlDocument();
+		x.Load(Path.Combine(iFunc.AppPath, "chktable.xml"));
+		foreach (XmlNode n in x.GetElementsByTagName("table"))
+			Count("SELECT COUNT(*) FROM " + n.Attributes["name"].Value);
+	}
+
+	[Fact]
+	public void LoginOnServerOpensMainChoiceWithBasicFiles()
+	{
+		Assert.IsType<Form2>(F.Top);
+		Assert.Equal("Πωλητής Δοκιμών, Πωλητής", F.Ui(() => F.Main.MainControls.Footer.Text));
+		foreach (string t in new string[] { "RESELLER", "AGENTS", "AGENT_MAIN", "MENUREP", "ISSUEDOC", "RESELDOC" })
+			Assert.True(Count("SELECT COUNT(*) FROM " + t) > 0, t);
+		Assert.Equal(5, Count("SELECT COUNT(*) FROM TBLUPDATES WHERE TABLENAME IN ('AGENTS','AGENT_MAIN','MENUREP','ISSUEDOC','RESELDOC')"));
+	}
+
+	[Fact]
+	public void WrongPasswordShowsStageOneError()
+	{
+		Login l = F.ToLogin();
+		F.LogIn(AppFixture.User, "wrong");
+		F.WaitFor(() => l.ErrorMsg.Visible, "the login error");
+		Assert.Equal("Αποτυχία εισόδου στο στάδιο 1", F.Ui(() => l.ErrorMsg.Text));
+		Assert.Equal(1, F.Main.Func);
+		F.LogIn(AppFixture.User, AppFixture.Password);
+		F.WaitFor(() => F.Main.Func == 2, "the main choice");
+	}
+
+	[Fact]
+	public void WithServerStoppedLocalLoginUsesStoredReseller()
+	{
+		F.ToLogin();
+		F.StopServer();
+		try
+		{
+			F.LogIn(AppFixture.User, AppFixture.Password);
+			F.WaitFor(() => F.Main.Func == 2 && F.Top is Form2, "the main choice");
+		}
+		finally
+		{
+			F.StartServer();
+		}
+	}
+
+	[Fact]
+	public void MainChoiceOkMeetsRefusingLicence()
+	{
+		Form2 f2 = (Form2)F.Top;
+		F.Ui(() => f2.Personal.Checked = true);
+		Assert.Equal("Personal", F.Main.mainMenuSelection);
+		F.Post(() => f2.Next.PerformClick());
+		Assert.Equal("Πρόβλημα με την άδεια!", F.Message());
+		F.WaitFor(() => F.Main.Func == 2 && F.Top == f2 && f2.Visible, "the main choice again");
+	}
+}
