@@ -1258,6 +1258,10 @@ namespace com.bratanix
 					);
 					break;
 
+				case OrderHowTo.CancelOrder:
+					list.AddRange(xutf.GetBytes(String.Format("&TRANSID={0}", ServerOrder)));
+					break;
+
 				case OrderHowTo.GetGLKartela:
 				case OrderHowTo.GetStockKartela:
 					list.AddRange(xutf.GetBytes(String.Format (
