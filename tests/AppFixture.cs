@@ -16,7 +16,7 @@ public class AppCollection : ICollectionFixture<AppFixture> { }
 
 public class AppFixture : IDisposable
 {
-	public const string User = "17", Password = "s cret";
+	public const string User = "10", Password = "1234";
 	public ServerHost Server;
 	public Form1 Main;
 	public Form FirstScreen;
@@ -38,7 +38,7 @@ public class AppFixture : IDisposable
 		ui.IsBackground = true;
 		ui.Start();
 		up.WaitOne();
-		WaitFor(() => Top is Login && ((Login)Top).Go.Enabled, "the login screen");
+		WaitFor(() => Top is Login && Main.InitMsg != null, "the login screen");
 		FirstScreen = Top;
 		LogIn(User, Password);
 		WaitFor(() => Main.Func == 2, "the main choice");
@@ -66,7 +66,7 @@ public class AppFixture : IDisposable
 			string m = Ui(() => CloseMessage());
 			if (m != null) throw new Exception("Waiting for " + what + ", a message box said: " + m);
 		}
-		throw new TimeoutException("Waiting for " + what);
+		throw new TimeoutException("Waiting for " + what + "; at " + Ui(() => Main.Func + " " + Main.MainControls.Forms.Peek().GetType().Name + " " + Main.InitMsg + " " + Main.LoginError));
 	}
 
 	// Waits for a message box, closes it and gives its text
@@ -95,6 +95,7 @@ public class AppFixture : IDisposable
 	// At the login screen: types the operator and password and presses "Είσοδος"
 	public void LogIn(string user, string password)
 	{
+		WaitFor(() => Top is Login && ((Login)Top).Go.Enabled, "the login screen");
 		Post(delegate
 		{
 			Login l = (Login)Main.MainControls.Forms.Peek();
@@ -102,6 +103,15 @@ public class AppFixture : IDisposable
 			l.Passwd.Text = password;
 			l.Go.PerformClick();
 		});
+	}
+
+	// The main choice, logging in first when the program waits at the login screen
+	public Form2 MainChoice()
+	{
+		if (Ui(() => Main.MainControls.Forms.Peek() is Login && ((Login)Main.MainControls.Forms.Peek()).Go.Enabled))
+			LogIn(User, Password);
+		WaitFor(() => Main.Func == 2 && Top is Form2, "the main choice");
+		return (Form2)Top;
 	}
 
 	// From the main choice back to the login screen ("Πίσω")

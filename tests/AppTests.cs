@@ -32,9 +32,16 @@ public class AppTests
 	[Fact]
 	public void LoginOnServerOpensMainChoiceWithBasicFiles()
 	{
-		Assert.IsType<Form2>(F.Top);
-		Assert.Equal("Πωλητής Δοκιμών, Πωλητής", F.Ui(() => F.Main.MainControls.Footer.Text));
-		foreach (string t in new string[] { "RESELLER", "AGENTS", "AGENT_MAIN", "MENUREP", "ISSUEDOC", "RESELDOC" })
+		F.MainChoice();
+		F.ToLogin();
+		string[] basic = { "RESELLER", "AGENTS", "AGENT_MAIN", "MENUREP", "ISSUEDOC", "RESELDOC" };
+		foreach (string t in basic)
+			Count("DELETE FROM " + t);
+		Count("DELETE FROM TBLUPDATES");
+		F.LogIn(AppFixture.User, AppFixture.Password);
+		F.MainChoice();
+		Assert.Equal("Παπαδόπουλος Γιώργος, ΔΙΑΝΟΜΕΣ ΑΙΓΑΙΟΥ Α.Ε.", F.Ui(() => F.Main.IsCE ? F.Main.MainControls.Status.Text : F.Main.MainControls.Footer.Text));
+		foreach (string t in basic)
 			Assert.True(Count("SELECT COUNT(*) FROM " + t) > 0, t);
 		Assert.Equal(5, Count("SELECT COUNT(*) FROM TBLUPDATES WHERE TABLENAME IN ('AGENTS','AGENT_MAIN','MENUREP','ISSUEDOC','RESELDOC')"));
 	}
@@ -42,24 +49,24 @@ public class AppTests
 	[Fact]
 	public void WrongPasswordShowsStageOneError()
 	{
+		F.MainChoice();
 		Login l = F.ToLogin();
 		F.LogIn(AppFixture.User, "wrong");
 		F.WaitFor(() => l.ErrorMsg.Visible, "the login error");
 		Assert.Equal("Αποτυχία εισόδου στο στάδιο 1", F.Ui(() => l.ErrorMsg.Text));
 		Assert.Equal(1, F.Main.Func);
-		F.LogIn(AppFixture.User, AppFixture.Password);
-		F.WaitFor(() => F.Main.Func == 2, "the main choice");
+		F.MainChoice();
 	}
 
 	[Fact]
 	public void WithServerStoppedLocalLoginUsesStoredReseller()
 	{
+		F.MainChoice();
 		F.ToLogin();
 		F.StopServer();
 		try
 		{
-			F.LogIn(AppFixture.User, AppFixture.Password);
-			F.WaitFor(() => F.Main.Func == 2 && F.Top is Form2, "the main choice");
+			F.MainChoice();
 		}
 		finally
 		{
@@ -70,7 +77,7 @@ public class AppTests
 	[Fact]
 	public void MainChoiceOkMeetsRefusingLicence()
 	{
-		Form2 f2 = (Form2)F.Top;
+		Form2 f2 = F.MainChoice();
 		F.Ui(() => f2.Personal.Checked = true);
 		Assert.Equal("Personal", F.Main.mainMenuSelection);
 		F.Post(() => f2.Next.PerformClick());

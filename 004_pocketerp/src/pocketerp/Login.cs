@@ -138,9 +138,8 @@ namespace pocketerp
 		{
 			BTool.ClearAllHandlers();
 			m_CanSetErrorMsg = true;
-			Go.Enabled = false;
-			timer1.Enabled = true;
 			OperatorID.Focus();
+			timer1_Tick(null, EventArgs.Empty);
 		}
 
 		/// <summary>
@@ -149,15 +148,15 @@ namespace pocketerp
 		private void timer1_Tick(object sender, EventArgs e)
 		{
 			string msg = FormHelper.MainForm.InitMsg;
+			timer1.Enabled = msg == null;
+			Go.Enabled = msg != null && msg.Length == 0;
 			if (msg == null)
 				return;
-			timer1.Enabled = false;
 			if (msg.Length != 0)
 			{
 				FormHelper.MainForm.LoginError = msg;
 				return;
 			}
-			Go.Enabled = true;
 			if (m_AutoDone)
 				return;
 			m_AutoDone = true;
