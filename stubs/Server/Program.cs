@@ -1,7 +1,9 @@
 // Stand-in for the company's server that Pocket.ERP synchronises with: the PHP back end behind
 // /pda/cedata.php (plain queries), /pda/cedata{N}.php (cISHOP1 transactions and the EAFDSS fiscal
 // signing device) and /ishop/mycab.php (update download), on its own SQLite database seeded by seed.sql.
-// Usage: mono PocketServer.exe PORT [DBFILE]   (listens on http://127.0.0.1:PORT/ only)
+// Usage: mono PocketServer.exe PORT [DBFILE [PROXYPORT]]   (listens on http://127.0.0.1:PORT/ only; with PROXYPORT
+// also on 127.0.0.1:PROXYPORT as an HTTP proxy to itself, for http_proxy=http://127.0.0.1:PROXYPORT, through which
+// the program's update download, whose address names another host, reaches /ishop/mycab.php here)
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -9,9 +11,11 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Xml;
 using Mono.Data.Sqlite;
 
@@ -52,7 +56,7 @@ class PocketServer
 	{
 		if (args.Length < 1)
 		{
-			Console.Error.WriteLine("usage: mono PocketServer.exe PORT [DBFILE]");
+			Console.Error.WriteLine("usage: mono PocketServer.exe PORT [DBFILE [PROXYPORT]]");
 			return 2;
 		}
 		appDir = AppDomain.CurrentDomain.BaseDirectory;
@@ -69,6 +73,8 @@ class PocketServer
 		hl.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", args[0]));
 		hl.Start();
 		Console.WriteLine("PocketServer: http://127.0.0.1:{0}/ database {1}", args[0], dbfile);
+		if (args.Length > 2)
+			new Thread(() => Proxy(int.Parse(args[2]), int.Parse(args[0]))) { IsBackground = true }.Start();
 		while (true)
 		{
 			HttpListenerContext ctx = hl.GetContext();
@@ -86,6 +92,47 @@ class PocketServer
 				}
 				catch { }
 			}
+		}
+	}
+
+	// each connection's request, in the proxy's form "POST http://host/path", goes on to the listener as "POST /path"
+	// for its host, and the connection closes after the answer
+	static void Proxy(int port, int to)
+	{
+		TcpListener l = new TcpListener(IPAddress.Loopback, port);
+		l.Start();
+		while (true)
+		{
+			TcpClient c = l.AcceptTcpClient();
+			new Thread(() => Relay(c, to)) { IsBackground = true }.Start();
+		}
+	}
+
+	static void Relay(TcpClient c, int to)
+	{
+		Encoding latin = Encoding.GetEncoding(28591);
+		try
+		{
+			using (c)
+			using (TcpClient s = new TcpClient("127.0.0.1", to))
+			{
+				NetworkStream a = c.GetStream(), b = s.GetStream();
+				StringBuilder head = new StringBuilder();
+				int ch;
+				while (!head.ToString().EndsWith("\r\n\r\n") && (ch = a.ReadByte()) >= 0)
+					head.Append((char)ch);
+				string h = Regex.Replace(head.ToString(), @"^(\S+) http://[^/\s]*", "$1 ");
+				h = Regex.Replace(h, @"(?im)^(Host|Connection|Proxy-Connection):.*\r\n", "");
+				h = h.Insert(h.IndexOf("\r\n") + 2, "Host: 127.0.0.1:" + to + "\r\nConnection: close\r\n");
+				byte[] hb = latin.GetBytes(h);
+				b.Write(hb, 0, hb.Length);
+				new Thread(() => { try { a.CopyTo(b); } catch { } }) { IsBackground = true }.Start();
+				b.CopyTo(a);
+			}
+		}
+		catch (Exception e)
+		{
+			Console.Error.WriteLine(e.Message);
 		}
 	}
 

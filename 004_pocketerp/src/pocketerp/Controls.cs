@@ -139,7 +139,8 @@ namespace com.bratanix
 
 			Form1 mf = MainForm;
 			
-			f.Size = mf.Size;
+			f.StartPosition = FormStartPosition.Manual;
+			f.ClientSize = mf.ClientSize;
 			f.Location = mf.Location;
 			
 

@@ -18,7 +18,7 @@ namespace pocketerp {
 		private System.Windows.Forms.Label label7;
 		private System.Windows.Forms.Label PlanDate;
 		private FormHelper fh;
-		private System.Windows.Forms.WebBrowser hv1;
+		private HtmlView hv1;
 		private ArrayList plancust;
 		private System.Windows.Forms.ContextMenu contextMenu1;
 		private System.Windows.Forms.MenuItem menuItem1;
@@ -70,7 +70,7 @@ namespace pocketerp {
             this.InsVis = new System.Windows.Forms.MenuItem();
             this.DropMenuItem = new System.Windows.Forms.MenuItem();
             this.PlanDate = new System.Windows.Forms.Label();
-            this.hv1 = new System.Windows.Forms.WebBrowser();
+            this.hv1 = new HtmlView();
             this.columnHeader1 = new System.Windows.Forms.ColumnHeader();
             this.columnHeader2 = new System.Windows.Forms.ColumnHeader();
             this.columnHeader3 = new System.Windows.Forms.ColumnHeader();
@@ -360,7 +360,7 @@ namespace pocketerp {
 				lv.Items.Clear();
 				plancust.Clear();
 
-				if ((dayofmonth = Convert.ToInt32(e.Url)) > 0) {
+				if ((dayofmonth = Convert.ToInt32(e.Url.OriginalString)) > 0) {
 					DateTime day = new DateTime(calendaryear, calendarmonth, dayofmonth);
 
 					PlanDate.Text = day.ToShortDateString();

@@ -390,7 +390,7 @@ namespace pocketerp
 				foreach (DataRowView row in dv)
 				{
 					PName = (string)row["PNAME"];
-					DateTime PValueDate = DateTime.Parse((string)row["PVALUE"]);
+					DateTime PValueDate = DateTime.ParseExact((string)row["PVALUE"], "dd-MM-yyyy", null);
 					try { iFunc.UpdateTimes(PName, FormHelper.MainForm.AgentID, PValueDate, null); }
 					catch { continue; }
 				}
@@ -437,7 +437,7 @@ namespace pocketerp
 				{
 					try
 					{
-						PValueDate.Value = DateTime.Parse((string)dg1[RowEdit, 1]);
+						PValueDate.Value = DateTime.ParseExact((string)dg1[RowEdit, 1], "dd-MM-yyyy", null);
 						PValueDate.Focus();
 					}
 					catch

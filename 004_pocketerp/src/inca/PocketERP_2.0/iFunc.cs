@@ -138,7 +138,7 @@ namespace com.bratanix
 
         public static void LoadConfig()
         {
-            FBackupPath = AppPath + @"Backup\";
+            FBackupPath = AppPath + "Backup" + System.IO.Path.DirectorySeparatorChar;
             FPocketHTMLPrintLicense = FFlexCodes = FStockReportFlex = 
                 FSalesReportFlex = FReceiptFlex = FInvoiceFlex = FUserPassword = FUserName =
                 FEafdss = FDBPath = FAlternateDB = FRemoteDB = string.Empty;
@@ -333,7 +333,7 @@ namespace com.bratanix
             get
             {
                 if (FBackupPath == null || FBackupPath.Length == 0)
-                    FBackupPath = AppPath + @"Backup\";
+                    FBackupPath = AppPath + "Backup" + System.IO.Path.DirectorySeparatorChar;
                 else if (!FBackupPath.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()) &&
                     !FBackupPath.EndsWith(System.IO.Path.AltDirectorySeparatorChar.ToString()))
                     FBackupPath = string.Concat(FBackupPath, System.IO.Path.DirectorySeparatorChar);
@@ -393,9 +393,9 @@ namespace com.bratanix
 
             Cursor.Current = Cursors.WaitCursor;
             string s = DBPath + "incadb.sdf";
-            string f = String.Format("{0}\\{1}-n{2}", 
+            string f = String.Format("{0}{3}{1}-n{2}", 
                 Path.GetDirectoryName(s),
-                Path.GetFileNameWithoutExtension(s), Path.GetExtension(s));
+                Path.GetFileNameWithoutExtension(s), Path.GetExtension(s), Path.DirectorySeparatorChar);
             string cs1 = string.Format("Data Source={0}", s);
             string cs2 = string.Format("Data Source={0}", f);
             if (iFunc.DB != null)

@@ -630,7 +630,7 @@ namespace pocketerp
 				decimal[] dims={0,0,0};
 				for(int i=0;i<3;i++)
 					try {
-						if(!r.IsDBNull(iord[2+i])) dims[i]=((System.Data.SqlTypes.SqlDecimal)r[iord[2+i]]).Value;
+						if(!r.IsDBNull(iord[2+i])) dims[i]=(decimal)r[iord[2+i]];
 					} catch {}
 				if(dims[0]!=0) sb.Append(dims[0].ToString());
 				if(dims[0]!=0 && (dims[1]!=0 || dims[2]!=0)) sb.Append(" x ");
@@ -638,8 +638,8 @@ namespace pocketerp
 				if(dims[1]!=0 && dims[2]!=0) sb.Append(" x ");
 				if(dims[2]!=0) sb.Append(dims[2].ToString());
 				string[] row={(string)r["SUBCODE"],
-								 iord[5]>=0 && !r.IsDBNull(iord[5])?((System.Data.SqlTypes.SqlDecimal)r["S81QUA1"]).Value.ToString("F03"):string.Empty,
-								 iord[6]>=0 && !r.IsDBNull(iord[6])?((System.Data.SqlTypes.SqlDecimal)r["S81SUPQ1"]).Value.ToString("F03"):string.Empty,
+								 iord[5]>=0 && !r.IsDBNull(iord[5])?((decimal)r["S81QUA1"]).ToString("F03"):string.Empty,
+								 iord[6]>=0 && !r.IsDBNull(iord[6])?((decimal)r["S81SUPQ1"]).ToString("F03"):string.Empty,
 								 r.IsDBNull(iord[0])?string.Empty:(string)r[iord[0]],	// αν είναι null κόβεται το query
 								 r.IsDBNull(iord[1])?string.Empty:(string)r[iord[1]],
 								 sb.ToString()};

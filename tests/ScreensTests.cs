@@ -1,0 +1,468 @@
+using System;
+using System.Data.SqlServerCe;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+using com.bratanix;
+using pocketerp;
+
+// The screens of the File menu (settings, update dates, rebuild, backup) and those behind the licence check (plan,
+// customer tasks, visits, ledger, item card, customer and item search, plan entry), as a user runs them
+[Collection("App")]
+public class ScreensTests
+{
+	readonly AppFixture F;
+	public ScreensTests(AppFixture f) { F = f; }
+
+	const BindingFlags Priv = BindingFlags.NonPublic | BindingFlags.Instance;
+	static T Field<T>(object o, string n) { return (T)o.GetType().GetField(n, Priv | BindingFlags.Public).GetValue(o); }
+	void Set(string n, object v) { typeof(Form1).GetField(n, Priv).SetValue(F.Main, v); }
+
+	object Scalar(string sql, params object[] args)
+	{
+		return F.Ui(delegate
+		{
+			SqlCeCommand c = new SqlCeCommand(sql, iFunc.DB);
+			foreach (object a in args) c.Parameters.Add("p" + c.Parameters.Count, a);
+			return c.ExecuteScalar();
+		});
+	}
+
+	int Count(string sql, params object[] args) { return Convert.ToInt32(Scalar(sql, args)); }
+
+	// the menu item of the main menu with that text, clicked
+	void Menu(string text)
+	{
+		F.Post(() => Find(F.Main.Menu.MenuItems, text).PerformClick());
+	}
+
+	static MenuItem Find(Menu.MenuItemCollection l, string text)
+	{
+		foreach (MenuItem m in l)
+		{
+			MenuItem s = m.Text == text ? m : Find(m.MenuItems, text);
+			if (s != null) return s;
+		}
+		return null;
+	}
+
+	// a tap on the toolbar button of the tool, once it is enabled
+	void Tool(BToolType t)
+	{
+		F.WaitFor(() => F.Main[t].Enabled, t + " enabled");
+		F.Post(() => F.Main[t].Handler(F.Main[t].Button, EventArgs.Empty));
+	}
+
+	static Form Box()
+	{
+		foreach (Form f in Application.OpenForms)
+			if (f.GetType().Name == "MessageBoxForm") return f;
+		return null;
+	}
+
+	// answers the message box that comes up with its button of that text; gives its message
+	string Answer(string button)
+	{
+		for (DateTime end = DateTime.Now.AddSeconds(30); DateTime.Now < end; Thread.Sleep(50))
+		{
+			string m = F.Ui(delegate
+			{
+				Form b = Box();
+				if (b == null) return null;
+				foreach (Control c in b.Controls)
+					if (c.Text == button) ((Button)c).PerformClick();
+				return Field<string>(b, "msgbox_text");
+			});
+			if (m != null) return m;
+		}
+		throw new TimeoutException("Waiting for a message box");
+	}
+
+	// the customers, items, ledger and stock cards of the salesman, through the program's full download
+	void Data()
+	{
+		if (Count("SELECT COUNT(*) FROM G1100") > 0 && Count("SELECT COUNT(*) FROM ISHOP_ITEM") > 0) return;
+		F.Post(() => F.Main.DoSync(Form1.SyncEnum.GetKartAll));
+		Assert.StartsWith("Μεταφέρθηκαν", F.Message());
+	}
+
+	// Stage 3 as MainWorkA opens it once the licence check has passed (here it refuses): the main choice left with OK
+	// as MainWorkB leaves it, Form1's fields set as MainWorkA sets them, and the screen it builds shown
+	void Stage3(string selection)
+	{
+		Data();
+		Form2 f2 = F.MainChoice();
+		F.Ui(delegate
+		{
+			F.Main.mainMenuSelection = selection;
+			FormHelper.RemoveForm(f2);
+			f2.Hide();
+			Field<ToolBarButton>(F.Main, "AppControl").Visible = true;
+			Set("FFunc", 3);
+			Set("noOK", false);
+			Set("repeat", false);
+			Set("doDestroy", selection == "plan");
+			Form f;
+			if (selection == "plan")
+			{
+				typeof(Form1).GetMethod("UpdatePlan", Priv).Invoke(F.Main, null);
+				f = new Plan();
+			}
+			else
+			{
+				Form3 f3 = Field<Form3>(F.Main, "f3") ?? new Form3();
+				f3.State = Form3State.Personal1;
+				Set("f3", f3);
+				f = f3;
+			}
+			Set("f", f);
+			FormHelper.ShowForm(f);
+		});
+	}
+
+	// back to the main choice the ways the screens go back, one step at a time, closing the boxes that come up
+	void Home()
+	{
+		for (int i = 0; i < 30 && !F.Ui(() => F.Main.Func == 2 && F.Top is Form2 && Box() == null); i++)
+		{
+			ManualResetEvent done = new ManualResetEvent(false);
+			F.Post(delegate
+			{
+				Form t = F.Top;
+				if (Box() != null) Box().Close();
+				else if (t is Config || t is Backup || t is InsPlanOrVisit) t.Close();
+				else if (t is SCust) F.Main[BToolType.F8ListO].Handler(null, EventArgs.Empty);
+				else if (t is SItem) F.Main[BToolType.MDUnSel].Handler(null, EventArgs.Empty);
+				else if (F.Main.Func > 2) F.Main.Result = DialogResult.Cancel;
+				done.Set();
+			});
+			while (!done.WaitOne(100))
+				F.Ui(delegate { if (Box() != null) Box().Close(); });
+		}
+	}
+
+	// the row of the list with that text in that column
+	ListViewItem Row(ListView lv, int col, string text)
+	{
+		return F.Ui(delegate
+		{
+			foreach (ListViewItem i in lv.Items)
+				if (i.SubItems[col].Text == text) return i;
+			return null;
+		});
+	}
+
+	// From the plan: the first entry of today for C001, chosen ("Επιλογή πελάτη") into the customer tasks
+	Form3 PlanCustomer()
+	{
+		Stage3("plan");
+		Plan p = (Plan)F.Top;
+		F.Ui(() => Field<HtmlView>(p, "hv1").Follow(DateTime.Today.Day.ToString()));
+		ListView lv = Field<ListView>(p, "lv");
+		ListViewItem it = Row(lv, 1, "C001 [ΑΛΦΑ ΜΑΡΚΕΤ Ο.Ε.]");
+		F.Ui(() => it.Selected = true);
+		Tool(BToolType.OK);
+		F.WaitFor(() => F.Top is Form3, "the customer tasks");
+		return (Form3)F.Top;
+	}
+
+	[Fact]
+	public void SettingIsSavedToConfigAndReadBack()
+	{
+		string cfg = iFunc.AppPath + "config.txt", old = File.ReadAllText(cfg);
+		F.MainChoice();
+		try
+		{
+			Menu("Βασικές Παράμετροι");
+			F.WaitFor(() => F.Top is Config, "the basic parameters");
+			Config c = (Config)F.Top;
+			F.Ui(delegate
+			{
+				DataGrid g = Field<DataGrid>(c, "dg1");
+				g.CurrentCell = new DataGridCell(4, 1);
+				Assert.Equal("Διαδρομή αντιγράφων ασφαλείας", g[4, 0]);
+				Field<TextBox>(c, "PValue").Text = "/srv/pocket/backup";
+				Field<OpenNETCF.Windows.Forms.Button2>(c, "buttonEx1").PerformClick();
+			});
+			Tool(BToolType.Save);
+			Assert.Equal("Για να ισχύσουν οι νέες ρυθμίσεις, επανεκκινήστε την εφαρμογή", F.Message());
+			F.WaitFor(() => F.Top is Form2, "the main choice");
+			Assert.Contains("BackupPath=/srv/pocket/backup", File.ReadAllLines(cfg));
+			Assert.Contains("RemoteDB=" + F.Server.Address, File.ReadAllLines(cfg));
+			Menu("Βασικές Παράμετροι");
+			F.WaitFor(() => F.Top is Config, "the basic parameters");
+			Assert.Equal("/srv/pocket/backup", F.Ui(() => Field<DataGrid>(F.Top, "dg1")[4, 1]));
+		}
+		finally
+		{
+			Home();
+			File.WriteAllText(cfg, old);
+		}
+	}
+
+	[Fact]
+	public void UpdateDatesResetTableDate()
+	{
+		F.MainChoice();
+		try
+		{
+			Menu("Ημ/νίες ενημέρωσης");
+			F.WaitFor(() => F.Top is Config, "the update dates");
+			Config c = (Config)F.Top;
+			F.Ui(delegate
+			{
+				DataGrid g = Field<DataGrid>(c, "dg1");
+				g.CurrentCell = new DataGridCell(8, 1);
+				Assert.Equal("ISHOP_CTG", g[8, 0]);
+				Field<DateTimePicker>(c, "PValueDate").Value = new DateTime(2025, 3, 25);
+				Field<OpenNETCF.Windows.Forms.Button2>(c, "buttonEx1").PerformClick();
+				Assert.Equal("25-03-2025", g[8, 1]);
+			});
+			Tool(BToolType.Save);
+			F.WaitFor(() => F.Top is Form2, "the main choice");
+			Assert.Equal(new DateTime(2025, 3, 25), iFunc.GetLastUpdDate("ISHOP_CTG", F.Main.AgentID));
+		}
+		finally
+		{
+			Home();
+		}
+	}
+
+	[Fact]
+	public void RebuildKeepsTheData()
+	{
+		F.MainChoice();
+		string sql = "SELECT (SELECT COUNT(*) FROM ISSUEDOC) + (SELECT COUNT(*) FROM RESELLER) * 1000 + (SELECT COUNT(*) FROM ISHOP_CUVISIT) * 1000000";
+		int before = Count(sql);
+		Menu("Ανακατασκευή βάσης δεδομένων");
+		Assert.Equal("Είστε βέβαιος/η ;", Answer("Yes"));
+		Thread.Sleep(1000);	// the rebuild runs once the box has closed
+		F.WaitFor(() => iFunc.DB.State == System.Data.ConnectionState.Open && F.Top is Form2, "the database again");
+		Assert.Equal(before, Count(sql));
+		Assert.Empty(Directory.GetFiles(Path.GetDirectoryName(F.DbDir), "*incadb-n*"));
+		Assert.Empty(Directory.GetFiles(F.DbDir, "*incadb-n*"));
+	}
+
+	[Fact]
+	public void BackupTakenAndRestored()
+	{
+		F.MainChoice();
+		string dir = iFunc.BackupPath;
+		try
+		{
+			Menu("Λήψη");
+			F.WaitFor(() => F.Top is Backup, "the backup");
+			Tool(BToolType.OK);
+			F.WaitFor(() => F.Top is Form2, "the main choice");
+			Assert.True(File.Exists(Path.Combine(dir, "incadb.sdf")));
+			Assert.True(File.Exists(Path.Combine(dir, "config.txt")));
+			int n = Count("SELECT COUNT(*) FROM ISSUEDOC");
+			F.Ui(() => new SqlCeCommand("DELETE FROM ISSUEDOC", iFunc.DB).ExecuteNonQuery());
+			Menu("Επαναφορά");
+			F.WaitFor(() => F.Top is Backup, "the restore");
+			F.Ui(() => Field<CheckBox>(F.Top, "checkBox1").Checked = true);
+			Tool(BToolType.OK);
+			F.WaitFor(() => F.Top is Form2, "the main choice");
+			Assert.Equal(n, Count("SELECT COUNT(*) FROM ISSUEDOC"));
+		}
+		finally
+		{
+			Home();
+			Directory.Delete(dir, true);
+		}
+	}
+
+	[Fact]
+	public void PlanShowsPlannedDayAndDeletesEntry()
+	{
+		Stage3("plan");
+		try
+		{
+			Plan p = (Plan)F.Top;
+			HtmlView hv = Field<HtmlView>(p, "hv1");
+			Assert.Contains("CLASS=\"TODAY_APP\">" + DateTime.Today.Day + "<", File.ReadAllText(hv.Url.LocalPath));
+			F.Ui(() => hv.Follow(DateTime.Today.Day.ToString()));
+			ListView lv = Field<ListView>(p, "lv");
+			ListViewItem it = Row(lv, 1, "C001 [ΑΛΦΑ ΜΑΡΚΕΤ Ο.Ε.]");
+			Assert.Equal(" 9:30", F.Ui(() => it.Text));
+			Assert.Equal("Έδρα πελάτη", F.Ui(() => it.SubItems[2].Text));
+			F.Ui(() => it.Selected = true);
+			Tool(BToolType.Drop);
+			Assert.StartsWith("Η εγγραφή αυτή έχει αποσταλεί", Answer("Yes"));
+			F.WaitFor(() => Row(lv, 1, "C001 [ΑΛΦΑ ΜΑΡΚΕΤ Ο.Ε.]") == null, "the entry gone");
+			Assert.Equal(0, Count("SELECT COUNT(*) FROM ISHOP_TPLAN WHERE LOGIN='C001' AND PLANTIME=93000"));
+		}
+		finally
+		{
+			Home();
+		}
+	}
+
+	[Fact]
+	public void NewVisitIsStoredAndSent()
+	{
+		try
+		{
+			Form3 f3 = PlanCustomer();
+			Assert.Equal("ΑΛΦΑ ΜΑΡΚΕΤ Ο.Ε.", F.Ui(() => Field<Label>(f3, "Customer").Text));
+			F.Ui(() => f3.visitor.Checked = true);
+			Tool(BToolType.RIGHT);
+			F.WaitFor(() => F.Top is Visits, "the visits");
+			Tool(BToolType.AddNew);
+			F.WaitFor(() => F.Top is InsPlanOrVisit, "the visit box");
+			F.Ui(() => Field<TextBox>(F.Top, "Comment").Text = "Παρουσίαση καταλόγου");
+			Tool(BToolType.Green);
+			F.WaitFor(() => F.Top is Visits, "the visits");
+			Assert.True(Count("SELECT REASON FROM ISHOP_CUVISIT WHERE LOGIN='C001' AND COMMENT='Παρουσίαση καταλόγου'") < 1000);
+			Assert.Equal(1, F.Server.Query("SELECT * FROM ISHOP_CUVISIT WHERE LOGIN='C001' AND RESELID=10 AND COMMENT='Παρουσίαση καταλόγου'").Rows.Count);
+			Assert.NotNull(Row(Field<ListView>(F.Top, "lv"), 2, "Παρουσίαση καταλόγου"));
+		}
+		finally
+		{
+			Home();
+		}
+	}
+
+	[Fact]
+	public void LedgerShowsCustomerEntriesAndBalance()
+	{
+		try
+		{
+			Form3 f3 = PlanCustomer();
+			F.Ui(() => f3.info.Checked = true);
+			Tool(BToolType.RIGHT);
+			F.WaitFor(() => F.Top is Form4, "the customer information");
+			F.Ui(() => ((Form4)F.Top).account.Checked = true);
+			Tool(BToolType.Record4);
+			F.WaitFor(() => F.Top is Info2, "the ledger");
+			decimal b = Convert.ToDecimal(Scalar("SELECT SUM(CASE G11FDC WHEN 0 THEN G11VAL ELSE -G11VAL END) FROM G1100 WHERE G11CAT=1 AND G11ACC='C001'"));
+			Assert.Equal(Count("SELECT COUNT(*) FROM G1100 WHERE G11CAT=1 AND G11ACC='C001'"), F.Ui(() => Field<ListView>(F.Top, "lv").Items.Count));
+			Assert.Equal(Math.Abs(b).ToString(iFunc.CurrFormat) + (b < 0 ? " Π" : " Χ"), F.Ui(() => Field<TextBox>(F.Top, "Total").Text));
+		}
+		finally
+		{
+			Home();
+		}
+	}
+
+	// Personal tasks, page 1, with that radio chosen and OK
+	Form Personal(Func<Form3, RadioButton> radio)
+	{
+		Stage3("Personal");
+		Form3 f3 = (Form3)F.Top;
+		F.Ui(() => radio(f3).Checked = true);
+		Tool(BToolType.RIGHT);
+		F.WaitFor(() => F.Main.Func == 4, "the chosen screen");
+		return F.Top;
+	}
+
+	[Fact]
+	public void ItemCardShowsMovements()
+	{
+		try
+		{
+			Form i3 = Personal(f => f.stockit);
+			F.Ui(() => Field<TextBox>(i3, "Code").Text = "D401");
+			Assert.Equal("Καθαριστικό τζαμιών 500ml", F.Ui(() => Field<Label>(i3, "Item").Text));
+			F.Ui(() => Field<OpenNETCF.Windows.Forms.Button2>(i3, "KartButton").PerformClick());
+			ListView lv = Field<ListView>(i3, "lv2");
+			Assert.Equal(Count("SELECT COUNT(*) FROM S8000 WHERE S80COD1='D401'"), F.Ui(() => lv.Items.Count));
+			Assert.True(F.Ui(() => lv.Items.Count) > 0);
+		}
+		finally
+		{
+			Home();
+		}
+	}
+
+	[Fact]
+	public void ItemSearchFindsByBarcode()
+	{
+		try
+		{
+			Form i3 = Personal(f => f.stockit);
+			F.Ui(() => Field<OpenNETCF.Windows.Forms.Button2>(i3, "FindItem").PerformClick());
+			F.WaitFor(() => F.Top is SItem, "the item search");
+			SItem s = (SItem)F.Top;
+			F.Ui(delegate
+			{
+				Field<DomainUpDown>(s, "Field").SelectedIndex = 2;
+				Field<TextBox>(s, "Code").Text = "5201234004019";
+			});
+			Tool(BToolType.Refresh);
+			F.WaitFor(() => Field<ListView>(s, "lv").Items.Count == 1, "the item found");
+			Tool(BToolType.MDSel);
+			F.WaitFor(() => F.Top == i3, "the item card");
+			Assert.Equal("D401", F.Ui(() => Field<TextBox>(i3, "Code").Text));
+		}
+		finally
+		{
+			Home();
+		}
+	}
+
+	// the customer search from the ledger of any customer, with that text in the name
+	SCust SearchByName(string name)
+	{
+		Form i2 = Personal(f => f.account_p);
+		Tool(BToolType.Add);
+		F.WaitFor(() => F.Top is SCust, "the customer search");
+		SCust s = (SCust)F.Top;
+		F.Ui(delegate
+		{
+			Field<DomainUpDown>(s, "Field").SelectedIndex = 1;
+			Field<TextBox>(s, "PropText").Text = name;
+		});
+		Tool(BToolType.F3);
+		F.WaitFor(() => Field<ListView>(s, "lv").Items.Count > 0, "the customers found");
+		return s;
+	}
+
+	[Fact]
+	public void CustomerSearchFindsByName()
+	{
+		try
+		{
+			SCust s = SearchByName("ΚΑΦΕ");
+			ListView lv = Field<ListView>(s, "lv");
+			Assert.Equal(1, F.Ui(() => lv.Items.Count));
+			Assert.Equal("C002", F.Ui(() => lv.Items[0].Text));
+			Tool(BToolType.F8ListI);
+			F.WaitFor(() => F.Top is Info2, "the ledger");
+			Assert.Equal("C002", F.Ui(() => Field<TextBox>(F.Top, "Login").Text));
+			Assert.Equal("ΚΑΦΕ ΑΚΡΟΠΟΛΙΣ", F.Ui(() => Field<Label>(F.Top, "Customer").Text));
+		}
+		finally
+		{
+			Home();
+		}
+	}
+
+	[Fact]
+	public void PlanEntryFromCustomerSearchIsStored()
+	{
+		try
+		{
+			SearchByName("ΔΕΛΤΑ");
+			Tool(BToolType.F10);
+			F.WaitFor(() => F.Top is InsPlanOrVisit, "the plan box");
+			DateTime d = DateTime.Today.AddDays(10);
+			F.Ui(delegate
+			{
+				Field<DateTimePicker>(F.Top, "dt1").Value = d;
+				Field<DateTimePicker>(F.Top, "tm1").Value = d.AddHours(15);
+				Field<TextBox>(F.Top, "Comment").Text = "Νέα σειρά χυμών";
+			});
+			Tool(BToolType.Green);
+			F.WaitFor(() => F.Top is SCust, "the customer search");
+			Assert.Equal(0, Count("SELECT UNSENT FROM ISHOP_TPLAN WHERE LOGIN='C004' AND PLANDATE=? AND PLANTIME=150000 AND PLACE='Νέα σειρά χυμών'", d));
+			Assert.Equal(1, F.Server.Query("SELECT * FROM ISHOP_TPLAN WHERE LOGIN='C004' AND RESELID=10 AND PLANTIME=150000 AND PLACE='Νέα σειρά χυμών'").Rows.Count);
+		}
+		finally
+		{
+			Home();
+		}
+	}
+}
