@@ -1,0 +1,251 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using System.Data.SqlServerCe;
+using Xunit;
+using com.bratanix;
+using pocketerp;
+
+// Lists of stored documents and receipts, reports and document numbering (jobs J17, J45, J48, J50, J52).
+// Each screen is opened as Form1 opens it after the licence check; the stored rows are written in the program's
+// shape with its own commands (MainCommands, as Invoice.UpdateFiles and the receipts do).
+[Collection("App")]
+public class ListsTests
+{
+	readonly AppFixture F;
+	public ListsTests(AppFixture f) { F = f; }
+
+	void Sql(string sql, params object[] args)
+	{
+		F.Ui(delegate
+		{
+			SqlCeCommand cmd = new SqlCeCommand(sql, iFunc.DB);
+			for (int i = 0; i < args.Length; i++)
+				cmd.Parameters.Add("P" + i, args[i]);
+			cmd.ExecuteNonQuery();
+		});
+	}
+
+	void Customer(string login, string company)
+	{
+		Sql("INSERT INTO ISHOP_MBR (AGENTID,LOGIN,RESELID,COMPANY) VALUES (?,?,10,?)", F.Main.AgentID, login, company);
+	}
+
+	// ORDER_MAIN and ORDER_PROP rows as Invoice.UpdateFiles writes them
+	int Order(string login, int docid, DateTime t, decimal total, params string[] props)
+	{
+		return F.Ui(delegate
+		{
+			SqlCeCommand cmd = F.Main.Sql.OrderMainInsertCommand;
+			cmd.Transaction = null;
+			SqlCeParameterCollection p = cmd.Parameters;
+			p["LOGTIME"].Value = t;
+			p["STATE"].Value = 4;
+			p["MBR_LOGIN"].Value = login;
+			p["CNAME"].Value = "Πελάτης " + login;
+			p["NETTOTAL"].Value = p["GRANDTOTAL"].Value = total;
+			p["VATTOTAL"].Value = p["DLVCOST"].Value = p["DISCOUNT"].Value = 0m;
+			p["DOCID"].Value = docid;
+			p["DLVREASON"].Value = p["COMMENT"].Value = string.Empty;
+			p["CREDITDAYS"].Value = p["DISCOUNTCALC"].Value = 0;
+			cmd.ExecuteNonQuery();
+			int id = Convert.ToInt32(new SqlCeCommand("SELECT MAX(ORDERID) FROM ORDER_MAIN", iFunc.DB).ExecuteScalar());
+			cmd = F.Main.Sql.OrderPropInsertCommand;
+			cmd.Transaction = null;
+			cmd.Parameters["ORDERID"].Value = id;
+			for (int i = 0; i < props.Length; i += 2)
+			{
+				cmd.Parameters["PNAME"].Value = props[i];
+				cmd.Parameters["PVALUE"].Value = props[i + 1];
+				cmd.ExecuteNonQuery();
+			}
+			return id;
+		});
+	}
+
+	// a G1100 receipt (WEBIO 2) with its D3200 cheques, as the Receipt screen stores it
+	int Receipt(string login, string nr, decimal amount, params decimal[] cheques)
+	{
+		return F.Ui(delegate
+		{
+			SqlCeCommand cmd = F.Main.Sql.G11Command;
+			cmd.Transaction = null;
+			SqlCeParameterCollection p = cmd.Parameters;
+			p["G11IDN"].Value = F.Main.ReselID;
+			p["WEBIO"].Value = 2;
+			p["G11DAT"].Value = p["G11RFD"].Value = p["G11DUD"].Value = DateTime.Now;
+			p["G11ACC"].Value = login;
+			p["G11TYP2"].Value = 100;
+			p["G11FDC"].Value = 1;
+			p["G11RFN1"].Value = nr;
+			p["G11VAL"].Value = amount;
+			p["G11VAT"].Value = p["G11VAS"].Value = 0m;
+			p["G11COM"].Value = DBNull.Value;
+			cmd.ExecuteNonQuery();
+			int row = Convert.ToInt32(new SqlCeCommand("SELECT MAX(G11ROW) FROM G1100", iFunc.DB).ExecuteScalar());
+			cmd = F.Main.Sql.GetInsertD32LineCommand;
+			cmd.Transaction = null;
+			foreach (decimal c in cheques)
+			{
+				p = cmd.Parameters;
+				p["G11ROW"].Value = row;
+				p["D32DAT"].Value = p["D32DUE"].Value = DateTime.Now;
+				p["D32DRAFTNR"].Value = "E" + c;
+				p["D32BANK"].Value = "ΤΡΑΠΕΖΑ";
+				p["D32AMOUNT"].Value = c;
+				cmd.ExecuteNonQuery();
+			}
+			return row;
+		});
+	}
+
+	T Show<T>(Func<T> make) where T : Form
+	{
+		F.Ui(() => FormHelper.ShowForm(make()));
+		return (T)F.Top;
+	}
+
+	string[][] Rows(ListView lv)
+	{
+		return F.Ui(() => lv.Items.Cast<ListViewItem>().Select(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray()).ToArray());
+	}
+
+	void Close(Form f, Form back)
+	{
+		F.Ui(() => f.Close());
+		F.WaitFor(() => F.Top == back, "the screen below");
+	}
+
+	[Fact]
+	public void Info1ListsCustomersOrdersAndOpensOne()
+	{
+		Form2 f2 = F.MainChoice();
+		Customer("L11O", "ΛΙΣΤΕΣ ΠΕΛΑΤΗΣ");
+		int order = Order("L11O", 0, new DateTime(2002, 2, 1, 10, 0, 0), 12.5m);
+		Order("L11O", 2, new DateTime(2002, 2, 2, 10, 0, 0), 30m, "ORD_ISSUESEQ", "ΤΔΑ", "ORD_ISSUENR", "41", "ORD_SENT", "77");
+		Order("L11P", 0, new DateTime(2002, 2, 3, 10, 0, 0), 5m);
+		F.Ui(() => FormHelper.SelectCustomer(F.Main, "L11O"));
+		Info1 info = Show(() => new Info1(Info1.Infojob.Orders, F.Main.Customer.Login));
+		try
+		{
+			string[][] rows = Rows(info.lv);
+			Assert.Equal(2, rows.Length);
+			Assert.Equal(new[] { "02/02/2002 10:00", "ΤΔΑ 41", "Πελάτης L11O", 30m.ToString(iFunc.PriceFormat), "Ναι" }, rows[0]);
+			Assert.Equal(new[] { "ΠΑΡΑΓΓΕΛΙΑ", "Όχι" }, new[] { rows[1][1], rows[1][4] });
+			F.Ui(() => info.lv.Items[1].Selected = true);
+			F.Ui(() => F.Main[BToolType.Ok].Handler(null, EventArgs.Empty));
+			F.WaitFor(() => F.Top is Invoice, "the order in the Invoice");
+			Close(F.Top, info);
+		}
+		finally
+		{
+			Close(info, f2);
+		}
+	}
+
+	[Fact]
+	public void Info1ListsReceiptsOfAllCustomers()
+	{
+		Form2 f2 = F.MainChoice();
+		Customer("L11R", "ΕΙΣΠΡΑΞΕΙΣ ΠΕΛΑΤΗΣ");
+		Receipt("L11R", "ΑΕΑ 901", 100m, 40m, 25m);
+		int sent = Receipt("L11R", "ΑΕΑ 902", 60m);
+		F.Ui(() => iFunc.MarkReceiptAsSent(null, sent));
+		Info1 info = Show(() => new Info1(Info1.Infojob.Receipts, null));
+		try
+		{
+			string[][] rows = Rows(info.lv).Where(r => r[2] == "ΕΙΣΠΡΑΞΕΙΣ ΠΕΛΑΤΗΣ").OrderBy(r => r[1]).ToArray();
+			Assert.Equal(2, rows.Length);
+			Assert.Equal(new[] { "ΑΕΑ 901", 100m.ToString(iFunc.PriceFormat), "2", "Όχι" }, new[] { rows[0][1], rows[0][3], rows[0][4], rows[0][5] });
+			Assert.Equal(new[] { "ΑΕΑ 902", "0", "Ναι" }, new[] { rows[1][1], rows[1][4], rows[1][5] });
+		}
+		finally
+		{
+			Close(info, f2);
+		}
+	}
+
+	[Fact]
+	public void SalesReportPrintsTheInvoicesOfTheRange()
+	{
+		Form2 f2 = F.MainChoice();
+		Customer("L11S", "ΑΝΑΦΟΡΑ ΠΕΛΑΤΗΣ");
+		for (int i = 1; i <= 3; i++)
+			Order("L11S", 2, new DateTime(2003, 5, i < 3 ? 9 + i : 20, 12, 0, 0), 10m * i, "ORD_ISSUESEQ", "ΤΔΑ", "ORD_ISSUENR", "910" + i);
+		// the printer on LPT (a file of that name) with a sales report layout of one line per invoice
+		string cfg = iFunc.AppPath + "config.txt", flex = iFunc.AppPath + "lists-sales.flx", conf = File.ReadAllText(cfg);
+		File.WriteAllText(flex, "<flex><line><fixedlines>\n</fixedlines>" +
+			"<spec><field>series</field><row>1</row><col>1</col><width>5</width></spec>" +
+			"<spec><field>number</field><row>1</row><col>6</col><width>6</width></spec>" +
+			"<spec><field>custName</field><row>1</row><col>12</col><width>20</width></spec></line></flex>");
+		File.AppendAllText(cfg, "\nUseLPT=1\nSalesReportFlex=lists-sales.flx\n");
+		F.Ui(() => iFunc.LoadConfig());
+		string lpt = Path.Combine(Environment.CurrentDirectory, "LPT" + iFunc.PrinterSerial + ":");
+		long start = File.Exists(lpt) ? new FileInfo(lpt).Length : 0;
+		Report1 r = Show(() => new Report1("Κατάσταση πωλήσεων", 0));
+		try
+		{
+			F.Ui(delegate { r.From.Value = new DateTime(1990, 1, 1); r.To.Value = new DateTime(1990, 1, 2); });
+			F.Post(() => F.Main[BToolType.Print].Handler(null, EventArgs.Empty));
+			Assert.Equal("Δεν υπάρχουν παραστατικά στο διάστημα αυτό", F.Message());
+			F.Ui(delegate { r.From.Value = new DateTime(2003, 5, 10); r.To.Value = new DateTime(2003, 5, 11); });
+			F.Ui(() => F.Main[BToolType.Print].Handler(null, EventArgs.Empty));
+			string printed = "";
+			F.WaitFor(delegate
+			{
+				if (!File.Exists(lpt)) return false;
+				using (FileStream fs = new FileStream(lpt, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+				{
+					fs.Seek(start, SeekOrigin.Begin);
+					printed = new StreamReader(fs).ReadToEnd();
+				}
+				return printed.Contains("9102");
+			}, "the printed report");
+			Assert.Contains("ΤΔΑ  9101  ΑΝΑΦΟΡΑ ΠΕΛΑΤΗΣ", printed);
+			Assert.Contains("ΤΔΑ  9102  ΑΝΑΦΟΡΑ ΠΕΛΑΤΗΣ", printed);
+			Assert.DoesNotContain("9103", printed);
+		}
+		finally
+		{
+			Printer.IsNotPrinting.WaitOne(30000);
+			Printer.IsNotPrinting.Set();
+			File.WriteAllText(cfg, conf);
+			F.Ui(() => iFunc.LoadConfig());
+			File.Delete(flex);
+			Close(r, f2);
+		}
+	}
+
+	[Fact]
+	public void ChEntNumSetsTheNextNumberTheNextDocumentTakes()
+	{
+		Form2 f2 = F.MainChoice();
+		MenuItem m = (MenuItem)typeof(Form1).GetField("EntypNum", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(F.Main);
+		bool enabled = F.Ui(() => m.Enabled);
+		Form1.EntypAllowed ez = F.Ui(() => F.Main.EntypList.Cast<Form1.EntypAllowed>().First(e => e.docid == 7));
+		int idx = F.Ui(() => F.Main.EntypList.IndexOf(ez)), old = ez.num;
+		F.Ui(() => m.PerformClick());
+		ChEntNum c = (ChEntNum)F.Top;
+		try
+		{
+			Assert.False(F.Ui(() => m.Enabled));
+			Assert.Equal(new[] { ez.ToString(), (old + 1).ToString() }, Rows(c.lv)[idx]);
+			F.Ui(delegate { c.lv.Items[idx].Selected = true; c.Next.Text = "501"; c.Change.PerformClick(); });
+			Assert.Equal("501", Rows(c.lv)[idx][1]);
+			// the Invoice numbers the document entypon.num + 1; a new login reads GetEntypNum
+			Assert.Equal(501, ez.num + 1);
+			Assert.Equal(501, F.Ui(() => F.Main.GetEntypNum(7, ez.seq)) + 1);
+			F.Ui(() => c.Cancel.PerformClick());
+			F.WaitFor(() => F.Top == f2, "the main choice");
+			Assert.True(F.Ui(() => m.Enabled));
+		}
+		finally
+		{
+			Sql("UPDATE ISSUEDOCNR SET ISSUENR=? WHERE AGENTID=? AND DOCID=7 AND ISSUESEQ=?", old, F.Main.AgentID, ez.seq);
+			F.Ui(delegate { ez.num = old; m.Enabled = enabled; if (F.Top == c) c.Close(); });
+		}
+	}
+}
