@@ -422,7 +422,7 @@ namespace pocketerp
 				ord_iss=ord_canceled_iss;
 			}
 
-			xw.WriteTag("inv_typ", iFunc.EntypDesc[ord_doc==5 ? ord_canceled_doc : ord_doc]);
+			xw.WriteTag("inv_typ", iFunc.GetEntypDesc(ord_doc==5 ? ord_canceled_doc : ord_doc));
 			xw.WriteStartElement("inv_num");
 			if(ord_series!=null && ord_series.Length!=0)
 				xw.WriteTag("series",ord_series);
@@ -656,7 +656,7 @@ namespace pocketerp
 			
 			xw.WriteStartElement("receiptData");
 
-			xw.WriteTag("inv_typ", iFunc.EntypDesc[6]);
+			xw.WriteTag("inv_typ", iFunc.GetEntypDesc(11));
 			xw.WriteTag("inv_num", (string)mr["G11RFN1"]);
 			DateTime dt=((DateTime)mr["G11RFD"]);
 			xw.WriteTag("date", dt.Date.ToShortDateString());

@@ -592,6 +592,7 @@ namespace com.bratanix.IncaControls
 						{
 							foreach(ArrayList arr in sfl)
 								dlmp += arr.Count;
+							rindex += max;
 						}
 					}
 					#region Print list to file
