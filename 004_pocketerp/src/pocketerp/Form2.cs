@@ -101,7 +101,6 @@ namespace pocketerp
 			// 
 			// Form2
 			// 
-			this.ClientSize = new System.Drawing.Size(240, 268);
 			this.Controls.Add(this.Prev);
 			this.Controls.Add(this.Next);
 			this.Controls.Add(this.Inventory);

@@ -113,7 +113,6 @@ namespace pocketerp
 			// 
 			// Login
 			// 
-			this.ClientSize = new System.Drawing.Size(240, 268);
 			this.Controls.Add(this.ErrorMsg);
 			this.Controls.Add(this.Exit);
 			this.Controls.Add(this.Go);
