@@ -84,4 +84,36 @@ public class AppTests
 		Assert.Equal("Πρόβλημα με την άδεια!", F.Message());
 		F.WaitFor(() => F.Main.Func == 2 && F.Top == f2 && f2.Visible, "the main choice again");
 	}
+
+	// A table download (as Form1.UpdatePlan asks it) replaces the sent local rows and keeps the unsent ones
+	[Fact]
+	public void PlanDownloadKeepsUnsentRows()
+	{
+		F.MainChoice();
+		int total = 0, stored = F.Ui(delegate
+		{
+			new SqlCeCommand("DELETE FROM ISHOP_TPLAN", iFunc.DB).ExecuteNonQuery();
+			SqlCeCommand c = F.Main.Sql.InsertToPlanCommand;
+			foreach (string login in new string[] { "C001", "C002" })
+			{
+				c.Parameters["PLANDATE"].Value = DateTime.Today.AddDays(40);
+				c.Parameters["PLANTIME"].Value = 120000;
+				c.Parameters["LOGIN"].Value = login;
+				c.Parameters["PLACE"].Value = "Έδρα";
+				c.Parameters["LASTUPDATE"].Value = DateTime.Now;
+				c.ExecuteNonQuery();
+			}
+			new SqlCeCommand("UPDATE ISHOP_TPLAN SET UNSENT=0 WHERE LOGIN='C002'", iFunc.DB).ExecuteNonQuery();
+			iAdoExt x = new iAdoExt(iFunc.RemoteDB, iFunc.AlternateDB, iFunc.Gzip);
+			x.AddTable("ISHOP_TPLAN", F.Main.AgentID, "RESELID=?", false, "UNSENT=0");
+			x.AddExParam(F.Main.ReselID);
+			x.ExecuteSync();
+			return x.UpdateAllTables(iFunc.DB, null, out total);
+		});
+		int server = F.Server.Query("SELECT * FROM ISHOP_TPLAN WHERE RESELID=10").Rows.Count;
+		Assert.Equal(server, total);
+		Assert.Equal(server, stored);
+		Assert.Equal(1, Count("SELECT COUNT(*) FROM ISHOP_TPLAN WHERE UNSENT=1 AND LOGIN='C001'"));
+		Assert.Equal(server + 1, Count("SELECT COUNT(*) FROM ISHOP_TPLAN"));
+	}
 }
