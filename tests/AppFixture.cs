@@ -38,7 +38,7 @@ public class AppFixture : IDisposable
 		ui.IsBackground = true;
 		ui.Start();
 		up.WaitOne();
-		WaitFor(() => Top is Login && Main.InitMsg != null, "the login screen");
+		WaitFor(() => Main.MainControls.Forms.Count > 1 && Main.InitMsg != null, "the first screen");
 		FirstScreen = Top;
 		LogIn(User, Password);
 		WaitFor(() => Main.Func == 2, "the main choice");
