@@ -46,8 +46,8 @@ public class AppFixture : IDisposable
 
 	void WriteConfig()
 	{
-		File.WriteAllText(Path.Combine(iFunc.AppPath, "config.txt"),
-			"RemoteDB=127.0.0.1:" + Server.Port + "\nDBPath=" + DbDir + "\n");
+		File.WriteAllText(Path.Combine(iFunc.AppPath, "config.txt"), File.ReadAllText(Path.Combine(iFunc.AppPath, "_config.txt"))
+			.Replace("127.0.0.1:8080", Server.Address).Replace("DBPath=", "DBPath=" + DbDir));
 	}
 
 	public T Ui<T>(Func<T> f) { return (T)Main.Invoke(f); }

@@ -31,7 +31,7 @@ public class PrintTests
 
 	static string F2(decimal d) { return d.ToString("F2"); }
 
-	// Runs a print with config.txt as the fixture wrote it plus the printing keys of _config.txt and Eafdss;
+	// Runs a print with config.txt as the fixture wrote it, Eafdss pointed at the given signing device;
 	// gives the text that reached the port, or the message the print showed instead
 	string Print(string eafdss, Action print, bool refused, out string message)
 	{
@@ -39,8 +39,7 @@ public class PrintTests
 		File.Delete(Port);
 		try
 		{
-			File.AppendAllLines(config, File.ReadAllLines(Path.Combine(iFunc.AppPath, "_config.txt"))
-				.Where(l => l.Contains("Flex")).Concat(new string[] { "Eafdss=" + eafdss }));
+			File.WriteAllText(config, System.Text.RegularExpressions.Regex.Replace(kept, "Eafdss=.*", "Eafdss=" + eafdss));
 			F.Ui(() => iFunc.LoadConfig());
 			print();
 			message = refused ? F.Message() : null;
