@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using System.Data.SqlServerCe;
 using Xunit;
@@ -113,6 +112,30 @@ public class ListsTests
 		return F.Ui(() => lv.Items.Cast<ListViewItem>().Select(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray()).ToArray());
 	}
 
+	// presses a toolbar button that prints; gives what reached the serial printer of the config (COM1:, a file here)
+	string Print(BToolType t)
+	{
+		File.Delete("COM1:");
+		try
+		{
+			F.Ui(() => F.Main[t].Handler(null, EventArgs.Empty));
+			F.WaitFor(() => File.Exists("COM1:"), "the printout");
+			Assert.True(Printer.IsNotPrinting.WaitOne(30000));
+			Printer.IsNotPrinting.Set();
+			return File.ReadAllText("COM1:");
+		}
+		finally
+		{
+			File.Delete("COM1:");
+		}
+	}
+
+	// the user's tap: that row alone is selected
+	void Select(ListView lv, Func<ListViewItem, bool> which)
+	{
+		F.Ui(delegate { foreach (ListViewItem i in lv.Items) i.Selected = which(i); });
+	}
+
 	void Close(Form f, Form back)
 	{
 		F.Ui(() => f.Close());
@@ -135,7 +158,7 @@ public class ListsTests
 			Assert.Equal(2, rows.Length);
 			Assert.Equal(new[] { "02/02/2002 10:00", "ΤΔΑ 41", "Πελάτης L11O", 30m.ToString(iFunc.PriceFormat), "Ναι" }, rows[0]);
 			Assert.Equal(new[] { "ΠΑΡΑΓΓΕΛΙΑ", "Όχι" }, new[] { rows[1][1], rows[1][4] });
-			F.Ui(() => info.lv.Items[1].Selected = true);
+			Select(info.lv, i => i.Index == 1);
 			F.Ui(() => F.Main[BToolType.Ok].Handler(null, EventArgs.Empty));
 			F.WaitFor(() => F.Top is Invoice, "the order in the Invoice");
 			Close(F.Top, info);
@@ -147,7 +170,7 @@ public class ListsTests
 	}
 
 	[Fact]
-	public void Info1ListsReceiptsOfAllCustomers()
+	public void Info1ListsReceiptsOfAllCustomersAndReprintsOne()
 	{
 		Form2 f2 = F.MainChoice();
 		Customer("L11R", "ΕΙΣΠΡΑΞΕΙΣ ΠΕΛΑΤΗΣ");
@@ -161,6 +184,8 @@ public class ListsTests
 			Assert.Equal(2, rows.Length);
 			Assert.Equal(new[] { "ΑΕΑ 901", 100m.ToString(iFunc.PriceFormat), "2", "Όχι" }, new[] { rows[0][1], rows[0][3], rows[0][4], rows[0][5] });
 			Assert.Equal(new[] { "ΑΕΑ 902", "0", "Ναι" }, new[] { rows[1][1], rows[1][4], rows[1][5] });
+			Select(info.lv, i => i.SubItems[1].Text == "ΑΕΑ 901");
+			Assert.Contains("ΑΕΑ 901", Print(BToolType.Print));
 		}
 		finally
 		{
@@ -175,16 +200,6 @@ public class ListsTests
 		Customer("L11S", "ΑΝΑΦΟΡΑ ΠΕΛΑΤΗΣ");
 		for (int i = 1; i <= 3; i++)
 			Order("L11S", 2, new DateTime(2003, 5, i < 3 ? 9 + i : 20, 12, 0, 0), 10m * i, "ORD_ISSUESEQ", "ΤΔΑ", "ORD_ISSUENR", "910" + i);
-		// the printer on LPT (a file of that name) with a sales report layout of one line per invoice
-		string cfg = iFunc.AppPath + "config.txt", flex = iFunc.AppPath + "lists-sales.flx", conf = File.ReadAllText(cfg);
-		File.WriteAllText(flex, "<flex><line><fixedlines>\n</fixedlines>" +
-			"<spec><field>series</field><row>1</row><col>1</col><width>5</width></spec>" +
-			"<spec><field>number</field><row>1</row><col>6</col><width>6</width></spec>" +
-			"<spec><field>custName</field><row>1</row><col>12</col><width>20</width></spec></line></flex>");
-		File.AppendAllText(cfg, "\nUseLPT=1\nSalesReportFlex=lists-sales.flx\n");
-		F.Ui(() => iFunc.LoadConfig());
-		string lpt = Path.Combine(Environment.CurrentDirectory, "LPT" + iFunc.PrinterSerial + ":");
-		long start = File.Exists(lpt) ? new FileInfo(lpt).Length : 0;
 		Report1 r = Show(() => new Report1("Κατάσταση πωλήσεων", 0));
 		try
 		{
@@ -192,29 +207,13 @@ public class ListsTests
 			F.Post(() => F.Main[BToolType.Print].Handler(null, EventArgs.Empty));
 			Assert.Equal("Δεν υπάρχουν παραστατικά στο διάστημα αυτό", F.Message());
 			F.Ui(delegate { r.From.Value = new DateTime(2003, 5, 10); r.To.Value = new DateTime(2003, 5, 11); });
-			F.Ui(() => F.Main[BToolType.Print].Handler(null, EventArgs.Empty));
-			string printed = "";
-			F.WaitFor(delegate
-			{
-				if (!File.Exists(lpt)) return false;
-				using (FileStream fs = new FileStream(lpt, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
-				{
-					fs.Seek(start, SeekOrigin.Begin);
-					printed = new StreamReader(fs).ReadToEnd();
-				}
-				return printed.Contains("9102");
-			}, "the printed report");
-			Assert.Contains("ΤΔΑ  9101  ΑΝΑΦΟΡΑ ΠΕΛΑΤΗΣ", printed);
-			Assert.Contains("ΤΔΑ  9102  ΑΝΑΦΟΡΑ ΠΕΛΑΤΗΣ", printed);
-			Assert.DoesNotContain("9103", printed);
+			string[] lines = Print(BToolType.Print).Split('\n').Where(l => l.Contains("ΑΝΑΦΟΡΑ ΠΕΛΑΤΗΣ")).ToArray();
+			Assert.Equal(2, lines.Length);
+			Assert.StartsWith("ΤΔΑ  9101", lines[0]);
+			Assert.StartsWith("ΤΔΑ  9102", lines[1]);
 		}
 		finally
 		{
-			Printer.IsNotPrinting.WaitOne(30000);
-			Printer.IsNotPrinting.Set();
-			File.WriteAllText(cfg, conf);
-			F.Ui(() => iFunc.LoadConfig());
-			File.Delete(flex);
 			Close(r, f2);
 		}
 	}
@@ -233,7 +232,8 @@ public class ListsTests
 		{
 			Assert.False(F.Ui(() => m.Enabled));
 			Assert.Equal(new[] { ez.ToString(), (old + 1).ToString() }, Rows(c.lv)[idx]);
-			F.Ui(delegate { c.lv.Items[idx].Selected = true; c.Next.Text = "501"; c.Change.PerformClick(); });
+			Select(c.lv, i => i.Index == idx);
+			F.Ui(delegate { c.Next.Text = "501"; c.Change.PerformClick(); });
 			Assert.Equal("501", Rows(c.lv)[idx][1]);
 			// the Invoice numbers the document entypon.num + 1; a new login reads GetEntypNum
 			Assert.Equal(501, ez.num + 1);
