@@ -2144,7 +2144,7 @@ namespace pocketerp
 										||
 										se == SyncEnum.GetKartAll
 									)
-									iado.AddTable("ISHOP_CUVISIT", this.FAgentID);
+									iado.AddTable("ISHOP_CUVISIT", this.FAgentID, null, false, "REASON<1000");
 
 								if (se == SyncEnum.GetItems
 									||
@@ -2798,7 +2798,7 @@ namespace pocketerp
 			int total;
 			
 			int f = iado.UpdateAllTables(iFunc.DB, null, out total);
-			if (this.se == SyncEnum.GetCustomers || se == SyncEnum.GetAll)
+			if (this.se == SyncEnum.GetCustomers || se == SyncEnum.GetAll || se == SyncEnum.GetKartAll)
 			{
 				if(sync_customer)
 					this.DeleteOtherResellersCustomers(null);

@@ -233,7 +233,7 @@ namespace pocketerp
 
                 string[] tables = { "G1100", "S8000", "D3200", "ORDER_MAIN","ISHOP_CUVISIT","ISHOP_TPLAN" };
                 string[] fldDATE = { "G11DAT", "S80DAT", "D32DAT", "LOGTIME","VISDAYTIME","PLANDATE" };
-                string[] sentTables = { "WEBIO>1000", "WEBIO>1000", "WEBIO>1000", "PNAME='ORD_SENT'","REASON<=1000","UNSENT=0" };
+                string[] sentTables = { "WEBIO>=1000", "WEBIO>1000", "WEBIO>1000", "PNAME='ORD_SENT'","REASON<1000","UNSENT=0" };
                 CheckBox[] cbox = { g11, s80, d32, Ord, Vis, Plan };
                 int l = tables.Length;
 
@@ -255,13 +255,13 @@ namespace pocketerp
                         cmd.CommandText = String.Format(@"DELETE FROM ORDER_MAIN WHERE ORDERID IN
 							(SELECT t1.ORDERID FROM ORDER_MAIN t1 LEFT JOIN ORDER_PROP t2
 							ON (t1.ORDERID=t2.ORDERID {0}) WHERE t2.ORDERID IS NOT NULL
-							AND LOGTIME<=? AND t1.AGENTID=?)", wh);
+							AND LOGTIME<? AND t1.AGENTID=?)", wh);
                     }
                     else
-                        cmd.CommandText = String.Format(@"DELETE FROM {0} WHERE {1}<=? AND AGENTID=? {2}", tables[i], fldDATE[i], wh);
+                        cmd.CommandText = String.Format(@"DELETE FROM {0} WHERE {1}<? AND AGENTID=? {2}", tables[i], fldDATE[i], wh);
                     if (cmd.Parameters.Count == 0)
                     {
-                        cmd.Parameters.Add("DATEF", UpTo.Value.Date);
+                        cmd.Parameters.Add("DATEF", UpTo.Value.Date.AddDays(1));
                         cmd.Parameters.Add("AGENTID", FormHelper.MainForm.AgentID);
                     }
                     cmd.ExecuteNonQuery();

@@ -1039,7 +1039,7 @@ namespace com.bratanix
             {
                 foreach (DataRow r in dt.Rows)
                 {
-                    parms["REASON"].Value = (int)r["REASON"] - 1000;
+                    parms["REASON"].Value = (int)r["REASON"];
                     parms["AGENTID"].Value = (int)r["AGENTID"];
                     parms["RESELID"].Value = (int)r["RESELID"];
                     parms["LOGIN"].Value = (string)r["LOGIN"];
