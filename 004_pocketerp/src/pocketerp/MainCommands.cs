@@ -488,7 +488,7 @@ namespace pocketerp
 				{
 					try
 					{
-						cmd = new SqlCeCommand("SELECT G11ROW FROM G1100 WHERE AGENTID=? ORDER BY G11DAT DESC", iFunc.DB);
+						cmd = new SqlCeCommand("SELECT G11ROW FROM G1100 WHERE AGENTID=? ORDER BY G11ROW DESC", iFunc.DB);
 						cmd.Parameters.Add("AGENTID", System.Data.SqlDbType.Int).Value = Owner.AgentID;
 						FGetLastG11RowCommand = cmd;
 					}
