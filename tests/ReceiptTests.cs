@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Data.SqlServerCe;
 using System.Windows.Forms;
 using Xunit;
@@ -12,7 +13,7 @@ public class ReceiptTests
 	readonly AppFixture F;
 	public ReceiptTests(AppFixture f) { F = f; }
 
-	const string Cust = "R901";
+	const string Cust = "R901", Port = "COM1:";
 
 	object Sql(string sql, params object[] args)
 	{
@@ -84,8 +85,13 @@ public class ReceiptTests
 				r.Due.Value = DateTime.Today.AddDays(30);
 				r.AddCheque.PerformClick();
 			});
+			File.Delete(Port);
 			F.Post(() => r.OK.PerformClick());
-			F.WaitFor(() => F.Top is Receipt && F.Top != r, "the next receipt");
+			F.WaitFor(() => F.Top is Receipt && F.Top != r && File.Exists(Port), "the printout and the next receipt");
+			Assert.True(Printer.IsNotPrinting.WaitOne(30000));
+			Printer.IsNotPrinting.Set();
+			Assert.Contains("ΑΡΙΘΜΟΣ: " + nr, File.ReadAllText(Port));
+			File.Delete(Port);
 			Receipt r2 = (Receipt)F.Top;
 			Assert.Equal(s.seq + (s.num + 1), F.Ui(() => r2.Number.Text));
 			Assert.Equal((130M).ToString(iFunc.CurrFormat) + " Χ", F.Ui(() => r2.Balance.Text));
