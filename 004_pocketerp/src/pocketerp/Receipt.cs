@@ -381,8 +381,7 @@ namespace pocketerp
 			{
 				if (iFunc.TryImmediateSend)
 					FormHelper.MainForm.SendUnsentReceipts(FormHelper.MainForm.ReselID);
-				if (entypon != null)
-					Printer.print_receipt(FormHelper.MainForm, g11row);
+				Printer.print_receipt(FormHelper.MainForm, g11row);
 			}
 			catch (Exception exc)
 			{
