@@ -141,7 +141,7 @@ namespace com.bratanix
 			
 			f.StartPosition = FormStartPosition.Manual;
 			f.ClientSize = mf.ClientSize;
-			f.Location = mf.Location;
+			f.Location = new Point(mf.Left, Math.Max(mf.Top, 0));
 			
 
 			PrepareForm(f);
