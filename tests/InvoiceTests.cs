@@ -249,4 +249,100 @@ public class InvoiceTests
 			F.Ui(() => inv.Close());
 		}
 	}
+
+	string[] Column(ListView lv, int i)
+	{
+		return F.Ui(() => lv.Items.Cast<ListViewItem>().Select(x => x.Text + " " + x.SubItems[i].Text).ToArray());
+	}
+
+	[Fact]
+	public void ChangeQuantityOfCheckedLines()
+	{
+		Invoice inv = Open("C004");
+		try
+		{
+			ListView lv = Field<ListView>(inv, "lv");
+			Add(inv, "A100", "5");
+			Add(inv, "B201", "3");
+			Add(inv, "C301", "1");
+			F.Ui(() => { lv.Items[0].Checked = lv.Items[2].Checked = true; inv.ChQuaChecked.PerformClick(); });
+			F.Ui(() => Field<NumericUpDown>(Field<ChQuaBox>(inv, "chquabox"), "Qua").Value = 7.257m);
+			Press(BToolType.Ok);
+			F.WaitFor(() => lv.Items[0].SubItems[2].Text != "5.00", "the new quantity");
+			Assert.Equal(new[] {"A100 7.26", "B201 3.00", "C301 7.26"}, Column(lv, 2));
+		}
+		finally
+		{
+			F.Ui(() => inv.Close());
+		}
+	}
+
+	[Fact]
+	public void PolicyViewShowsScalesOfItem()
+	{
+		Invoice inv = Open("C002");
+		Form pol = null;
+		try
+		{
+			F.Ui(() => { inv.Code.Text = "A100"; inv.EmpPolBtn.PerformClick(); });
+			pol = F.Top;
+			Assert.IsType<Policies>(pol);
+			ListView lv = Field<ListView>(pol, "lv");
+			Assert.Equal(new[] {"1.00 0.65", "24.00 0.60", "0.00 0.65", "0.00 0.65"}, Column(lv, 2));
+			Assert.Equal(new[] {"1.00 0.00", "24.00 0.00", "0.00 4.00", "0.00 3.00"}, Column(lv, 3));
+			Press(BToolType.Cancel);
+			F.WaitFor(() => F.Top == inv, "the invoice");
+		}
+		finally
+		{
+			F.Ui(() => { if (pol != null) pol.Close(); inv.Close(); });
+		}
+	}
+
+	[Fact]
+	public void StockLoadOnDocumentAddsWarehouseStock()
+	{
+		Invoice inv = Open("C004");
+		try
+		{
+			Assert.False(F.Ui(() => inv.Stock.Enabled));
+			F.Ui(() =>
+			{
+				foreach (object o in inv.DocID.Items)
+					if (o is Form1.EntypAllowed && ((Form1.EntypAllowed)o).docid == 1) inv.DocID.SelectedItem = o;
+				inv.Stock.PerformClick();
+			});
+			DataTable s = Local(@"SELECT S81COD1, S81SUBCOD, S81QUA1 FROM ISHOP_S81 s JOIN ISHOP_ITEM i ON i.CODE=S81COD1
+				WHERE S81WAREHOUSE=? AND S81QUA1>0 AND LISTINCAT<>0", F.Main.WarehouseID);
+			ListView lv = Field<ListView>(inv, "lv");
+			Assert.Equal(s.Rows.Count, F.Ui(() => lv.Items.Count));
+			Assert.Contains(s.Rows[0]["S81COD1"] + " " + ((decimal)s.Rows[0]["S81QUA1"]).ToString("F02"), Column(lv, 2));
+		}
+		finally
+		{
+			F.Ui(() => inv.Close());
+		}
+	}
+
+	[Fact]
+	public void DeleteCheckedLines()
+	{
+		Invoice inv = Open("C004");
+		try
+		{
+			ListView lv = Field<ListView>(inv, "lv");
+			Add(inv, "A100", "5");
+			Add(inv, "B201", "3");
+			F.Ui(() => lv.Items[0].Checked = true);
+			F.Post(() => inv.DelChecked.PerformClick());
+			Answer("Διαγραφή", "Διαγραφή");
+			F.WaitFor(() => lv.Items.Count == 1, "the deletion");
+			Assert.Equal(new[] {"B201 3.00"}, Column(lv, 2));
+			Assert.Equal("6.71", F.Ui(() => inv.GrandTotal.Text));
+		}
+		finally
+		{
+			F.Ui(() => inv.Close());
+		}
+	}
 }

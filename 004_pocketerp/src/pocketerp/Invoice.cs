@@ -197,6 +197,7 @@ namespace pocketerp
 					prev_subcode = null;
 					isItemSelected = false;
 					cil.clear();
+					Subcode.SelectedIndex = -1;
 					Subcode.Items.Clear();
 					Subcode.Text = ItemData.Text = AvailQua.Text = string.Empty;
 					itemDS = new DataSet();
