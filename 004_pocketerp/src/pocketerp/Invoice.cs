@@ -3,7 +3,6 @@ using System.Data;
 using System.Data.SqlServerCe;
 using System.Windows.Forms;
 using com.bratanix;
-using com.bratanix.IncaControls;
 
 namespace pocketerp
 {
