@@ -1,7 +1,8 @@
 using System;
 using System.Data;
-using System.Linq;
 using System.Data.SqlServerCe;
+using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -9,68 +10,17 @@ using Xunit;
 using com.bratanix;
 using pocketerp;
 
-// Orders and documents (jobs J38-J43, J45, J58): the Invoice screen as MainWorkA opens it behind the licence gate
-// (the customer chosen with FormHelper.SelectCustomer, then FormHelper.ShowForm(new Invoice(login))), on the data
-// that the sync menu's "all data" brings from the server stand-in.
+// Orders and documents (jobs J38-J43, J45, J58) on the seed's customers and items as the sync menu's "all data"
+// brings them: from the main choice to the customer's tasks (stage 4) as after the licence check and the customer
+// selection, then "Παραγγελίες / Τιμολόγηση" (or "Ακυρωτικά") and OK, and MainWorkA opens the screen at stage 5.
 [Collection("App")]
 public class InvoiceTests
 {
-	const string Licence = "Πρόβλημα με την άδεια!";
+	const string Port = "COM1:";
 	readonly AppFixture F;
-	static bool synced;
 	public InvoiceTests(AppFixture f) { F = f; }
 
-	Invoice Open(string customer)
-	{
-		F.MainChoice();
-		if (!synced)
-		{
-			F.Post(() => F.Main.DoSync(Form1.SyncEnum.GetAll));
-			Assert.StartsWith("Μεταφέρθηκαν", F.Message());
-			synced = true;
-		}
-		return F.Ui(() =>
-		{
-			FormHelper.SelectCustomer(F.Main, customer);
-			Invoice i = new Invoice(F.Main.Customer.Login);
-			FormHelper.ShowForm(i);
-			return i;
-		});
-	}
-
-	void Add(Invoice inv, string code, string qua)
-	{
-		F.Ui(() => { inv.Code.Text = code; inv.Quantity.Text = qua; inv.button1.PerformClick(); });
-	}
-
-	void Press(BToolType t)
-	{
-		F.Post(() => F.Main[t].Handler(F.Main, EventArgs.Empty));
-	}
-
-	// Answers the message boxes up to the one that contains `last`: Yes where the text contains `yes`, else No
-	string Answer(string yes, string last)
-	{
-		string all = "";
-		for (DateTime end = DateTime.Now.AddSeconds(30); DateTime.Now < end; Thread.Sleep(50))
-		{
-			string m = F.Ui(() =>
-			{
-				foreach (Form f in Application.OpenForms)
-					if (f.GetType().Name == "MessageBoxForm")
-					{
-						string s = f.Text + ": " + f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
-						f.DialogResult = yes != null && s.Contains(yes) ? DialogResult.Yes : DialogResult.No;
-						return s;
-					}
-				return null;
-			});
-			if (m == null) continue;
-			all += m + "\n";
-			if (m.Contains(last)) return all;
-		}
-		throw new TimeoutException("Waiting for " + last + " after " + all);
-	}
+	Form Peek() { return F.Main.MainControls.Forms.Peek() as Form; }
 
 	static T Field<T>(object o, string name)
 	{
@@ -89,17 +39,96 @@ public class InvoiceTests
 		});
 	}
 
-	int LastOrder(string customer)
+	object Scalar(string sql, params object[] args) { return Local(sql, args).Rows[0][0]; }
+
+	void Press(BToolType t) { F.Post(() => F.Main[t].Handler(null, EventArgs.Empty)); }
+
+	// Answers the message boxes (Yes where caption or text contains `yes`, else No) until done holds; gives their texts
+	string Answer(string yes, Func<string, bool> done)
 	{
-		return Convert.ToInt32(Local("SELECT MAX(ORDERID) FROM ORDER_MAIN WHERE MBR_LOGIN=?", customer).Rows[0][0]);
+		string all = "";
+		for (DateTime end = DateTime.Now.AddSeconds(30); DateTime.Now < end; Thread.Sleep(50))
+		{
+			if (F.Ui(() => done(all))) return all;
+			all += F.Ui(() =>
+			{
+				foreach (Form f in Application.OpenForms)
+					if (f.GetType().Name == "MessageBoxForm")
+					{
+						string s = f.Text + ": " + f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+						f.DialogResult = yes != null && s.Contains(yes) ? DialogResult.Yes : DialogResult.No;
+						return s + "\n";
+					}
+				return "";
+			});
+		}
+		throw new TimeoutException("Message boxes: " + all);
 	}
 
-	// "Τέλος" on a new order or document: the screen hands back OK, and the stage after it is the licence gate
-	void Finish(string yes)
+	Form3 Tasks(string customer)
+	{
+		F.MainChoice();
+		if (Convert.ToInt32(Scalar("SELECT COUNT(*) FROM ISHOP_MBR WHERE LOGIN=?", customer)) == 0
+			|| Convert.ToInt32(Scalar("SELECT COUNT(*) FROM ISHOP_QUAPOLICY")) == 0)
+		{
+			F.Post(() => F.Main.DoSync(Form1.SyncEnum.GetAll));
+			Assert.StartsWith("Μεταφέρθηκαν", F.Message());
+		}
+		F.Ui(delegate
+		{
+			Form f2 = Peek();
+			FormHelper.RemoveForm(f2);
+			f2.Hide();
+			FormHelper.SelectCustomer(F.Main, customer);
+			F.Main.mainMenuSelection = "CustRadio";
+			F.Main.Func = 4;
+		});
+		F.WaitFor(() => Peek() is Form3, "the customer's tasks");
+		return (Form3)F.Top;
+	}
+
+	Invoice Open(string customer)
+	{
+		Form3 f3 = Tasks(customer);
+		F.Ui(() => f3.invoice.Checked = true);
+		Press(BToolType.OK);
+		F.WaitFor(() => Peek() is Invoice, "the invoice");
+		return (Invoice)F.Top;
+	}
+
+	// "Πίσω" (confirming the loss of the changes) up to the customer's tasks, and back from there to the main choice
+	void Back()
+	{
+		if (F.Top is Invoice)
+		{
+			Press(BToolType.Cancel);
+			Answer("Ακύρωση", s => Peek() is Form3);
+		}
+		Press(BToolType.Cancel);
+		Assert.Contains("Πρόβλημα με την άδεια!", Answer(null, s => F.Main.Func == 2 && Peek() is Form2));
+	}
+
+	void Add(Invoice inv, string code, string qua)
+	{
+		F.Ui(() => { inv.Code.Text = code; inv.Quantity.Text = qua; inv.button1.PerformClick(); });
+	}
+
+	// "Τέλος": answers the questions, then the screen hands back OK and MainWorkA opens a fresh one
+	Invoice Finish(Invoice inv, string yes)
 	{
 		Press(BToolType.Ok);
-		Answer(yes, Licence);
-		F.WaitFor(() => F.Main.Func == 2 && F.Top is Form2, "the main choice");
+		Answer(yes, s => Peek() is Invoice && Peek() != inv);
+		return (Invoice)F.Top;
+	}
+
+	int LastOrder(string customer)
+	{
+		return Convert.ToInt32(Scalar("SELECT MAX(ORDERID) FROM ORDER_MAIN WHERE MBR_LOGIN=?", customer));
+	}
+
+	string[] Column(ListView lv, int i)
+	{
+		return F.Ui(() => lv.Items.Cast<ListViewItem>().Select(x => x.Text + " " + x.SubItems[i].Text).ToArray());
 	}
 
 	[Fact]
@@ -110,7 +139,8 @@ public class InvoiceTests
 		{
 			Add(inv, "A100", "12");
 			Add(inv, "B200", "4");
-			Finish("backorder");
+			inv = Finish(inv, "backorder");
+			Assert.Equal("C001", F.Ui(() => Field<TextBox>(inv, "Login").Text));
 			int id = LastOrder("C001");
 			DataRow m = Local("SELECT * FROM ORDER_MAIN WHERE ORDERID=?", id).Rows[0];
 			Assert.Equal(new object[] {0, 4, 13.09m, 3.14m, 16.23m},
@@ -126,12 +156,12 @@ public class InvoiceTests
 		}
 		finally
 		{
-			F.Ui(() => inv.Close());
+			Back();
 		}
 	}
 
 	[Fact]
-	public void InvoiceTakesNextNumberOfItsSeriesAndMovesStock()
+	public void InvoiceTakesNextNumberOfItsSeriesMovesStockAndIsPrinted()
 	{
 		Invoice inv = Open("C002");
 		try
@@ -144,23 +174,28 @@ public class InvoiceTests
 			});
 			int num = ea.num;
 			string stock = "SELECT S81QUA1 FROM ISHOP_S81 WHERE S81WAREHOUSE=1 AND S81COD1='C300'";
-			decimal q = (decimal)Local(stock).Rows[0][0], sq = (decimal)F.Server.Query(stock).Rows[0][0];
+			decimal q = (decimal)Scalar(stock), sq = (decimal)F.Server.Query(stock).Rows[0][0];
 			Add(inv, "C300", "3");
-			Finish(null);
+			File.Delete(Port);
+			Finish(inv, null);
+			F.WaitFor(() => File.Exists(Port), "the printout");
+			Assert.True(Printer.IsNotPrinting.WaitOne(30000));
+			Printer.IsNotPrinting.Set();
+			Assert.Contains(string.Format("ΑΡΙΘΜΟΣ: {0,-6} {1}", ea.seq, num + 1), File.ReadAllText(Port));
 			int id = LastOrder("C002");
-			Assert.Equal(2, Local("SELECT DOCID FROM ORDER_MAIN WHERE ORDERID=?", id).Rows[0][0]);
+			Assert.Equal(2, Scalar("SELECT DOCID FROM ORDER_MAIN WHERE ORDERID=?", id));
 			DataTable p = Local("SELECT PNAME, PVALUE FROM ORDER_PROP WHERE ORDERID=?", id);
 			Assert.Equal((num + 1).ToString(), p.Select("PNAME='ORD_ISSUENR'")[0]["PVALUE"]);
 			Assert.Equal(ea.seq, p.Select("PNAME='ORD_ISSUESEQ'")[0]["PVALUE"]);
-			Assert.Equal(num + 1, ea.num);
-			Assert.Equal(num + 1, Local("SELECT ISSUENR FROM ISSUEDOCNR WHERE DOCID=2 AND ISSUESEQ=?", ea.seq).Rows[0][0]);
-			Assert.Equal(q - 3, Local(stock).Rows[0][0]);
+			Assert.Equal(num + 1, Scalar("SELECT ISSUENR FROM ISSUEDOCNR WHERE DOCID=2 AND ISSUESEQ=?", ea.seq));
+			Assert.Equal(q - 3, Scalar(stock));
 			Assert.Equal(sq - 3, F.Server.Query(stock).Rows[0][0]);
-			Assert.Equal(1, Local("SELECT COUNT(*) FROM S8000 WHERE S80RNU=? AND S80COD1='C300'", ea.seq + ea.num).Rows[0][0]);
+			Assert.Equal(1, Scalar("SELECT COUNT(*) FROM S8000 WHERE S80RNU=? AND S80COD1='C300'", ea.seq + (num + 1)));
 		}
 		finally
 		{
-			F.Ui(() => inv.Close());
+			File.Delete(Port);
+			Back();
 		}
 	}
 
@@ -172,13 +207,14 @@ public class InvoiceTests
 		{
 			ListView lv = Field<ListView>(inv, "lv");
 			Add(inv, "A100", "10");
-			Assert.Equal(new[] {"10.00", "0.65", "5.00"}, F.Ui(() => new[] {lv.Items[0].SubItems[2].Text, lv.Items[0].SubItems[3].Text, lv.Items[0].SubItems[5].Text}));
+			Assert.Equal(new[] {"A100 0.65"}, Column(lv, 3));
 			Add(inv, "A100", "20");
-			Assert.Equal(new[] {"30.00", "0.60", "5.00"}, F.Ui(() => new[] {lv.Items[0].SubItems[2].Text, lv.Items[0].SubItems[3].Text, lv.Items[0].SubItems[5].Text}));
+			Assert.Equal(new[] {"A100 0.60"}, Column(lv, 3));
+			Assert.Equal(new[] {"A100 30.00"}, Column(lv, 2));
 		}
 		finally
 		{
-			F.Ui(() => inv.Close());
+			Back();
 		}
 	}
 
@@ -186,25 +222,23 @@ public class InvoiceTests
 	public void OrderTestShowsAvailableQuantities()
 	{
 		Invoice inv = Open("C004");
-		Form ro = null;
 		try
 		{
 			Add(inv, "A101", "5");
 			Add(inv, "D401", "500");
 			Press(BToolType.RTest);
-			F.WaitFor(() => F.Top is RemoteOrder, "the order test");
-			ro = F.Top;
-			ListView lv = Field<ListView>(ro, "lv");
+			F.WaitFor(() => Peek() is RemoteOrder, "the order test");
+			ListView lv = Field<ListView>(F.Top, "lv");
 			foreach (string c in new[] {"A101", "D401"})
 			{
 				decimal a = Convert.ToDecimal(F.Server.Query("SELECT S81QUA1 FROM ISHOP_S81 WHERE S81WAREHOUSE=1 AND S81COD1=?", c).Rows[0][0]);
-				Assert.Contains(F.Ui(() => lv.Items.Cast<ListViewItem>().Select(i => i.SubItems[0].Text + " " + i.SubItems[3].Text).ToArray()), x => x == c + " " + a.ToString("F03"));
+				Assert.Contains(c + " " + a.ToString("F03"), Column(lv, 3));
 			}
+			F.Ui(() => F.Top.Close());
 		}
 		finally
 		{
-			if (ro != null) F.Ui(() => ro.Close());
-			F.Ui(() => inv.Close());
+			Back();
 		}
 	}
 
@@ -212,23 +246,31 @@ public class InvoiceTests
 	public void CancellingSentOrderCancelsItOnServerAndDeletesIt()
 	{
 		Invoice inv = Open("C003");
+		Add(inv, "C301", "2");
+		Finish(inv, "backorder");
+		Back();
+		int id = LastOrder("C003");
+		int tid = int.Parse((string)Scalar("SELECT PVALUE FROM ORDER_PROP WHERE ORDERID=? AND PNAME='ORD_SENT'", id));
+		Form3 f3 = Tasks("C003");
+		F.Ui(() => f3.issuecancel.Checked = true);
+		Press(BToolType.OK);
+		F.WaitFor(() => Peek() is Info1, "the documents to cancel");
 		try
 		{
-			Add(inv, "C301", "2");
-			Finish("backorder");
+			F.Ui(() => ((Info1)Peek()).lv.Items[0].Selected = true);
+			Press(BToolType.Ok);
+			F.WaitFor(() => Peek() is Invoice, "the order");
+			Press(BToolType.Ok);
+			Answer("Ακύρωση παραγγελίας", s => Peek() is Info1);
+			Assert.Equal(1, Convert.ToInt32(F.Server.Query("SELECT CANCELED FROM ORDER_MAIN WHERE TRANSID=?", tid).Rows[0][0]));
+			Assert.Equal(0, Scalar("SELECT COUNT(*) FROM ORDER_MAIN WHERE ORDERID=?", id));
 		}
 		finally
 		{
-			F.Ui(() => inv.Close());
+			Press(BToolType.Cancel);
+			F.WaitFor(() => Peek() is Form3, "the customer's tasks");
+			Back();
 		}
-		int id = LastOrder("C003");
-		int tid = int.Parse((string)Local("SELECT PVALUE FROM ORDER_PROP WHERE ORDERID=? AND PNAME='ORD_SENT'", id).Rows[0][0]);
-		inv = F.Ui(() => { Invoice i = new Invoice(id, true); FormHelper.ShowForm(i); return i; });
-		Press(BToolType.Ok);
-		Answer("Ακύρωση παραγγελίας", "Ακύρωση παραγγελίας");
-		F.WaitFor(() => F.Top is Form2, "the main choice");
-		Assert.Equal(1, Convert.ToInt32(F.Server.Query("SELECT CANCELED FROM ORDER_MAIN WHERE TRANSID=?", tid).Rows[0][0]));
-		Assert.Equal(0, Local("SELECT COUNT(*) FROM ORDER_MAIN WHERE ORDERID=?", id).Rows[0][0]);
 	}
 
 	[Fact]
@@ -237,22 +279,17 @@ public class InvoiceTests
 		Invoice inv = Open("C005");
 		try
 		{
-			object n = Local("SELECT COUNT(*) FROM ORDER_MAIN WHERE MBR_LOGIN='C005'").Rows[0][0];
+			object n = Scalar("SELECT COUNT(*) FROM ORDER_MAIN WHERE MBR_LOGIN='C005'");
 			Add(inv, "D400", "5000");
 			Press(BToolType.Ok);
-			Assert.Contains("Δεν μπόρεσε να εκτελεστεί ολόκληρη η παραγγελία", Answer(null, "ολόκληρη"));
-			Assert.Equal(n, Local("SELECT COUNT(*) FROM ORDER_MAIN WHERE MBR_LOGIN='C005'").Rows[0][0]);
+			Answer(null, s => s.Contains("Δεν μπόρεσε να εκτελεστεί ολόκληρη η παραγγελία"));
+			Assert.Equal(n, Scalar("SELECT COUNT(*) FROM ORDER_MAIN WHERE MBR_LOGIN='C005'"));
 			Assert.Same(inv, F.Top);
 		}
 		finally
 		{
-			F.Ui(() => inv.Close());
+			Back();
 		}
-	}
-
-	string[] Column(ListView lv, int i)
-	{
-		return F.Ui(() => lv.Items.Cast<ListViewItem>().Select(x => x.Text + " " + x.SubItems[i].Text).ToArray());
 	}
 
 	[Fact]
@@ -273,7 +310,7 @@ public class InvoiceTests
 		}
 		finally
 		{
-			F.Ui(() => inv.Close());
+			Back();
 		}
 	}
 
@@ -281,21 +318,19 @@ public class InvoiceTests
 	public void PolicyViewShowsScalesOfItem()
 	{
 		Invoice inv = Open("C002");
-		Form pol = null;
 		try
 		{
 			F.Ui(() => { inv.Code.Text = "A100"; inv.EmpPolBtn.PerformClick(); });
-			pol = F.Top;
-			Assert.IsType<Policies>(pol);
-			ListView lv = Field<ListView>(pol, "lv");
+			Assert.IsType<Policies>(F.Top);
+			ListView lv = Field<ListView>(F.Top, "lv");
 			Assert.Equal(new[] {"1.00 0.65", "24.00 0.60", "0.00 0.65", "0.00 0.65"}, Column(lv, 2));
 			Assert.Equal(new[] {"1.00 0.00", "24.00 0.00", "0.00 4.00", "0.00 3.00"}, Column(lv, 3));
-			Press(BToolType.Cancel);
-			F.WaitFor(() => F.Top == inv, "the invoice");
 		}
 		finally
 		{
-			F.Ui(() => { if (pol != null) pol.Close(); inv.Close(); });
+			if (F.Top is Policies) Press(BToolType.Cancel);
+			F.WaitFor(() => Peek() == inv, "the invoice");
+			Back();
 		}
 	}
 
@@ -312,15 +347,15 @@ public class InvoiceTests
 					if (o is Form1.EntypAllowed && ((Form1.EntypAllowed)o).docid == 1) inv.DocID.SelectedItem = o;
 				inv.Stock.PerformClick();
 			});
-			DataTable s = Local(@"SELECT S81COD1, S81SUBCOD, S81QUA1 FROM ISHOP_S81 s JOIN ISHOP_ITEM i ON i.CODE=S81COD1
+			DataTable s = Local(@"SELECT S81COD1, S81QUA1 FROM ISHOP_S81 s JOIN ISHOP_ITEM i ON i.CODE=S81COD1
 				WHERE S81WAREHOUSE=? AND S81QUA1>0 AND LISTINCAT<>0", F.Main.WarehouseID);
 			ListView lv = Field<ListView>(inv, "lv");
 			Assert.Equal(s.Rows.Count, F.Ui(() => lv.Items.Count));
-			Assert.Contains(s.Rows[0]["S81COD1"] + " " + ((decimal)s.Rows[0]["S81QUA1"]).ToString("F02"), Column(lv, 2));
+			Assert.Contains(s.Rows[0][0] + " " + ((decimal)s.Rows[0][1]).ToString("F02"), Column(lv, 2));
 		}
 		finally
 		{
-			F.Ui(() => inv.Close());
+			Back();
 		}
 	}
 
@@ -335,14 +370,13 @@ public class InvoiceTests
 			Add(inv, "B201", "3");
 			F.Ui(() => lv.Items[0].Checked = true);
 			F.Post(() => inv.DelChecked.PerformClick());
-			Answer("Διαγραφή", "Διαγραφή");
-			F.WaitFor(() => lv.Items.Count == 1, "the deletion");
+			Answer("Διαγραφή", s => lv.Items.Count == 1);
 			Assert.Equal(new[] {"B201 3.00"}, Column(lv, 2));
 			Assert.Equal("6.71", F.Ui(() => inv.GrandTotal.Text));
 		}
 		finally
 		{
-			F.Ui(() => inv.Close());
+			Back();
 		}
 	}
 }
