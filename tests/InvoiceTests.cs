@@ -260,6 +260,7 @@ public class InvoiceTests
 			F.Ui(() => ((Info1)Peek()).lv.Items[0].Selected = true);
 			Press(BToolType.Ok);
 			F.WaitFor(() => Peek() is Invoice, "the order");
+			Assert.Equal(new[] {"C301 2.00"}, Column(Field<ListView>(F.Top, "lv"), 2));
 			Press(BToolType.Ok);
 			Answer("Ακύρωση παραγγελίας", s => Peek() is Info1);
 			Assert.Equal(1, Convert.ToInt32(F.Server.Query("SELECT CANCELED FROM ORDER_MAIN WHERE TRANSID=?", tid).Rows[0][0]));

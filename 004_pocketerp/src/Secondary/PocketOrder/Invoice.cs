@@ -82,7 +82,7 @@ namespace pocketerp
 							docstr.Location = DocLabel.Location;
 							docstr.Size = DocLabel.Size;
 							docstr.Width = base.Width;
-							string t = string.Format("{0} {1} {2}",iFunc.GetEntypDesc(dispDocID),
+							string t = string.Format("{0} {1} {2}",iFunc.EntypDesc[dispDocID].Desc,
 								dispSeq,dispNr);
 							docstr.Text = t.Trim();
 							dlvr = new Label();
@@ -102,6 +102,7 @@ namespace pocketerp
 						{
 							dispNr = 0;
 						}
+						if (docstr != null) docstr.Text = string.Format("{0} {1} {2}", iFunc.GetEntypDesc(dispDocID), dispSeq, dispNr).Trim();
 						DlvCost.Text = Convert.ToDecimal(rs["DLVCOST"]).ToString(iFunc.PriceFormat);
 						CreditDays.Text = ((int)rs["CREDITDAYS"]).ToString();
 
