@@ -102,6 +102,7 @@ namespace pocketerp
 						{
 							dispNr = 0;
 						}
+						if (docstr != null) docstr.Text = string.Format("{0} {1} {2}", iFunc.GetEntypDesc(dispDocID), dispSeq, dispNr).Trim();
 						DlvCost.Text = Convert.ToDecimal(rs["DLVCOST"]).ToString(iFunc.PriceFormat);
 						CreditDays.Text = ((int)rs["CREDITDAYS"]).ToString();
 
@@ -330,7 +331,7 @@ namespace pocketerp
 			if (lv.SelectedIndices.Count > 0)
 			{
 				Code.Text = lv.Items[lv.SelectedIndices[0]].Text;
-				SubcodeLocator = lv.Items[lv.SelectedIndices[0]].SubItems[6].Text;
+				SubcodeLocator = lv.Items[lv.SelectedIndices[0]].SubItems[7].Text;
 			}
 		}
 
