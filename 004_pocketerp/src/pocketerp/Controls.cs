@@ -202,7 +202,7 @@ namespace com.bratanix
 			if (f.Controls.Count != 1 || !(f.Controls[0] is Panel))
 			{
 				Panel p = new Panel();
-				foreach(Control c in f.Controls)
+				foreach(Control c in new ArrayList(f.Controls))
 					c.Parent = p;
 				p.Top = p.Left = 0;
 				p.Width = f.ClientRectangle.Width - mf.MainControls.Vsb.Width;
