@@ -13,11 +13,6 @@ public class AppTests
 	readonly AppFixture F;
 	public AppTests(AppFixture f) { F = f; }
 
-	int Count(string sql)
-	{
-		return F.Ui(() => Convert.ToInt32(new SqlCeCommand(sql, iFunc.DB).ExecuteScalar()));
-	}
-
 	[Fact]
 	public void StartShowsLoginOnDatabaseFromChktable()
 	{
@@ -26,7 +21,7 @@ public class AppTests
 		XmlDocument x = new XmlDocument();
 		x.Load(Path.Combine(iFunc.AppPath, "chktable.xml"));
 		foreach (XmlNode n in x.GetElementsByTagName("table"))
-			Count("SELECT COUNT(*) FROM " + n.Attributes["name"].Value);
+			F.Count("SELECT COUNT(*) FROM " + n.Attributes["name"].Value);
 	}
 
 	[Fact]
@@ -36,14 +31,14 @@ public class AppTests
 		F.ToLogin();
 		string[] basic = { "RESELLER", "AGENTS", "AGENT_MAIN", "MENUREP", "ISSUEDOC", "RESELDOC" };
 		foreach (string t in basic)
-			Count("DELETE FROM " + t);
-		Count("DELETE FROM TBLUPDATES");
+			F.Exec("DELETE FROM " + t);
+		F.Exec("DELETE FROM TBLUPDATES");
 		F.LogIn(AppFixture.User, AppFixture.Password);
 		F.MainChoice();
 		Assert.Equal("Παπαδόπουλος Γιώργος, ΔΙΑΝΟΜΕΣ ΑΙΓΑΙΟΥ Α.Ε.", F.Ui(() => F.Main.IsCE ? F.Main.MainControls.Status.Text : F.Main.MainControls.Footer.Text));
 		foreach (string t in basic)
-			Assert.True(Count("SELECT COUNT(*) FROM " + t) > 0, t);
-		Assert.Equal(5, Count("SELECT COUNT(*) FROM TBLUPDATES WHERE TABLENAME IN ('AGENTS','AGENT_MAIN','MENUREP','ISSUEDOC','RESELDOC')"));
+			Assert.True(F.Count("SELECT COUNT(*) FROM " + t) > 0, t);
+		Assert.Equal(5, F.Count("SELECT COUNT(*) FROM TBLUPDATES WHERE TABLENAME IN ('AGENTS','AGENT_MAIN','MENUREP','ISSUEDOC','RESELDOC')"));
 	}
 
 	[Fact]
@@ -113,7 +108,7 @@ public class AppTests
 		int server = F.Server.Query("SELECT * FROM ISHOP_TPLAN WHERE RESELID=10").Rows.Count;
 		Assert.Equal(server, total);
 		Assert.Equal(server, stored);
-		Assert.Equal(1, Count("SELECT COUNT(*) FROM ISHOP_TPLAN WHERE UNSENT=1 AND LOGIN='C001'"));
-		Assert.Equal(server + 1, Count("SELECT COUNT(*) FROM ISHOP_TPLAN"));
+		Assert.Equal(1, F.Count("SELECT COUNT(*) FROM ISHOP_TPLAN WHERE UNSENT=1 AND LOGIN='C001'"));
+		Assert.Equal(server + 1, F.Count("SELECT COUNT(*) FROM ISHOP_TPLAN"));
 	}
 }

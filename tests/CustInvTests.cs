@@ -1,13 +1,12 @@
 using System;
 using System.Data;
-using System.Data.SqlServerCe;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 using com.bratanix;
 using pocketerp;
+using static AppFixture;
 
 // Customer selection (J35), stock taking (J53) and its scanned-items list (J54). They are behind the licence gate:
 // each test leaves the main choice as Form1 does on OK and shows the screen that MainWorkA shows after the check.
@@ -17,64 +16,13 @@ public class CustInvTests
 	readonly AppFixture F;
 	public CustInvTests(AppFixture f) { F = f; }
 
-	// From the main choice with sel checked to stage 3, with MainWorkA's settings for the screen it makes
-	T Stage3<T>(string sel, Func<T> make) where T : Form
-	{
-		Form2 f2 = F.MainChoice();
-		return F.Ui(delegate
-		{
-			bool inv = sel == "Inventory";
-			(inv ? f2.Inventory : f2.CustRadio).Checked = true;
-			FormHelper.RemoveForm(f2);
-			f2.Hide();
-			T f = make();
-			foreach (object[] v in new object[][] { new object[] { "FFunc", 3 }, new object[] { "f", f },
-				new object[] { "doDestroy", inv }, new object[] { "noOK", inv }, new object[] { "isInventory", inv }, new object[] { "repeat", false } })
-				typeof(Form1).GetField((string)v[0], BindingFlags.NonPublic | BindingFlags.Instance).SetValue(F.Main, v[1]);
-			FormHelper.ShowForm(f);
-			return f;
-		});
-	}
-
-	// Back to the main choice from wherever a test stopped
-	void Back()
-	{
-		F.Ui(delegate
-		{
-			for (Form t; (t = F.Main.MainControls.Forms.Peek() as Form) != F.Main; t.Hide())
-				FormHelper.RemoveForm(t);
-			F.Main.Func = 2;
-		});
-	}
-
-	void Exec(string sql, params object[] args)
-	{
-		F.Ui(delegate
-		{
-			SqlCeCommand c = new SqlCeCommand(sql, iFunc.DB);
-			foreach (object a in args)
-				c.Parameters.Add("p" + c.Parameters.Count, a);
-			c.ExecuteNonQuery();
-		});
-	}
-
-	DataTable Rows(string sql)
-	{
-		return F.Ui(delegate
-		{
-			DataSet d = new DataSet();
-			new SqlCeDataAdapter(new SqlCeCommand(sql, iFunc.DB)).Fill(d);
-			return d.Tables[0];
-		});
-	}
-
 	void Items()
 	{
-		Exec("DELETE FROM ISHOP_ITEM WHERE CODE LIKE 'INV9%'");
+		F.Exec("DELETE FROM ISHOP_ITEM WHERE CODE LIKE 'INV9%'");
 		foreach (string[] i in new string[][] { new string[] { "INV901", "Μολύβι απογραφής", "ΤΕΜ", "2990000009011" },
 			new string[] { "INV902", "Γόμα απογραφής", "ΚΙΒ", "2990000009028" },
 			new string[] { "INV903", "Χάρακας απογραφής", "ΤΕΜ", "2990000009035" }, new string[] { "INV904", "Ξύστρα απογραφής", "ΤΕΜ", "2990000009042" } })
-			Exec("INSERT INTO ISHOP_ITEM (AGENTID, CODE, NAME, UNIT, BARCODE) VALUES (?,?,?,?,?)", F.Main.AgentID, i[0], i[1], i[2], i[3]);
+			F.Exec("INSERT INTO ISHOP_ITEM (AGENTID, CODE, NAME, UNIT, BARCODE) VALUES (?,?,?,?,?)", F.Main.AgentID, i[0], i[1], i[2], i[3]);
 	}
 
 	// config.txt with more lines while a runs; then the values and the file as they were
@@ -98,10 +46,10 @@ public class CustInvTests
 	[Fact]
 	public void CustSelectFindsCustomerByNameAndOpensHisTasks()
 	{
-		Exec("DELETE FROM ISHOP_MBR WHERE LOGIN='CS901'");
-		Exec("INSERT INTO ISHOP_MBR (AGENTID, LOGIN, RESELID, COMPANY, CITY, VATNO, DOY) VALUES (?,?,?,?,?,?,?)",
+		F.Exec("DELETE FROM ISHOP_MBR WHERE LOGIN='CS901'");
+		F.Exec("INSERT INTO ISHOP_MBR (AGENTID, LOGIN, RESELID, COMPANY, CITY, VATNO, DOY) VALUES (?,?,?,?,?,?,?)",
 			F.Main.AgentID, "CS901", F.Main.ReselID, "Βιβλιοπωλείο Κυκλάδων", "Σύρος", "099990001", "Σύρου");
-		CustSelect cs = Stage3("CustRadio", () => new CustSelect());
+		CustSelect cs = F.Stage3("CustRadio", () => new CustSelect());
 		try
 		{
 			F.Ui(delegate { cs.Login.Text = "ΒΙΒΛΙΟΠΩΛ"; cs.Find.PerformClick(); });
@@ -118,14 +66,14 @@ public class CustInvTests
 		}
 		finally
 		{
-			Back();
+			F.Home();
 		}
 	}
 
 	[Fact]
 	public void CustSelectOkWithoutCustomerSaysSoAndCancelGoesBack()
 	{
-		CustSelect cs = Stage3("CustRadio", () => new CustSelect());
+		CustSelect cs = F.Stage3("CustRadio", () => new CustSelect());
 		try
 		{
 			F.Ui(() => cs.Login.Text = "ΚΑΝΕΝΑΣ");
@@ -138,7 +86,7 @@ public class CustInvTests
 		}
 		finally
 		{
-			Back();
+			F.Home();
 		}
 	}
 
@@ -146,7 +94,7 @@ public class CustInvTests
 	public void InvFormCountsItemsScannedItemsListsThemUploadMarksSent()
 	{
 		Items();
-		InvForm inv = Stage3("Inventory", () => new InvForm());
+		InvForm inv = F.Stage3("Inventory", () => new InvForm());
 		try
 		{
 			F.Ui(delegate
@@ -158,14 +106,14 @@ public class CustInvTests
 				inv.Quantity.Text = "2";
 				inv.Store.PerformClick();
 			});
-			DataTable t = Rows("SELECT ICODE, IUNIT, IQUA, FTRANID, ULOGIN, SENT FROM ISHOP_TRANSACT WHERE ICODE IN ('INV901','INV902') ORDER BY ICODE");
+			DataTable t = F.Rows("SELECT ICODE, IUNIT, IQUA, FTRANID, ULOGIN, SENT FROM ISHOP_TRANSACT WHERE ICODE IN ('INV901','INV902') ORDER BY ICODE");
 			Assert.Equal(new string[] { "INV901 ΤΕΜ 3", "INV902 ΚΙΒ 2" }, t.Rows.Cast<DataRow>().Select(r => r[0] + " " + r[1] + " " + r[2]));
 			foreach (DataRow r in t.Rows)
 				Assert.Equal(inv.FTranID + " " + F.Main.ReselID + " 0", r["FTRANID"] + " " + r["ULOGIN"] + " " + r["SENT"]);
 
 			F.Ui(() => inv.Items.PerformClick());
 			ScannedItems si = Assert.IsType<ScannedItems>(F.Top);
-			ListView lv = (ListView)typeof(ScannedItems).GetField("lv", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(si);
+			ListView lv = Field<ListView>(si, "lv");
 			string[] lines = F.Ui(() => lv.Items.Cast<ListViewItem>().Select(i => string.Join("|", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text))).ToArray());
 			Assert.Contains("INV901|Μολύβι απογραφής|ΤΕΜ|3", lines);
 			Assert.Contains("INV902|Γόμα απογραφής|ΚΙΒ|2", lines);
@@ -173,24 +121,24 @@ public class CustInvTests
 			Assert.Same(inv, F.Top);
 
 			F.Post(() => F.Main.SendUnsentTransactions());
-			F.WaitFor(() => Rows("SELECT * FROM ISHOP_TRANSACT WHERE ICODE IN ('INV901','INV902') AND SENT=1").Rows.Count == 2, "the counts sent");
+			F.WaitFor(() => F.Rows("SELECT * FROM ISHOP_TRANSACT WHERE ICODE IN ('INV901','INV902') AND SENT=1").Rows.Count == 2, "the counts sent");
 			Assert.Equal("3", F.Server.Query("SELECT IQUA FROM ISHOP_TRANSACT WHERE ICODE='INV901' AND RESELID=?", F.Main.ReselID).Rows[0][0].ToString());
 
 			F.Ui(() => inv.Prev.PerformClick());
 			F.WaitFor(() => F.Main.Func == 2 && F.Top is Form2, "the main choice");
-			InvForm next = Stage3("Inventory", () => new InvForm());
+			InvForm next = F.Stage3("Inventory", () => new InvForm());
 			Assert.Equal(inv.FTranID + 1, next.FTranID);
 		}
 		finally
 		{
-			Back();
+			F.Home();
 		}
 	}
 
 	[Fact]
 	public void InvFormUnknownCodeRefusedOrCountedAsNonExistentCodesSays()
 	{
-		InvForm inv = Stage3("Inventory", () => new InvForm());
+		InvForm inv = F.Stage3("Inventory", () => new InvForm());
 		try
 		{
 			F.Ui(delegate { inv.Code.Text = "ΑΓΝ901"; inv.Quantity.Text = "4"; });
@@ -200,13 +148,13 @@ public class CustInvTests
 			{
 				F.Ui(() => inv.Store.PerformClick());
 			});
-			DataTable t = Rows("SELECT IUNIT, IQUA FROM ISHOP_TRANSACT WHERE ICODE='ΑΓΝ901' AND SENT=0");
+			DataTable t = F.Rows("SELECT IUNIT, IQUA FROM ISHOP_TRANSACT WHERE ICODE='ΑΓΝ901' AND SENT=0");
 			Assert.Equal(1, t.Rows.Count);
 			Assert.Equal(" 4", t.Rows[0][0] + " " + t.Rows[0][1]);
 		}
 		finally
 		{
-			Back();
+			F.Home();
 		}
 	}
 
@@ -214,19 +162,19 @@ public class CustInvTests
 	public void InvFormBarcodeInQuantityCountsItemOnceAndFindsNext()
 	{
 		Items();
-		InvForm inv = Stage3("Inventory", () => new InvForm());
+		InvForm inv = F.Stage3("Inventory", () => new InvForm());
 		try
 		{
 			WithConfig("BarcodeQua=1", "BarcodeQua=0", delegate
 			{
 				F.Ui(delegate { inv.Code.Text = "INV903"; inv.Quantity.Text = "2990000009042"; inv.Store.PerformClick(); });
 			});
-			Assert.Equal("1", Rows("SELECT IQUA FROM ISHOP_TRANSACT WHERE ICODE='INV903' AND SENT=0").Rows[0][0].ToString());
+			Assert.Equal("1", F.Rows("SELECT IQUA FROM ISHOP_TRANSACT WHERE ICODE='INV903' AND SENT=0").Rows[0][0].ToString());
 			Assert.Equal("INV904 ΤΕΜ\r\nΞύστρα απογραφής|1", F.Ui(() => inv.ItemInfo.Text + "|" + inv.Quantity.Text));
 		}
 		finally
 		{
-			Back();
+			F.Home();
 		}
 	}
 }

@@ -1,14 +1,13 @@
 using System;
 using System.Data;
-using System.Data.SqlServerCe;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using com.bratanix;
 using pocketerp;
+using static AppFixture;
 
 // Orders and documents (jobs J38-J43, J45, J58) on the seed's customers and items as the sync menu's "all data"
 // brings them: from the main choice to the customer's tasks (stage 4) as after the licence check and the customer
@@ -16,32 +15,8 @@ using pocketerp;
 [Collection("App")]
 public class InvoiceTests
 {
-	const string Port = "COM1:";
 	readonly AppFixture F;
 	public InvoiceTests(AppFixture f) { F = f; }
-
-	Form Peek() { return F.Main.MainControls.Forms.Peek() as Form; }
-
-	static T Field<T>(object o, string name)
-	{
-		return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-	}
-
-	DataTable Local(string sql, params object[] args)
-	{
-		return F.Ui(() =>
-		{
-			SqlCeCommand cmd = new SqlCeCommand(sql, iFunc.DB);
-			foreach (object a in args) cmd.Parameters.Add("P" + cmd.Parameters.Count, a);
-			DataSet ds = new DataSet();
-			new SqlCeDataAdapter(cmd).Fill(ds);
-			return ds.Tables[0];
-		});
-	}
-
-	object Scalar(string sql, params object[] args) { return Local(sql, args).Rows[0][0]; }
-
-	void Press(BToolType t) { F.Post(() => F.Main[t].Handler(null, EventArgs.Empty)); }
 
 	// Answers the message boxes (Yes where caption or text contains `yes`, else No) until done holds; gives their texts
 	string Answer(string yes, Func<string, bool> done)
@@ -52,78 +27,61 @@ public class InvoiceTests
 			if (F.Ui(() => done(all))) return all;
 			all += F.Ui(() =>
 			{
-				foreach (Form f in Application.OpenForms)
-					if (f.GetType().Name == "MessageBoxForm")
-					{
-						string s = f.Text + ": " + f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
-						f.DialogResult = yes != null && s.Contains(yes) ? DialogResult.Yes : DialogResult.No;
-						return s + "\n";
-					}
-				return "";
+				Form f = Box();
+				if (f == null) return "";
+				string s = f.Text + ": " + BoxText(f);
+				f.DialogResult = yes != null && s.Contains(yes) ? DialogResult.Yes : DialogResult.No;
+				return s + "\n";
 			});
 		}
 		throw new TimeoutException("Message boxes: " + all);
 	}
 
-	Form3 Tasks(string customer)
+	// The customer's tasks with the seed's data, task chosen and OK
+	T Open<T>(string customer, Action<Form3> task) where T : Form
 	{
-		F.MainChoice();
-		if (Convert.ToInt32(Scalar("SELECT COUNT(*) FROM ISHOP_MBR WHERE LOGIN=?", customer)) == 0
-			|| Convert.ToInt32(Scalar("SELECT COUNT(*) FROM ISHOP_QUAPOLICY")) == 0)
+		if (F.Count("SELECT COUNT(*) FROM ISHOP_MBR WHERE LOGIN=?", customer) == 0 || F.Count("SELECT COUNT(*) FROM ISHOP_QUAPOLICY") == 0)
 		{
+			F.MainChoice();
 			F.Post(() => F.Main.DoSync(Form1.SyncEnum.GetAll));
 			Assert.StartsWith("Μεταφέρθηκαν", F.Message());
 		}
-		F.Ui(delegate
-		{
-			Form f2 = Peek();
-			FormHelper.RemoveForm(f2);
-			f2.Hide();
-			FormHelper.SelectCustomer(F.Main, customer);
-			F.Main.mainMenuSelection = "CustRadio";
-			F.Main.Func = 4;
-		});
-		F.WaitFor(() => Peek() is Form3, "the customer's tasks");
-		return (Form3)F.Top;
+		return F.Task<T>(customer, task);
 	}
 
-	Invoice Open(string customer)
-	{
-		Form3 f3 = Tasks(customer);
-		F.Ui(() => f3.invoice.Checked = true);
-		Press(BToolType.OK);
-		F.WaitFor(() => Peek() is Invoice, "the invoice");
-		return (Invoice)F.Top;
-	}
+	Invoice Open(string customer) { return Open<Invoice>(customer, f3 => f3.invoice.Checked = true); }
 
 	// "Πίσω" (confirming the loss of the changes) up to the customer's tasks, and back from there to the main choice
 	void Back()
 	{
 		if (F.Top is Invoice)
 		{
-			Press(BToolType.Cancel);
-			Answer("Ακύρωση", s => Peek() is Form3);
+			F.Press(BToolType.Cancel);
+			Answer("Ακύρωση", s => F.Top is Form3);
 		}
-		Press(BToolType.Cancel);
-		Assert.Contains("Πρόβλημα με την άδεια!", Answer(null, s => F.Main.Func == 2 && Peek() is Form2));
+		F.Press(BToolType.Cancel);
+		Assert.Contains("Πρόβλημα με την άδεια!", Answer(null, s => F.Main.Func == 2 && F.Top is Form2));
 	}
 
-	void Add(Invoice inv, string code, string qua)
+	// Adds the items (code, quantity, ...) one by one; gives the lines
+	ListView Add(Invoice inv, params string[] items)
 	{
-		F.Ui(() => { inv.Code.Text = code; inv.Quantity.Text = qua; inv.button1.PerformClick(); });
+		for (int i = 0; i < items.Length; i += 2)
+			F.Ui(() => { inv.Code.Text = items[i]; inv.Quantity.Text = items[i + 1]; inv.button1.PerformClick(); });
+		return Field<ListView>(inv, "lv");
 	}
 
 	// "Τέλος": answers the questions, then the screen hands back OK and MainWorkA opens a fresh one
 	Invoice Finish(Invoice inv, string yes)
 	{
-		Press(BToolType.Ok);
-		Answer(yes, s => Peek() is Invoice && Peek() != inv);
+		F.Press(BToolType.Ok);
+		Answer(yes, s => F.Top is Invoice && F.Top != inv);
 		return (Invoice)F.Top;
 	}
 
 	int LastOrder(string customer)
 	{
-		return Convert.ToInt32(Scalar("SELECT MAX(ORDERID) FROM ORDER_MAIN WHERE MBR_LOGIN=?", customer));
+		return Convert.ToInt32(F.Scalar("SELECT MAX(ORDERID) FROM ORDER_MAIN WHERE MBR_LOGIN=?", customer));
 	}
 
 	string[] Column(ListView lv, int i)
@@ -137,18 +95,17 @@ public class InvoiceTests
 		Invoice inv = Open("C001");
 		try
 		{
-			Add(inv, "A100", "12");
-			Add(inv, "B200", "4");
+			Add(inv, "A100", "12", "B200", "4");
 			inv = Finish(inv, "backorder");
 			Assert.Equal("C001", F.Ui(() => Field<TextBox>(inv, "Login").Text));
 			int id = LastOrder("C001");
-			DataRow m = Local("SELECT * FROM ORDER_MAIN WHERE ORDERID=?", id).Rows[0];
+			DataRow m = F.Rows("SELECT * FROM ORDER_MAIN WHERE ORDERID=?", id).Rows[0];
 			Assert.Equal(new object[] {0, 4, 13.09m, 3.14m, 16.23m},
 				new object[] {m["DOCID"], m["STATE"], m["NETTOTAL"], m["VATTOTAL"], m["GRANDTOTAL"]});
-			DataTable l = Local("SELECT ICODE, QUANTITY, PRICE, DISCOUNT, VATPER FROM ORDER_LINE WHERE ORDERID=? ORDER BY ORDLINE", id);
+			DataTable l = F.Rows("SELECT ICODE, QUANTITY, PRICE, DISCOUNT, VATPER FROM ORDER_LINE WHERE ORDERID=? ORDER BY ORDLINE", id);
 			Assert.Equal(new object[] {"A100", 12m, 0.58m, 2.5m, 24m}, l.Rows[0].ItemArray);
 			Assert.Equal(new object[] {"B200", 4m, 1.75m, 10m, 24m}, l.Rows[1].ItemArray);
-			DataTable p = Local("SELECT PNAME, PVALUE FROM ORDER_PROP WHERE ORDERID=?", id);
+			DataTable p = F.Rows("SELECT PNAME, PVALUE FROM ORDER_PROP WHERE ORDERID=?", id);
 			Assert.Equal("ΑΛΦΑ ΜΑΡΚΕΤ Ο.Ε.", p.Select("PNAME='MBR_COMPANY'")[0]["PVALUE"]);
 			string sent = (string)p.Select("PNAME='ORD_SENT'")[0]["PVALUE"];
 			DataRow s = F.Server.Query("SELECT MBR_LOGIN, TODO, GRANDTOTAL FROM ORDER_MAIN WHERE TRANSID=?", int.Parse(sent)).Rows[0];
@@ -174,23 +131,20 @@ public class InvoiceTests
 			});
 			int num = ea.num;
 			string stock = "SELECT S81QUA1 FROM ISHOP_S81 WHERE S81WAREHOUSE=1 AND S81COD1='C300'";
-			decimal q = (decimal)Scalar(stock), sq = (decimal)F.Server.Query(stock).Rows[0][0];
+			decimal q = (decimal)F.Scalar(stock), sq = (decimal)F.Server.Query(stock).Rows[0][0];
 			Add(inv, "C300", "3");
 			File.Delete(Port);
 			Finish(inv, null);
-			F.WaitFor(() => File.Exists(Port), "the printout");
-			Assert.True(Printer.IsNotPrinting.WaitOne(30000));
-			Printer.IsNotPrinting.Set();
-			Assert.Contains(string.Format("ΑΡΙΘΜΟΣ: {0,-6} {1}", ea.seq, num + 1), File.ReadAllText(Port));
+			Assert.Contains(string.Format("ΑΡΙΘΜΟΣ: {0,-6} {1}", ea.seq, num + 1), F.Printout());
 			int id = LastOrder("C002");
-			Assert.Equal(2, Scalar("SELECT DOCID FROM ORDER_MAIN WHERE ORDERID=?", id));
-			DataTable p = Local("SELECT PNAME, PVALUE FROM ORDER_PROP WHERE ORDERID=?", id);
+			Assert.Equal(2, F.Scalar("SELECT DOCID FROM ORDER_MAIN WHERE ORDERID=?", id));
+			DataTable p = F.Rows("SELECT PNAME, PVALUE FROM ORDER_PROP WHERE ORDERID=?", id);
 			Assert.Equal((num + 1).ToString(), p.Select("PNAME='ORD_ISSUENR'")[0]["PVALUE"]);
 			Assert.Equal(ea.seq, p.Select("PNAME='ORD_ISSUESEQ'")[0]["PVALUE"]);
-			Assert.Equal(num + 1, Scalar("SELECT ISSUENR FROM ISSUEDOCNR WHERE DOCID=2 AND ISSUESEQ=?", ea.seq));
-			Assert.Equal(q - 3, Scalar(stock));
+			Assert.Equal(num + 1, F.Scalar("SELECT ISSUENR FROM ISSUEDOCNR WHERE DOCID=2 AND ISSUESEQ=?", ea.seq));
+			Assert.Equal(q - 3, F.Scalar(stock));
 			Assert.Equal(sq - 3, F.Server.Query(stock).Rows[0][0]);
-			Assert.Equal(1, Scalar("SELECT COUNT(*) FROM S8000 WHERE S80RNU=? AND S80COD1='C300'", ea.seq + (num + 1)));
+			Assert.Equal(1, F.Scalar("SELECT COUNT(*) FROM S8000 WHERE S80RNU=? AND S80COD1='C300'", ea.seq + (num + 1)));
 		}
 		finally
 		{
@@ -205,8 +159,7 @@ public class InvoiceTests
 		Invoice inv = Open("C002");
 		try
 		{
-			ListView lv = Field<ListView>(inv, "lv");
-			Add(inv, "A100", "10");
+			ListView lv = Add(inv, "A100", "10");
 			Assert.Equal(new[] {"A100 0.65"}, Column(lv, 3));
 			Add(inv, "A100", "20");
 			Assert.Equal(new[] {"A100 0.60"}, Column(lv, 3));
@@ -224,10 +177,9 @@ public class InvoiceTests
 		Invoice inv = Open("C004");
 		try
 		{
-			Add(inv, "A101", "5");
-			Add(inv, "D401", "500");
-			Press(BToolType.RTest);
-			F.WaitFor(() => Peek() is RemoteOrder, "the order test");
+			Add(inv, "A101", "5", "D401", "500");
+			F.Press(BToolType.RTest);
+			F.WaitFor(() => F.Top is RemoteOrder, "the order test");
 			ListView lv = Field<ListView>(F.Top, "lv");
 			foreach (string c in new[] {"A101", "D401"})
 			{
@@ -250,26 +202,23 @@ public class InvoiceTests
 		Finish(inv, "backorder");
 		Back();
 		int id = LastOrder("C003");
-		int tid = int.Parse((string)Scalar("SELECT PVALUE FROM ORDER_PROP WHERE ORDERID=? AND PNAME='ORD_SENT'", id));
-		Form3 f3 = Tasks("C003");
-		F.Ui(() => f3.issuecancel.Checked = true);
-		Press(BToolType.OK);
-		F.WaitFor(() => Peek() is Info1, "the documents to cancel");
+		int tid = int.Parse((string)F.Scalar("SELECT PVALUE FROM ORDER_PROP WHERE ORDERID=? AND PNAME='ORD_SENT'", id));
+		Open<Info1>("C003", f3 => f3.issuecancel.Checked = true);
 		try
 		{
-			F.Ui(() => ((Info1)Peek()).lv.Items[0].Selected = true);
-			Press(BToolType.Ok);
-			F.WaitFor(() => Peek() is Invoice, "the order");
+			F.Ui(() => ((Info1)F.Top).lv.Items[0].Selected = true);
+			F.Press(BToolType.Ok);
+			F.WaitFor(() => F.Top is Invoice, "the order");
 			Assert.Equal(new[] {"C301 2.00"}, Column(Field<ListView>(F.Top, "lv"), 2));
-			Press(BToolType.Ok);
-			Answer("Ακύρωση παραγγελίας", s => Peek() is Info1);
+			F.Press(BToolType.Ok);
+			Answer("Ακύρωση παραγγελίας", s => F.Top is Info1);
 			Assert.Equal(1, Convert.ToInt32(F.Server.Query("SELECT CANCELED FROM ORDER_MAIN WHERE TRANSID=?", tid).Rows[0][0]));
-			Assert.Equal(0, Scalar("SELECT COUNT(*) FROM ORDER_MAIN WHERE ORDERID=?", id));
+			Assert.Equal(0, F.Scalar("SELECT COUNT(*) FROM ORDER_MAIN WHERE ORDERID=?", id));
 		}
 		finally
 		{
-			Press(BToolType.Cancel);
-			F.WaitFor(() => Peek() is Form3, "the customer's tasks");
+			F.Press(BToolType.Cancel);
+			F.WaitFor(() => F.Top is Form3, "the customer's tasks");
 			Back();
 		}
 	}
@@ -280,11 +229,11 @@ public class InvoiceTests
 		Invoice inv = Open("C005");
 		try
 		{
-			object n = Scalar("SELECT COUNT(*) FROM ORDER_MAIN WHERE MBR_LOGIN='C005'");
+			object n = F.Scalar("SELECT COUNT(*) FROM ORDER_MAIN WHERE MBR_LOGIN='C005'");
 			Add(inv, "D400", "5000");
-			Press(BToolType.Ok);
+			F.Press(BToolType.Ok);
 			Answer(null, s => s.Contains("Δεν μπόρεσε να εκτελεστεί ολόκληρη η παραγγελία"));
-			Assert.Equal(n, Scalar("SELECT COUNT(*) FROM ORDER_MAIN WHERE MBR_LOGIN='C005'"));
+			Assert.Equal(n, F.Scalar("SELECT COUNT(*) FROM ORDER_MAIN WHERE MBR_LOGIN='C005'"));
 			Assert.Same(inv, F.Top);
 		}
 		finally
@@ -299,13 +248,10 @@ public class InvoiceTests
 		Invoice inv = Open("C004");
 		try
 		{
-			ListView lv = Field<ListView>(inv, "lv");
-			Add(inv, "A100", "5");
-			Add(inv, "B201", "3");
-			Add(inv, "C301", "1");
+			ListView lv = Add(inv, "A100", "5", "B201", "3", "C301", "1");
 			F.Ui(() => { lv.Items[0].Checked = lv.Items[2].Checked = true; inv.ChQuaChecked.PerformClick(); });
 			F.Ui(() => Field<NumericUpDown>(Field<ChQuaBox>(inv, "chquabox"), "Qua").Value = 7.257m);
-			Press(BToolType.Ok);
+			F.Press(BToolType.Ok);
 			F.WaitFor(() => lv.Items[0].SubItems[2].Text != "5.00", "the new quantity");
 			Assert.Equal(new[] {"A100 7.26", "B201 3.00", "C301 7.26"}, Column(lv, 2));
 		}
@@ -329,8 +275,8 @@ public class InvoiceTests
 		}
 		finally
 		{
-			if (F.Top is Policies) Press(BToolType.Cancel);
-			F.WaitFor(() => Peek() == inv, "the invoice");
+			if (F.Top is Policies) F.Press(BToolType.Cancel);
+			F.WaitFor(() => F.Top == inv, "the invoice");
 			Back();
 		}
 	}
@@ -348,7 +294,7 @@ public class InvoiceTests
 					if (o is Form1.EntypAllowed && ((Form1.EntypAllowed)o).docid == 1) inv.DocID.SelectedItem = o;
 				inv.Stock.PerformClick();
 			});
-			DataTable s = Local(@"SELECT S81COD1, S81QUA1 FROM ISHOP_S81 s JOIN ISHOP_ITEM i ON i.CODE=S81COD1
+			DataTable s = F.Rows(@"SELECT S81COD1, S81QUA1 FROM ISHOP_S81 s JOIN ISHOP_ITEM i ON i.CODE=S81COD1
 				WHERE S81WAREHOUSE=? AND S81QUA1>0 AND LISTINCAT<>0", F.Main.WarehouseID);
 			ListView lv = Field<ListView>(inv, "lv");
 			Assert.Equal(s.Rows.Count, F.Ui(() => lv.Items.Count));
@@ -366,9 +312,7 @@ public class InvoiceTests
 		Invoice inv = Open("C004");
 		try
 		{
-			ListView lv = Field<ListView>(inv, "lv");
-			Add(inv, "A100", "5");
-			Add(inv, "B201", "3");
+			ListView lv = Add(inv, "A100", "5", "B201", "3");
 			F.Ui(() => lv.Items[0].Checked = true);
 			F.Post(() => inv.DelChecked.PerformClick());
 			Answer("Διαγραφή", s => lv.Items.Count == 1);

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using System.Data.SqlServerCe;
 using Xunit;
@@ -17,20 +16,9 @@ public class ListsTests
 	readonly AppFixture F;
 	public ListsTests(AppFixture f) { F = f; }
 
-	void Sql(string sql, params object[] args)
-	{
-		F.Ui(delegate
-		{
-			SqlCeCommand cmd = new SqlCeCommand(sql, iFunc.DB);
-			for (int i = 0; i < args.Length; i++)
-				cmd.Parameters.Add("P" + i, args[i]);
-			cmd.ExecuteNonQuery();
-		});
-	}
-
 	void Customer(string login, string company)
 	{
-		Sql("INSERT INTO ISHOP_MBR (AGENTID,LOGIN,RESELID,COMPANY) VALUES (?,?,10,?)", F.Main.AgentID, login, company);
+		F.Exec("INSERT INTO ISHOP_MBR (AGENTID,LOGIN,RESELID,COMPANY) VALUES (?,?,10,?)", F.Main.AgentID, login, company);
 	}
 
 	// ORDER_MAIN and ORDER_PROP rows as Invoice.UpdateFiles writes them
@@ -115,18 +103,15 @@ public class ListsTests
 	// presses a toolbar button that prints; gives what reached the serial printer of the config (COM1:, a file here)
 	string Print(BToolType t)
 	{
-		File.Delete("COM1:");
+		File.Delete(AppFixture.Port);
 		try
 		{
 			F.Ui(() => F.Main[t].Handler(null, EventArgs.Empty));
-			F.WaitFor(() => File.Exists("COM1:"), "the printout");
-			Assert.True(Printer.IsNotPrinting.WaitOne(30000));
-			Printer.IsNotPrinting.Set();
-			return File.ReadAllText("COM1:");
+			return F.Printout();
 		}
 		finally
 		{
-			File.Delete("COM1:");
+			File.Delete(AppFixture.Port);
 		}
 	}
 
@@ -204,7 +189,7 @@ public class ListsTests
 		try
 		{
 			F.Ui(delegate { r.From.Value = new DateTime(1990, 1, 1); r.To.Value = new DateTime(1990, 1, 2); });
-			F.Post(() => F.Main[BToolType.Print].Handler(null, EventArgs.Empty));
+			F.Press(BToolType.Print);
 			Assert.Equal("Δεν υπάρχουν παραστατικά στο διάστημα αυτό", F.Message());
 			F.Ui(delegate { r.From.Value = new DateTime(2003, 5, 10); r.To.Value = new DateTime(2003, 5, 11); });
 			string[] lines = Print(BToolType.Print).Split('\n').Where(l => l.Contains("ΑΝΑΦΟΡΑ ΠΕΛΑΤΗΣ")).ToArray();
@@ -222,7 +207,7 @@ public class ListsTests
 	public void ChEntNumSetsTheNextNumberTheNextDocumentTakes()
 	{
 		Form2 f2 = F.MainChoice();
-		MenuItem m = (MenuItem)typeof(Form1).GetField("EntypNum", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(F.Main);
+		MenuItem m = AppFixture.Field<MenuItem>(F.Main, "EntypNum");
 		bool enabled = F.Ui(() => m.Enabled);
 		Form1.EntypAllowed ez = F.Ui(() => F.Main.EntypList.Cast<Form1.EntypAllowed>().First(e => e.docid == 7));
 		int idx = F.Ui(() => F.Main.EntypList.IndexOf(ez)), old = ez.num;
@@ -244,7 +229,7 @@ public class ListsTests
 		}
 		finally
 		{
-			Sql("UPDATE ISSUEDOCNR SET ISSUENR=? WHERE AGENTID=? AND DOCID=7 AND ISSUESEQ=?", old, F.Main.AgentID, ez.seq);
+			F.Exec("UPDATE ISSUEDOCNR SET ISSUENR=? WHERE AGENTID=? AND DOCID=7 AND ISSUESEQ=?", old, F.Main.AgentID, ez.seq);
 			F.Ui(delegate { ez.num = old; m.Enabled = enabled; if (F.Top == c) c.Close(); });
 		}
 	}

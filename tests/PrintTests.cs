@@ -3,10 +3,10 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Data.SqlServerCe;
 using Xunit;
 using com.bratanix;
 using pocketerp;
+using static AppFixture;
 
 // Printing (job J60): saved documents and receipts go through the shipped flex layouts to the serial printer
 // (PrinterSerial 1: the port COM1:, a file in the current directory here), documents signed first (Eafdss).
@@ -15,19 +15,6 @@ public class PrintTests
 {
 	readonly AppFixture F;
 	public PrintTests(AppFixture f) { F = f; }
-
-	const string Port = "COM1:";
-
-	object Exec(string sql, params object[] args)
-	{
-		return F.Ui(() =>
-		{
-			SqlCeCommand c = new SqlCeCommand(sql, iFunc.DB);
-			for (int i = 0; i < args.Length; i++)
-				c.Parameters.Add(new SqlCeParameter("P" + i, args[i]));
-			return c.ExecuteScalar();
-		});
-	}
 
 	static string F2(decimal d) { return d.ToString("F2"); }
 
@@ -59,18 +46,18 @@ public class PrintTests
 	// An invoice (DOCID 2) as the Invoice screen saves it: header, lines, customer and numbering properties
 	int SaveInvoice()
 	{
-		Exec("INSERT INTO ORDER_MAIN (AGENTID,LOGTIME,STATE,MBR_LOGIN,RE_RESELID,CNAME,NETTOTAL,VATTOTAL,GRANDTOTAL,DLVCOST,"
+		F.Exec("INSERT INTO ORDER_MAIN (AGENTID,LOGTIME,STATE,MBR_LOGIN,RE_RESELID,CNAME,NETTOTAL,VATTOTAL,GRANDTOTAL,DLVCOST,"
 			+ "DOCID,DLVREASON,COMMENT,CREDITDAYS,DISCOUNT,DISCOUNTCALC) VALUES (?,?,4,'PRT01',?,'Καφεκοπτείο Ερμής',21,4.71,25.71,0,2,'ΠΩΛΗΣΗ','',0,0,0)",
 			F.Main.AgentID, DateTime.Now, F.Main.ReselID);
-		int id = Convert.ToInt32(Exec("SELECT MAX(ORDERID) FROM ORDER_MAIN"));
-		Exec("INSERT INTO ORDER_LINE (ORDERID,ORDLINE,ICODE,ISUBCODE,INAME,QUANTITY,PRICE,DISCOUNT,VATPER,UNIT,CREDITDAYS,SWEIGHT,SVOLUME) "
+		int id = F.Count("SELECT MAX(ORDERID) FROM ORDER_MAIN");
+		F.Exec("INSERT INTO ORDER_LINE (ORDERID,ORDLINE,ICODE,ISUBCODE,INAME,QUANTITY,PRICE,DISCOUNT,VATPER,UNIT,CREDITDAYS,SWEIGHT,SVOLUME) "
 			+ "VALUES (?,1,'PRT-K','','Καφές φίλτρου',2,10,10,24,'ΤΕΜ',0,0,0)", id);
-		Exec("INSERT INTO ORDER_LINE (ORDERID,ORDLINE,ICODE,ISUBCODE,INAME,QUANTITY,PRICE,DISCOUNT,VATPER,UNIT,CREDITDAYS,SWEIGHT,SVOLUME) "
+		F.Exec("INSERT INTO ORDER_LINE (ORDERID,ORDLINE,ICODE,ISUBCODE,INAME,QUANTITY,PRICE,DISCOUNT,VATPER,UNIT,CREDITDAYS,SWEIGHT,SVOLUME) "
 			+ "VALUES (?,2,'PRT-Z','','Ζάχαρη',2,1.5,0,13,'ΚΙΛ',0,0,0)", id);
 		string[] props = { "MBR_LOGIN", "PRT01", "MBR_COMPANY", "Καφεκοπτείο Ερμής", "MBR_ADDR1", "Ερμού 12", "MBR_CITY", "Αθήνα",
 			"MBR_ZIP", "10563", "MBR_VATNO", "099999999", "MBR_DOY", "Α' ΑΘΗΝΩΝ", "ORD_ISSUESEQ", "Α", "ORD_ISSUENR", "345" };
 		for (int i = 0; i < props.Length; i += 2)
-			Exec("INSERT INTO ORDER_PROP (ORDERID,PNAME,PVALUE) VALUES (?,?,?)", id, props[i], props[i + 1]);
+			F.Exec("INSERT INTO ORDER_PROP (ORDERID,PNAME,PVALUE) VALUES (?,?,?)", id, props[i], props[i + 1]);
 		return id;
 	}
 
@@ -81,7 +68,7 @@ public class PrintTests
 		string message, text = Print(F.Server.Address, () => Printer.print_order(F.Main, id), false, out message);
 
 		string sig = (string)F.Server.Query("SELECT SIGNATURE FROM EAFDSS_SIG ORDER BY SIGID DESC LIMIT 1").Rows[0][0];
-		Assert.Equal(sig, Exec("SELECT PVALUE FROM ORDER_PROP WHERE ORDERID=? AND PNAME='ORD_SIGNATURE'", id));
+		Assert.Equal(sig, F.Scalar("SELECT PVALUE FROM ORDER_PROP WHERE ORDERID=? AND PNAME='ORD_SIGNATURE'", id));
 		string[] lines = text.Split('\n').Select(l => l.TrimEnd()).ToArray();
 		Assert.Equal("\x1b@", lines[0]);
 		Assert.Equal(string.Format("{0,-40}  ΑΡΙΘΜΟΣ: {1,-6} {2}", "ΤΙΜΟΛΟΓΙΟ ΔΕΛΤΙΟ ΑΠΟΣΤΟΛΗΣ", "Α", 345), lines[2]);
@@ -98,16 +85,16 @@ public class PrintTests
 	[Fact]
 	public void ReceiptPrintsItsChequesAndCash()
 	{
-		Exec("DELETE FROM ISHOP_MBR WHERE AGENTID=? AND LOGIN='PRT01'", F.Main.AgentID);
-		Exec("INSERT INTO ISHOP_MBR (AGENTID,LOGIN,RESELID,COMPANY,ADDR1,CITY,ZIP,VATNO,DOY) VALUES (?,'PRT01',?,'Καφεκοπτείο Ερμής','Ερμού 12','Αθήνα','10563','099999999','Α'' ΑΘΗΝΩΝ')",
+		F.Exec("DELETE FROM ISHOP_MBR WHERE AGENTID=? AND LOGIN='PRT01'", F.Main.AgentID);
+		F.Exec("INSERT INTO ISHOP_MBR (AGENTID,LOGIN,RESELID,COMPANY,ADDR1,CITY,ZIP,VATNO,DOY) VALUES (?,'PRT01',?,'Καφεκοπτείο Ερμής','Ερμού 12','Αθήνα','10563','099999999','Α'' ΑΘΗΝΩΝ')",
 			F.Main.AgentID, F.Main.ReselID);
 		DateTime now = DateTime.Now, due = now.Date.AddDays(30);
-		Exec("INSERT INTO G1100 (AGENTID,G11IDN,WEBIO,G11DAT,G11CAT,G11ACC,G11TYP2,G11FDC,G11RFD,G11DUD,G11RFN1,G11VAL,G11VAT,G11VAS,G11COM) "
+		F.Exec("INSERT INTO G1100 (AGENTID,G11IDN,WEBIO,G11DAT,G11CAT,G11ACC,G11TYP2,G11FDC,G11RFD,G11DUD,G11RFN1,G11VAL,G11VAT,G11VAS,G11COM) "
 			+ "VALUES (?,0,2,?,1,'PRT01',0,0,?,?,'ΑΕ-77',150,0,0,NULL)", F.Main.AgentID, now, now, now);
-		int row = Convert.ToInt32(Exec("SELECT MAX(G11ROW) FROM G1100"));
-		Exec("INSERT INTO D3200 (AGENTID,WEBIO,G11ROW,D32DAT,D32DRAFTNR,D32BANK,D32AMOUNT,D32DUE) VALUES (?,1,?,?,'A123','ΕΘΝΙΚΗ',60,?)",
+		int row = F.Count("SELECT MAX(G11ROW) FROM G1100");
+		F.Exec("INSERT INTO D3200 (AGENTID,WEBIO,G11ROW,D32DAT,D32DRAFTNR,D32BANK,D32AMOUNT,D32DUE) VALUES (?,1,?,?,'A123','ΕΘΝΙΚΗ',60,?)",
 			F.Main.AgentID, row, now, due);
-		Exec("INSERT INTO D3200 (AGENTID,WEBIO,G11ROW,D32DAT,D32DRAFTNR,D32BANK,D32AMOUNT,D32DUE) VALUES (?,1,?,?,'B456','ΠΕΙΡΑΙΩΣ',40,?)",
+		F.Exec("INSERT INTO D3200 (AGENTID,WEBIO,G11ROW,D32DAT,D32DRAFTNR,D32BANK,D32AMOUNT,D32DUE) VALUES (?,1,?,?,'B456','ΠΕΙΡΑΙΩΣ',40,?)",
 			F.Main.AgentID, row, now, due);
 
 		string message, text = Print(F.Server.Address, () => Printer.print_receipt(F.Main, row), false, out message);
@@ -128,7 +115,7 @@ public class PrintTests
 	{
 		int id = SaveInvoice();
 		for (int i = 3; i <= 27; i++)
-			Exec("INSERT INTO ORDER_LINE (ORDERID,ORDLINE,ICODE,ISUBCODE,INAME,QUANTITY,PRICE,DISCOUNT,VATPER,UNIT,CREDITDAYS,SWEIGHT,SVOLUME) "
+			F.Exec("INSERT INTO ORDER_LINE (ORDERID,ORDLINE,ICODE,ISUBCODE,INAME,QUANTITY,PRICE,DISCOUNT,VATPER,UNIT,CREDITDAYS,SWEIGHT,SVOLUME) "
 				+ "VALUES (?,?,?,'','Γάλα',1,1,0,13,'ΤΕΜ',0,0,0)", id, i, "PRT-" + i);
 
 		string message, text = Print(F.Server.Address, () => Printer.print_order(F.Main, id), false, out message);
@@ -152,6 +139,6 @@ public class PrintTests
 
 		Assert.Null(text);
 		Assert.StartsWith("Δεν ήταν δυνατή η λήψη ψηφιακής υπογραφής.", message);
-		Assert.Null(Exec("SELECT PVALUE FROM ORDER_PROP WHERE ORDERID=? AND PNAME='ORD_SIGNATURE'", id));
+		Assert.Null(F.Scalar("SELECT PVALUE FROM ORDER_PROP WHERE ORDERID=? AND PNAME='ORD_SIGNATURE'", id));
 	}
 }

@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Data.SqlServerCe;
-using System.Windows.Forms;
 using Xunit;
 using com.bratanix;
 using pocketerp;
@@ -13,46 +11,23 @@ public class ReceiptTests
 	readonly AppFixture F;
 	public ReceiptTests(AppFixture f) { F = f; }
 
-	const string Cust = "R901", Port = "COM1:";
-
-	object Sql(string sql, params object[] args)
-	{
-		return F.Ui(() =>
-		{
-			SqlCeCommand c = new SqlCeCommand(sql, iFunc.DB);
-			foreach (object a in args) c.Parameters.Add(new SqlCeParameter("p" + c.Parameters.Count, a));
-			return c.ExecuteScalar();
-		});
-	}
+	const string Cust = "R901", Port = AppFixture.Port;
 
 	// A customer of our own in the local files; from the main choice to stage 4 as after the licence check and the
 	// customer selection (Form3, the customer's tasks), then "Εισπράξεις" with the receipt type (DOCID 11 series or
 	// handwritten) and OK: MainWorkA opens the receipt at stage 5
 	Receipt Open(bool series)
 	{
-		if (Convert.ToInt32(Sql("SELECT COUNT(*) FROM ISHOP_MBR WHERE LOGIN=?", Cust)) == 0)
-			Sql("INSERT INTO ISHOP_MBR (AGENTID, LOGIN, RESELID, COMPANY) VALUES (?, ?, ?, 'ΠΕΛΑΤΗΣ ΕΙΣΠΡΑΞΕΩΝ')",
+		if (F.Count("SELECT COUNT(*) FROM ISHOP_MBR WHERE LOGIN=?", Cust) == 0)
+			F.Exec("INSERT INTO ISHOP_MBR (AGENTID, LOGIN, RESELID, COMPANY) VALUES (?, ?, ?, 'ΠΕΛΑΤΗΣ ΕΙΣΠΡΑΞΕΩΝ')",
 				F.Main.AgentID, Cust, F.Main.ReselID);
-		F.Ui(delegate
+		return F.Task<Receipt>(Cust, delegate(Form3 f3)
 		{
-			Form f2 = F.Top;
-			FormHelper.RemoveForm(f2);
-			f2.Hide();
-			FormHelper.SelectCustomer(F.Main, Cust);
-			F.Main.mainMenuSelection = "CustRadio";
-			F.Main.Func = 4;
-		});
-		F.WaitFor(() => F.Top is Form3, "the customer's tasks");
-		F.Ui(delegate
-		{
-			((Form3)F.Top).receipt.Checked = true;
+			f3.receipt.Checked = true;
 			F.Main.SelectedReceipt = null;
 			foreach (Form1.EntypAllowed e in F.Main.EntypList)
 				if (series && e.docid == 11) { F.Main.SelectedReceipt = e; break; }
-			F.Main[BToolType.OK].Handler(null, EventArgs.Empty);
 		});
-		F.WaitFor(() => F.Top is Receipt, "the receipt screen");
-		return (Receipt)F.Top;
 	}
 
 	// Cancel on the receipt, back from the customer's tasks to stage 3, where the licence check refuses
@@ -60,7 +35,7 @@ public class ReceiptTests
 	{
 		F.Ui(() => ((Receipt)F.Top).Cancel.PerformClick());
 		F.WaitFor(() => F.Top is Form3, "the customer's tasks");
-		F.Post(() => F.Main[BToolType.Cancel].Handler(null, EventArgs.Empty));
+		F.Press(BToolType.Cancel);
 		Assert.Equal("Πρόβλημα με την άδεια!", F.Message());
 		F.WaitFor(() => F.Main.Func == 2 && F.Top is Form2, "the main choice");
 	}
@@ -68,7 +43,7 @@ public class ReceiptTests
 	[Fact]
 	public void CashAndChequeStoredNumberedAndSent()
 	{
-		Sql("INSERT INTO G1100 (AGENTID, G11IDN, WEBIO, G11DAT, G11CAT, G11ACC, G11FDC, G11RFN1, G11VAL) VALUES (?, 0, 1001, ?, 1, ?, 0, 'ΤΔ-R901', 300)",
+		F.Exec("INSERT INTO G1100 (AGENTID, G11IDN, WEBIO, G11DAT, G11CAT, G11ACC, G11FDC, G11RFN1, G11VAL) VALUES (?, 0, 1001, ?, 1, ?, 0, 'ΤΔ-R901', 300)",
 			F.Main.AgentID, DateTime.Today, Cust);
 		Receipt r = Open(true);
 		try
@@ -87,18 +62,16 @@ public class ReceiptTests
 			});
 			File.Delete(Port);
 			F.Post(() => r.OK.PerformClick());
-			F.WaitFor(() => F.Top is Receipt && F.Top != r && File.Exists(Port), "the printout and the next receipt");
-			Assert.True(Printer.IsNotPrinting.WaitOne(30000));
-			Printer.IsNotPrinting.Set();
-			Assert.Contains("ΑΡΙΘΜΟΣ: " + nr, File.ReadAllText(Port));
+			F.WaitFor(() => F.Top is Receipt && F.Top != r, "the next receipt");
+			Assert.Contains("ΑΡΙΘΜΟΣ: " + nr, F.Printout());
 			File.Delete(Port);
 			Receipt r2 = (Receipt)F.Top;
 			Assert.Equal(s.seq + (s.num + 1), F.Ui(() => r2.Number.Text));
 			Assert.Equal((130M).ToString(iFunc.CurrFormat) + " Χ", F.Ui(() => r2.Balance.Text));
 
-			int row = Convert.ToInt32(Sql("SELECT G11ROW FROM G1100 WHERE G11ACC=? AND G11RFN1=? AND G11VAL=170 AND WEBIO=1002", Cust, nr));
-			Assert.Equal(1001, Convert.ToInt32(Sql("SELECT WEBIO FROM D3200 WHERE G11ROW=? AND D32DRAFTNR='88001' AND D32AMOUNT=120", row)));
-			Assert.Equal(s.num, Convert.ToInt32(Sql("SELECT ISSUENR FROM ISSUEDOCNR WHERE DOCID=11 AND ISSUESEQ=?", s.seq)));
+			int row = F.Count("SELECT G11ROW FROM G1100 WHERE G11ACC=? AND G11RFN1=? AND G11VAL=170 AND WEBIO=1002", Cust, nr);
+			Assert.Equal(1001, F.Count("SELECT WEBIO FROM D3200 WHERE G11ROW=? AND D32DRAFTNR='88001' AND D32AMOUNT=120", row));
+			Assert.Equal(s.num, F.Count("SELECT ISSUENR FROM ISSUEDOCNR WHERE DOCID=11 AND ISSUESEQ=?", s.seq));
 
 			var t = F.Server.Query(@"SELECT G11VAL, D32BANK, D32AMOUNT FROM G1100 g JOIN D3200 d ON d.G11ROW=g.G11ROW
 				WHERE G11ACC=? AND G11RFN1=?", Cust, nr);
@@ -119,12 +92,12 @@ public class ReceiptTests
 		Receipt r = Open(false);
 		try
 		{
-			int before = Convert.ToInt32(Sql("SELECT COUNT(*) FROM G1100 WHERE G11ACC=?", Cust));
+			int before = F.Count("SELECT COUNT(*) FROM G1100 WHERE G11ACC=?", Cust);
 			F.Ui(() => r.Number.Text = "Χ-1507");
 			F.Post(() => r.OK.PerformClick());
 			Assert.Equal("Δώστε το ποσό της είσπραξης", F.Message());
 			Assert.Same(r, F.Top);
-			Assert.Equal(before, Convert.ToInt32(Sql("SELECT COUNT(*) FROM G1100 WHERE G11ACC=?", Cust)));
+			Assert.Equal(before, F.Count("SELECT COUNT(*) FROM G1100 WHERE G11ACC=?", Cust));
 		}
 		finally
 		{

@@ -1,12 +1,11 @@
 using System;
-using System.Data.SqlServerCe;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using com.bratanix;
 using pocketerp;
+using static AppFixture;
 
 // The screens of the File menu (settings, update dates, rebuild, backup) and those behind the licence check (plan,
 // customer tasks, visits, ledger, item card, customer and item search, plan entry), as a user runs them
@@ -15,22 +14,6 @@ public class ScreensTests
 {
 	readonly AppFixture F;
 	public ScreensTests(AppFixture f) { F = f; }
-
-	const BindingFlags Priv = BindingFlags.NonPublic | BindingFlags.Instance;
-	static T Field<T>(object o, string n) { return (T)o.GetType().GetField(n, Priv | BindingFlags.Public).GetValue(o); }
-	void Set(string n, object v) { typeof(Form1).GetField(n, Priv).SetValue(F.Main, v); }
-
-	object Scalar(string sql, params object[] args)
-	{
-		return F.Ui(delegate
-		{
-			SqlCeCommand c = new SqlCeCommand(sql, iFunc.DB);
-			foreach (object a in args) c.Parameters.Add("p" + c.Parameters.Count, a);
-			return c.ExecuteScalar();
-		});
-	}
-
-	int Count(string sql, params object[] args) { return Convert.ToInt32(Scalar(sql, args)); }
 
 	// the menu item of the main menu with that text, clicked
 	void Menu(string text)
@@ -55,92 +38,30 @@ public class ScreensTests
 		F.Post(() => F.Main[t].Handler(F.Main[t].Button, EventArgs.Empty));
 	}
 
-	static Form Box()
-	{
-		foreach (Form f in Application.OpenForms)
-			if (f.GetType().Name == "MessageBoxForm") return f;
-		return null;
-	}
-
-	// answers the message box that comes up with its button of that text; gives its message
-	string Answer(string button)
-	{
-		for (DateTime end = DateTime.Now.AddSeconds(30); DateTime.Now < end; Thread.Sleep(50))
-		{
-			string m = F.Ui(delegate
-			{
-				Form b = Box();
-				if (b == null) return null;
-				foreach (Control c in b.Controls)
-					if (c.Text == button) ((Button)c).PerformClick();
-				return Field<string>(b, "msgbox_text");
-			});
-			if (m != null) return m;
-		}
-		throw new TimeoutException("Waiting for a message box");
-	}
-
 	// the customers, items, ledger and stock cards of the salesman, through the program's full download
 	void Data()
 	{
-		if (Count("SELECT COUNT(*) FROM G1100") > 0 && Count("SELECT COUNT(*) FROM ISHOP_ITEM") > 0) return;
+		if (F.Count("SELECT COUNT(*) FROM G1100") > 0 && F.Count("SELECT COUNT(*) FROM ISHOP_ITEM") > 0) return;
 		F.Post(() => F.Main.DoSync(Form1.SyncEnum.GetKartAll));
 		Assert.StartsWith("Μεταφέρθηκαν", F.Message());
 	}
 
-	// Stage 3 as MainWorkA opens it once the licence check has passed (here it refuses): the main choice left with OK
-	// as MainWorkB leaves it, Form1's fields set as MainWorkA sets them, and the screen it builds shown
+	// Stage 3 as MainWorkA opens it for the plan or the personal tasks once the licence check has passed
 	void Stage3(string selection)
 	{
 		Data();
-		Form2 f2 = F.MainChoice();
-		F.Ui(delegate
+		F.Stage3<Form>(selection, delegate
 		{
-			F.Main.mainMenuSelection = selection;
-			FormHelper.RemoveForm(f2);
-			f2.Hide();
-			Field<ToolBarButton>(F.Main, "AppControl").Visible = true;
-			Set("FFunc", 3);
-			Set("noOK", false);
-			Set("repeat", false);
-			Set("doDestroy", selection == "plan");
-			Form f;
 			if (selection == "plan")
 			{
 				typeof(Form1).GetMethod("UpdatePlan", Priv).Invoke(F.Main, null);
-				f = new Plan();
+				return new Plan();
 			}
-			else
-			{
-				Form3 f3 = Field<Form3>(F.Main, "f3") ?? new Form3();
-				f3.State = Form3State.Personal1;
-				Set("f3", f3);
-				f = f3;
-			}
-			Set("f", f);
-			FormHelper.ShowForm(f);
+			Form3 f3 = Field<Form3>(F.Main, "f3") ?? new Form3();
+			f3.State = Form3State.Personal1;
+			F.Set("f3", f3);
+			return f3;
 		});
-	}
-
-	// back to the main choice the ways the screens go back, one step at a time, closing the boxes that come up
-	void Home()
-	{
-		for (int i = 0; i < 30 && !F.Ui(() => F.Main.Func == 2 && F.Top is Form2 && Box() == null); i++)
-		{
-			ManualResetEvent done = new ManualResetEvent(false);
-			F.Post(delegate
-			{
-				Form t = F.Top;
-				if (Box() != null) Box().Close();
-				else if (t is Config || t is Backup || t is InsPlanOrVisit) t.Close();
-				else if (t is SCust) F.Main[BToolType.F8ListO].Handler(null, EventArgs.Empty);
-				else if (t is SItem) F.Main[BToolType.MDUnSel].Handler(null, EventArgs.Empty);
-				else if (F.Main.Func > 2) F.Main.Result = DialogResult.Cancel;
-				done.Set();
-			});
-			while (!done.WaitOne(100))
-				F.Ui(delegate { if (Box() != null) Box().Close(); });
-		}
 	}
 
 	// the row of the list with that text in that column
@@ -168,6 +89,23 @@ public class ScreensTests
 		return (Form3)F.Top;
 	}
 
+	// The config screen of that menu item: its row r (named name) chosen, set() and "buttonEx1"; gives its grid
+	DataGrid Setting(string menu, int r, string name, Action<Config> set)
+	{
+		Menu(menu);
+		F.WaitFor(() => F.Top is Config, menu);
+		Config c = (Config)F.Top;
+		DataGrid g = Field<DataGrid>(c, "dg1");
+		F.Ui(delegate
+		{
+			g.CurrentCell = new DataGridCell(r, 1);
+			Assert.Equal(name, g[r, 0]);
+			set(c);
+			Field<OpenNETCF.Windows.Forms.Button2>(c, "buttonEx1").PerformClick();
+		});
+		return g;
+	}
+
 	[Fact]
 	public void SettingIsSavedToConfigAndReadBack()
 	{
@@ -175,17 +113,7 @@ public class ScreensTests
 		F.MainChoice();
 		try
 		{
-			Menu("Βασικές Παράμετροι");
-			F.WaitFor(() => F.Top is Config, "the basic parameters");
-			Config c = (Config)F.Top;
-			F.Ui(delegate
-			{
-				DataGrid g = Field<DataGrid>(c, "dg1");
-				g.CurrentCell = new DataGridCell(4, 1);
-				Assert.Equal("Διαδρομή αντιγράφων ασφαλείας", g[4, 0]);
-				Field<TextBox>(c, "PValue").Text = "/srv/pocket/backup";
-				Field<OpenNETCF.Windows.Forms.Button2>(c, "buttonEx1").PerformClick();
-			});
+			Setting("Βασικές Παράμετροι", 4, "Διαδρομή αντιγράφων ασφαλείας", c => Field<TextBox>(c, "PValue").Text = "/srv/pocket/backup");
 			Tool(BToolType.Save);
 			Assert.Equal("Για να ισχύσουν οι νέες ρυθμίσεις, επανεκκινήστε την εφαρμογή", F.Message());
 			F.WaitFor(() => F.Top is Form2, "the main choice");
@@ -197,7 +125,7 @@ public class ScreensTests
 		}
 		finally
 		{
-			Home();
+			F.Home();
 			File.WriteAllText(cfg, old);
 		}
 	}
@@ -208,25 +136,15 @@ public class ScreensTests
 		F.MainChoice();
 		try
 		{
-			Menu("Ημ/νίες ενημέρωσης");
-			F.WaitFor(() => F.Top is Config, "the update dates");
-			Config c = (Config)F.Top;
-			F.Ui(delegate
-			{
-				DataGrid g = Field<DataGrid>(c, "dg1");
-				g.CurrentCell = new DataGridCell(8, 1);
-				Assert.Equal("ISHOP_CTG", g[8, 0]);
-				Field<DateTimePicker>(c, "PValueDate").Value = new DateTime(2025, 3, 25);
-				Field<OpenNETCF.Windows.Forms.Button2>(c, "buttonEx1").PerformClick();
-				Assert.Equal("25-03-2025", g[8, 1]);
-			});
+			DataGrid g = Setting("Ημ/νίες ενημέρωσης", 8, "ISHOP_CTG", c => Field<DateTimePicker>(c, "PValueDate").Value = new DateTime(2025, 3, 25));
+			Assert.Equal("25-03-2025", F.Ui(() => g[8, 1]));
 			Tool(BToolType.Save);
 			F.WaitFor(() => F.Top is Form2, "the main choice");
 			Assert.Equal(new DateTime(2025, 3, 25), iFunc.GetLastUpdDate("ISHOP_CTG", F.Main.AgentID));
 		}
 		finally
 		{
-			Home();
+			F.Home();
 		}
 	}
 
@@ -235,12 +153,12 @@ public class ScreensTests
 	{
 		F.MainChoice();
 		string sql = "SELECT (SELECT COUNT(*) FROM ISSUEDOC) + (SELECT COUNT(*) FROM RESELLER) * 1000 + (SELECT COUNT(*) FROM ISHOP_CUVISIT) * 1000000";
-		int before = Count(sql);
+		int before = F.Count(sql);
 		Menu("Ανακατασκευή βάσης δεδομένων");
-		Assert.Equal("Είστε βέβαιος/η ;", Answer("Yes"));
+		Assert.Equal("Είστε βέβαιος/η ;", F.Message(DialogResult.Yes));
 		Thread.Sleep(1000);	// the rebuild runs once the box has closed
 		F.WaitFor(() => iFunc.DB.State == System.Data.ConnectionState.Open && F.Top is Form2, "the database again");
-		Assert.Equal(before, Count(sql));
+		Assert.Equal(before, F.Count(sql));
 		Assert.Empty(Directory.GetFiles(Path.GetDirectoryName(F.DbDir), "*incadb-n*"));
 		Assert.Empty(Directory.GetFiles(F.DbDir, "*incadb-n*"));
 	}
@@ -258,18 +176,18 @@ public class ScreensTests
 			F.WaitFor(() => F.Top is Form2, "the main choice");
 			Assert.True(File.Exists(Path.Combine(dir, "incadb.sdf")));
 			Assert.True(File.Exists(Path.Combine(dir, "config.txt")));
-			int n = Count("SELECT COUNT(*) FROM ISSUEDOC");
-			F.Ui(() => new SqlCeCommand("DELETE FROM ISSUEDOC", iFunc.DB).ExecuteNonQuery());
+			int n = F.Count("SELECT COUNT(*) FROM ISSUEDOC");
+			F.Exec("DELETE FROM ISSUEDOC");
 			Menu("Επαναφορά");
 			F.WaitFor(() => F.Top is Backup, "the restore");
 			F.Ui(() => Field<CheckBox>(F.Top, "checkBox1").Checked = true);
 			Tool(BToolType.OK);
 			F.WaitFor(() => F.Top is Form2, "the main choice");
-			Assert.Equal(n, Count("SELECT COUNT(*) FROM ISSUEDOC"));
+			Assert.Equal(n, F.Count("SELECT COUNT(*) FROM ISSUEDOC"));
 		}
 		finally
 		{
-			Home();
+			F.Home();
 			Directory.Delete(dir, true);
 		}
 	}
@@ -290,13 +208,13 @@ public class ScreensTests
 			Assert.Equal("Έδρα πελάτη", F.Ui(() => it.SubItems[2].Text));
 			F.Ui(() => it.Selected = true);
 			Tool(BToolType.Drop);
-			Assert.StartsWith("Η εγγραφή αυτή έχει αποσταλεί", Answer("Yes"));
+			Assert.StartsWith("Η εγγραφή αυτή έχει αποσταλεί", F.Message(DialogResult.Yes));
 			F.WaitFor(() => Row(lv, 1, "C001 [ΑΛΦΑ ΜΑΡΚΕΤ Ο.Ε.]") == null, "the entry gone");
-			Assert.Equal(0, Count("SELECT COUNT(*) FROM ISHOP_TPLAN WHERE LOGIN='C001' AND PLANTIME=93000"));
+			Assert.Equal(0, F.Count("SELECT COUNT(*) FROM ISHOP_TPLAN WHERE LOGIN='C001' AND PLANTIME=93000"));
 		}
 		finally
 		{
-			Home();
+			F.Home();
 		}
 	}
 
@@ -315,13 +233,13 @@ public class ScreensTests
 			F.Ui(() => Field<TextBox>(F.Top, "Comment").Text = "Παρουσίαση καταλόγου");
 			Tool(BToolType.Green);
 			F.WaitFor(() => F.Top is Visits, "the visits");
-			Assert.True(Count("SELECT REASON FROM ISHOP_CUVISIT WHERE LOGIN='C001' AND COMMENT='Παρουσίαση καταλόγου'") < 1000);
+			Assert.True(F.Count("SELECT REASON FROM ISHOP_CUVISIT WHERE LOGIN='C001' AND COMMENT='Παρουσίαση καταλόγου'") < 1000);
 			Assert.Equal(1, F.Server.Query("SELECT * FROM ISHOP_CUVISIT WHERE LOGIN='C001' AND RESELID=10 AND COMMENT='Παρουσίαση καταλόγου'").Rows.Count);
 			Assert.NotNull(Row(Field<ListView>(F.Top, "lv"), 2, "Παρουσίαση καταλόγου"));
 		}
 		finally
 		{
-			Home();
+			F.Home();
 		}
 	}
 
@@ -337,13 +255,13 @@ public class ScreensTests
 			F.Ui(() => ((Form4)F.Top).account.Checked = true);
 			Tool(BToolType.Record4);
 			F.WaitFor(() => F.Top is Info2, "the ledger");
-			decimal b = Convert.ToDecimal(Scalar("SELECT SUM(CASE G11FDC WHEN 0 THEN G11VAL ELSE -G11VAL END) FROM G1100 WHERE G11CAT=1 AND G11ACC='C001'"));
-			Assert.Equal(Count("SELECT COUNT(*) FROM G1100 WHERE G11CAT=1 AND G11ACC='C001'"), F.Ui(() => Field<ListView>(F.Top, "lv").Items.Count));
+			decimal b = Convert.ToDecimal(F.Scalar("SELECT SUM(CASE G11FDC WHEN 0 THEN G11VAL ELSE -G11VAL END) FROM G1100 WHERE G11CAT=1 AND G11ACC='C001'"));
+			Assert.Equal(F.Count("SELECT COUNT(*) FROM G1100 WHERE G11CAT=1 AND G11ACC='C001'"), F.Ui(() => Field<ListView>(F.Top, "lv").Items.Count));
 			Assert.Equal(Math.Abs(b).ToString(iFunc.CurrFormat) + (b < 0 ? " Π" : " Χ"), F.Ui(() => Field<TextBox>(F.Top, "Total").Text));
 		}
 		finally
 		{
-			Home();
+			F.Home();
 		}
 	}
 
@@ -368,12 +286,12 @@ public class ScreensTests
 			Assert.Equal("Καθαριστικό τζαμιών 500ml", F.Ui(() => Field<Label>(i3, "Item").Text));
 			F.Ui(() => Field<OpenNETCF.Windows.Forms.Button2>(i3, "KartButton").PerformClick());
 			ListView lv = Field<ListView>(i3, "lv2");
-			Assert.Equal(Count("SELECT COUNT(*) FROM S8000 WHERE S80COD1='D401'"), F.Ui(() => lv.Items.Count));
+			Assert.Equal(F.Count("SELECT COUNT(*) FROM S8000 WHERE S80COD1='D401'"), F.Ui(() => lv.Items.Count));
 			Assert.True(F.Ui(() => lv.Items.Count) > 0);
 		}
 		finally
 		{
-			Home();
+			F.Home();
 		}
 	}
 
@@ -399,7 +317,7 @@ public class ScreensTests
 		}
 		finally
 		{
-			Home();
+			F.Home();
 		}
 	}
 
@@ -436,7 +354,7 @@ public class ScreensTests
 		}
 		finally
 		{
-			Home();
+			F.Home();
 		}
 	}
 
@@ -457,12 +375,12 @@ public class ScreensTests
 			});
 			Tool(BToolType.Green);
 			F.WaitFor(() => F.Top is SCust, "the customer search");
-			Assert.Equal(0, Count("SELECT UNSENT FROM ISHOP_TPLAN WHERE LOGIN='C004' AND PLANDATE=? AND PLANTIME=150000 AND PLACE='Νέα σειρά χυμών'", d));
+			Assert.Equal(0, F.Count("SELECT UNSENT FROM ISHOP_TPLAN WHERE LOGIN='C004' AND PLANDATE=? AND PLANTIME=150000 AND PLACE='Νέα σειρά χυμών'", d));
 			Assert.Equal(1, F.Server.Query("SELECT * FROM ISHOP_TPLAN WHERE LOGIN='C004' AND RESELID=10 AND PLANTIME=150000 AND PLACE='Νέα σειρά χυμών'").Rows.Count);
 		}
 		finally
 		{
-			Home();
+			F.Home();
 		}
 	}
 }
