@@ -95,7 +95,7 @@ public class InvoiceTests
 		Invoice inv = Open("C001");
 		try
 		{
-			Add(inv, "A100", "12", "B200", "4");
+			Add(inv, "F100", "12", "G200", "4");
 			inv = Finish(inv, "backorder");
 			Assert.Equal("C001", F.Ui(() => Field<TextBox>(inv, "Login").Text));
 			int id = LastOrder("C001");
@@ -103,8 +103,8 @@ public class InvoiceTests
 			Assert.Equal(new object[] {0, 4, 13.09m, 3.14m, 16.23m},
 				new object[] {m["DOCID"], m["STATE"], m["NETTOTAL"], m["VATTOTAL"], m["GRANDTOTAL"]});
 			DataTable l = F.Rows("SELECT ICODE, QUANTITY, PRICE, DISCOUNT, VATPER FROM ORDER_LINE WHERE ORDERID=? ORDER BY ORDLINE", id);
-			Assert.Equal(new object[] {"A100", 12m, 0.58m, 2.5m, 24m}, l.Rows[0].ItemArray);
-			Assert.Equal(new object[] {"B200", 4m, 1.75m, 10m, 24m}, l.Rows[1].ItemArray);
+			Assert.Equal(new object[] {"F100", 12m, 0.58m, 2.5m, 24m}, l.Rows[0].ItemArray);
+			Assert.Equal(new object[] {"G200", 4m, 1.75m, 10m, 24m}, l.Rows[1].ItemArray);
 			DataTable p = F.Rows("SELECT PNAME, PVALUE FROM ORDER_PROP WHERE ORDERID=?", id);
 			Assert.Equal("ΑΛΦΑ ΜΑΡΚΕΤ Ο.Ε.", p.Select("PNAME='MBR_COMPANY'")[0]["PVALUE"]);
 			string sent = (string)p.Select("PNAME='ORD_SENT'")[0]["PVALUE"];
@@ -159,11 +159,11 @@ public class InvoiceTests
 		Invoice inv = Open("C002");
 		try
 		{
-			ListView lv = Add(inv, "A100", "10");
-			Assert.Equal(new[] {"A100 0.65"}, Column(lv, 3));
-			Add(inv, "A100", "20");
-			Assert.Equal(new[] {"A100 0.60"}, Column(lv, 3));
-			Assert.Equal(new[] {"A100 30.00"}, Column(lv, 2));
+			ListView lv = Add(inv, "F100", "10");
+			Assert.Equal(new[] {"F100 0.65"}, Column(lv, 3));
+			Add(inv, "F100", "20");
+			Assert.Equal(new[] {"F100 0.60"}, Column(lv, 3));
+			Assert.Equal(new[] {"F100 30.00"}, Column(lv, 2));
 		}
 		finally
 		{
@@ -177,11 +177,11 @@ public class InvoiceTests
 		Invoice inv = Open("C004");
 		try
 		{
-			Add(inv, "A101", "5", "D401", "500");
+			Add(inv, "F101", "5", "D401", "500");
 			F.Press(BToolType.RTest);
 			F.WaitFor(() => F.Top is RemoteOrder, "the order test");
 			ListView lv = Field<ListView>(F.Top, "lv");
-			foreach (string c in new[] {"A101", "D401"})
+			foreach (string c in new[] {"F101", "D401"})
 			{
 				decimal a = Convert.ToDecimal(F.Server.Query("SELECT S81QUA1 FROM ISHOP_S81 WHERE S81WAREHOUSE=1 AND S81COD1=?", c).Rows[0][0]);
 				Assert.Contains(c + " " + a.ToString("F03"), Column(lv, 3));
@@ -248,12 +248,12 @@ public class InvoiceTests
 		Invoice inv = Open("C004");
 		try
 		{
-			ListView lv = Add(inv, "A100", "5", "B201", "3", "C301", "1");
+			ListView lv = Add(inv, "F100", "5", "G201", "3", "C301", "1");
 			F.Ui(() => { lv.Items[0].Checked = lv.Items[2].Checked = true; inv.ChQuaChecked.PerformClick(); });
 			F.Ui(() => Field<NumericUpDown>(Field<ChQuaBox>(inv, "chquabox"), "Qua").Value = 7.257m);
 			F.Press(BToolType.Ok);
 			F.WaitFor(() => lv.Items[0].SubItems[2].Text != "5.00", "the new quantity");
-			Assert.Equal(new[] {"A100 7.26", "B201 3.00", "C301 7.26"}, Column(lv, 2));
+			Assert.Equal(new[] {"F100 7.26", "G201 3.00", "C301 7.26"}, Column(lv, 2));
 		}
 		finally
 		{
@@ -267,7 +267,7 @@ public class InvoiceTests
 		Invoice inv = Open("C002");
 		try
 		{
-			F.Ui(() => { inv.Code.Text = "A100"; inv.EmpPolBtn.PerformClick(); });
+			F.Ui(() => { inv.Code.Text = "F100"; inv.EmpPolBtn.PerformClick(); });
 			Assert.IsType<Policies>(F.Top);
 			ListView lv = Field<ListView>(F.Top, "lv");
 			Assert.Equal(new[] {"1.00 0.65", "24.00 0.60", "0.00 0.65", "0.00 0.65"}, Column(lv, 2));
@@ -312,11 +312,11 @@ public class InvoiceTests
 		Invoice inv = Open("C004");
 		try
 		{
-			ListView lv = Add(inv, "A100", "5", "B201", "3");
+			ListView lv = Add(inv, "F100", "5", "G201", "3");
 			F.Ui(() => lv.Items[0].Checked = true);
 			F.Post(() => inv.DelChecked.PerformClick());
 			Answer("Διαγραφή", s => lv.Items.Count == 1);
-			Assert.Equal(new[] {"B201 3.00"}, Column(lv, 2));
+			Assert.Equal(new[] {"G201 3.00"}, Column(lv, 2));
 			Assert.Equal("6.71", F.Ui(() => inv.GrandTotal.Text));
 		}
 		finally

@@ -79,12 +79,12 @@ public class ServerTests : IClassFixture<ServerHost>
 		cISHOP1 t = new cISHOP1(srv.Address, null, 1, false, 60);
 		t.ResellerId = 20;
 		t.ToDo = OrderHowTo.TestOnly;
-		t.AddQuantity("A100", "", 2m);
+		t.AddQuantity("F100", "", 2m);
 		t.ExecuteSync();
 		Assert.True(t.ret && t[0].Ret);
-		object q = srv.Query("SELECT S81QUA1 FROM ISHOP_S81 WHERE S81WAREHOUSE=2 AND S81COD1='A100'").Rows[0][0];
+		object q = srv.Query("SELECT S81QUA1 FROM ISHOP_S81 WHERE S81WAREHOUSE=2 AND S81COD1='F100'").Rows[0][0];
 		DataRow r = t[0].DataSet.Tables[0].Rows[0];
-		Assert.Equal("A100", (string)r["CODE"]);
+		Assert.Equal("F100", (string)r["CODE"]);
 		Assert.Equal(Convert.ToDecimal(q), (decimal)r["QUA2"]);
 	}
 }

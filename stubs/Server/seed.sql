@@ -113,36 +113,36 @@ INSERT INTO ISHOP_DELIVERY VALUES
 -- items, subcodes, stock per warehouse, price lists and the pricing policy
 INSERT INTO ISHOP_CTG VALUES (1, '01', 'Αναψυκτικά'), (1, '02', 'Χυμοί'), (1, '03', 'Σνακ'), (1, '04', 'Καθαριστικά'), (1, '05', 'Διαφημιστικά');
 INSERT INTO ISHOP_ITEM VALUES
-	(1, 'A100', 'Πορτοκαλάδα 330ml', 'ΤΕΜ', 0.65, '01', '5201234001001', 1, 0.35, 0.33),
-	(1, 'A101', 'Λεμονάδα 330ml', 'ΤΕΜ', 0.65, '01', '5201234001018', 1, 0.35, 0.33),
-	(1, 'A102', 'Κόλα 1,5lt', 'ΤΕΜ', 1.60, '01', '5201234001025', 1, 1.55, 1.5),
-	(1, 'B200', 'Χυμός πορτοκάλι 1lt', 'ΤΕΜ', 1.90, '02', '5201234002008', 1, 1.05, 1),
-	(1, 'B201', 'Χυμός μήλο 1lt', 'ΤΕΜ', 1.85, '02', '5201234002015', 1, 1.05, 1),
-	(1, 'B202', 'Χυμός ανάμεικτος 250ml', 'ΤΕΜ', 0.80, '02', '5201234002022', 0, 0.27, 0.25),
+	(1, 'F100', 'Πορτοκαλάδα 330ml', 'ΤΕΜ', 0.65, '01', '5201234001001', 1, 0.35, 0.33),
+	(1, 'F101', 'Λεμονάδα 330ml', 'ΤΕΜ', 0.65, '01', '5201234001018', 1, 0.35, 0.33),
+	(1, 'F102', 'Κόλα 1,5lt', 'ΤΕΜ', 1.60, '01', '5201234001025', 1, 1.55, 1.5),
+	(1, 'G200', 'Χυμός πορτοκάλι 1lt', 'ΤΕΜ', 1.90, '02', '5201234002008', 1, 1.05, 1),
+	(1, 'G201', 'Χυμός μήλο 1lt', 'ΤΕΜ', 1.85, '02', '5201234002015', 1, 1.05, 1),
+	(1, 'G202', 'Χυμός ανάμεικτος 250ml', 'ΤΕΜ', 0.80, '02', '5201234002022', 0, 0.27, 0.25),
 	(1, 'C300', 'Πατατάκια 90g', 'ΤΕΜ', 1.20, '03', '5201234003005', 1, 0.09, 0.8),
 	(1, 'C301', 'Κριτσίνια ολικής 200g', 'ΤΕΜ', 1.45, '03', '5201234003012', 1, 0.2, 0.6),
 	(1, 'C302', 'Σοκολάτα γάλακτος 100g', 'ΤΕΜ', 1.10, '03', '5201234003029', 0, 0.1, 0.1),
 	(1, 'D400', 'Υγρό πιάτων 750ml', 'ΤΕΜ', 2.30, '04', '5201234004002', 1, 0.8, 0.75),
 	(1, 'D401', 'Καθαριστικό τζαμιών 500ml', 'ΤΕΜ', 1.95, '04', '5201234004019', 1, 0.55, 0.5),
-	(1, 'E500', 'Μπλουζάκι διαφημιστικό', 'ΤΕΜ', 5.00, '05', '5201234005009', 1, 0.15, 0);
-INSERT INTO ISHOP_SUBITEM VALUES (1, 'E500', 'RD-M', 'Κόκκινο', 'M', 50, 70, 0.2), (1, 'E500', 'RD-L', 'Κόκκινο', 'L', 55, 74, 0.2),
-	(1, 'E500', 'BL-M', 'Μπλε', 'M', 50, 70, 0.2), (1, 'E500', 'BL-L', 'Μπλε', 'L', 55, 74, 0.2);
+	(1, 'L500', 'Μπλουζάκι διαφημιστικό', 'ΤΕΜ', 5.00, '05', '5201234005009', 1, 0.15, 0);
+INSERT INTO ISHOP_SUBITEM VALUES (1, 'L500', 'RD-M', 'Κόκκινο', 'M', 50, 70, 0.2), (1, 'L500', 'RD-L', 'Κόκκινο', 'L', 55, 74, 0.2),
+	(1, 'L500', 'BL-M', 'Μπλε', 'M', 50, 70, 0.2), (1, 'L500', 'BL-L', 'Μπλε', 'L', 55, 74, 0.2);
 INSERT INTO ISHOP_S81 SELECT 1, w.id, i.CODE, IFNULL(s.SUBCODE, ''), 40 + (i.rowid * 37 + w.id * 53) % 160, 0, 10 * w.id
 	FROM ISHOP_ITEM i CROSS JOIN (SELECT 1 AS id UNION SELECT 2) w LEFT JOIN ISHOP_SUBITEM s ON s.CODE = i.CODE;
 INSERT INTO ISHOP_PRICING SELECT 1, 1, CODE, PRICE2 FROM ISHOP_ITEM;
 INSERT INTO ISHOP_PRICING SELECT 1, 2, CODE, round(PRICE2 * 0.92, 2) FROM ISHOP_ITEM;
 INSERT INTO ISHOP_CPRICE VALUES
-	(1, 'C001', 'A100', datetime('now', 'localtime', 'start of day', '-30 days'), datetime('now', 'localtime', 'start of day', '+60 days'), 0.58, 0),
+	(1, 'C001', 'F100', datetime('now', 'localtime', 'start of day', '-30 days'), datetime('now', 'localtime', 'start of day', '+60 days'), 0.58, 0),
 	(1, 'C003', 'C300', datetime('now', 'localtime', 'start of day', '-10 days'), datetime('now', 'localtime', 'start of day', '+20 days'), 1.05, 0),
-	(1, 'C008', 'B200', datetime('now', 'localtime', 'start of day', '-30 days'), datetime('now', 'localtime', 'start of day', '+90 days'), 0, 5),
-	(1, 'C005', 'A102', datetime('now', 'localtime', 'start of day', '-90 days'), datetime('now', 'localtime', 'start of day', '-31 days'), 1.40, 0);
+	(1, 'C008', 'G200', datetime('now', 'localtime', 'start of day', '-30 days'), datetime('now', 'localtime', 'start of day', '+90 days'), 0, 5),
+	(1, 'C005', 'F102', datetime('now', 'localtime', 'start of day', '-90 days'), datetime('now', 'localtime', 'start of day', '-31 days'), 1.40, 0);
 INSERT INTO ISHOP_DISCOUNT VALUES
 	(1, 1, 1, datetime('now', 'localtime', 'start of day', '-30 days'), datetime('now', 'localtime', 'start of day', '+60 days'), 3, 0),
 	(1, 2, 1, datetime('now', 'localtime', 'start of day', '-30 days'), datetime('now', 'localtime', 'start of day', '+60 days'), 5, 2),
 	(1, 2, 2, datetime('now', 'localtime', 'start of day', '-7 days'), datetime('now', 'localtime', 'start of day', '+7 days'), 10, 0);
 INSERT INTO ISHOP_QUAPOLICY VALUES
-	(1, 'A100', datetime('now', 'localtime', 'start of day', '-30 days'), datetime('now', 'localtime', 'start of day', '+60 days'), 1, 23, 0.65, 0),
-	(1, 'A100', datetime('now', 'localtime', 'start of day', '-30 days'), datetime('now', 'localtime', 'start of day', '+60 days'), 24, 999999, 0.60, 0),
+	(1, 'F100', datetime('now', 'localtime', 'start of day', '-30 days'), datetime('now', 'localtime', 'start of day', '+60 days'), 1, 23, 0.65, 0),
+	(1, 'F100', datetime('now', 'localtime', 'start of day', '-30 days'), datetime('now', 'localtime', 'start of day', '+60 days'), 24, 999999, 0.60, 0),
 	(1, 'D400', datetime('now', 'localtime', 'start of day', '-30 days'), datetime('now', 'localtime', 'start of day', '+60 days'), 12, 999999, 0, 8);
 INSERT INTO ISHOP_CGDISC VALUES
 	(1, 'C002', '01', datetime('now', 'localtime', 'start of day', '-30 days'), datetime('now', 'localtime', 'start of day', '+60 days'), 4),
@@ -173,7 +173,7 @@ WITH RECURSIVE n(i) AS (SELECT 1 UNION ALL SELECT i + 1 FROM n WHERE i < 720),
 		datetime('now', 'localtime', 'start of day', '-' || (i / 2) || ' days', '+9 hours') AS d FROM n)
 INSERT INTO S8000 (AGENTID, WEBIO, S80COD1, S80SUBCOD, S80DAT, S80QUA1, S80PRI1, S80VAL1, S80VAL3, S80VAL5, S80MCO, S80SLC, S80SMN,
 	S80RNU, S80RNU1, S80RDA, S80DES, S80NAM, S80IDN, S80CAT, S80ACC)
-SELECT 1, CASE WHEN i % 10 = 0 THEN 2 ELSE 1 END, t.CODE, CASE WHEN t.CODE = 'E500' THEN 'RD-M' ELSE '' END, d, q, t.PRICE2,
+SELECT 1, CASE WHEN i % 10 = 0 THEN 2 ELSE 1 END, t.CODE, CASE WHEN t.CODE = 'L500' THEN 'RD-M' ELSE '' END, d, q, t.PRICE2,
 	round(q * t.PRICE2, 2), round(q * t.PRICE2 * 0.24, 2), 0, 0, CASE WHEN c <= 6 THEN 1 ELSE 2 END, CASE WHEN c <= 6 THEN 10 ELSE 20 END,
 	printf('ΤΔ%05d', i / 3), i % 3 + 1, d, CASE WHEN i % 10 = 0 THEN 'Επιστροφή' ELSE 'Πώληση' END, t.NAME, i, 1, printf('C%03d', c)
 	FROM e JOIN ISHOP_ITEM t ON t.rowid = (i * 5) % 12 + 1;
