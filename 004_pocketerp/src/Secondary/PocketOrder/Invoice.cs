@@ -82,7 +82,7 @@ namespace pocketerp
 							docstr.Location = DocLabel.Location;
 							docstr.Size = DocLabel.Size;
 							docstr.Width = base.Width;
-							string t = string.Format("{0} {1} {2}",iFunc.EntypDesc[dispDocID].Desc,
+							string t = string.Format("{0} {1} {2}",iFunc.GetEntypDesc(dispDocID),
 								dispSeq,dispNr);
 							docstr.Text = t.Trim();
 							dlvr = new Label();
