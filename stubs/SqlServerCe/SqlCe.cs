@@ -224,6 +224,7 @@ namespace System.Data.SqlServerCe
 		public void Dispose() {}
 	}
 
+	// a connection may be used from the program's print threads too: its commands and readers take turns on it
 	public sealed class SqlCeConnection : IDbConnection
 	{
 		internal SqliteConnection db;
@@ -428,10 +429,13 @@ namespace System.Data.SqlServerCe
 
 		internal int Execute(object[] values)
 		{
-			SqliteCommand c = Prep(values);
-			try { return c.ExecuteNonQuery(); }
-			catch (Exception e) { throw Ce.Err(e); }
-			finally { c.Dispose(); }
+			lock (Connection)
+			{
+				SqliteCommand c = Prep(values);
+				try { return c.ExecuteNonQuery(); }
+				catch (Exception e) { throw Ce.Err(e); }
+				finally { c.Dispose(); }
+			}
 		}
 
 		public int ExecuteNonQuery() { return Execute(null); }
@@ -440,9 +444,12 @@ namespace System.Data.SqlServerCe
 
 		public SqlCeDataReader ExecuteReader(CommandBehavior b)
 		{
-			SqliteCommand c = Prep(null);
-			try { return new SqlCeDataReader(Connection, c, c.ExecuteReader()); }
-			catch (Exception e) { c.Dispose(); throw Ce.Err(e); }
+			lock (Connection)
+			{
+				SqliteCommand c = Prep(null);
+				try { return new SqlCeDataReader(Connection, c, c.ExecuteReader()); }
+				catch (Exception e) { c.Dispose(); throw Ce.Err(e); }
+			}
 		}
 
 		// null when there is no row
@@ -496,17 +503,23 @@ namespace System.Data.SqlServerCe
 
 		public bool Read()
 		{
-			try { return r.Read(); }
-			catch (Exception e) { throw Ce.Err(e); }
+			lock (con)
+			{
+				try { return r.Read(); }
+				catch (Exception e) { throw Ce.Err(e); }
+			}
 		}
 
 		public void Close()
 		{
-			if (r == null) return;
-			r.Close();
-			cmd.Dispose();
-			con.readers.Remove(this);
-			r = null;
+			lock (con)
+			{
+				if (r == null) return;
+				r.Close();
+				cmd.Dispose();
+				con.readers.Remove(this);
+				r = null;
+			}
 		}
 
 		public void Dispose() { Close(); }
@@ -519,8 +532,8 @@ namespace System.Data.SqlServerCe
 			throw new IndexOutOfRangeException(name);
 		}
 
-		public bool IsDBNull(int i) { return r.IsDBNull(i); }
-		public object this[int i] { get { return Ce.Conv(r.GetValue(i), ty[i], sc[i]); } }
+		public bool IsDBNull(int i) { lock (con) return r.IsDBNull(i); }
+		public object this[int i] { get { lock (con) return Ce.Conv(r.GetValue(i), ty[i], sc[i]); } }
 		public object this[string name] { get { return this[GetOrdinal(name)]; } }
 	}
 
