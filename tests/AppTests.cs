@@ -78,6 +78,7 @@ public class AppTests
 		F.Post(() => f2.Next.PerformClick());
 		Assert.Equal("Πρόβλημα με την άδεια!", F.Message());
 		F.WaitFor(() => F.Main.Func == 2 && F.Top == f2 && f2.Visible, "the main choice again");
+		Assert.Equal(1, F.Ui(() => Array.FindAll(F.Main.MainControls.Forms.ToArray(), o => o == f2).Length));
 	}
 
 	// A table download (as Form1.UpdatePlan asks it) replaces the sent local rows and keeps the unsent ones

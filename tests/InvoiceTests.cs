@@ -132,7 +132,7 @@ public class InvoiceTests
 			int num = ea.num;
 			string stock = "SELECT S81QUA1 FROM ISHOP_S81 WHERE S81WAREHOUSE=1 AND S81COD1='C300'";
 			decimal q = (decimal)F.Scalar(stock), sq = (decimal)F.Server.Query(stock).Rows[0][0];
-			Add(inv, "C300", "3");
+			Add(inv, "C300", "3", "C301", "2");
 			File.Delete(Port);
 			Finish(inv, null);
 			Assert.Contains(string.Format("ΑΡΙΘΜΟΣ: {0,-6} {1}", ea.seq, num + 1), F.Printout());
@@ -145,6 +145,8 @@ public class InvoiceTests
 			Assert.Equal(q - 3, F.Scalar(stock));
 			Assert.Equal(sq - 3, F.Server.Query(stock).Rows[0][0]);
 			Assert.Equal(1, F.Scalar("SELECT COUNT(*) FROM S8000 WHERE S80RNU=? AND S80COD1='C300'", ea.seq + (num + 1)));
+			Assert.Equal(new object[] {"C300", "C301"}, new[] {"00001", "00002"}.Select(n => F.Scalar("SELECT S80COD1 FROM S8000 WHERE WEBIO>1000 AND S80ROW=?",
+				int.Parse((string)p.Select("PNAME='ORD_S80ROW_" + n + "'")[0]["PVALUE"]))).ToArray());
 		}
 		finally
 		{

@@ -143,9 +143,10 @@ public class ListsTests
 			Assert.Equal(2, rows.Length);
 			Assert.Equal(new[] { "02/02/2002 10:00", "ΤΔΑ 41", "Πελάτης L11O", 30m.ToString(iFunc.PriceFormat), "Ναι" }, rows[0]);
 			Assert.Equal(new[] { "ΠΑΡΑΓΓΕΛΙΑ", "Όχι" }, new[] { rows[1][1], rows[1][4] });
-			Select(info.lv, i => i.Index == 1);
+			Select(info.lv, i => i.Index == 0);
 			F.Ui(() => F.Main[BToolType.Ok].Handler(null, EventArgs.Empty));
-			F.WaitFor(() => F.Top is Invoice, "the order in the Invoice");
+			F.WaitFor(() => F.Top is Invoice, "the document in the Invoice");
+			Assert.Contains("ΑΡΙΘΜΟΣ: ΤΔΑ    41", Print(BToolType.Print));
 			Close(F.Top, info);
 		}
 		finally

@@ -736,7 +736,7 @@ namespace pocketerp
 						EntypNum.Enabled = menuItem2.Enabled = DelSent.Enabled = !isInventory;
 					}
 					else
-						Func = 2;
+					{ Func = 2; return; }
 				}
 				else if (FFunc == 4)
 				{

@@ -167,7 +167,7 @@ namespace pocketerp
 				} 
 				catch (Exception ex) 
 				{
-					MessageBox.Show(ex.Message);
+					mf.BeginInvoke((ThreadStart)delegate { MessageBox.Show(ex.Message); });
 				}
 				finally 
 				{
@@ -610,7 +610,7 @@ namespace pocketerp
 					}
 				}
 				if(signature==null)
-					MessageBox.Show(EAFDSS_ERR, "ΠΡΟΣΟΧΗ", MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
+					mf.BeginInvoke((ThreadStart)delegate { MessageBox.Show(EAFDSS_ERR, "ΠΡΟΣΟΧΗ", MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1); });
 				else
 					DoPrint(mf, final_output);
 			}

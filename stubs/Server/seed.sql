@@ -170,7 +170,7 @@ SELECT 1, i, 0, d, 1, printf('C%03d', i % 12 + 1), CASE WHEN i % 4 = 0 THEN 200 
 	v - round(v * 24 / 124, 2), CASE WHEN i % 4 = 0 THEN 'Είσπραξη' ELSE 'Τιμολόγιο πώλησης' END FROM e;
 WITH RECURSIVE n(i) AS (SELECT 1 UNION ALL SELECT i + 1 FROM n WHERE i < 720),
 	e AS (SELECT i, i % 12 + 1 AS c, 1 + i % 9 AS q,
-		datetime('now', 'localtime', 'start of day', '-' || (i / 2) || ' days', '+9 hours') AS d FROM n)
+		datetime('now', 'localtime', 'start of day', '-' || (i / 2 + 1) || ' days', '+9 hours') AS d FROM n)
 INSERT INTO S8000 (AGENTID, WEBIO, S80COD1, S80SUBCOD, S80DAT, S80QUA1, S80PRI1, S80VAL1, S80VAL3, S80VAL5, S80MCO, S80SLC, S80SMN,
 	S80RNU, S80RNU1, S80RDA, S80DES, S80NAM, S80IDN, S80CAT, S80ACC)
 SELECT 1, CASE WHEN i % 10 = 0 THEN 2 ELSE 1 END, t.CODE, CASE WHEN t.CODE = 'L500' THEN 'RD-M' ELSE '' END, d, q, t.PRICE2,

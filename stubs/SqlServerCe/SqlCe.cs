@@ -592,9 +592,10 @@ namespace System.Data.SqlServerCe
 				if (c == null)
 				{
 					Type ty = r.GetFieldType(i);
+					// a computed column: the type of its first value, decimal where a later value is one (SUM of 0 and 1.5)
 					if (ty == null && rows != null)
 						foreach (object[] a in rows)
-							if (!Ce.Nul(a[i])) { ty = a[i].GetType(); break; }
+							if (!Ce.Nul(a[i]) && (ty == null || a[i] is decimal)) ty = a[i].GetType();
 					c = t.Columns.Add(name, ty ?? typeof(string));
 				}
 				map[i] = c.Ordinal;

@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using System.Windows.Forms;
+using com.bratanix;
 using OpenNETCF.IO;
 
 namespace pocketerp
@@ -25,7 +26,7 @@ namespace pocketerp
 				FileCreateDisposition.OPEN_EXISTING, 0);
 			if (hFile==new IntPtr(-1) || hFile==IntPtr.Zero)
 			{
-				MessageBox.Show(String.Format("Could not open {0}", portName));
+				FormHelper.MainForm.BeginInvoke((ThreadStart)delegate { MessageBox.Show(String.Format("Could not open {0}", portName)); });
 				return;
 			}
 			try
@@ -35,7 +36,7 @@ namespace pocketerp
 				Byte[] bytesToWrite=System.Text.Encoding.Default.GetBytes(Text2Print);
 				int dwBytesWritten=0;
 				if (!FileHelper.WriteFile(hFile, bytesToWrite, bytesToWrite.Length, ref dwBytesWritten))
-					MessageBox.Show(String.Format("Wrote {0} of {1} bytes.", dwBytesWritten, bytesToWrite.Length));
+					FormHelper.MainForm.BeginInvoke((ThreadStart)delegate { MessageBox.Show(String.Format("Wrote {0} of {1} bytes.", dwBytesWritten, bytesToWrite.Length)); });
 			}
 			finally
 			{

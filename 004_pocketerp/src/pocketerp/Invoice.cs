@@ -31,6 +31,8 @@ namespace pocketerp
 			SetTool(BToolType.Right, new EventHandler(Right_Click));
 			SetTool(BToolType.Cancel, new EventHandler(Cancel_Click));
 			SetTool(BToolType.Ok, dispOrder > 0 ? new EventHandler(CancelOrder_Click) : new EventHandler(Finish_Click));
+			if (dispOrder > 0)
+				SetTool(BToolType.Print, new EventHandler(Print_Click));
 			SetTool(BToolType.RTest, new EventHandler(RemoteOrder_Click));
 			SetTool(BToolType.Plus, new EventHandler(plus_Click));
 			SetTool(BToolType.Minus, new EventHandler(minus_Click));
@@ -174,6 +176,12 @@ namespace pocketerp
 				Close();
 			else
 				fh.SetMainResult(DialogResult.OK);
+		}
+
+		// επανεκτύπωση του αποθηκευμένου παραστατικού
+		private void Print_Click(object sender, EventArgs e)
+		{
+			Printer.print_order(FormHelper.MainForm, dispOrder);
 		}
 
 		private bool Ask(string q)

@@ -286,7 +286,7 @@ namespace pocketerp
 				{
 					try
 					{
-						cmd = new SqlCeCommand("SELECT S80ROW FROM S8000 WHERE AGENTID=? ORDER BY S80DAT DESC", iFunc.DB);
+						cmd = new SqlCeCommand("SELECT S80ROW FROM S8000 WHERE AGENTID=? ORDER BY S80DAT DESC, S80ROW DESC", iFunc.DB);
 						cmd.Parameters.Add("AGENTID", Owner.AgentID);
 						FGetLastS80Command = cmd;
 					}

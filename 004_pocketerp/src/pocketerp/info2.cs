@@ -678,14 +678,14 @@ namespace pocketerp {
 				string[] pair=null;
 				foreach(DataRowView drw in dw) {
 					tval=new decimal[2];
-					tval[0]=(decimal)(drw["TVAL1"]); tval[1]=(decimal)(drw["TVAL2"]);
+					tval[0]=Convert.ToDecimal(drw["TVAL1"]); tval[1]=Convert.ToDecimal(drw["TVAL2"]);
 					tot[0]+=tval[0]; tot[1]+=tval[1];
 					pair=new string[] {
 						(string)(drw["S80COD1"]),
 						(string)(drw["S80NAM"]),
-						((decimal)(drw["TQUA1"])).ToString(qds),
+						Convert.ToDecimal(drw["TQUA1"]).ToString(qds),
 						((tval[0])).ToString(iFunc.CurrFormat),
-						((decimal)(drw["TQUA2"])).ToString(qds),
+						Convert.ToDecimal(drw["TQUA2"]).ToString(qds),
 						(tval[1]).ToString(iFunc.CurrFormat)
 					};
 					lv4.Items.Add(new ListViewItem(pair));
