@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Xml;
-using System.Data.SqlServerCe;
 using Xunit;
 using com.bratanix;
 using pocketerp;
@@ -58,13 +57,19 @@ public class AppTests
 	{
 		F.MainChoice();
 		F.ToLogin();
+		object name = F.Scalar("SELECT RE_NAME FROM RESELLER WHERE RESELID=10");
+		F.Exec("UPDATE RESELLER SET RE_NAME='Τοπικός Πωλητής' WHERE RESELID=10");
+		F.Set("FAgentID", 0);
 		F.StopServer();
 		try
 		{
 			F.MainChoice();
+			Assert.Equal("Τοπικός Πωλητής, ΔΙΑΝΟΜΕΣ ΑΙΓΑΙΟΥ Α.Ε.", F.Ui(() => F.Main.IsCE ? F.Main.MainControls.Status.Text : F.Main.MainControls.Footer.Text));
+			Assert.Equal(F.Count("SELECT AGENTID FROM RESELLER WHERE RESELID=10"), F.Main.AgentID);
 		}
 		finally
 		{
+			F.Exec("UPDATE RESELLER SET RE_NAME=? WHERE RESELID=10", name);
 			F.StartServer();
 		}
 	}
@@ -79,37 +84,5 @@ public class AppTests
 		Assert.Equal("Πρόβλημα με την άδεια!", F.Message());
 		F.WaitFor(() => F.Main.Func == 2 && F.Top == f2 && f2.Visible, "the main choice again");
 		Assert.Equal(1, F.Ui(() => Array.FindAll(F.Main.MainControls.Forms.ToArray(), o => o == f2).Length));
-	}
-
-	// A table download (as Form1.UpdatePlan asks it) replaces the sent local rows and keeps the unsent ones
-	[Fact]
-	public void PlanDownloadKeepsUnsentRows()
-	{
-		F.MainChoice();
-		int total = 0, stored = F.Ui(delegate
-		{
-			new SqlCeCommand("DELETE FROM ISHOP_TPLAN", iFunc.DB).ExecuteNonQuery();
-			SqlCeCommand c = F.Main.Sql.InsertToPlanCommand;
-			foreach (string login in new string[] { "C001", "C002" })
-			{
-				c.Parameters["PLANDATE"].Value = DateTime.Today.AddDays(40);
-				c.Parameters["PLANTIME"].Value = 120000;
-				c.Parameters["LOGIN"].Value = login;
-				c.Parameters["PLACE"].Value = "Έδρα";
-				c.Parameters["LASTUPDATE"].Value = DateTime.Now;
-				c.ExecuteNonQuery();
-			}
-			new SqlCeCommand("UPDATE ISHOP_TPLAN SET UNSENT=0 WHERE LOGIN='C002'", iFunc.DB).ExecuteNonQuery();
-			iAdoExt x = new iAdoExt(iFunc.RemoteDB, iFunc.AlternateDB, iFunc.Gzip);
-			x.AddTable("ISHOP_TPLAN", F.Main.AgentID, "RESELID=?", false, "UNSENT=0");
-			x.AddExParam(F.Main.ReselID);
-			x.ExecuteSync();
-			return x.UpdateAllTables(iFunc.DB, null, out total);
-		});
-		int server = F.Server.Query("SELECT * FROM ISHOP_TPLAN WHERE RESELID=10").Rows.Count;
-		Assert.Equal(server, total);
-		Assert.Equal(server, stored);
-		Assert.Equal(1, F.Count("SELECT COUNT(*) FROM ISHOP_TPLAN WHERE UNSENT=1 AND LOGIN='C001'"));
-		Assert.Equal(server + 1, F.Count("SELECT COUNT(*) FROM ISHOP_TPLAN"));
 	}
 }

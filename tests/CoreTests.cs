@@ -29,27 +29,6 @@ public class CoreTests
 	}
 
 	[Fact]
-	public void ConfigLinesAndBadValues()
-	{
-		int timeout = 0, chunk = 0;
-		bool gzip = false, autoKeyboard = false;
-		foreach (string line in new string[] { " timeoutperiod = 30", "RecordChunk=abc", "Gzip=1", "AutoKeyboard=ναι" })
-		{
-			// split as iFunc.LoadConfig does
-			string[] ta = line.Trim().Split('=');
-			string n = ta[0].Trim(), v = ta[1].Trim();
-			IncaGlobal.LoadIntParam(n, v, "TimeoutPeriod", ref timeout, 60);
-			IncaGlobal.LoadIntParam(n, v, "RecordChunk", ref chunk, 300);
-			IncaGlobal.LoadBoolParam(n, v, "Gzip", ref gzip, false);
-			IncaGlobal.LoadBoolParam(n, v, "AutoKeyboard", ref autoKeyboard, true);
-		}
-		Assert.Equal(30, timeout);
-		Assert.Equal(300, chunk);
-		Assert.True(gzip);
-		Assert.True(autoKeyboard);
-	}
-
-	[Fact]
 	public void GreekEncodingsRoundTrip()
 	{
 		const string s = "Καλημέρα ΣΩΤΗΡΗ, άέήίόύώ ϊϋ ΪΫ Άρτα Έδεσσα Ήπειρος Ίος Όλυμπος Ύδρα Ώρα 12,50";

@@ -623,12 +623,7 @@ class PocketServer
 					continue;
 				}
 				r["LASTUPDATE"] = Now();
-				if (todo == "Visit")
-				{
-					int reason = Int(Get(r, "REASON"));
-					r["REASON"] = (reason < 0 ? reason + 1000 : reason).ToString(ic);
-				}
-				else
+				if (todo != "Visit")
 				{
 					r["UNSENT"] = "0";
 					if (Int(Get(r, "PLANID")) == 0)

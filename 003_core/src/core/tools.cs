@@ -24,7 +24,7 @@ namespace com.bratanix
         ~BTool()
         {
             if( BTool.All[Type] == this )
-            BTool.All.Remove( Type );
+                BTool.All.Remove( Type );
         }
 
         public bool Enabled

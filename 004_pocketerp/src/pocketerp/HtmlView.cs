@@ -1,3 +1,5 @@
+// Stand-in for the device's HTML view (the WebBrowser of the Compact Framework), where Mono's WebBrowser has no
+// browser engine: draws the plan calendar's HTML that the program writes for itself.
 using System;
 using System.Collections;
 using System.Drawing;
