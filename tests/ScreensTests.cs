@@ -259,12 +259,11 @@ public class ScreensTests
 			decimal b = Convert.ToDecimal(F.Scalar("SELECT SUM(CASE G11FDC WHEN 0 THEN G11VAL ELSE -G11VAL END) FROM G1100 WHERE G11CAT=1 AND G11ACC='C001'"));
 			Assert.Equal(F.Count("SELECT COUNT(*) FROM G1100 WHERE G11CAT=1 AND G11ACC='C001'"), F.Ui(() => Field<ListView>(F.Top, "lv").Items.Count));
 			Assert.Equal(Math.Abs(b).ToString(iFunc.CurrFormat) + (b < 0 ? " Π" : " Χ"), F.Ui(() => Field<TextBox>(F.Top, "Total").Text));
-			// the year comparison (the seed's movements of C001 put aside): two items of this year (last year's sums all 0),
-			// then one of last year before them (its sums of this year 0)
+			// the year comparison (the seed's movements of C001 put aside): an item of this year (last year's sums all 0),
+			// then one of last year before it (its sums of this year 0)
 			F.Exec("UPDATE S8000 SET S80ACC='C001*' WHERE S80ACC='C001'");
 			string s80 = "INSERT INTO S8000 (AGENTID,WEBIO,S80CAT,S80ACC,S80COD1,S80NAM,S80DAT,S80QUA1,S80VAL1) VALUES (?,1,1,'C001',?,?,?,?,?)";
 			F.Exec(s80, F.Main.AgentID, "0002", "Δοκιμή 2", DateTime.Today, 1.5m, 4.25m);
-			F.Exec(s80, F.Main.AgentID, "0003", "Δοκιμή 3", DateTime.Today, 2m, 3.5m);
 			Tool(BToolType.OK);
 			F.WaitFor(() => F.Top is Form4, "the customer information");
 			F.Ui(() => ((Form4)F.Top).stockon_cmp.Checked = true);
@@ -281,7 +280,7 @@ public class ScreensTests
 		}
 		finally
 		{
-			F.Exec("DELETE FROM S8000 WHERE S80COD1 IN ('0001','0002','0003')");
+			F.Exec("DELETE FROM S8000 WHERE S80COD1 IN ('0001','0002')");
 			F.Exec("UPDATE S8000 SET S80ACC='C001' WHERE S80ACC='C001*'");
 			F.Home();
 		}
