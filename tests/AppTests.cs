@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Xml;
 using Xunit;
 using com.bratanix;
@@ -21,6 +23,22 @@ public class AppTests
 		x.Load(Path.Combine(iFunc.AppPath, "chktable.xml"));
 		foreach (XmlNode n in x.GetElementsByTagName("table"))
 			F.Count("SELECT COUNT(*) FROM " + n.Attributes["name"].Value);
+	}
+
+	[Fact]
+	public void SecondCopyFindsTheFirstRunning()
+	{
+		bool created;
+		OpenNETCF.Threading.NamedMutex first = new OpenNETCF.Threading.NamedMutex(false, "Pocket.ERP Mutex", out created);
+		try
+		{
+			F.Ui(() => RuntimeHelpers.RunClassConstructor(typeof(MainClass).TypeHandle));
+			Assert.Null(typeof(MainClass).GetField("mtx", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
+		}
+		finally
+		{
+			first.Close();
+		}
 	}
 
 	[Fact]

@@ -5,9 +5,10 @@ using System.Threading;
 
 namespace OpenNETCF.Threading
 {
-	// A named system mutex taken at creation; throws when another holder already has the name,
-	// which is how the program finds that it runs already. Mono keeps named mutexes inside one process,
-	// so a locked file of the same name in the temp folder guards across processes.
+	// A named system mutex taken at creation; as CreateMutex on the device, it does not throw when another
+	// holder already has the name, but createdNew is false then, which is how the program finds that it runs
+	// already. Mono keeps named mutexes inside one process, so a locked file of the same name in the temp
+	// folder guards across processes.
 	public class NamedMutex
 	{
 		private Mutex m_Mutex;
@@ -16,11 +17,21 @@ namespace OpenNETCF.Threading
 		public NamedMutex(bool initiallyOwned, string name)
 		{
 			bool createdNew;
+			Open(name, out createdNew);
+		}
+
+		public NamedMutex(bool initiallyOwned, string name, out bool createdNew)
+		{
+			Open(name, out createdNew);
+		}
+
+		private void Open(string name, out bool createdNew)
+		{
 			Mutex m = new Mutex(true, name, out createdNew);
 			if (!createdNew)
 			{
 				m.Close();
-				throw new ApplicationException(name + " is held already");
+				return;
 			}
 			try
 			{
@@ -32,7 +43,8 @@ namespace OpenNETCF.Threading
 				if (m_Lock != null) m_Lock.Close();
 				m.ReleaseMutex();
 				m.Close();
-				throw;
+				createdNew = false;
+				return;
 			}
 			m_Mutex = m;
 		}

@@ -11,7 +11,9 @@ namespace pocketerp {
 
 		static MainClass() {
             try {
-                mtx = new OpenNETCF.Threading.NamedMutex(false, "Pocket.ERP Mutex");
+                bool createdNew;
+                mtx = new OpenNETCF.Threading.NamedMutex(false, "Pocket.ERP Mutex", out createdNew);
+                if (!createdNew) { mtx.Close(); mtx = null; }
             } catch {
             }
 
