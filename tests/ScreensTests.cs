@@ -114,15 +114,15 @@ public class ScreensTests
 		F.MainChoice();
 		try
 		{
-			Setting("Βασικές Παράμετροι", 4, "Διαδρομή αντιγράφων ασφαλείας", c => Field<TextBox>(c, "PValue").Text = "/srv/pocket/backup");
+			Setting("Βασικές Παράμετροι", 4, "Διαδρομή αντιγράφων ασφαλείας", c => Field<TextBox>(c, "PValue").Text = "/srv/pocket/backup=2026");
 			Tool(BToolType.Save);
 			Assert.Equal("Για να ισχύσουν οι νέες ρυθμίσεις, επανεκκινήστε την εφαρμογή", F.Message());
 			F.WaitFor(() => F.Top is Form2, "the main choice");
-			Assert.Contains("BackupPath=/srv/pocket/backup", File.ReadAllLines(cfg));
+			Assert.Contains("BackupPath=/srv/pocket/backup=2026", File.ReadAllLines(cfg));
 			Assert.Contains("RemoteDB=" + F.Server.Address, File.ReadAllLines(cfg));
 			Menu("Βασικές Παράμετροι");
 			F.WaitFor(() => F.Top is Config, "the basic parameters");
-			Assert.Equal("/srv/pocket/backup", F.Ui(() => Field<DataGrid>(F.Top, "dg1")[4, 1]));
+			Assert.Equal("/srv/pocket/backup=2026", F.Ui(() => Field<DataGrid>(F.Top, "dg1")[4, 1]));
 		}
 		finally
 		{

@@ -329,7 +329,7 @@ namespace pocketerp
 				while ((S2 = sr.ReadLine()) != null)
 				{
 					S2 = S2.Trim();
-					string[] sarr4 = S2.Split("=".ToCharArray());
+					string[] sarr4 = S2.Split("=".ToCharArray(), 2);
 					if (sarr4.Length < 2) continue;
 					string PName = sarr4[0].Trim();
 					string PValue = sarr4[1].Trim();
@@ -392,7 +392,7 @@ namespace pocketerp
 					PName = (string)row["PNAME"];
 					DateTime PValueDate = DateTime.ParseExact((string)row["PVALUE"], "dd-MM-yyyy", null);
 					try { iFunc.UpdateTimes(PName, FormHelper.MainForm.AgentID, PValueDate, null); }
-					catch { continue; }
+					catch (Exception ex) { iFunc.ExcMessage(ex); continue; }
 				}
 			}
 			else

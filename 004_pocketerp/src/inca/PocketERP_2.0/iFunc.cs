@@ -171,7 +171,7 @@ namespace com.bratanix
                     sr = new StreamReader(configname);
                 nodata = false;
             }
-            catch { }
+            catch { nodata = true; }
 
             if (!nodata)
             {
@@ -179,7 +179,7 @@ namespace com.bratanix
                 while ((line = sr.ReadLine()) != null)
                 {
                     line = line.Trim();
-                    string[] ta = line.Split("=".ToCharArray());
+                    string[] ta = line.Split("=".ToCharArray(), 2);
                     if (ta.Length < 2)
                         continue;
 
@@ -1471,6 +1471,7 @@ namespace com.bratanix
 
         private static void StoreColumnWidth(string keyfield, int column, int width, SqlCeTransaction tx)
         {
+            prev_keyfield = null;
             if (inslistscmd == null)
                 inslistscmd = new SqlCeCommand("INSERT INTO ISHOP_LISTS (KEYFIELD,COLIDX,WIDTH) VALUES (?,?,?)", DB);
             else if (inslistscmd.Connection != DB)
