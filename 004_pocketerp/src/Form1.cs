@@ -1394,6 +1394,7 @@ namespace pocketerp
 							ez.num = GetEntypNum(ez.docid, ez.seq);
 							EntypList.Add(ez);
 						}
+						r.Close();
 					}
 				}
 				if (b)
@@ -1683,6 +1684,7 @@ namespace pocketerp
 				if (!getq.ret
 					|| getq.nQueries <= 0
 					|| !getq[0].Ret) throw new Exception();
+				tr = iFunc.DB.BeginTransaction();
 
 				int i, j, d;
 				object o;
@@ -1829,6 +1831,7 @@ namespace pocketerp
 				if (!getq.ret
 					|| getq.nQueries <= 0
 					|| !getq[0].Ret) throw new Exception();
+				tr = iFunc.DB.BeginTransaction();
 
 				object o;
 				SqlCeParameter p;
@@ -2754,8 +2757,9 @@ namespace pocketerp
 
 				Application.Exit();
 			}
-			catch
+			catch (Exception ex)
 			{
+				iFunc.ExcMessage(ex);
 			}
 			Cursor.Current = Cursors.Default;
 		}
