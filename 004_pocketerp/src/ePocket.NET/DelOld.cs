@@ -266,6 +266,8 @@ namespace pocketerp
                     }
                     cmd.ExecuteNonQuery();
                 }
+                if (cmd != null)
+                    cmd.Dispose();
                 tr.Commit();
             }
             catch (Exception e)

@@ -120,6 +120,7 @@ namespace pocketerp
 			for (int j = 0; j < t.exparams.Count; j++)
 				cmd.Parameters.Add("P" + j, t.exparams[j]);
 			cmd.ExecuteNonQuery();
+			cmd.Dispose();
 
 			SqlCeDataAdapter da = iFunc.CreateAdapter(t.name, con, tr);
 			da.ContinueUpdateOnError = true;
@@ -128,6 +129,7 @@ namespace pocketerp
 			int n = 0;
 			for (int part = 0; part * CHUNK < q.nRecords; part++)
 				n += da.Update(q.DataSetPart(part, lds));
+			da.Dispose();
 			iFunc.UpdateTimes(t.name, t.agentid, q.ServerTime, tr);
 			return n;
 		}
