@@ -212,9 +212,29 @@ public class ScreensTests
 			Assert.StartsWith("Η εγγραφή αυτή έχει αποσταλεί", F.Message(DialogResult.Yes));
 			F.WaitFor(() => Row(lv, 1, "C001 [ΑΛΦΑ ΜΑΡΚΕΤ Ο.Ε.]") == null, "the entry gone");
 			Assert.Equal(0, F.Count("SELECT COUNT(*) FROM ISHOP_TPLAN WHERE LOGIN='C001' AND PLANTIME=93000"));
+			// an entry of a customer not on the device: its visit box takes no confirm
+			string tplan = "INSERT INTO ISHOP_TPLAN (PLANID,UNSENT,AGENTID,RESELID,PLANDATE,PLANTIME,LOGIN,PLACE) VALUES (0,1,?,?,?,100000,?,'')";
+			F.Exec(tplan, F.Main.AgentID, F.Main.ReselID, DateTime.Today, "C999");
+			F.Ui(() => hv.Follow(DateTime.Today.Day.ToString()));
+			F.Ui(() => Row(lv, 1, "C999 []").Selected = true);
+			Tool(BToolType.VisitInsert);
+			F.WaitFor(() => F.Top is InsPlanOrVisit, "the visit box");
+			Assert.False(F.Ui(() => F.Main[BToolType.Green].Enabled));
+			F.Ui(() => F.Top.Close());
+			// an entry of the next month deleted there: the calendar stays at that month
+			DateTime next = DateTime.Today.AddMonths(1);
+			F.Exec(tplan, F.Main.AgentID, F.Main.ReselID, next, "C001");
+			Tool(BToolType.Fore);
+			F.Ui(() => hv.Follow(next.Day.ToString()));
+			F.Ui(() => Row(lv, 1, "C001 [ΑΛΦΑ ΜΑΡΚΕΤ Ο.Ε.]").Selected = true);
+			Tool(BToolType.Drop);
+			Assert.Equal("Είστε βέβαιος/η ;", F.Message(DialogResult.Yes));
+			F.WaitFor(() => F.Count("SELECT COUNT(*) FROM ISHOP_TPLAN WHERE LOGIN='C001' AND PLANDATE=?", next) == 0, "the entry gone");
+			Assert.EndsWith(next.Month + "-" + next.Year + ".htm", F.Ui(() => hv.Url.LocalPath));
 		}
 		finally
 		{
+			F.Exec("DELETE FROM ISHOP_TPLAN WHERE LOGIN='C999'");
 			F.Home();
 		}
 	}
@@ -277,6 +297,19 @@ public class ScreensTests
 			F.Ui(() => Field<CheckBox>(F.Top, "OneMonth").CheckState = CheckState.Checked);
 			Assert.Equal(new[] {"0001", 0m.ToString(c), 3.5m.ToString(c)}, row(0, new[] {0, 3, 5}));
 			Assert.Equal(new[] {"0002", 1.5m.ToString(q), 4.25m.ToString(c)}, row(1, new[] {0, 2, 3}));
+			// opened without a customer: C001 picked, then another month of the one month
+			F.Home();
+			Form i2 = F.Stage3<Form>("Personal", delegate { F.Main.level2MenuSelection = "stockon_cmp"; return new Info2(null); });
+			lv4 = Field<ListView>(i2, "lv4");
+			F.Ui(delegate
+			{
+				Field<TextBox>(i2, "Login").Text = "C001";
+				Field<CheckBox>(i2, "OneMonth").Checked = true;
+				Field<OpenNETCF.Windows.Forms.Button2>(i2, "KartButton").PerformClick();
+			});
+			Assert.Equal(2, F.Ui(() => lv4.Items.Count));
+			F.Ui(() => Field<ComboBox>(i2, "Month").SelectedIndex = DateTime.Today.Month % 12);
+			Assert.Equal(0, F.Ui(() => lv4.Items.Count));
 		}
 		finally
 		{

@@ -183,7 +183,7 @@ namespace pocketerp {
 			bt.Enabled = true;
 			bt = main[BToolType.Green];
 			bt.Handler = new EventHandler(OK_Click);
-			bt.Enabled = true;
+			UpdateButtons();
 
 			this.Focus();
 		}

@@ -224,7 +224,7 @@ namespace pocketerp {
 			while (r.Read()) al.Add((DateTime)r["PLANDATE"]);
 			r.Close();
 
-			MakeCalendar(DateTime.Today.Month, DateTime.Today.Year);
+			MakeCalendar(calendarmonth > 0 ? calendarmonth : DateTime.Today.Month, calendarmonth > 0 ? calendaryear : DateTime.Today.Year);
 		}
 
 		private void Plan_Closing(object sender, System.ComponentModel.CancelEventArgs e) {
@@ -398,10 +398,12 @@ namespace pocketerp {
 				else if ((dayofmonth = Convert.ToInt32(e.Url.ToString().Substring(1))) > 0) {
 				}
 
-				lv.EndUpdate();
-
 				if (lv.Items.Count > 0) success = true;
-			} catch {
+			} catch (FormatException) {
+			} catch (Exception ex) {
+				iFunc.ExcMessage(ex);
+			} finally {
+				lv.EndUpdate();
 			}
 
 			PlanDate.Visible = lv.Visible = lv.Enabled = success;

@@ -125,8 +125,8 @@ namespace pocketerp {
 				Login.Text=dispCustomer;
 				CustButton.Visible=KartButton.Visible=false;
 				KartButton_Click(KartButton,new EventArgs());
-				Month.SelectedIndexChanged+=new EventHandler(Month_SelectedIndexChanged);
 			}
+			Month.SelectedIndexChanged+=new EventHandler(Month_SelectedIndexChanged);
 			iFunc.GetListViewColumnWidths(lv,"Info2");
 			iFunc.GetListViewColumnWidths(lv2,"Info2_2");
 			iFunc.GetListViewColumnWidths(lv3,"Info2_3");
