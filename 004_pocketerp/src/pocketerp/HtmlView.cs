@@ -41,7 +41,7 @@ namespace pocketerp
 					{
 						Match a = Regex.Match(c.Groups[1].Value, "<A HREF=\"([^\"]*)\" CLASS=\"([^\"]*)\">(.*?)</A>", o);
 						cells.Add(a.Success ? new string[] { Text(a.Groups[3].Value), a.Groups[1].Value, a.Groups[2].Value }
-							: new string[] { Text(c.Groups[1].Value), null, "B" });
+							: new string[] { Text(c.Groups[1].Value), null, Regex.IsMatch(c.Groups[1].Value, "<B\\b", o) ? "B" : string.Empty });
 					}
 					rows.Add(cells.ToArray(typeof(string[])));
 				}

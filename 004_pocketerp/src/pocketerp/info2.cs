@@ -136,6 +136,12 @@ namespace pocketerp {
 
 		/// Clean up any resources being used.
 		protected override void Dispose( bool disposing ) {
+			if (disposing) {
+				if (m_g11rcmd!=null) m_g11rcmd.Dispose();
+				if (m_s80rcmd!=null) m_s80rcmd.Dispose();
+				if (m_s80grcmd!=null) m_s80grcmd.Dispose();
+				if (m_s80cmpcmd!=null) m_s80cmpcmd.Dispose();
+			}
 			base.Dispose( disposing );
 		}
 
@@ -564,8 +570,10 @@ namespace pocketerp {
 				StockonDS=new DataSet();
 				try {
 					da.Fill(StockonDS);
-				} catch {
+				} catch (Exception exc) {
+					iFunc.ExcMessage(exc);
 				}
+				da.Dispose();
 			}
 			DataView dw=null;
 
@@ -603,8 +611,10 @@ namespace pocketerp {
 				StockonGrpDS=new DataSet();
 				try {
 					da.Fill(StockonGrpDS);
-				} catch {
+				} catch (Exception exc) {
+					iFunc.ExcMessage(exc);
 				}
+				da.Dispose();
 			}
 			DataView dw=null;
 
@@ -642,6 +652,7 @@ namespace pocketerp {
 					fscurr = new DateTime(year-1,iFunc.FiscalStart,1);
 				} else fscurr = new DateTime(year,iFunc.FiscalStart,1);
 				DateTime fsprev = new DateTime(fscurr.Year-1,iFunc.FiscalStart,1);
+				year=month1<iFunc.FiscalStart?fscurr.Year+1:fscurr.Year;
 				s80cmpcmd.Parameters["CURFROM1"].Value=s80cmpcmd.Parameters["CURFROM2"].Value=s80cmpcmd.Parameters["CURFROM3"].Value=
 					this.OneMonth.Checked?new DateTime(year,month1,1):fscurr;
 				DateTime dt=new DateTime(month1==12?year+1:year,month1==12?1:month1+1,1)-oneday;
@@ -661,6 +672,7 @@ namespace pocketerp {
 				} catch (Exception exc) {
 					iFunc.ExcMessage(exc);
 				}
+				da.Dispose();
 			}
 			decimal [] tot=new decimal[2];
 			decimal[] tval;
@@ -703,8 +715,10 @@ namespace pocketerp {
 				AccountDS=new DataSet();
 				try {
 					da.Fill(AccountDS);
-				} catch {
+				} catch (Exception exc) {
+					iFunc.ExcMessage(exc);
 				}
+				da.Dispose();
 			}
 			short fdc;
 			decimal val;
