@@ -133,7 +133,11 @@ public class ListsTests
 		Form2 f2 = F.MainChoice();
 		Customer("L11O", "ΛΙΣΤΕΣ ΠΕΛΑΤΗΣ");
 		int order = Order("L11O", 0, new DateTime(2002, 2, 1, 10, 0, 0), 12.5m);
-		Order("L11O", 2, new DateTime(2002, 2, 2, 10, 0, 0), 30m, "ORD_ISSUESEQ", "ΤΔΑ", "ORD_ISSUENR", "41", "ORD_SENT", "77");
+		int doc = Order("L11O", 2, new DateTime(2002, 2, 2, 10, 0, 0), 30m, "ORD_ISSUESEQ", "ΤΔΑ", "ORD_ISSUENR", "41", "ORD_SENT", "77");
+		// lines without stored weight and volume take them from their items
+		F.Exec("DELETE FROM ISHOP_ITEM WHERE CODE LIKE 'L11%'");
+		F.Exec("INSERT INTO ISHOP_ITEM (AGENTID, CODE, SWEIGHT, SVOLUME) VALUES (?,'L11A',1.5,0.25), (?,'L11B',2,0.5)", F.Main.AgentID, F.Main.AgentID);
+		F.Exec("INSERT INTO ORDER_LINE (ORDERID, ORDLINE, ICODE, ISUBCODE, QUANTITY, PRICE, DISCOUNT, VATPER) VALUES (?,1,'L11A','',2,10,0,24), (?,2,'L11B','',1,10,0,24)", doc, doc);
 		Order("L11P", 0, new DateTime(2002, 2, 3, 10, 0, 0), 5m);
 		F.Ui(() => FormHelper.SelectCustomer(F.Main, "L11O"));
 		Info1 info = Show(() => new Info1(Info1.Infojob.Orders, F.Main.Customer.Login));
@@ -146,8 +150,10 @@ public class ListsTests
 			Select(info.lv, i => i.Index == 0);
 			F.Ui(() => F.Main[BToolType.Ok].Handler(null, EventArgs.Empty));
 			F.WaitFor(() => F.Top is Invoice, "the document in the Invoice");
+			string[] totals = F.Ui(() => new[] { AppFixture.Field<Control>(F.Top, "tweight").Text, AppFixture.Field<Control>(F.Top, "tvolume").Text });
 			Assert.Contains("ΑΡΙΘΜΟΣ: ΤΔΑ    41", Print(BToolType.Print));
 			Close(F.Top, info);
+			Assert.Equal(new[] { "5.000", "1.000" }, totals);
 		}
 		finally
 		{

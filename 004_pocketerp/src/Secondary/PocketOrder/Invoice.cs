@@ -14,6 +14,7 @@ namespace pocketerp
 		{
 			if (order == 0) return;
 			
+			SqlCeDataReader rs = null;
 			try
 			{
 				ItemLine oli = new ItemLine();
@@ -44,7 +45,7 @@ namespace pocketerp
 				sp.Add("CODE", SqlDbType.NVarChar);
 				da = new SqlCeDataAdapter(select);
 				
-				SqlCeDataReader rs = cmd.ExecuteReader();
+				rs = cmd.ExecuteReader();
 				int i = 0;
 				bool pdc = false;
 				decimal pd = 0;
@@ -54,15 +55,6 @@ namespace pocketerp
 					if (i == 0)
 					{
 						if (Convert.IsDBNull(rs["ORDLINE"])) break;
-
-						try
-						{
-							ods = new DataSet();
-							select.Parameters["CODE"].Value = rs["ICODE"];
-							da.Fill(ods);
-							ot = ods.Tables[0];
-						}
-						catch {}
 
 						Login.Text = (string)rs["MBR_LOGIN"];
 						dispDocID = (int)rs["DOCID"];
@@ -211,6 +203,14 @@ namespace pocketerp
 					oli.Calc = pdc;
 					oli.GDiscount = pd;
 					oli.qua = Convert.ToDecimal(rs["QUANTITY"]);
+					try
+					{
+						ods = new DataSet();
+						select.Parameters["CODE"].Value = rs["ICODE"];
+						da.Fill(ods);
+						ot = ods.Tables[0];
+					}
+					catch {}
 					if (rs["SWEIGHT"] == DBNull.Value)
 					{
 						oli.weight = 0;
@@ -242,6 +242,7 @@ namespace pocketerp
 			}
 			catch (Exception e)
 			{
+				if (rs != null) rs.Close();
 				Login.Text = "";
 				ItemLines.Clear();
 				iFunc.ExcMessage(e);
