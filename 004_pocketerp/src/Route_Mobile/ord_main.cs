@@ -154,7 +154,7 @@ namespace pocketerp
 							}
 							pname = pvalue = "";
 						}
-						}catch{}
+						}catch{dlv_write_failed = true; break;}
 					}
 
 					if (dlv_write_failed)
@@ -177,6 +177,7 @@ namespace pocketerp
 						copy_parameters = new SqlCeCommand(insert_orderprop.ToString(),iFunc.DB,tx);
 						copy_parameters.Parameters.Add("ORDERID",SqlDbType.Int).Value = dispOrder;
 						copy_parameters.ExecuteNonQuery();
+						copy_parameters.Dispose();
 
 						pname_pvals = new object[][]{
 							new object[]{"ORD_CANCELED_ORDERID",dispOrder},
@@ -524,7 +525,8 @@ namespace pocketerp
 		private void CreditDays_TextChanged(object sender, System.EventArgs e)
 		{
 			TextBox tb = sender as TextBox;
-			ord_creditdays = ((object)tb == null) ? 0 : int.Parse(tb.Text);
+			try {ord_creditdays = ((object)tb == null) ? 0 : int.Parse(tb.Text);}
+			catch {ord_creditdays = 0;}
 		}
 	}
 	
