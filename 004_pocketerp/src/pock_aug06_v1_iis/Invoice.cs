@@ -185,7 +185,7 @@ namespace pocketerp {
 				string qs = Quantity.Text.Trim();
 				if (qs.Length == 0) d = 0M; else d = Convert.ToDecimal(qs);
 			}
-			catch {}
+			catch { if (!iFunc.BarcodeQua) d = 0M; }
 			if (iFunc.BarcodeQua && (d < 0M || d > 99999)) {
 				string s = Quantity.Text.Trim();
 				bool found = false;
@@ -377,7 +377,7 @@ namespace pocketerp {
 
 		private void Code_KeyDown(object sender, KeyEventArgs e) {
 			if (e.KeyData == (Keys.Control | Keys.V) ||
-				e.KeyData == Keys.W) {
+				e.KeyData == (Keys.Control | Keys.W)) {
 				IncaTextBox2 t = sender as IncaTextBox2;
 				if (t != null) t.Text = Clipboard2.GetText();
 			}
@@ -423,7 +423,9 @@ namespace pocketerp {
 			p.Add("AGENTID", FormHelper.MainForm.AgentID);
 			DataSet ds = new DataSet();
 			SqlCeDataAdapter a = new SqlCeDataAdapter(cmd);
-			a.Fill(ds);
+			try { a.Fill(ds); }
+			catch { Cursor.Current = Cursors.Default; throw; }
+			finally { a.Dispose(); cmd.Dispose(); }
 			if (ds.Tables.Count == 0) return;
 			string code;
 			int count;

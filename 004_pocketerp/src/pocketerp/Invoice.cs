@@ -128,7 +128,8 @@ namespace pocketerp
 			cmd.Parameters.Add("MBR_LOGIN", s);
 			cmd.Parameters.Add("RESELID", F.ReselID);
 			DataSet ds = new DataSet();
-			new SqlCeDataAdapter(cmd).Fill(ds);
+			using (SqlCeDataAdapter a = new SqlCeDataAdapter(cmd)) a.Fill(ds);
+			cmd.Dispose();
 			foreach (DataRow r in ds.Tables[0].Rows)
 			{
 				delivery d = new delivery();
