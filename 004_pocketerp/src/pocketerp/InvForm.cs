@@ -187,7 +187,7 @@ namespace pocketerp
 			r.Close();
 			if (icode == null)
 			{
-				if (iFunc.NonExistentCodes == 0)
+				if (iFunc.NonExistentCodes == 0 || s.Length > 20)
 				{
 					fh.ShowMsg("Ο κωδικός δεν υπάρχει!", Text);
 					Code.Focus();
