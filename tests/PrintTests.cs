@@ -65,7 +65,10 @@ public class PrintTests
 	public void SavedInvoicePrintsCustomerLinesTotalsAndServerSignature()
 	{
 		int id = SaveInvoice();
-		string message, text = Print(F.Server.Address, () => Printer.print_order(F.Main, id), false, out message);
+		// an order id without rows says so and leaves the printer free for the next print
+		string message, text = Print(F.Server.Address, () => Printer.print_order(F.Main, id + 1), true, out message);
+		Assert.Null(text);
+		text = Print(F.Server.Address, () => Printer.print_order(F.Main, id), false, out message);
 
 		string sig = (string)F.Server.Query("SELECT SIGNATURE FROM EAFDSS_SIG ORDER BY SIGID DESC LIMIT 1").Rows[0][0];
 		Assert.Equal(sig, F.Scalar("SELECT PVALUE FROM ORDER_PROP WHERE ORDERID=? AND PNAME='ORD_SIGNATURE'", id));
@@ -86,18 +89,21 @@ public class PrintTests
 	public void ReceiptPrintsItsChequesAndCash()
 	{
 		F.Exec("DELETE FROM ISHOP_MBR WHERE AGENTID=? AND LOGIN='PRT01'", F.Main.AgentID);
-		F.Exec("INSERT INTO ISHOP_MBR (AGENTID,LOGIN,RESELID,COMPANY,ADDR1,CITY,ZIP,VATNO,DOY) VALUES (?,'PRT01',?,'Καφεκοπτείο Ερμής','Ερμού 12','Αθήνα','10563','099999999','Α'' ΑΘΗΝΩΝ')",
-			F.Main.AgentID, F.Main.ReselID);
 		DateTime now = DateTime.Now, due = now.Date.AddDays(30);
 		F.Exec("INSERT INTO G1100 (AGENTID,G11IDN,WEBIO,G11DAT,G11CAT,G11ACC,G11TYP2,G11FDC,G11RFD,G11DUD,G11RFN1,G11VAL,G11VAT,G11VAS,G11COM) "
 			+ "VALUES (?,0,2,?,1,'PRT01',0,0,?,?,'ΑΕ-77',150,0,0,NULL)", F.Main.AgentID, now, now, now);
 		int row = F.Count("SELECT MAX(G11ROW) FROM G1100");
+		// without its customer's row the receipt says so and leaves the printer free for the next print
+		string message, text = Print(F.Server.Address, () => Printer.print_receipt(F.Main, row), true, out message);
+		Assert.Null(text);
+		F.Exec("INSERT INTO ISHOP_MBR (AGENTID,LOGIN,RESELID,COMPANY,ADDR1,CITY,ZIP,VATNO,DOY) VALUES (?,'PRT01',?,'Καφεκοπτείο Ερμής','Ερμού 12','Αθήνα','10563','099999999','Α'' ΑΘΗΝΩΝ')",
+			F.Main.AgentID, F.Main.ReselID);
 		F.Exec("INSERT INTO D3200 (AGENTID,WEBIO,G11ROW,D32DAT,D32DRAFTNR,D32BANK,D32AMOUNT,D32DUE) VALUES (?,1,?,?,'A123','ΕΘΝΙΚΗ',60,?)",
 			F.Main.AgentID, row, now, due);
 		F.Exec("INSERT INTO D3200 (AGENTID,WEBIO,G11ROW,D32DAT,D32DRAFTNR,D32BANK,D32AMOUNT,D32DUE) VALUES (?,1,?,?,'B456','ΠΕΙΡΑΙΩΣ',40,?)",
 			F.Main.AgentID, row, now, due);
 
-		string message, text = Print(F.Server.Address, () => Printer.print_receipt(F.Main, row), false, out message);
+		text = Print(F.Server.Address, () => Printer.print_receipt(F.Main, row), false, out message);
 
 		string[] lines = text.Split('\n').Select(l => l.TrimEnd()).ToArray();
 		Assert.Equal(string.Format("{0,-40}  ΑΡΙΘΜΟΣ: {1}", "ΑΠΟΔΕΙΞΗ ΕΙΣΠΡΑΞΗΣ", "ΑΕ-77"), lines[1]);
