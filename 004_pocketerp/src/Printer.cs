@@ -183,7 +183,7 @@ namespace pocketerp
 			{
 				try
 				{
-					Assembly a = System.Reflection.Assembly.Load(String.Format("{0}PocketHTMLprint_NetCF.dll", iFunc.AppPath));
+					Assembly a = System.Reflection.Assembly.LoadFrom(String.Format("{0}PocketHTMLprint_NetCF.dll", iFunc.AppPath));
 					Type t = a.GetType("FieldSoftware.PocketHTMLprint_NetCF.HTMLpr");
 					Object obj=t.InvokeMember("HTMLpr",
 						BindingFlags.CreateInstance, null, null,
@@ -194,8 +194,9 @@ namespace pocketerp
 					t.InvokeMember("Close",
 						BindingFlags.InvokeMethod, null, obj,null);
 				}
-				catch
+				catch (Exception ex)
 				{
+					mf.BeginInvoke((ThreadStart)delegate { MessageBox.Show(ex.Message); });
 				}
 				return;
 			}
@@ -805,7 +806,10 @@ namespace pocketerp
 					flexReport=iFunc.StockReportFlex;
 				}
 			}
-			catch{}
+			catch (Exception ex)
+			{
+				mf.BeginInvoke((ThreadStart)delegate { MessageBox.Show(ex.Message); });
+			}
 			finally
 			{
 				if(xw!=null) xw.Close();

@@ -110,6 +110,10 @@ namespace pocketerp
 			{
 				iFunc.ExcMessage(ex);
 			}
+			finally
+			{
+				cmd.Dispose();
+			}
 		}
 
 		private void Prev_Click(object sender, EventArgs e)
