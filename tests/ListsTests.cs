@@ -205,6 +205,31 @@ public class ListsTests
 	}
 
 	[Fact]
+	public void StockReportLeavesOutCancelledDocuments()
+	{
+		Form2 f2 = F.MainChoice();
+		F.Exec("DELETE FROM ISHOP_S81 WHERE S81COD1='L11K'");
+		F.Exec("INSERT INTO ISHOP_S81 (AGENTID,S81WAREHOUSE,S81COD1,S81SUBCOD,S81QUA1) VALUES (?,?,'L11K','',20)", F.Main.AgentID, F.Main.WarehouseID);
+		DateTime t = new DateTime(2004, 6, 10, 12, 0, 0);
+		int kept = Order("L11S", 2, t, 3m), cancelled = Order("L11S", 2, t, 5m), import = Order("L11S", 3, t, 4m);
+		int cancel = Order("L11S", 5, t, -5m, "ORD_CANCELED_ORDERID", cancelled.ToString());
+		foreach (int[] l in new[] { new[] { kept, 3 }, new[] { cancelled, 5 }, new[] { import, 4 }, new[] { cancel, -5 } })
+			F.Exec("INSERT INTO ORDER_LINE (ORDERID,ORDLINE,ICODE,ISUBCODE,INAME,QUANTITY,PRICE,DISCOUNT,VATPER,UNIT,CREDITDAYS,SWEIGHT,SVOLUME) "
+				+ "VALUES (?,1,'L11K','','Είδος',?,1,0,24,'ΤΕΜ',0,0,0)", l[0], l[1]);
+		Report1 r = Show(() => new Report1("Κατάσταση αποθεμάτων", 1));
+		try
+		{
+			F.Ui(delegate { r.From.Value = r.To.Value = t.Date; });
+			string line = Print(BToolType.Print).Split('\n').Single(l => l.StartsWith("L11K "));
+			Assert.Equal(new[] { 4m, 3m, 20m }.Select(d => d.ToString("F2")), line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Skip(1).Take(3));
+		}
+		finally
+		{
+			Close(r, f2);
+		}
+	}
+
+	[Fact]
 	public void ChEntNumSetsTheNextNumberTheNextDocumentTakes()
 	{
 		Form2 f2 = F.MainChoice();
