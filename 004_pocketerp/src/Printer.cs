@@ -238,387 +238,387 @@ namespace pocketerp
 			InvoiceXmlWriter xw=null;
 			try
 			{
-				int i;
-				int howmany=3;
+			int i;
+			int howmany=3;
 
-				// get this order's data
-				int ord_doc=0, ord_iss=0, ord_canceled_doc=0, ord_canceled_iss=0, creditdays=0;
-				string ord_series=null, ord_canceled_series=string.Empty, signature;
-				DateTime ords_date=DateTime.MinValue;
+			// get this order's data
+			int ord_doc=0, ord_iss=0, ord_canceled_doc=0, ord_canceled_iss=0, creditdays=0;
+			string ord_series=null, ord_canceled_series=string.Empty, signature;
+			DateTime ords_date=DateTime.MinValue;
 
-				decimal OrdDiscountPercGlobal;
-				bool OrdDiscountCalc;
-				vatCollectionList @as=new vatCollectionList();
+			decimal OrdDiscountPercGlobal;
+			bool OrdDiscountCalc;
+			vatCollectionList @as=new vatCollectionList();
 
-				if(prev_order!=ordno || GetOrderDS==null)
-				{
-					string[] cmds={"SELECT *,ol.DISCOUNT AS OL_DISCOUNT FROM ORDER_MAIN om LEFT JOIN ORDER_LINE ol ON (om.ORDERID=ol.ORDERID) WHERE om.ORDERID=?",
-										  "SELECT * FROM ORDER_PROP WHERE ORDERID=? AND PNAME NOT LIKE 'DLV\\_%' ESCAPE '\\'",
-										  "SELECT * FROM ORDER_PROP WHERE ORDERID=? AND PNAME LIKE 'DLV\\_%' ESCAPE '\\'"};
-					GetOrderCmd=new SqlCeCommand[howmany];
-					GetOrderDS=new DataSet[howmany];
-					GetOrderAdapter=new SqlCeDataAdapter[howmany];
-					for(i=0; i<howmany; i++)
-					{
-						GetOrderCmd[i]=new SqlCeCommand(cmds[i], iFunc.DB);
-						GetOrderCmd[i].Parameters.Add("ORDERID", SqlDbType.Int);
-						GetOrderDS[i]=new DataSet();
-						GetOrderAdapter[i]=new SqlCeDataAdapter(GetOrderCmd[i]);
-					}
-					prev_order=ordno;
-				}
-
+			if(prev_order!=ordno || GetOrderDS==null)
+			{
+				string[] cmds={"SELECT *,ol.DISCOUNT AS OL_DISCOUNT FROM ORDER_MAIN om LEFT JOIN ORDER_LINE ol ON (om.ORDERID=ol.ORDERID) WHERE om.ORDERID=?",
+									  "SELECT * FROM ORDER_PROP WHERE ORDERID=? AND PNAME NOT LIKE 'DLV\\_%' ESCAPE '\\'",
+									  "SELECT * FROM ORDER_PROP WHERE ORDERID=? AND PNAME LIKE 'DLV\\_%' ESCAPE '\\'"};
+				GetOrderCmd=new SqlCeCommand[howmany];
+				GetOrderDS=new DataSet[howmany];
+				GetOrderAdapter=new SqlCeDataAdapter[howmany];
 				for(i=0; i<howmany; i++)
 				{
-					GetOrderDS[i].Clear();
-					GetOrderCmd[i].Parameters["ORDERID"].Value=ordno;
-					GetOrderAdapter[i].Fill(GetOrderDS[i]);
+					GetOrderCmd[i]=new SqlCeCommand(cmds[i], iFunc.DB);
+					GetOrderCmd[i].Parameters.Add("ORDERID", SqlDbType.Int);
+					GetOrderDS[i]=new DataSet();
+					GetOrderAdapter[i]=new SqlCeDataAdapter(GetOrderCmd[i]);
 				}
+				prev_order=ordno;
+			}
 
-				DataRow ord=GetOrderDS[0].Tables[0].Rows[0];
-				try{ord_doc=Convert.ToInt32(iFunc.Get(GetOrderDS[0], "DOCID"));}catch{ord_doc=0;}
-				try{creditdays=Convert.ToInt32(iFunc.Get(GetOrderDS[0], "CREDITDAYS"));}catch{creditdays=0;}
-				try{ords_date=Convert.ToDateTime(iFunc.Get(GetOrderDS[0], "LOGTIME"));}catch{ords_date=DateTime.MinValue;}
-				try{OrdDiscountPercGlobal=Convert.ToDecimal(iFunc.Get(GetOrderDS[0],"DISCOUNT"));}catch{OrdDiscountPercGlobal=0M;}
-				try{OrdDiscountCalc=(Convert.ToInt16(iFunc.Get(GetOrderDS[0],"DISCOUNTCALC"), CultureInfo.CurrentCulture)==0)?false:true;}
-				catch {OrdDiscountCalc=false;}
+			for(i=0; i<howmany; i++)
+			{
+				GetOrderDS[i].Clear();
+				GetOrderCmd[i].Parameters["ORDERID"].Value=ordno;
+				GetOrderAdapter[i].Fill(GetOrderDS[i]);
+			}
 
-				if(ord_doc==5)
-				{
-					object ok = iFunc.FindValue(GetOrderDS[1],"ORD_ISSUESEQ");
-					if ((ord_series=(ok as string))==null)
-						ord_series=string.Empty;
-					try {ord_iss=Convert.ToInt32(iFunc.FindValue(GetOrderDS[1],"ORD_ISSUENR"));}
-					catch {ord_iss=0;}
-					
-					try{ord_canceled_doc=Convert.ToInt32(iFunc.FindValue(GetOrderDS[1],"ORD_CANCELED_DOCID"));}
-					catch{ord_canceled_doc=0;}
+			DataRow ord=GetOrderDS[0].Tables[0].Rows[0];
+			try{ord_doc=Convert.ToInt32(iFunc.Get(GetOrderDS[0], "DOCID"));}catch{ord_doc=0;}
+			try{creditdays=Convert.ToInt32(iFunc.Get(GetOrderDS[0], "CREDITDAYS"));}catch{creditdays=0;}
+			try{ords_date=Convert.ToDateTime(iFunc.Get(GetOrderDS[0], "LOGTIME"));}catch{ords_date=DateTime.MinValue;}
+			try{OrdDiscountPercGlobal=Convert.ToDecimal(iFunc.Get(GetOrderDS[0],"DISCOUNT"));}catch{OrdDiscountPercGlobal=0M;}
+			try{OrdDiscountCalc=(Convert.ToInt16(iFunc.Get(GetOrderDS[0],"DISCOUNTCALC"), CultureInfo.CurrentCulture)==0)?false:true;}
+			catch {OrdDiscountCalc=false;}
 
-					ok = iFunc.FindValue(GetOrderDS[1],"ORD_CANCELED_ISSUESEQ");
-					ord_canceled_series=(ok as string);
-					if (ord_canceled_series==null)
-						ord_canceled_series=string.Empty;
-
-					try {ord_canceled_iss=Convert.ToInt32(iFunc.FindValue(GetOrderDS[1],"ORD_CANCELED_ISSUENR"));}
-					catch {ord_canceled_iss=0;}
-				}
-				else
-				{
-					object ok = iFunc.FindValue(GetOrderDS[1],"ORD_ISSUESEQ");
-					ord_series=(ok as string);
-					if (ord_series==null)
-						ord_series=string.Empty;
-					try {ord_iss=Convert.ToInt32(iFunc.FindValue(GetOrderDS[1],"ORD_ISSUENR"));}
-					catch {ord_iss=0;}
-				}
-
-
-				int pname_i=GetOrderDS[1].Tables[0].Columns["PNAME"].Ordinal;
-				string pname, pvalue;
-				custData cdata=new custData();
-				cdata.clear();
-				foreach(DataRow r in GetOrderDS[1].Tables[0].Rows)
-				{
-					pname=pvalue=null;
-					try
-					{
-						pname=((object[])r.ItemArray)[pname_i].ToString();
-						pvalue=iFunc.FindValue(GetOrderDS[1], pname);
-						if(pname=="MBR_LOGIN")
-							cdata.login=pvalue;
-						else if(pname=="MBR_COMPANY")
-							cdata.company=pvalue;
-						else if(pname=="MBR_JOB")
-							cdata.job=pvalue;
-						else if(pname=="MBR_ADDR1")
-							cdata.addr.addr1=pvalue;
-						else if(pname=="MBR_ADDR2")
-							cdata.addr.addr2=pvalue;
-						else if(pname=="MBR_CITY")
-							cdata.addr.city=pvalue;
-						else if(pname=="MBR_ZIP")
-							cdata.addr.zip=pvalue;
-						else if(pname=="MBR_PHONE")
-							cdata.addr.phone=pvalue;
-						else if(pname=="MBR_FAX")
-							cdata.addr.fax=pvalue;
-						else if(pname=="MBR_VATNO")
-							cdata.vatno=pvalue;
-						else if(pname=="MBR_DOY")
-							cdata.doy=pvalue;
-					}
-					catch
-					{
-					}
-				}
-
-				pname_i=GetOrderDS[1].Tables[0].Columns["PNAME"].Ordinal;
-				addrType atype=new addrType();
-				atype.clear();
-
-				foreach(DataRow r in GetOrderDS[2].Tables[0].Rows)
-				{
-					pvalue=pname=null;
-					object[] pname_a=r.ItemArray;
-					try
-					{
-						pname=pname_a[pname_i].ToString();
-						pvalue=iFunc.FindValue(GetOrderDS[2], pname);
-						if(pname=="DLV_ADDR1")
-						{
-							atype.addr1=pvalue;
-							atype.valid=true;
-						}
-						else if(pname=="DLV_ADDR2")
-						{
-							atype.addr2=pvalue;
-							atype.valid=true;
-						}
-						else if(pname=="DLV_CITY")
-						{
-							atype.city=pvalue;
-							atype.valid=true;
-						}
-						else if(pname=="DLV_ZIP")
-						{
-							atype.zip=pvalue;
-							atype.valid=true;
-						}
-						else if(pname=="DLV_PHONE")
-						{
-							atype.phone=pvalue;
-							atype.valid=true;
-						}
-						else if(pname=="DLV_FAX")
-						{
-							atype.fax=pvalue;
-							atype.valid=true;
-						}
-					}
-					catch
-					{
-					}
-				}
-
-				if(!atype.valid)
-					atype=cdata.addr;
+			if(ord_doc==5)
+			{
+				object ok = iFunc.FindValue(GetOrderDS[1],"ORD_ISSUESEQ");
+				if ((ord_series=(ok as string))==null)
+					ord_series=string.Empty;
+				try {ord_iss=Convert.ToInt32(iFunc.FindValue(GetOrderDS[1],"ORD_ISSUENR"));}
+				catch {ord_iss=0;}
 				
+				try{ord_canceled_doc=Convert.ToInt32(iFunc.FindValue(GetOrderDS[1],"ORD_CANCELED_DOCID"));}
+				catch{ord_canceled_doc=0;}
 
-				string tmpFile = String.Format("{0}UnprPrt.xml", Path.GetTempPath());
+				ok = iFunc.FindValue(GetOrderDS[1],"ORD_CANCELED_ISSUESEQ");
+				ord_canceled_series=(ok as string);
+				if (ord_canceled_series==null)
+					ord_canceled_series=string.Empty;
 
-				xw=new InvoiceXmlWriter(tmpFile,Encoding.UTF8);
-				xw.Formatting=Formatting.Indented;
+				try {ord_canceled_iss=Convert.ToInt32(iFunc.FindValue(GetOrderDS[1],"ORD_CANCELED_ISSUENR"));}
+				catch {ord_canceled_iss=0;}
+			}
+			else
+			{
+				object ok = iFunc.FindValue(GetOrderDS[1],"ORD_ISSUESEQ");
+				ord_series=(ok as string);
+				if (ord_series==null)
+					ord_series=string.Empty;
+				try {ord_iss=Convert.ToInt32(iFunc.FindValue(GetOrderDS[1],"ORD_ISSUENR"));}
+				catch {ord_iss=0;}
+			}
 
-				xw.WriteStartDocument();
-				xw.WriteStartElement("invoice");
-				
-				xw.WriteStartElement("invoiceData");
 
-				if(ord_doc==5)
+			int pname_i=GetOrderDS[1].Tables[0].Columns["PNAME"].Ordinal;
+			string pname, pvalue;
+			custData cdata=new custData();
+			cdata.clear();
+			foreach(DataRow r in GetOrderDS[1].Tables[0].Rows)
+			{
+				pname=pvalue=null;
+				try
 				{
-					xw.WriteTag("cancel", iFunc.EntypDesc[ord_doc]);
-					xw.WriteStartElement("cancel_num");
-					if(ord_series!=null && ord_series.Length!=0)
-						xw.WriteTag("series",ord_series);
-					xw.WriteTag("number",ord_iss);
-					xw.WriteEndElement();
-					ord_series=ord_canceled_series;
-					ord_iss=ord_canceled_iss;
+					pname=((object[])r.ItemArray)[pname_i].ToString();
+					pvalue=iFunc.FindValue(GetOrderDS[1], pname);
+					if(pname=="MBR_LOGIN")
+						cdata.login=pvalue;
+					else if(pname=="MBR_COMPANY")
+						cdata.company=pvalue;
+					else if(pname=="MBR_JOB")
+						cdata.job=pvalue;
+					else if(pname=="MBR_ADDR1")
+						cdata.addr.addr1=pvalue;
+					else if(pname=="MBR_ADDR2")
+						cdata.addr.addr2=pvalue;
+					else if(pname=="MBR_CITY")
+						cdata.addr.city=pvalue;
+					else if(pname=="MBR_ZIP")
+						cdata.addr.zip=pvalue;
+					else if(pname=="MBR_PHONE")
+						cdata.addr.phone=pvalue;
+					else if(pname=="MBR_FAX")
+						cdata.addr.fax=pvalue;
+					else if(pname=="MBR_VATNO")
+						cdata.vatno=pvalue;
+					else if(pname=="MBR_DOY")
+						cdata.doy=pvalue;
 				}
+				catch
+				{
+				}
+			}
 
-				xw.WriteTag("inv_typ", iFunc.GetEntypDesc(ord_doc==5 ? ord_canceled_doc : ord_doc));
-				xw.WriteStartElement("inv_num");
+			pname_i=GetOrderDS[1].Tables[0].Columns["PNAME"].Ordinal;
+			addrType atype=new addrType();
+			atype.clear();
+
+			foreach(DataRow r in GetOrderDS[2].Tables[0].Rows)
+			{
+				pvalue=pname=null;
+				object[] pname_a=r.ItemArray;
+				try
+				{
+					pname=pname_a[pname_i].ToString();
+					pvalue=iFunc.FindValue(GetOrderDS[2], pname);
+					if(pname=="DLV_ADDR1")
+					{
+						atype.addr1=pvalue;
+						atype.valid=true;
+					}
+					else if(pname=="DLV_ADDR2")
+					{
+						atype.addr2=pvalue;
+						atype.valid=true;
+					}
+					else if(pname=="DLV_CITY")
+					{
+						atype.city=pvalue;
+						atype.valid=true;
+					}
+					else if(pname=="DLV_ZIP")
+					{
+						atype.zip=pvalue;
+						atype.valid=true;
+					}
+					else if(pname=="DLV_PHONE")
+					{
+						atype.phone=pvalue;
+						atype.valid=true;
+					}
+					else if(pname=="DLV_FAX")
+					{
+						atype.fax=pvalue;
+						atype.valid=true;
+					}
+				}
+				catch
+				{
+				}
+			}
+
+			if(!atype.valid)
+				atype=cdata.addr;
+			
+
+			string tmpFile = String.Format("{0}UnprPrt.xml", Path.GetTempPath());
+
+			xw=new InvoiceXmlWriter(tmpFile,Encoding.UTF8);
+			xw.Formatting=Formatting.Indented;
+
+			xw.WriteStartDocument();
+			xw.WriteStartElement("invoice");
+			
+			xw.WriteStartElement("invoiceData");
+
+			if(ord_doc==5)
+			{
+				xw.WriteTag("cancel", iFunc.EntypDesc[ord_doc]);
+				xw.WriteStartElement("cancel_num");
 				if(ord_series!=null && ord_series.Length!=0)
 					xw.WriteTag("series",ord_series);
 				xw.WriteTag("number",ord_iss);
 				xw.WriteEndElement();
-				xw.WriteTag("date",ords_date.Date.ToShortDateString());
-				xw.WriteTag("time",ords_date.TimeOfDay.ToString());
-				
-				xw.WriteStartElement("customer");
+				ord_series=ord_canceled_series;
+				ord_iss=ord_canceled_iss;
+			}
 
-				xw.WriteTag("custCode",cdata.login);
-				xw.WriteTag("custName",cdata.company);
-				xw.WriteTag("custJob",cdata.job);
-				xw.WriteTag("custVAT",cdata.vatno);
-				xw.WriteTag("custDOY",cdata.doy);
+			xw.WriteTag("inv_typ", iFunc.GetEntypDesc(ord_doc==5 ? ord_canceled_doc : ord_doc));
+			xw.WriteStartElement("inv_num");
+			if(ord_series!=null && ord_series.Length!=0)
+				xw.WriteTag("series",ord_series);
+			xw.WriteTag("number",ord_iss);
+			xw.WriteEndElement();
+			xw.WriteTag("date",ords_date.Date.ToShortDateString());
+			xw.WriteTag("time",ords_date.TimeOfDay.ToString());
+			
+			xw.WriteStartElement("customer");
+
+			xw.WriteTag("custCode",cdata.login);
+			xw.WriteTag("custName",cdata.company);
+			xw.WriteTag("custJob",cdata.job);
+			xw.WriteTag("custVAT",cdata.vatno);
+			xw.WriteTag("custDOY",cdata.doy);
+			
+			xw.WriteStartElement("custAddress");
+			
+			xw.WriteTag("address",cdata.addr.addr1);
+			if(cdata.addr.addr2.Length!=0) xw.WriteTag("address",cdata.addr.addr2);
+			xw.WriteTag("city",cdata.addr.city);
+			xw.WriteTag("zip",cdata.addr.zip);
+			xw.WriteTag("country",string.Empty);
+			if(cdata.addr.phone.Length!=0) xw.WriteTag("phone",cdata.addr.phone);
+			if(cdata.addr.fax.Length!=0) xw.WriteTag("fax",cdata.addr.fax);
+			
+			xw.WriteEndElement();
+			
+			xw.WriteEndElement();
+
+			xw.WriteStartElement("delivery");
+
+			xw.WriteTag("address",atype.addr1);
+			if(atype.addr2.Length!=0) xw.WriteTag("address",atype.addr2);
+			xw.WriteTag("city",atype.city);
+			xw.WriteTag("zip",atype.zip);
+			xw.WriteTag("country",string.Empty);
+			if(atype.phone.Length!=0) xw.WriteTag("phone",atype.phone);
+			if(atype.fax.Length!=0) xw.WriteTag("fax",atype.fax);
+			
+			xw.WriteEndElement();
+
+			xw.WriteTag("dlvreason",iFunc.Get(GetOrderDS[0], "DLVREASON"));
+			xw.WriteTag("departure",iFunc.FindValue(GetOrderDS[1],"ORD_DEPART"));
+
+			signature=iFunc.FindValue(GetOrderDS[1], "ORD_SIGNATURE");
+
+			xw.WriteStartElement("signature");
+			xw.WriteString(signature.Length==0 ? 
+				(ord_doc!=0 && iFunc.Eafdss!=null && iFunc.Eafdss.Length!=0 ? EAFDSS_STR : string.Empty)
+				: signature);
+			xw.WriteEndElement();
+			xw.WriteTag("payment", creditdays<=0 ? "ΜΕΤΡΗΤΟΙΣ" : " ΠΙΣΤΩΣΗ "+creditdays+" ΗΜΕΡΩΝ");
+			xw.WriteTag("deliverytime", DateTime.Now.TimeOfDay.ToString());
+			xw.WriteTag("warehouse", mf.Warehouse);
+
+			xw.WriteEndElement();
+
+			// <items>
+			foreach(DataRow r in GetOrderDS[0].Tables[0].Rows)
+			{
+				xw.WriteStartElement("item");
 				
-				xw.WriteStartElement("custAddress");
-				
-				xw.WriteTag("address",cdata.addr.addr1);
-				if(cdata.addr.addr2.Length!=0) xw.WriteTag("address",cdata.addr.addr2);
-				xw.WriteTag("city",cdata.addr.city);
-				xw.WriteTag("zip",cdata.addr.zip);
-				xw.WriteTag("country",string.Empty);
-				if(cdata.addr.phone.Length!=0) xw.WriteTag("phone",cdata.addr.phone);
-				if(cdata.addr.fax.Length!=0) xw.WriteTag("fax",cdata.addr.fax);
-				
+				xw.WriteTag("Code1",r["ICODE"]);
+				xw.WriteTag("Desc",r["INAME"]);
+				decimal quantity=0M, price=0M, vatper=0M, oldiscount=0M, itemDisc, valueAfterDisc,
+					valueAfterDiscounts;
+
+				try {quantity=(decimal) r["QUANTITY"];} catch {}
+				try	{price=(decimal)r["PRICE"];} catch {}
+				try	{oldiscount=(decimal)r["OL_DISCOUNT"];} catch {}
+				try {vatper=(decimal)r["VATPER"];} catch {}
+
+				decimal prq=quantity*price;
+				if(OrdDiscountCalc) itemDisc=100M-100M*(1M-(oldiscount/100M))*(1M-(OrdDiscountPercGlobal/100M));
+				else itemDisc=oldiscount+OrdDiscountPercGlobal;
+				if(itemDisc<0) itemDisc=0M;
+				else if(itemDisc>100M) itemDisc=100M;
+				decimal itemDiscAbs=itemDisc/100M*prq;
+				valueAfterDisc=(1M-(oldiscount/100M))*prq;
+				valueAfterDiscounts=(1M-(itemDisc/100M))*prq;
+				@as[vatper].val+=valueAfterDiscounts;
+
+				xw.WriteTag("Quantity", quantity.ToString("F03"));
+				xw.WriteTag("Unit",r["UNIT"]);
+				xw.WriteStartElement("Economics");
+				xw.WriteTag("Price", price.ToString(iFunc.PriceFormat));
+				xw.WriteTag("QuantityPrice", (quantity*price).ToString(iFunc.PriceFormat));
+				xw.WriteTag("ItemDiscountPerc",oldiscount.ToString(iFunc.DiscPercFormat));
+				xw.WriteTag("GlobalDiscountPerc",OrdDiscountPercGlobal.ToString(iFunc.DiscPercFormat));
+				xw.WriteStartElement("ItemTotalDiscount");
+				xw.WriteTag("Perc", itemDisc.ToString(iFunc.DiscPercFormat));
+				xw.WriteTag("Abs", itemDiscAbs.ToString(iFunc.PriceFormat));
 				xw.WriteEndElement();
+				xw.WriteTag("ValueAfterItemDiscount", valueAfterDisc.ToString(iFunc.PriceFormat));
+				xw.WriteTag("ValueAfterDiscounts", valueAfterDiscounts.ToString(iFunc.PriceFormat));
 				
+				xw.WriteStartElement("VAT");
+				xw.WriteTag("Perc", vatper.ToString("F02"));
+				xw.WriteTag("Abs", (valueAfterDiscounts*(vatper/100M)).ToString(iFunc.PriceFormat));
 				xw.WriteEndElement();
 
-				xw.WriteStartElement("delivery");
-
-				xw.WriteTag("address",atype.addr1);
-				if(atype.addr2.Length!=0) xw.WriteTag("address",atype.addr2);
-				xw.WriteTag("city",atype.city);
-				xw.WriteTag("zip",atype.zip);
-				xw.WriteTag("country",string.Empty);
-				if(atype.phone.Length!=0) xw.WriteTag("phone",atype.phone);
-				if(atype.fax.Length!=0) xw.WriteTag("fax",atype.fax);
-				
+				xw.WriteTag("FinalValue", (valueAfterDiscounts*(1M+vatper/100M)).ToString("F02"));
 				xw.WriteEndElement();
-
-				xw.WriteTag("dlvreason",iFunc.Get(GetOrderDS[0], "DLVREASON"));
-				xw.WriteTag("departure",iFunc.FindValue(GetOrderDS[1],"ORD_DEPART"));
-
-				signature=iFunc.FindValue(GetOrderDS[1], "ORD_SIGNATURE");
-
-				xw.WriteStartElement("signature");
-				xw.WriteString(signature.Length==0 ? 
-					(ord_doc!=0 && iFunc.Eafdss!=null && iFunc.Eafdss.Length!=0 ? EAFDSS_STR : string.Empty)
-					: signature);
 				xw.WriteEndElement();
-				xw.WriteTag("payment", creditdays<=0 ? "ΜΕΤΡΗΤΟΙΣ" : " ΠΙΣΤΩΣΗ "+creditdays+" ΗΜΕΡΩΝ");
-				xw.WriteTag("deliverytime", DateTime.Now.TimeOfDay.ToString());
-				xw.WriteTag("warehouse", mf.Warehouse);
+			}
 
+			//</items>
+
+			// <grandtotals>
+			xw.WriteStartElement("VATAnalysis");
+			i=1;
+			decimal[] totals={0M,0M,0M};
+			foreach(vatCollection vc in @as)
+			{
+				xw.WriteTag("Num", i++);
+				xw.WriteTag("Value", vc.val.ToString(iFunc.PriceFormat));
+				totals[0]+=vc.val;
+				xw.WriteStartElement("VAT");
+				xw.WriteTag("Perc", vc.vatper.ToString("F02"));
+				xw.WriteTag("Abs", vc.vatval.ToString(iFunc.PriceFormat));
+				totals[1]+=vc.vatval;
 				xw.WriteEndElement();
+				xw.WriteTag("Total", vc.total.ToString(iFunc.PriceFormat));
+				totals[2]+=vc.total;
+			}
+			xw.WriteEndElement();
 
-				// <items>
-				foreach(DataRow r in GetOrderDS[0].Tables[0].Rows)
+			xw.WriteStartElement("GrandTotals");
+			decimal netTotals;
+			netTotals=totals[0]/(1M-(OrdDiscountPercGlobal/100M));
+			xw.WriteTag("Value", netTotals.ToString(iFunc.PriceFormat));
+			xw.WriteTag("Discount", (netTotals-totals[0]).ToString(iFunc.DiscPercFormat));
+			xw.WriteTag("ValueAfterDiscount", totals[0].ToString(iFunc.PriceFormat));
+			xw.WriteTag("VAT", totals[1].ToString(iFunc.PriceFormat));
+			xw.WriteTag("Total", totals[2].ToString(iFunc.PriceFormat));
+			xw.WriteEndElement();
+			// </grandtotals>
+
+			xw.WriteEndElement();
+			xw.WriteEndDocument();
+			xw.Close();
+
+			iFlex flex=PrepareFlex();
+
+			string procFile = String.Format("{0}ProcPrt.txt", Path.GetTempPath());
+			
+			if(flex.ProcessFile(iFunc.InvoiceFlex, tmpFile, procFile))
+			{
+				StreamReader final_read=new StreamReader(procFile, Encoding.GetEncoding(1253));
+				string final_output=final_read.ReadToEnd();
+				final_read.Close();
+
+				if(signature.Length==0)
 				{
-					xw.WriteStartElement("item");
-					
-					xw.WriteTag("Code1",r["ICODE"]);
-					xw.WriteTag("Desc",r["INAME"]);
-					decimal quantity=0M, price=0M, vatper=0M, oldiscount=0M, itemDisc, valueAfterDisc,
-						valueAfterDiscounts;
-
-					try {quantity=(decimal) r["QUANTITY"];} catch {}
-					try	{price=(decimal)r["PRICE"];} catch {}
-					try	{oldiscount=(decimal)r["OL_DISCOUNT"];} catch {}
-					try {vatper=(decimal)r["VATPER"];} catch {}
-
-					decimal prq=quantity*price;
-					if(OrdDiscountCalc) itemDisc=100M-100M*(1M-(oldiscount/100M))*(1M-(OrdDiscountPercGlobal/100M));
-					else itemDisc=oldiscount+OrdDiscountPercGlobal;
-					if(itemDisc<0) itemDisc=0M;
-					else if(itemDisc>100M) itemDisc=100M;
-					decimal itemDiscAbs=itemDisc/100M*prq;
-					valueAfterDisc=(1M-(oldiscount/100M))*prq;
-					valueAfterDiscounts=(1M-(itemDisc/100M))*prq;
-					@as[vatper].val+=valueAfterDiscounts;
-
-					xw.WriteTag("Quantity", quantity.ToString("F03"));
-					xw.WriteTag("Unit",r["UNIT"]);
-					xw.WriteStartElement("Economics");
-					xw.WriteTag("Price", price.ToString(iFunc.PriceFormat));
-					xw.WriteTag("QuantityPrice", (quantity*price).ToString(iFunc.PriceFormat));
-					xw.WriteTag("ItemDiscountPerc",oldiscount.ToString(iFunc.DiscPercFormat));
-					xw.WriteTag("GlobalDiscountPerc",OrdDiscountPercGlobal.ToString(iFunc.DiscPercFormat));
-					xw.WriteStartElement("ItemTotalDiscount");
-					xw.WriteTag("Perc", itemDisc.ToString(iFunc.DiscPercFormat));
-					xw.WriteTag("Abs", itemDiscAbs.ToString(iFunc.PriceFormat));
-					xw.WriteEndElement();
-					xw.WriteTag("ValueAfterItemDiscount", valueAfterDisc.ToString(iFunc.PriceFormat));
-					xw.WriteTag("ValueAfterDiscounts", valueAfterDiscounts.ToString(iFunc.PriceFormat));
-					
-					xw.WriteStartElement("VAT");
-					xw.WriteTag("Perc", vatper.ToString("F02"));
-					xw.WriteTag("Abs", (valueAfterDiscounts*(vatper/100M)).ToString(iFunc.PriceFormat));
-					xw.WriteEndElement();
-
-					xw.WriteTag("FinalValue", (valueAfterDiscounts*(1M+vatper/100M)).ToString("F02"));
-					xw.WriteEndElement();
-					xw.WriteEndElement();
-				}
-
-				//</items>
-
-				// <grandtotals>
-				xw.WriteStartElement("VATAnalysis");
-				i=1;
-				decimal[] totals={0M,0M,0M};
-				foreach(vatCollection vc in @as)
-				{
-					xw.WriteTag("Num", i++);
-					xw.WriteTag("Value", vc.val.ToString(iFunc.PriceFormat));
-					totals[0]+=vc.val;
-					xw.WriteStartElement("VAT");
-					xw.WriteTag("Perc", vc.vatper.ToString("F02"));
-					xw.WriteTag("Abs", vc.vatval.ToString(iFunc.PriceFormat));
-					totals[1]+=vc.vatval;
-					xw.WriteEndElement();
-					xw.WriteTag("Total", vc.total.ToString(iFunc.PriceFormat));
-					totals[2]+=vc.total;
-				}
-				xw.WriteEndElement();
-
-				xw.WriteStartElement("GrandTotals");
-				decimal netTotals;
-				netTotals=totals[0]/(1M-(OrdDiscountPercGlobal/100M));
-				xw.WriteTag("Value", netTotals.ToString(iFunc.PriceFormat));
-				xw.WriteTag("Discount", (netTotals-totals[0]).ToString(iFunc.DiscPercFormat));
-				xw.WriteTag("ValueAfterDiscount", totals[0].ToString(iFunc.PriceFormat));
-				xw.WriteTag("VAT", totals[1].ToString(iFunc.PriceFormat));
-				xw.WriteTag("Total", totals[2].ToString(iFunc.PriceFormat));
-				xw.WriteEndElement();
-				// </grandtotals>
-
-				xw.WriteEndElement();
-				xw.WriteEndDocument();
-				xw.Close();
-
-				iFlex flex=PrepareFlex();
-
-				string procFile = String.Format("{0}ProcPrt.txt", Path.GetTempPath());
-				
-				if(flex.ProcessFile(iFunc.InvoiceFlex, tmpFile, procFile))
-				{
-					StreamReader final_read=new StreamReader(procFile, Encoding.GetEncoding(1253));
-					string final_output=final_read.ReadToEnd();
-					final_read.Close();
-
-					if(signature.Length==0)
+					// do the EAFDSS thingie
+					if(ord_doc!=0 && iFunc.Eafdss!=null && iFunc.Eafdss.Length!=0)
 					{
-						// do the EAFDSS thingie
-						if(ord_doc!=0 && iFunc.Eafdss!=null && iFunc.Eafdss.Length!=0)
+						cISHOP1 sign=new cISHOP1(iFunc.Eafdss, null, 1, iFunc.Gzip, iFunc.TimeoutPeriod);
+						sign.ResellerId = mf.ReselID;
+						sign.ToDo = OrderHowTo.GetSignature;
+						sign.AddSigString(final_output);
+						sign.ExecuteSync();
+						if(sign.SignError==0)
 						{
-							cISHOP1 sign=new cISHOP1(iFunc.Eafdss, null, 1, iFunc.Gzip, iFunc.TimeoutPeriod);
-							sign.ResellerId = mf.ReselID;
-							sign.ToDo = OrderHowTo.GetSignature;
-							sign.AddSigString(final_output);
-							sign.ExecuteSync();
-							if(sign.SignError==0)
-							{
-								signature=sign.Signature;
-								final_output=sign.SignedDoc;
-							}
-							else signature=null;
+							signature=sign.Signature;
+							final_output=sign.SignedDoc;
 						}
-						if(signature!=null && signature.Length!=0)
+						else signature=null;
+					}
+					if(signature!=null && signature.Length!=0)
+					{
+						try
 						{
-							try
-							{
-								SqlCeCommand sqlc=mf.Sql.OrderPropInsertCommand;
-								SqlCeParameterCollection sqlcp=sqlc.Parameters;
-								sqlcp["ORDERID"].Value=ordno;
-								sqlcp["PNAME"].Value="ORD_SIGNATURE";
-								sqlcp["PVALUE"].Value=signature;
-								sqlc.ExecuteNonQuery();
-							}
-							catch
-							{
-							}
+							SqlCeCommand sqlc=mf.Sql.OrderPropInsertCommand;
+							SqlCeParameterCollection sqlcp=sqlc.Parameters;
+							sqlcp["ORDERID"].Value=ordno;
+							sqlcp["PNAME"].Value="ORD_SIGNATURE";
+							sqlcp["PVALUE"].Value=signature;
+							sqlc.ExecuteNonQuery();
+						}
+						catch
+						{
 						}
 					}
-					if(signature==null)
-						mf.BeginInvoke((ThreadStart)delegate { MessageBox.Show(EAFDSS_ERR, "ΠΡΟΣΟΧΗ", MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1); });
-					else
-						DoPrint(mf, final_output);
 				}
-				flex=null;
+				if(signature==null)
+					mf.BeginInvoke((ThreadStart)delegate { MessageBox.Show(EAFDSS_ERR, "ΠΡΟΣΟΧΗ", MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1); });
+				else
+					DoPrint(mf, final_output);
+			}
+			flex=null;
 			}
 			catch (Exception ex)
 			{
@@ -651,111 +651,111 @@ namespace pocketerp
 			string tmpFile=null, outputFile=null;
 			try
 			{
-				// get this order's data
+			// get this order's data
 
-				DataSet ds=iFunc.MakeReceiptDataSet(null,sdId);
-				ds.Tables.Add("ISHOP_MBR");
-				SqlCeCommand rmbrcmd=new SqlCeCommand("SELECT * FROM ISHOP_MBR WHERE AGENTID=? AND LOGIN=?",iFunc.DB);
-				DataRow mr=ds.Tables[0].Rows[0];
-				rmbrcmd.Parameters.Add("AGENTID",SqlDbType.Int).Value=(int)mr["AGENTID"];
-				rmbrcmd.Parameters.Add("LOGIN",SqlDbType.NVarChar).Value=(string)mr["G11ACC"];
-				SqlCeDataAdapter mbradapter=new SqlCeDataAdapter(rmbrcmd);
-				mbradapter.FillSchema(ds,System.Data.SchemaType.Source,"ISHOP_MBR");
-				mbradapter.Fill(ds,"ISHOP_MBR");
+			DataSet ds=iFunc.MakeReceiptDataSet(null,sdId);
+			ds.Tables.Add("ISHOP_MBR");
+			SqlCeCommand rmbrcmd=new SqlCeCommand("SELECT * FROM ISHOP_MBR WHERE AGENTID=? AND LOGIN=?",iFunc.DB);
+			DataRow mr=ds.Tables[0].Rows[0];
+			rmbrcmd.Parameters.Add("AGENTID",SqlDbType.Int).Value=(int)mr["AGENTID"];
+			rmbrcmd.Parameters.Add("LOGIN",SqlDbType.NVarChar).Value=(string)mr["G11ACC"];
+			SqlCeDataAdapter mbradapter=new SqlCeDataAdapter(rmbrcmd);
+			mbradapter.FillSchema(ds,System.Data.SchemaType.Source,"ISHOP_MBR");
+			mbradapter.Fill(ds,"ISHOP_MBR");
 
-				tmpFile = Path.GetTempFileName();
+			tmpFile = Path.GetTempFileName();
 
-				xw=new InvoiceXmlWriter(tmpFile,Encoding.UTF8);
-				xw.Formatting=Formatting.Indented;
-				xw.WriteStartDocument();
-				xw.WriteStartElement("receipt");
+			xw=new InvoiceXmlWriter(tmpFile,Encoding.UTF8);
+			xw.Formatting=Formatting.Indented;
+			xw.WriteStartDocument();
+			xw.WriteStartElement("receipt");
+			
+			xw.WriteStartElement("receiptData");
+
+			xw.WriteTag("inv_typ", iFunc.GetEntypDesc(11));
+			xw.WriteTag("inv_num", (string)mr["G11RFN1"]);
+			DateTime dt=((DateTime)mr["G11RFD"]);
+			xw.WriteTag("date", dt.Date.ToShortDateString());
+			xw.WriteTag("time", dt.TimeOfDay.ToString());
+			
+			xw.WriteStartElement("customer");
+
+			DataRow cr=ds.Tables[2].Rows[0];
+			xw.WriteTag("custCode", iFunc.Str(cr, "LOGIN"));
+			xw.WriteTag("custName", iFunc.Str(cr, "COMPANY"));
+			xw.WriteTag("custJob", iFunc.Str(cr, "JOB"));
+			xw.WriteTag("custVAT", iFunc.Str(cr, "VATNO"));
+			xw.WriteTag("custDOY", iFunc.Str(cr, "DOY"));
+			
+			xw.WriteStartElement("custAddress");
+			
+			xw.WriteTag("address", iFunc.Str(cr, "ADDR1"));
+			string ln=iFunc.Str(cr, "ADDR2");
+			if(ln.Length!=0)
+				xw.WriteTag("address", ln);
+			xw.WriteTag("city", iFunc.Str(cr, "CITY"));
+			xw.WriteTag("zip", iFunc.Str(cr, "ZIP"));
+			xw.WriteTag("country", iFunc.Str(cr, "COUNTRY"));
+			ln=iFunc.Str(cr, "PHONE");
+			if(ln.Length!=0)
+				xw.WriteTag("phone",ln);
+			ln=iFunc.Str(cr, "FAX");
+			if(ln.Length!=0)
+				xw.WriteTag("fax",ln);
+			
+			xw.WriteEndElement();
+			
+			xw.WriteEndElement();
+			xw.WriteTag("reason", "ΕΝΑΝΤΙ ΛΟΓΑΡΙΑΣΜΟΥ");
+
+			xw.WriteEndElement();	// </receiptData>
+			//<items>
+			int i=1;
+			decimal sumpay=0M, amount;
+			decimal Total=(decimal)mr["G11VAL"];
+			foreach(DataRow r in ds.Tables[1].Rows)
+			{
+				xw.WriteStartElement("line");
 				
-				xw.WriteStartElement("receiptData");
+				xw.WriteTag("Num", i++);
+				xw.WriteTag("Desc", "ΕΠΙΤΑΓΗ");
+				xw.WriteTag("Bank", iFunc.Str(r, "D32BANK"));
+				xw.WriteTag("DraftNo", iFunc.Str(r, "D32DRAFTNR"));
+				xw.WriteTag("DueDate", ((DateTime)r["D32DUE"]).ToShortDateString());
+				amount=(decimal)r["D32AMOUNT"];
+				xw.WriteTag("Amount", amount.ToString(iFunc.PriceFormat));
 
-				xw.WriteTag("inv_typ", iFunc.GetEntypDesc(11));
-				xw.WriteTag("inv_num", (string)mr["G11RFN1"]);
-				DateTime dt=((DateTime)mr["G11RFD"]);
-				xw.WriteTag("date", dt.Date.ToShortDateString());
-				xw.WriteTag("time", dt.TimeOfDay.ToString());
+				sumpay+=amount;
+				xw.WriteEndElement();
+			}
+			if(Total>sumpay)
+			{
+				xw.WriteStartElement("line");
 				
-				xw.WriteStartElement("customer");
-
-				DataRow cr=ds.Tables[2].Rows[0];
-				xw.WriteTag("custCode", iFunc.Str(cr, "LOGIN"));
-				xw.WriteTag("custName", iFunc.Str(cr, "COMPANY"));
-				xw.WriteTag("custJob", iFunc.Str(cr, "JOB"));
-				xw.WriteTag("custVAT", iFunc.Str(cr, "VATNO"));
-				xw.WriteTag("custDOY", iFunc.Str(cr, "DOY"));
-				
-				xw.WriteStartElement("custAddress");
-				
-				xw.WriteTag("address", iFunc.Str(cr, "ADDR1"));
-				string ln=iFunc.Str(cr, "ADDR2");
-				if(ln.Length!=0)
-					xw.WriteTag("address", ln);
-				xw.WriteTag("city", iFunc.Str(cr, "CITY"));
-				xw.WriteTag("zip", iFunc.Str(cr, "ZIP"));
-				xw.WriteTag("country", iFunc.Str(cr, "COUNTRY"));
-				ln=iFunc.Str(cr, "PHONE");
-				if(ln.Length!=0)
-					xw.WriteTag("phone",ln);
-				ln=iFunc.Str(cr, "FAX");
-				if(ln.Length!=0)
-					xw.WriteTag("fax",ln);
+				xw.WriteTag("Num", i);
+				xw.WriteTag("Desc", "ΜΕΤΡΗΤΑ");
+				xw.WriteTag("Amount", (Total-sumpay));
 				
 				xw.WriteEndElement();
-				
-				xw.WriteEndElement();
-				xw.WriteTag("reason", "ΕΝΑΝΤΙ ΛΟΓΑΡΙΑΣΜΟΥ");
+			}
+			xw.WriteTag("Total", Total);
+			xw.WriteEndElement();
+			xw.WriteEndDocument();
+			xw.Close();
 
-				xw.WriteEndElement();	// </receiptData>
-				//<items>
-				int i=1;
-				decimal sumpay=0M, amount;
-				decimal Total=(decimal)mr["G11VAL"];
-				foreach(DataRow r in ds.Tables[1].Rows)
-				{
-					xw.WriteStartElement("line");
-					
-					xw.WriteTag("Num", i++);
-					xw.WriteTag("Desc", "ΕΠΙΤΑΓΗ");
-					xw.WriteTag("Bank", iFunc.Str(r, "D32BANK"));
-					xw.WriteTag("DraftNo", iFunc.Str(r, "D32DRAFTNR"));
-					xw.WriteTag("DueDate", ((DateTime)r["D32DUE"]).ToShortDateString());
-					amount=(decimal)r["D32AMOUNT"];
-					xw.WriteTag("Amount", amount.ToString(iFunc.PriceFormat));
+			iFlex flex=PrepareFlex();
 
-					sumpay+=amount;
-					xw.WriteEndElement();
-				}
-				if(Total>sumpay)
-				{
-					xw.WriteStartElement("line");
-					
-					xw.WriteTag("Num", i);
-					xw.WriteTag("Desc", "ΜΕΤΡΗΤΑ");
-					xw.WriteTag("Amount", (Total-sumpay));
-					
-					xw.WriteEndElement();
-				}
-				xw.WriteTag("Total", Total);
-				xw.WriteEndElement();
-				xw.WriteEndDocument();
-				xw.Close();
+			outputFile=Path.GetTempFileName();
 
-				iFlex flex=PrepareFlex();
+			if(flex.ProcessFile(iFunc.ReceiptFlex, tmpFile, outputFile))
+			{
+				StreamReader final_read=new StreamReader(outputFile, Encoding.GetEncoding(1253));
+				string final_output=final_read.ReadToEnd();
+				final_read.Close();
 
-				outputFile=Path.GetTempFileName();
-
-				if(flex.ProcessFile(iFunc.ReceiptFlex, tmpFile, outputFile))
-				{
-					StreamReader final_read=new StreamReader(outputFile, Encoding.GetEncoding(1253));
-					string final_output=final_read.ReadToEnd();
-					final_read.Close();
-
-					DoPrint(mf, final_output);
-				}
-				flex=null;
+				DoPrint(mf, final_output);
+			}
+			flex=null;
 			}
 			catch (Exception ex)
 			{
