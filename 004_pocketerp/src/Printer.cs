@@ -183,7 +183,7 @@ namespace pocketerp
 			{
 				try
 				{
-					Assembly a = System.Reflection.Assembly.Load(String.Format("{0}PocketHTMLprint_NetCF.dll", iFunc.AppPath));
+					Assembly a = System.Reflection.Assembly.LoadFrom(String.Format("{0}PocketHTMLprint_NetCF.dll", iFunc.AppPath));
 					Type t = a.GetType("FieldSoftware.PocketHTMLprint_NetCF.HTMLpr");
 					Object obj=t.InvokeMember("HTMLpr",
 						BindingFlags.CreateInstance, null, null,
@@ -194,8 +194,9 @@ namespace pocketerp
 					t.InvokeMember("Close",
 						BindingFlags.InvokeMethod, null, obj,null);
 				}
-				catch
+				catch (Exception ex)
 				{
+					mf.BeginInvoke((ThreadStart)delegate { MessageBox.Show(ex.Message); });
 				}
 				return;
 			}
@@ -234,6 +235,9 @@ namespace pocketerp
 			if(mf==null || ordno==0) return; // error
 
 			IsNotPrinting.WaitOne();
+			InvoiceXmlWriter xw=null;
+			try
+			{
 			int i;
 			int howmany=3;
 
@@ -402,7 +406,7 @@ namespace pocketerp
 
 			string tmpFile = String.Format("{0}UnprPrt.xml", Path.GetTempPath());
 
-			InvoiceXmlWriter xw=new InvoiceXmlWriter(tmpFile,Encoding.UTF8);
+			xw=new InvoiceXmlWriter(tmpFile,Encoding.UTF8);
 			xw.Formatting=Formatting.Indented;
 
 			xw.WriteStartDocument();
@@ -615,8 +619,16 @@ namespace pocketerp
 					DoPrint(mf, final_output);
 			}
 			flex=null;
-
-			IsNotPrinting.Set();
+			}
+			catch (Exception ex)
+			{
+				mf.BeginInvoke((ThreadStart)delegate { MessageBox.Show(ex.Message); });
+			}
+			finally
+			{
+				if(xw!=null) xw.Close();
+				IsNotPrinting.Set();
+			}
 		}
 
 		public static void print_receipt(Form1 mf, int g11row)
@@ -635,6 +647,10 @@ namespace pocketerp
 			int sdId = sd.id;
 
 			IsNotPrinting.WaitOne();
+			InvoiceXmlWriter xw=null;
+			string tmpFile=null, outputFile=null;
+			try
+			{
 			// get this order's data
 
 			DataSet ds=iFunc.MakeReceiptDataSet(null,sdId);
@@ -647,9 +663,9 @@ namespace pocketerp
 			mbradapter.FillSchema(ds,System.Data.SchemaType.Source,"ISHOP_MBR");
 			mbradapter.Fill(ds,"ISHOP_MBR");
 
-			string tmpFile = Path.GetTempFileName();
+			tmpFile = Path.GetTempFileName();
 
-			InvoiceXmlWriter xw=new InvoiceXmlWriter(tmpFile,Encoding.UTF8);
+			xw=new InvoiceXmlWriter(tmpFile,Encoding.UTF8);
 			xw.Formatting=Formatting.Indented;
 			xw.WriteStartDocument();
 			xw.WriteStartElement("receipt");
@@ -729,7 +745,7 @@ namespace pocketerp
 
 			iFlex flex=PrepareFlex();
 
-			string outputFile=Path.GetTempFileName();
+			outputFile=Path.GetTempFileName();
 
 			if(flex.ProcessFile(iFunc.ReceiptFlex, tmpFile, outputFile))
 			{
@@ -738,13 +754,20 @@ namespace pocketerp
 				final_read.Close();
 
 				DoPrint(mf, final_output);
-
-				File.Delete(outputFile);
-				File.Delete(tmpFile);
 			}
 			flex=null;
-
-			IsNotPrinting.Set();
+			}
+			catch (Exception ex)
+			{
+				mf.BeginInvoke((ThreadStart)delegate { MessageBox.Show(ex.Message); });
+			}
+			finally
+			{
+				if(xw!=null) xw.Close();
+				if(outputFile!=null) File.Delete(outputFile);
+				if(tmpFile!=null) File.Delete(tmpFile);
+				IsNotPrinting.Set();
+			}
 		}
 
 		public static void print_report(Form1 mf, int reportnum, DateTime d1, DateTime d2)
@@ -783,7 +806,10 @@ namespace pocketerp
 					flexReport=iFunc.StockReportFlex;
 				}
 			}
-			catch{}
+			catch (Exception ex)
+			{
+				mf.BeginInvoke((ThreadStart)delegate { MessageBox.Show(ex.Message); });
+			}
 			finally
 			{
 				if(xw!=null) xw.Close();
@@ -919,7 +945,7 @@ namespace pocketerp
 				"				WHEN 4 THEN QUANTITY ELSE 0 END AS IMPORTS, CASE(DOCID) WHEN 1 THEN QUANTITY\r\n"+
 				"				WHEN 2 THEN QUANTITY WHEN 7 THEN QUANTITY ELSE 0 END AS EXPORTS,* FROM ORDER_LINE ol\r\n"+
 				"				LEFT JOIN ORDER_MAIN om ON (om.ORDERID=ol.ORDERID AND LOGTIME BETWEEN ? AND ?)\r\n"+
-				"				LEFT JOIN ORDER_PROP op ON (om.ORDERID=op.ORDERID AND PNAME='ORD_CANCELED_ORDERID'\r\n"+
+				"				LEFT JOIN ORDER_PROP op ON (PNAME='ORD_CANCELED_ORDERID'\r\n"+
 				"				AND CONVERT(INT,PVALUE)=om.ORDERID) WHERE ((DOCID>=1 AND DOCID<=4) OR DOCID=7) AND\r\n"+
 				"				op.ORDERID IS NULL AND ICODE IN (SELECT DISTINCT S81COD1 FROM ISHOP_S81 WHERE\r\n"+
 				"				AGENTID=? AND S81WAREHOUSE=? AND S81QUA1<>0) AND AGENTID=?";
