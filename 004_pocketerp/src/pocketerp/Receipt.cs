@@ -252,15 +252,14 @@ namespace pocketerp
 			decimal bal = 0M;
 			try
 			{
-				using (SqlCeCommand cmd = new SqlCeCommand(@"SELECT SUM(CASE G11FDC WHEN 0 THEN G11VAL WHEN 1 THEN -G11VAL ELSE 0 END)
-					FROM G1100 WHERE AGENTID=? AND G11CAT=1 AND G11ACC=?", iFunc.DB))
-				{
-					cmd.Parameters.Add("AGENTID", SqlDbType.Int).Value = F.AgentID;
-					cmd.Parameters.Add("G11ACC", SqlDbType.NVarChar).Value = login;
-					object o = cmd.ExecuteScalar();
-					if (o != null && o != DBNull.Value)
-						bal = Convert.ToDecimal(o);
-				}
+				SqlCeCommand cmd = new SqlCeCommand(@"SELECT SUM(CASE G11FDC WHEN 0 THEN G11VAL WHEN 1 THEN -G11VAL ELSE 0 END)
+					FROM G1100 WHERE AGENTID=? AND G11CAT=1 AND G11ACC=?", iFunc.DB);
+				cmd.Parameters.Add("AGENTID", SqlDbType.Int).Value = F.AgentID;
+				cmd.Parameters.Add("G11ACC", SqlDbType.NVarChar).Value = login;
+				object o = cmd.ExecuteScalar();
+				cmd.Dispose();
+				if (o != null && o != DBNull.Value)
+					bal = Convert.ToDecimal(o);
 			}
 			catch {}
 			Balance.Text = Math.Abs(bal).ToString(iFunc.CurrFormat) + (bal < 0 ? " Π" : " Χ");
