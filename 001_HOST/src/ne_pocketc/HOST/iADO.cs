@@ -96,7 +96,7 @@ namespace com.bratanix
 
 public class ServerQueryClient
 {
-	private const int DEFAULT_TIMEOUT = 60000;
+	private const int DEFAULT_TIMEOUT = 60;
 	public bool Succeeded;	// result of the last command
 	public bool ret { get { return Succeeded; } }
 	public string mesg;	// message of the last command
@@ -758,7 +758,7 @@ public class ServerQueryClient
 			if (ac == null) ac = new AsyncCallback(myReadCallBack);
 
 			DateTime Zero = DateTime.Now;
-			TimeSpan diff = new TimeSpan (Timeout*10000L);	// Ticks
+			TimeSpan diff = new TimeSpan (Timeout*10000000L);	// Ticks
 			while (DateTime.Now <= Zero + diff &&
 				stob.netstream.CanRead==false)
 			{
