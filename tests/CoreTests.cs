@@ -119,6 +119,81 @@ public class CoreTests
 		+ "<records total=\"1\" totalpages=\"1\"><rec><fx0>2008-03-14 10:22:05</fx0><fx1>5</fx1><fx2>2.50</fx2>"
 		+ "<fx3>09:30:15</fx3><fx4>20080314102205</fx4><fx5>Παπαδόπουλος &amp; Σια</fx5></rec></records></query></root>";
 
+	// answers the first request with the answer, on a free port of 127.0.0.1
+	static HttpListener Serve(string answer, out string server)
+	{
+		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+		free.Start();
+		server = "127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port;
+		free.Stop();
+		HttpListener l = new HttpListener();
+		l.Prefixes.Add("http://" + server + "/");
+		l.Start();
+		l.BeginGetContext(delegate (IAsyncResult ar)
+		{
+			HttpListenerContext c = l.EndGetContext(ar);
+			new StreamReader(c.Request.InputStream).ReadToEnd();
+			byte[] b = Encoding.UTF8.GetBytes(answer);
+			c.Response.OutputStream.Write(b, 0, b.Length);
+			c.Response.Close();
+		}, null);
+		return l;
+	}
+
+	static void Pump(ref bool done)
+	{
+		for (int i = 0; !done && i < 2000; i++)
+		{
+			Application.DoEvents();
+			Thread.Sleep(10);
+		}
+	}
+
+	[Fact]
+	public void QueryClientStopsWhenItsProgressFormLosesFocus()
+	{
+		ServerQueryClient q = new ServerQueryClient("127.0.0.1:1", null);
+		q.AddQuery("SELECT 1");
+		bool done = false, stuck = false;
+		Form form = new Form();
+		IntPtr h = form.Handle;
+		// ends a deadlock of the window's thread with the worker
+		System.Threading.Timer breaker = new System.Threading.Timer(delegate
+		{
+			stuck = true;
+			typeof(ServerQueryClient).GetField("isrunning", AppFixture.Priv).SetValue(q, false);
+		}, null, 10000, Timeout.Infinite);
+		q.ExecuteAsync(form, new EventHandler(delegate { done = true; }));
+		Thread.Sleep(300);	// the worker waits for the window's thread to show its state
+		Form progress = AppFixture.Field<Form>(q, "xform1");
+		typeof(Form).GetMethod("OnDeactivate", AppFixture.Priv).Invoke(progress, new object[] { EventArgs.Empty });
+		Pump(ref done);
+		breaker.Dispose();
+		form.Dispose();
+		Assert.False(stuck);
+		Assert.True(done);
+	}
+
+	[Fact]
+	public void TransactionClientHasItsIdWhenAsyncFinishes()
+	{
+		string server;
+		HttpListener l = Serve("<root><query><ret>1</ret><srvtime>2008-03-14 10:22:05</srvtime><fields total=\"1\"><fx0><name>TRANSID</name>"
+			+ "<type>int</type><max_length>11</max_length><meta>I</meta></fx0></fields><records total=\"1\" totalpages=\"1\"><rec><fx0>4711</fx0></rec></records></query></root>", out server);
+		cISHOP1 c = new cISHOP1(server, null, 1, false, 10);
+		c.AddQuantity("F100", "", 1);
+		int tid = -1;
+		bool done = false;
+		Form form = new Form();
+		IntPtr h = form.Handle;
+		c.ExecuteAsync(form, null, new EventHandler(delegate { tid = c.TransactionId; done = true; }));
+		Pump(ref done);
+		l.Close();
+		form.Dispose();
+		Assert.True(done);
+		Assert.Equal(4711, tid);
+	}
+
 	[Fact]
 	public void QueryClientReadsTypedAnswer()
 	{

@@ -836,7 +836,7 @@ public class ServerQueryClient
 	private void form1_Deactivate(object sender, EventArgs e)
 	{
 		thr1=false;
-		while (isrunning==true) Thread.Sleep(10);
+		while (isrunning==true) { Application.DoEvents(); Thread.Sleep(10); }
 	}
 
 	private void buttonX1_Click(object sender, EventArgs e)
@@ -1131,8 +1131,6 @@ namespace com.bratanix
 
 		public override void realex_leaving()
 		{
-			base.realex_leaving();
-
 			for (int i=0;i<nQueries;i++){
 				iQuery q = Query(i);
 
@@ -1157,6 +1155,7 @@ namespace com.bratanix
 			if (todo == OrderHowTo.GetSignature && sig_error == 0) {
 				eafdss_src=GetStringConverted(eafdss_src,eafdss_sig);
 			}
+			base.realex_leaving();
 		}
 
 		private string GetStringConverted(string orig_str, string data_str)
