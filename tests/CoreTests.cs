@@ -235,7 +235,7 @@ public class CoreTests
 
 		Assert.True(done);
 		Assert.Equal("/pda/cedata.php", path);
-		Assert.Equal("NULL=0&PAGENO=0&PGSIZE=0&QUERY0=SELECT * FROM RESELLER WHERE RESELID=? AND PASSWD=?&DATA0_0=17&DATA0_1=s%20cret", body);
+		Assert.Equal("NULL=0&PAGENO=0&PGSIZE=0&QUERY0=SELECT%20%2A%20FROM%20RESELLER%20WHERE%20RESELID%3D%3F%20AND%20PASSWD%3D%3F&DATA0_0=17&DATA0_1=s%20cret", body);
 		Assert.True(q.ret);
 		Assert.True(q[0].Ret);
 		Assert.Equal(new DateTime(2008, 3, 14, 10, 22, 5), q[0].ServerTime);

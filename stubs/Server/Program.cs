@@ -178,7 +178,7 @@ class PocketServer
 		rs.Close();
 	}
 
-	// key=value pairs split on '&' and the first '='; QUERYn values are raw SQL, the rest are URL-encoded
+	// key=value pairs split on '&' and the first '=', the values URL-encoded
 	static Dictionary<string, List<string>> ParseForm(string body)
 	{
 		Dictionary<string, List<string>> f = new Dictionary<string, List<string>>();
@@ -187,7 +187,7 @@ class PocketServer
 			int i = kv.IndexOf('=');
 			if (i < 0) continue;
 			string k = kv.Substring(0, i), v = kv.Substring(i + 1);
-			if (!k.StartsWith("QUERY")) v = Uri.UnescapeDataString(v);
+			v = Uri.UnescapeDataString(v);
 			List<string> l;
 			if (!f.TryGetValue(k, out l)) f[k] = l = new List<string>();
 			l.Add(v);

@@ -632,8 +632,8 @@ public class ServerQueryClient
 		list.AddRange(xutf.GetBytes(String.Format("&PAGENO={0}&PGSIZE={1}",
 			RequestedPage, PageSize)));
 		for (i1=0;i1<nquery;i1++){
-			list.AddRange(xutf.GetBytes(String.Format("&QUERY{0}={1}", i1,
-				(String)queries[i1])));
+			list.AddRange(xutf.GetBytes(String.Format("&QUERY{0}=", i1)));
+			list.AddRange(IncaGlobal.URL_Encode(xutf.GetBytes((String)queries[i1])));
 			np=((ArrayList)paramList[i1]).Count;
 			for (np2 = 0; np2 < np; np2++) {
 				list.AddRange(xutf.GetBytes(String.Format("&DATA{0}_{1}=", i1, np2)));
