@@ -195,6 +195,25 @@ public class CoreTests
 	}
 
 	[Fact]
+	public void FormSendReportsWhatFailed()
+	{
+		string file = Path.GetTempFileName();
+		iFormSend f = new iFormSend("http://127.0.0.1:1/ishop/mycab.php", null);
+		f.AddFile("FILE", file);
+		Assert.Null(f.Execute());
+		Assert.StartsWith("Connection failed: ", f.message);
+		File.Delete(file);
+
+		string server;
+		HttpListener l = Serve("PK", out server);
+		f = new iFormSend("http://" + server + "/ishop/mycab.php", null);
+		f.OutputFile = Path.Combine(file, "PocketERP.CAB");	// in a folder that is not there
+		Assert.Null(f.Execute());
+		l.Close();
+		Assert.NotEqual("", f.message);
+	}
+
+	[Fact]
 	public void QueryClientReadsTypedAnswer()
 	{
 		TcpListener free = new TcpListener(IPAddress.Loopback, 0);

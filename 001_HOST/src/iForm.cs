@@ -169,6 +169,7 @@ namespace com.bratanix
 				}
 				catch(Exception e)
 				{
+					foreach(FileStream f in flist) f.Close();
 					message=e.Message;
 					return false;
 				}
@@ -191,7 +192,17 @@ namespace com.bratanix
 
 			webrq.ContentLength = i_size;
 
-			Stream rqStream = webrq.GetRequestStream();
+			Stream rqStream;
+			try
+			{
+				rqStream = webrq.GetRequestStream();
+			}
+			catch(System.Exception e)
+			{
+				foreach(FileStream f in flist) f.Close();
+				message="Connection failed: " + e.Message;
+				return false;
+			}
 
 			// Write the data
 			rqStream.Write(hdr,0,hdr.Length);
@@ -337,8 +348,10 @@ namespace com.bratanix
 						File.Delete(otmp);
 				}
 			}
-			catch
+			catch(System.Exception e)
 			{
+				message=e.Message;
+				res=null;
 				if(output!=null)	output.Close();
 				if(reader!=null)	reader.Close();
 				if(rsStream!=null)	rsStream.Close();
