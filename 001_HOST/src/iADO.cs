@@ -150,7 +150,7 @@ namespace com.bratanix
 			if(start<0)
 				start=0;
 			else if(start>=nr && nr>0)
-				start=nr-1;
+				start=nr;
 			if(end>nr || end<0)
 				end=nr;
 

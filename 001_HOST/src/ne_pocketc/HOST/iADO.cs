@@ -253,6 +253,9 @@ public class ServerQueryClient
 				}
 				catch
 				{
+				    s1.Close();
+				    File.Delete(aa);
+				    throw;
 				}
 				if (f1 != System.IntPtr.Zero)
 				{
@@ -522,6 +525,8 @@ public class ServerQueryClient
 				}
 			}
 		} catch(System.Exception e) {
+			mesg = e.Message;
+			Succeeded = false;
 			MessageBox.Show(e.Message);
 		} finally {
 			if (xreader != null)
@@ -772,8 +777,9 @@ public class ServerQueryClient
 			}
 			if (stob.error == false) ok = true;
 		}
-		catch
+		catch (System.Exception e1)
 		{
+			mesg="Could not store answer: "+e1.Message;
 		}
 		finally
 		{
