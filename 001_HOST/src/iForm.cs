@@ -147,9 +147,9 @@ namespace com.bratanix
 				foreach( string k in vars.Keys )
 				{
 					s=(string)k;
-					sb.Append("--" + bndr + "\n");
-					sb.Append("Content-Disposition: form-data; name=\"" + s + "\"\n\n");
-					sb.Append(vars.Get(s) + "\n");
+					sb.Append("--" + bndr + "\r\n");
+					sb.Append("Content-Disposition: form-data; name=\"" + s + "\"\r\n\r\n");
+					sb.Append(vars.Get(s) + "\r\n");
 				}
 			}
 			s=sb.ToString();
@@ -169,29 +169,40 @@ namespace com.bratanix
 				}
 				catch(Exception e)
 				{
+					foreach(FileStream f in flist) f.Close();
 					message=e.Message;
 					return false;
 				}
 				flist.Add(file);
 				i_size+=file.Length;
 
-				sb.Append("--" + bndr + "\n");
+				sb.Append("--" + bndr + "\r\n");
 				sb.Append("Content-Disposition: form-data; name=\"" + s + "\"; ");
 				sb.Append("filename=\"");
 				sb.Append(fn);
-				sb.Append("\"\n");
-				sb.Append("Content-Type: application/octet-stream\n\n");
-				sb.Append("\n");
+				sb.Append("\"\r\n");
+				sb.Append("Content-Type: application/octet-stream\r\n\r\n");
+				sb.Append("\r\n");
 			}
 			s=sb.ToString();
 			byte[] fh = enc1.GetBytes( s );
 			i_size+=fh.Length;
-			byte[] tr = enc1.GetBytes( "--" + bndr + "--\n");
+			byte[] tr = enc1.GetBytes( "--" + bndr + "--\r\n");
 			i_size+=tr.Length;
 
 			webrq.ContentLength = i_size;
 
-			Stream rqStream = webrq.GetRequestStream();
+			Stream rqStream;
+			try
+			{
+				rqStream = webrq.GetRequestStream();
+			}
+			catch(System.Exception e)
+			{
+				foreach(FileStream f in flist) f.Close();
+				message="Connection failed: " + e.Message;
+				return false;
+			}
 
 			// Write the data
 			rqStream.Write(hdr,0,hdr.Length);
@@ -206,12 +217,12 @@ namespace com.bratanix
 				file=(FileStream)flist[j++];
 				fn=files.Get(s);
 				sb.Length=0;
-				sb.Append("--" + bndr + "\n");
+				sb.Append("--" + bndr + "\r\n");
 				sb.Append("Content-Disposition: form-data; name=\"" + s + "\"; ");
 				sb.Append("filename=\"");
 				sb.Append(fn);
-				sb.Append("\"\n");
-				sb.Append("Content-Type: application/octet-stream\n\n");
+				sb.Append("\"\r\n");
+				sb.Append("Content-Type: application/octet-stream\r\n\r\n");
 				s=sb.ToString();
 				hdr = enc1.GetBytes( s );
 				rqStream.Write(hdr,0,hdr.Length);
@@ -220,7 +231,7 @@ namespace com.bratanix
 
 				// Clean up 
 				file.Close();
-				s="\n";
+				s="\r\n";
 				hdr = enc1.GetBytes( s );
 				rqStream.Write(hdr,0,hdr.Length);
 			}	
@@ -337,8 +348,10 @@ namespace com.bratanix
 						File.Delete(otmp);
 				}
 			}
-			catch
+			catch(System.Exception e)
 			{
+				message=e.Message;
+				res=null;
 				if(output!=null)	output.Close();
 				if(reader!=null)	reader.Close();
 				if(rsStream!=null)	rsStream.Close();

@@ -96,7 +96,7 @@ namespace com.bratanix
 
 public class ServerQueryClient
 {
-	private const int DEFAULT_TIMEOUT = 60000;
+	private const int DEFAULT_TIMEOUT = 60;
 	public bool Succeeded;	// result of the last command
 	public bool ret { get { return Succeeded; } }
 	public string mesg;	// message of the last command
@@ -253,6 +253,9 @@ public class ServerQueryClient
 				}
 				catch
 				{
+				    s1.Close();
+				    File.Delete(aa);
+				    throw;
 				}
 				if (f1 != System.IntPtr.Zero)
 				{
@@ -522,6 +525,8 @@ public class ServerQueryClient
 				}
 			}
 		} catch(System.Exception e) {
+			mesg = e.Message;
+			Succeeded = false;
 			MessageBox.Show(e.Message);
 		} finally {
 			if (xreader != null)
@@ -632,8 +637,8 @@ public class ServerQueryClient
 		list.AddRange(xutf.GetBytes(String.Format("&PAGENO={0}&PGSIZE={1}",
 			RequestedPage, PageSize)));
 		for (i1=0;i1<nquery;i1++){
-			list.AddRange(xutf.GetBytes(String.Format("&QUERY{0}={1}", i1,
-				(String)queries[i1])));
+			list.AddRange(xutf.GetBytes(String.Format("&QUERY{0}=", i1)));
+			list.AddRange(IncaGlobal.URL_Encode(xutf.GetBytes((String)queries[i1])));
 			np=((ArrayList)paramList[i1]).Count;
 			for (np2 = 0; np2 < np; np2++) {
 				list.AddRange(xutf.GetBytes(String.Format("&DATA{0}_{1}=", i1, np2)));
@@ -758,7 +763,7 @@ public class ServerQueryClient
 			if (ac == null) ac = new AsyncCallback(myReadCallBack);
 
 			DateTime Zero = DateTime.Now;
-			TimeSpan diff = new TimeSpan (Timeout*10000L);	// Ticks
+			TimeSpan diff = new TimeSpan (Timeout*10000000L);	// Ticks
 			while (DateTime.Now <= Zero + diff &&
 				stob.netstream.CanRead==false)
 			{
@@ -772,8 +777,9 @@ public class ServerQueryClient
 			}
 			if (stob.error == false) ok = true;
 		}
-		catch
+		catch (System.Exception e1)
 		{
+			mesg="Could not store answer: "+e1.Message;
 		}
 		finally
 		{
@@ -836,7 +842,7 @@ public class ServerQueryClient
 	private void form1_Deactivate(object sender, EventArgs e)
 	{
 		thr1=false;
-		while (isrunning==true) Thread.Sleep(10);
+		while (isrunning==true) { Application.DoEvents(); Thread.Sleep(10); }
 	}
 
 	private void buttonX1_Click(object sender, EventArgs e)
@@ -1131,8 +1137,6 @@ namespace com.bratanix
 
 		public override void realex_leaving()
 		{
-			base.realex_leaving();
-
 			for (int i=0;i<nQueries;i++){
 				iQuery q = Query(i);
 
@@ -1157,6 +1161,7 @@ namespace com.bratanix
 			if (todo == OrderHowTo.GetSignature && sig_error == 0) {
 				eafdss_src=GetStringConverted(eafdss_src,eafdss_sig);
 			}
+			base.realex_leaving();
 		}
 
 		private string GetStringConverted(string orig_str, string data_str)
