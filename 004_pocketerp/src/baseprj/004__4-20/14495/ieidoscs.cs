@@ -33,7 +33,7 @@ namespace pocketerp
 		private System.Windows.Forms.Label label3;
 		private System.Windows.Forms.ComboBox Pageno;
 		private System.Windows.Forms.ColumnHeader columnHeader5; // αποθήκευση
-		private string filter;
+		private string filter=string.Empty;
 		private OpenNETCF.Windows.Forms.Button2 Find;
 		private System.Windows.Forms.ListView lv1; // υποκωδικοί
 		private System.Windows.Forms.ColumnHeader columnHeader6;
@@ -537,6 +537,7 @@ namespace pocketerp
 
 		private void lv_ColumnClick(object sender, System.Windows.Forms.ColumnClickEventArgs e)
 		{
+			if(wantqua<0 && e.Column>3) return; // χωρίς αποθήκη δεν υπάρχουν αποθέματα για ταξινόμηση
 			if(sort/2==e.Column) // να αντιστρέψει τη διάταξη
 			{
 				if(sort%2==1) sort--;
