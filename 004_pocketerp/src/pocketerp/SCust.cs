@@ -49,7 +49,7 @@ namespace pocketerp {
 		private Control control = null;
 		private int sort;
 		private OpenNETCF.Windows.Forms.Button2 Find;
-		private string filter;
+		private string filter = string.Empty;
 		private ColumnHeader columnHeader4;
 		private ColumnHeader columnHeader5;
 		private ColumnHeader columnHeader6;
@@ -423,6 +423,7 @@ namespace pocketerp {
 				// δηλαδή τις 200. Εαν το ξεπερνάει δεν κάνουμε τίποτε.
 
 				object cnt = cmd.ExecuteScalar();
+				cmd.Dispose();
 				int iCnt = cnt != null && cnt != DBNull.Value && cnt is int ? (int) cnt : 0;
 				if (iCnt > 200)
 				{
@@ -491,6 +492,8 @@ namespace pocketerp {
 						LVarray[icol] = (string) adataRow.Row[icol];
 					else if (defs[icol] == typeof(decimal))
 						LVarray[icol] = ((decimal) adataRow.Row[icol]).ToString(iFunc.CurrFormat);
+					else if (defs[icol] == typeof(DateTime))
+						LVarray[icol] = adataRow.Row.IsNull(icol) ? string.Empty : ((DateTime) adataRow.Row[icol]).ToShortDateString();
 					else
 						LVarray[icol] = adataRow.Row[icol].ToString();
 				}
@@ -527,9 +530,10 @@ namespace pocketerp {
 			// δημιούργησε τις στήλες
 			foreach (string colname in adc)
 			{
-				dc = new DataColumn(colname, typeof(string));
-				dc.DefaultValue = string.Empty;
-				dc.AllowDBNull = false;
+				bool bDate = colname == "VISDAYTIME"; // ημερομηνία, για χρονολογική ταξινόμηση
+				dc = new DataColumn(colname, bDate ? typeof(DateTime) : typeof(string));
+				dc.DefaultValue = bDate ? (object) DBNull.Value : string.Empty;
+				dc.AllowDBNull = bDate;
 				table.Columns.Add(dc);
 			}
 
@@ -567,7 +571,7 @@ namespace pocketerp {
 					dr["LOGIN"] = crp;
 					dr["COMPANY"] = iFunc.Str(drv, "COMPANY");
 					dr["JOB"] = iFunc.Str(drv, "JOB");
-					dr["VISDAYTIME"] = drv.Row.IsNull("VISDAYTIME") ? string.Empty : ((DateTime)drv["VISDAYTIME"]).ToShortDateString();
+					dr["VISDAYTIME"] = drv["VISDAYTIME"];
 					dr["COMMENT"] = iFunc.Str(drv, "COMMENT");
 				}
 				
@@ -663,7 +667,9 @@ namespace pocketerp {
 		private void All_CheckStateChanged(object sender, EventArgs e)
 		{
 			// αναζήτησε αφού αλλάξει η τιμή του flag
-			// ανεξάρτητα από την προηγούμενή της
+			// ανεξάρτητα από την προηγούμενή της, όχι όμως στο κλείσιμο της φόρμας
+			if (!Visible)
+				return;
 			Find_Click(Find, EventArgs.Empty);
 		}
 
