@@ -52,6 +52,12 @@ namespace pocketerp
 		}
 		protected override void Dispose( bool disposing )
 		{
+			if (disposing)
+			{
+				if (ccmd != null) ccmd.Dispose();
+				if (m_s80rcmd != null) m_s80rcmd.Dispose();
+				if (m_s80grcmd != null) m_s80grcmd.Dispose();
+			}
 			base.Dispose( disposing );
 		}
 		#region Windows Form Designer generated code
@@ -236,7 +242,8 @@ namespace pocketerp
     {
       if (inItemChanged) return;
       inItemChanged = true;
-
+      try
+      {
       IncaTextBox2 I = sender as IncaTextBox2;
 			string cd = String.Empty;
 			if (I != null)
@@ -252,6 +259,7 @@ namespace pocketerp
 			{
 				IsItemSelected = false;
 				Item.Text = String.Empty;
+				prev_code = null;
 			}
 			else if (cd != prev_code)
 			{
@@ -263,7 +271,7 @@ namespace pocketerp
 				{
 					if (dr.Read())
 					{
-						Item.Text = (string) dr["NAME"];
+						Item.Text = dr["NAME"] as string;
 						IsItemSelected = true;
 					}
 					else
@@ -279,7 +287,11 @@ namespace pocketerp
 
 				prev_code = cd;
 			}
-      inItemChanged = false;
+      }
+      finally
+      {
+        inItemChanged = false;
+      }
 		}
 
 		public bool IsItemSelected
@@ -503,10 +515,10 @@ namespace pocketerp
 			int w = FormHelper.MainForm.AbsWidth - xsp;
 
 			FindItem.Left = w - FindItem.Width;
-			Item.Width = FindItem.Left - xsp - Item.Left;
+			Item.Width = w - KartButton.Width - xsp - Item.Left;
 			Code.Width = FindItem.Left - xsp - Code.Left;
 
-			Item.Width= lv3.Width = lv2.Width = FormHelper.MainForm.AbsWidth - (xsp << 1);
+			lv3.Width = lv2.Width = FormHelper.MainForm.AbsWidth - (xsp << 1);
 			
 			ItemButton.Left = KartButton.Left = w - ItemButton.Width;
 
