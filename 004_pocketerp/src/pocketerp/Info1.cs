@@ -119,7 +119,9 @@ namespace pocketerp
 			pc.Add("AGENTID", FormHelper.MainForm.AgentID);
 			if (login != null) pc.Add("LOGIN", login);
 			DataSet ds = new DataSet();
-			new SqlCeDataAdapter(com).Fill(ds);
+			using (SqlCeDataAdapter da = new SqlCeDataAdapter(com))
+				da.Fill(ds);
+			com.Dispose();
 			dt = ds.Tables[0];
 
 			Cursor.Current = Cursors.WaitCursor;
@@ -128,7 +130,7 @@ namespace pocketerp
 			foreach (DataRow r in dt.Rows)
 			{
 				string doc = IsReceipts ? iFunc.Str(r, "G11RFN1") : (iFunc.Str(r, "ISSUESEQ") + " " + iFunc.Str(r, "ISSUENR")).Trim();
-				if (doc.Length == 0) doc = iFunc.GetEntypDesc(Convert.ToInt32(r["DOCID"]));
+				if (doc.Length == 0 && !IsReceipts) doc = iFunc.GetEntypDesc(Convert.ToInt32(r["DOCID"]));
 				ListViewItem it = new ListViewItem(Convert.ToDateTime(r[1]).ToString("dd/MM/yyyy HH:mm"));
 				it.SubItems.Add(doc);
 				it.SubItems.Add(iFunc.Str(r, IsReceipts ? "COMPANY" : "CNAME"));
