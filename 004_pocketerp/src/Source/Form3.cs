@@ -569,11 +569,15 @@ namespace pocketerp {
         private void NextPage_Click(object sender, System.EventArgs e) {
             m_State = Form3State.Personal2;
             CheckState();
+            foreach (System.Windows.Forms.Control c in PersonalPanel2.Controls) // η επιλογή της σελίδας που εμφανίζεται
+                if (c is System.Windows.Forms.RadioButton) SyncRadioChecked((System.Windows.Forms.RadioButton)c);
         }
 
         private void PrevPage_Click(object sender, System.EventArgs e) {
             m_State = Form3State.Personal1;
             CheckState();
+            foreach (System.Windows.Forms.Control c in PersonalPanel1.Controls) // η επιλογή της σελίδας που εμφανίζεται
+                if (c is System.Windows.Forms.RadioButton) SyncRadioChecked((System.Windows.Forms.RadioButton)c);
         }
     }
 }
