@@ -163,13 +163,16 @@ public class ListsTests
 		Receipt("L11R", "ΑΕΑ 901", 100m, 40m, 25m);
 		int sent = Receipt("L11R", "ΑΕΑ 902", 60m);
 		F.Ui(() => iFunc.MarkReceiptAsSent(null, sent));
+		int nonr = Receipt("L11R", "", 10m);	// a receipt without a number
+		F.Ui(() => iFunc.MarkReceiptAsSent(null, nonr));
 		Info1 info = Show(() => new Info1(Info1.Infojob.Receipts, null));
 		try
 		{
 			string[][] rows = Rows(info.lv).Where(r => r[2] == "ΕΙΣΠΡΑΞΕΙΣ ΠΕΛΑΤΗΣ").OrderBy(r => r[1]).ToArray();
-			Assert.Equal(2, rows.Length);
-			Assert.Equal(new[] { "ΑΕΑ 901", 100m.ToString(iFunc.PriceFormat), "2", "Όχι" }, new[] { rows[0][1], rows[0][3], rows[0][4], rows[0][5] });
-			Assert.Equal(new[] { "ΑΕΑ 902", "0", "Ναι" }, new[] { rows[1][1], rows[1][4], rows[1][5] });
+			Assert.Equal(3, rows.Length);
+			Assert.Equal(new[] { "", 10m.ToString(iFunc.PriceFormat) }, new[] { rows[0][1], rows[0][3] });
+			Assert.Equal(new[] { "ΑΕΑ 901", 100m.ToString(iFunc.PriceFormat), "2", "Όχι" }, new[] { rows[1][1], rows[1][3], rows[1][4], rows[1][5] });
+			Assert.Equal(new[] { "ΑΕΑ 902", "0", "Ναι" }, new[] { rows[2][1], rows[2][4], rows[2][5] });
 			Select(info.lv, i => i.SubItems[1].Text == "ΑΕΑ 901");
 			Assert.Contains("ΑΕΑ 901", Print(BToolType.Print));
 		}

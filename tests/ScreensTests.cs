@@ -39,6 +39,12 @@ public class ScreensTests
 		F.Post(() => F.Main[t].Handler(F.Main[t].Button, EventArgs.Empty));
 	}
 
+	// a tap on the header of that column of the list
+	void Header(ListView lv, int col)
+	{
+		F.Ui(() => typeof(ListView).GetMethod("OnColumnClick", Priv).Invoke(lv, new object[] { new ColumnClickEventArgs(col) }));
+	}
+
 	// the customers, items, ledger and stock cards of the salesman, through the program's full download
 	void Data()
 	{
@@ -302,7 +308,19 @@ public class ScreensTests
 	{
 		try
 		{
-			Form i3 = Personal(f => f.stockit);
+			// a report of the second page checked, then back to the first page
+			Form i3 = Personal(delegate(Form3 f)
+			{
+				f.stockit.Checked = true;
+				F.Main[BToolType.PEOPLE_NEXT].Handler(null, EventArgs.Empty);
+				f.stockreport.Checked = true;
+				F.Main[BToolType.PEOPLE_PREV].Handler(null, EventArgs.Empty);
+				return f.stockit;
+			});
+			F.Ui(() => Field<TextBox>(i3, "Code").Text = "D401");
+			Assert.Equal("Καθαριστικό τζαμιών 500ml", F.Ui(() => Field<Label>(i3, "Item").Text));
+			// the code cleared and given again
+			F.Ui(() => Field<TextBox>(i3, "Code").Text = "");
 			F.Ui(() => Field<TextBox>(i3, "Code").Text = "D401");
 			Assert.Equal("Καθαριστικό τζαμιών 500ml", F.Ui(() => Field<Label>(i3, "Item").Text));
 			F.Ui(() => Field<OpenNETCF.Windows.Forms.Button2>(i3, "KartButton").PerformClick());
@@ -322,16 +340,20 @@ public class ScreensTests
 		try
 		{
 			Form i3 = Personal(f => f.stockit);
+			F.Set("m_SItem", null);	// the search as first opened: a header tapped before any search
 			F.Ui(() => Field<OpenNETCF.Windows.Forms.Button2>(i3, "FindItem").PerformClick());
 			F.WaitFor(() => F.Top is SItem, "the item search");
 			SItem s = (SItem)F.Top;
+			Header(Field<ListView>(s, "lv"), 1);
 			F.Ui(delegate
 			{
 				Field<DomainUpDown>(s, "Field").SelectedIndex = 2;
 				Field<TextBox>(s, "Code").Text = "5201234004019";
 			});
 			Tool(BToolType.Refresh);
-			F.WaitFor(() => Field<ListView>(s, "lv").Items.Count == 1, "the item found");
+			ListView lv = Field<ListView>(s, "lv");
+			F.WaitFor(() => lv.Items.Count == 1 && Field<string>(s, "Helper") == lv.Items[0].Text, "the item found and chosen");
+			Header(lv, 4);	// the stock column, without a warehouse
 			Tool(BToolType.MDSel);
 			F.WaitFor(() => F.Top == i3, "the item card");
 			Assert.Equal("D401", F.Ui(() => Field<TextBox>(i3, "Code").Text));
@@ -346,16 +368,19 @@ public class ScreensTests
 	SCust SearchByName(string name)
 	{
 		Form i2 = Personal(f => f.account_p);
+		F.Set("m_SCust", null);	// the search as first opened: a header tapped before any search
 		Tool(BToolType.Add);
 		F.WaitFor(() => F.Top is SCust, "the customer search");
 		SCust s = (SCust)F.Top;
+		Header(Field<ListView>(s, "lv"), 1);
 		F.Ui(delegate
 		{
 			Field<DomainUpDown>(s, "Field").SelectedIndex = 1;
 			Field<TextBox>(s, "PropText").Text = name;
 		});
 		Tool(BToolType.F3);
-		F.WaitFor(() => Field<ListView>(s, "lv").Items.Count > 0, "the customers found");
+		ListView lv = Field<ListView>(s, "lv");
+		F.WaitFor(() => lv.Items.Count > 0 && Field<Label>(s, "Helper").Text == lv.Items[0].Text, "the customers found and the first chosen");
 		return s;
 	}
 
