@@ -470,6 +470,7 @@ namespace pocketerp
 				cmdh.Parameters.Add("AGENTID",SqlDbType.Int).Value=FormHelper.MainForm.AgentID;
 				for(int k=0;k<filterValues.Count;k++) cmdh.Parameters.Add(string.Format("F{0}",k),filterValues[k]);
 				int rows=(int)cmdh.ExecuteScalar();
+				cmdh.Dispose();
 				if(rows>200) {
 					MessageBox.Show("Η αναζήτησή σας επέστρεψε περισσότερες από 200 εγγραφές. Πρέπει να την περιορίσετε!",string.Format("{0} εγγραφές",rows));
 					return;
