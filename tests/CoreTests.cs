@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using com.bratanix;
 using com.bratanix.IncaControls;
@@ -49,12 +50,13 @@ public class CoreTests
 		string flex = Path.Combine(dir, "inv.xml"), data = Path.Combine(dir, "data.xml"),
 			codes = Path.Combine(dir, "codes.xml"), output = Path.Combine(dir, "out.txt");
 		File.WriteAllText(codes, "<codes><code x=\"27\" b=\"27 64\"/></codes>");
-		File.WriteAllText(flex, "<flex><header><fixedlines>\n@027\nΠΕΛΑΤΗΣ:\n</fixedlines>"
+		string layout = "<flex><header><fixedlines>\n@027\nΠΕΛΑΤΗΣ:\n</fixedlines>"
 			+ "<spec><field>custName</field><row>2</row><col>10</col><width>12</width></spec></header>"
 			+ "<line max=\"3\"><spec><field>item/Desc</field><row>1</row><col>1</col><width>10</width></spec>"
 			+ "<spec><field>item/Quantity</field><row>1</row><col>12</col><width>6</width><num>1</num><dec>2</dec><accidx>1</accidx></spec></line>"
 			+ "<reportfooter><fixedlines>ΣΥΝΟΛΟ</fixedlines>"
-			+ "<spec><field>##ACC1</field><row>1</row><col>12</col><width>6</width><num>1</num><dec>2</dec></spec></reportfooter></flex>");
+			+ "<spec><field>##ACC1</field><row>1</row><col>12</col><width>6</width><num>1</num><dec>2</dec></spec></reportfooter></flex>";
+		File.WriteAllText(flex, layout);
 		File.WriteAllText(data, "<order><custName>Παπαδόπουλος</custName>"
 			+ "<item><Desc>Καφές</Desc><Quantity>2.5</Quantity></item>"
 			+ "<item><Desc>Ζάχαρη</Desc><Quantity>1</Quantity></item></order>");
@@ -63,11 +65,26 @@ public class CoreTests
 		f.CodesFile = codes;
 		Assert.True(f.ProcessFile(flex, data, output));
 		string[] lines = File.ReadAllLines(output, Encoding.GetEncoding(1253));
-		Directory.Delete(dir, true);
 
 		Assert.Equal(new string[] { "\x1b@", "ΠΕΛΑΤΗΣ: Παπαδόπουλος", "Καφές        2.50", "Ζάχαρη       1.00",
 			"", "ΣΥΝΟΛΟ       3.50" }, new ArraySegment<string>(lines, 0, 6));
 		Assert.Equal(66, lines.Length);
+
+		// without a max every line goes on the one page
+		File.WriteAllText(flex, layout.Replace("<line max=\"3\">", "<line>"));
+		Task<bool> run = Task.Run(() => f.ProcessFile(flex, data, output));
+		Assert.True(run.Wait(20000) && run.Result);
+		lines = File.ReadAllLines(output, Encoding.GetEncoding(1253));
+		Assert.Equal(new string[] { "Καφές        2.50", "Ζάχαρη       1.00", "ΣΥΝΟΛΟ       3.50" }, new ArraySegment<string>(lines, 2, 3));
+
+		// keyed lines, one a page; the second has no quantity
+		File.WriteAllText(flex, layout.Replace("max=\"3\"", "max=\"1\""));
+		File.WriteAllText(data, "<order><FlexInstructions><FILine keyField=\"item\"/></FlexInstructions><custName>Παπαδόπουλος</custName>"
+			+ "<item><Desc>Καφές</Desc><Quantity>2.5</Quantity></item><item><Desc>Ζάχαρη</Desc></item></order>");
+		Assert.True(f.ProcessFile(flex, data, output));
+		lines = File.ReadAllLines(output, Encoding.GetEncoding(1253));
+		Directory.Delete(dir, true);
+		Assert.Equal(new string[] { "Ζάχαρη", "ΣΥΝΟΛΟ       2.50" }, new string[] { lines[68].TrimEnd(), lines[69] });
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]

@@ -451,7 +451,7 @@ namespace com.bratanix.IncaControls
 										if (IsAccumulator(ispec)==0)
 										{
 											ArrayList dnlist = FilterElements(dataDoc,ispec.field);					
-											if (dnlist==null || dnlist.Count<sfl.Count)
+											if (dnlist==null || dnlist.Count<=g)
 												continue;
 											dnli_xn = dnlist[g] as XmlNode;
 											AccumulatorAdd(ispec,dnli_xn);
@@ -500,6 +500,8 @@ namespace com.bratanix.IncaControls
 							scase = scc[i=flexinst.FooterCase] as ArrayList;
 						else
 							scase = scc[i=flexinst.ReportFooterCase] as ArrayList;
+						if (scase==null)
+							scase = (scc[0] as ArrayList) ?? new ArrayList();
 						#endregion
 
 						for (g=0;g<cnum;g++)
@@ -545,8 +547,8 @@ namespace com.bratanix.IncaControls
 							}
 							else
 							{
-								int last = rindex + (max>0 ? max : 0);
-								if (last>i)
+								int last = max>0 ? rindex+max : i;
+								if (last>i || max==0)
 								{
 									last=i;
 									eoa=true;
@@ -712,8 +714,10 @@ namespace com.bratanix.IncaControls
                         string y = (string)EscTable[x];
                         sb.Remove(idx,4);
                         if (y != null && y.Length > 0)
+                        {
                             sb.Insert(idx,y);
-                        idx += y.Length;
+                            idx += y.Length;
+                        }
                     }
                     catch
                     {
