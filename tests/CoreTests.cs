@@ -40,6 +40,20 @@ public class CoreTests
 		// code page 737 and ISO 8859-7 bytes
 		Assert.Equal(new byte[] { 0x91, 0x97, 0xA9, 0xAA, 0xE0, 0xEE }, g437.GetBytes("ΣΩσςωΌ"));
 		Assert.Equal(new byte[] { 0xD3, 0xD9, 0xF3, 0xF2, 0xF9, 0xBC }, g928.GetBytes("ΣΩσςωΌ"));
+		// the alternate mode shows bytes 1-31 as symbols
+		g437.Alt = g928.Alt = true;
+		Assert.Equal(new byte[] { 1, 9, 10, 13 }, g928.GetBytes("☺○◙\r"));
+		Assert.Equal("☺○◙", g928.GetString(new byte[] { 1, 9, 10 }));
+		Assert.Equal(new byte[] { 1, 9, 13 }, g437.GetBytes("☺○\r"));
+		AltEncoding alt = new AltEncoding();
+		alt.Alt = true;
+		Assert.Equal("○", alt.GetString(alt.GetBytes("○")));
+	}
+
+	class AltEncoding : ZaltalinEncodingBase
+	{
+		protected override byte FromUnicode(char c) { return CtlByte(c); }
+		protected override char ToUnicode(byte b) { return CtlChar(b); }
 	}
 
 	[Fact]

@@ -70,7 +70,7 @@ namespace com.bratanix {
    else if (c==0x00b2) val=(byte)'\xFD';
    else if (c==0x25a0) val=(byte)'\xFE';
    else if (c==0xfffc) val=(byte)'\xFF';
-   else if (c>=0 && c<=31) val=CtlByte(c);
+   else if (Alt && CtlByte(c)!=0) val=CtlByte(c);
    else val=(byte)'_';
    return val;
   }
@@ -141,8 +141,8 @@ namespace com.bratanix {
    else if (b==246) c=(char)0x00f7;
    else if (b==247) c=(char)0x2248;
    else if (b==248) c=(char)0x00b0;
-   else if (b==249 || b==254) c=(char)0x25aa;
-   else if (b==250) c=(char)0x25cf;
+   else if (b==249) c=(char)0x25aa;
+   else if (b==250) c=(char)0x2022;
    else if (b==251) c=(char)0x221a;
    else if (b==252) c=(char)0x207f;
    else if (b==253) c=(char)0x00b2;

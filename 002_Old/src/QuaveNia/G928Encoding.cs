@@ -89,6 +89,9 @@ namespace com.bratanix {
     else if (c==0x25d8) {
      val=0x08;
     }
+    else if (c==0x25cb) {
+     val=0x09;
+    }
     else if (c==0x25d9) {
      val=0x0a;
     }
@@ -183,6 +186,9 @@ namespace com.bratanix {
     else if (b==0x08) {
      val='◘';
     }
+    else if (b==0x09) {
+     val='○';
+    }
     else if (b==0x0a) {
      val='◙';
     }
@@ -257,7 +263,7 @@ namespace com.bratanix {
  public class G928Encoding : IncaEncodingBase {
   protected override byte FromUnicode(char c) {
    byte val;
-   if (c>=0 && c<32) val=CtlByte(c);
+   if (c>=0 && c<32) val=(byte)c;
    else if ((c>=32 && c<=160) || c==163 || (c>=166 && c<=169) || (c>=171 && c<=173) || (c>=176 && c<=179) || c==0xb7 || c==0xbb || c==0xbd) val=(byte)c;
    else if (c>=0x2018 && c<=0x2019) val=(byte)(161+c-0x2018);
    else if (c==0x20ac) val=164;
@@ -266,6 +272,7 @@ namespace com.bratanix {
    else if (c==0x2015) val=175;
    else if ((c>=0x0384 && c<=0x0386) || (c>=0x0388 && c<=0x038a) || c==0x038c || (c>=0x038e && c<=0x03a1) || (c>=0x03a3 && c<=0x03ce)) val=(byte)(180+c-0x0384);
    else if (c==0xfffc) val=255;
+   else if (Alt && CtlByte(c)!=0) val=CtlByte(c);
    else val=(byte)'_';
    return val;
   }

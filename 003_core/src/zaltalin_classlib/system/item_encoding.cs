@@ -88,6 +88,7 @@ namespace com.bratanix {
                 else if( c == '\u2660' ) b = 6;
                 else if( c == '\u25CF' ) b = 7;
                 else if( c == '\u25D8' ) b = 8;
+                else if( c == '\u25CB' ) b = 9;
                 else if( c == '\u25D9' ) b = 10;
                 else if( c == '\u2642' ) b = 11;
                 else if( c == '\u2640' ) b = 12;
@@ -124,6 +125,7 @@ namespace com.bratanix {
                 else if( b == 6 ) c = '\u2660';
                 else if( b == 7 ) c = '\u25CF';
                 else if( b == 8 ) c = '\u25D8';
+                else if( b == 9 ) c = '\u25CB';
                 else if( b == 10 ) c = '\u25D9';
                 else if( b == 11 ) c = '\u2642';
                 else if( b == 12 ) c = '\u2640';
