@@ -32,6 +32,13 @@ public class SchemaTests
 			Assert.True(IncaGlobal.CheckTablesByXML(con, xml, new SqlCeCommand()));
 			Assert.Equal(schema, Schema(con));
 			Assert.Equal(1, new SqlCeCommand("SELECT COUNT(*) FROM TBLUPDATES", con).ExecuteScalar());
+
+			// a failed command on an existing table fails the check, also when the table has column commands
+			string bad = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
+			File.WriteAllText(bad, "<tables><table name=\"TBLUPDATES\"><excommand>ALTER TABLE TBLUPDATES ADD AGENTID INT</excommand>"
+				+ "<notexccommand column=\"LASTUPDATE\">ALTER TABLE TBLUPDATES ADD LASTUPDATE DATETIME</notexccommand></table></tables>");
+			Assert.False(IncaGlobal.CheckTablesByXML(con, bad, new SqlCeCommand()));
+			File.Delete(bad);
 		}
 		finally
 		{

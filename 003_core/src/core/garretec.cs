@@ -206,7 +206,6 @@ namespace com.bratanix
                     }
                     catch { o = null; }
 
-                    execommand = true;
                     if( o == null ) {
                         foreach( string s in lists[i] ) {
                             try {
