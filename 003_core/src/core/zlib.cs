@@ -27,7 +27,7 @@ namespace com.bratanix {
         public static extern int gzputs( IntPtr file, string s );
 
         [DllImport( "zlibce1.dll", EntryPoint = "gzgets" )]
-        public static extern string gzgets( IntPtr file, byte[] buf, int len );
+        public static extern IntPtr gzgets( IntPtr file, byte[] buf, int len );
 
         [DllImport( "zlibce1.dll", EntryPoint = "gzputc" )]
         public static extern int gzputc( IntPtr file, char c );
@@ -54,7 +54,7 @@ namespace com.bratanix {
         public static extern int gzclose( IntPtr file );
 
         [DllImport( "zlibce1.dll", EntryPoint = "gzerror" )]
-        public static extern string gzerror( IntPtr file, ref int errnum );
+        public static extern IntPtr gzerror( IntPtr file, ref int errnum );
         private ZlibNative(){}
 
         public static void cTest()
