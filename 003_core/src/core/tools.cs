@@ -67,7 +67,7 @@ namespace com.bratanix
                     }
 
                     if( BTool.Separator.Visible != visibleFlag ||
-                        BTool.Separator.Visible != visibleFlag )
+                        BTool.Separator.Enabled != visibleFlag )
                         BTool.Separator.Visible = BTool.Separator.Enabled = visibleFlag;
                 }
             }
