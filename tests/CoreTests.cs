@@ -91,6 +91,16 @@ public class CoreTests
 		lines = File.ReadAllLines(output, Encoding.GetEncoding(1253));
 		Assert.Equal(new string[] { "Καφές        2.50", "Ζάχαρη       1.00", "ΣΥΝΟΛΟ       3.50" }, new ArraySegment<string>(lines, 2, 3));
 
+		// without data the report ends after its first page, with a max or without
+		File.WriteAllText(data, "<order><custName>Παπαδόπουλος</custName></order>");
+		foreach (string l in new[] { layout.Replace("<line max=\"3\">", "<line>"), layout })
+		{
+			File.WriteAllText(flex, l);
+			run = Task.Run(() => f.ProcessFile(flex, data, output));
+			Assert.True(run.Wait(20000) && run.Result);
+			Assert.Contains("ΣΥΝΟΛΟ       0.00", File.ReadAllLines(output, Encoding.GetEncoding(1253)));
+		}
+
 		// keyed lines, one a page; the second has no quantity
 		File.WriteAllText(flex, layout.Replace("max=\"3\"", "max=\"1\""));
 		File.WriteAllText(data, "<order><FlexInstructions><FILine keyField=\"item\"/></FlexInstructions><custName>Παπαδόπουλος</custName>"

@@ -634,7 +634,7 @@ namespace com.bratanix.IncaControls
 						}
 					}
 					#endregion
-					if (line && eoa != false)	// the number of retrieved data-lines has reached the max allowed
+					if (line && (eoa != false || sfl.Count==0))	// the number of retrieved data-lines has reached the max allowed, or no data-line is left
 						t=3;					// goto the footer
 					else if (footer)
 					{
