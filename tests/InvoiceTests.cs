@@ -251,10 +251,23 @@ public class InvoiceTests
 		try
 		{
 			ListView lv = Add(inv, "F100", "5", "G201", "3", "C301", "1");
-			F.Ui(() => { lv.Items[0].Checked = lv.Items[2].Checked = true; inv.ChQuaChecked.PerformClick(); });
-			F.Ui(() => Field<NumericUpDown>(Field<ChQuaBox>(inv, "chquabox"), "Qua").Value = 7.257m);
-			F.Press(BToolType.Ok);
-			F.WaitFor(() => lv.Items[0].SubItems[2].Text != "5.00", "the new quantity");
+			int n = F.Ui(() => inv.Controls.Count);
+			F.Set("m_IsCE", false);	// the box as on the desktop: the screen's controls into a disabled panel, the box's beside it
+			try
+			{
+				F.Ui(() => { lv.Items[0].Checked = lv.Items[2].Checked = true; inv.ChQuaChecked.PerformClick(); });
+				NumericUpDown qua = Field<NumericUpDown>(Field<ChQuaBox>(inv, "chquabox"), "Qua");
+				Assert.Equal(3, F.Ui(() => inv.Controls.Count));
+				Assert.True(F.Ui(() => qua.Visible));
+				F.Ui(() => qua.Value = 7.257m);
+				F.Press(BToolType.Ok);
+				F.WaitFor(() => lv.Items[0].SubItems[2].Text != "5.00", "the new quantity");
+				Assert.Equal(n, F.Ui(() => inv.Controls.Count));
+			}
+			finally
+			{
+				F.Set("m_IsCE", true);
+			}
 			Assert.Equal(new[] {"F100 7.26", "G201 3.00", "C301 7.26"}, Column(lv, 2));
 		}
 		finally

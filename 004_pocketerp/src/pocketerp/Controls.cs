@@ -309,7 +309,7 @@ namespace com.bratanix
 			boxdata.MFPanel = MFPanel;
 			MFPanel.Size = mff.Size;
 			MFPanel.Location = new System.Drawing.Point(0,0);
-			foreach(Control c in mff.Controls)
+			foreach(Control c in new ArrayList(mff.Controls))
 			{
 				if(c.Equals(MFPanel))
 					continue;
@@ -363,7 +363,7 @@ namespace com.bratanix
 				dst.Size = src.Size;
 				dst.Location = src.Location;
 			}
-			foreach(Control c in src.Controls)
+			foreach(Control c in new ArrayList(src.Controls))
 				c.Parent = dst;
 		}
 
@@ -404,7 +404,7 @@ namespace com.bratanix
 				boxdata.MFPanel1.Dispose();
 			
 				boxdata.MFPanel.Enabled = true;
-				foreach(Control c in boxdata.MFPanel.Controls)
+				foreach(Control c in new ArrayList(boxdata.MFPanel.Controls))
 					c.Parent = parent;
 				parent.Controls.Remove(boxdata.MFPanel);
 				boxdata.MFPanel.Dispose();
@@ -412,7 +412,10 @@ namespace com.bratanix
 
 			if(BoxData.formafterclose != null)
 			{
-				ShowForm(BoxData.formafterclose);
+				if(f.MainControls.Forms.Contains(BoxData.formafterclose))
+					DoShow(BoxData.formafterclose);
+				else
+					ShowForm(BoxData.formafterclose);
 				BoxData.formafterclose = null;
 			}
 			parent.Refresh();
