@@ -194,6 +194,29 @@ public class ScreensTests
 	}
 
 	[Fact]
+	public void RestoreWithoutBackupSaysSo()
+	{
+		F.MainChoice();
+		try
+		{
+			foreach (string c in new[] {"checkBox1", "checkBox2", "checkBox3"})
+			{
+				Menu("Επαναφορά");
+				F.WaitFor(() => F.Top is Backup, "the restore");
+				F.Ui(() => Field<CheckBox>(F.Top, c).Checked = true);
+				Tool(BToolType.OK);
+				Assert.Contains(iFunc.BackupPath, F.Message());
+				F.WaitFor(() => F.Top is Form2, "the main choice");
+			}
+		}
+		finally
+		{
+			F.Home();
+			Directory.Delete(iFunc.BackupPath, true);
+		}
+	}
+
+	[Fact]
 	public void PlanShowsPlannedDayAndDeletesEntry()
 	{
 		Stage3("plan");

@@ -242,9 +242,9 @@ namespace pocketerp
                     }
 
                 }
-                catch
+                catch (Exception ex)
                 {
-                                  
+                    iFunc.ExcMessage(ex);
                 }
 
 
@@ -267,9 +267,9 @@ namespace pocketerp
                     }
 
                 }
-                catch
+                catch (Exception ex)
                 {
-                  
+                    iFunc.ExcMessage(ex);
                 }
 
                             
@@ -294,9 +294,9 @@ namespace pocketerp
                     }
 
                 }
-                catch
+                catch (Exception ex)
                 {
-
+                    iFunc.ExcMessage(ex);
                 }
                 finally
                 {
@@ -306,9 +306,9 @@ namespace pocketerp
 
             }
 
-            catch 
+            catch (Exception ex)
             {
-                // ignore
+                iFunc.ExcMessage(ex);
             }
             Cursor.Current = Cursors.Default;
 
