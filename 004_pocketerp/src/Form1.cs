@@ -2750,7 +2750,7 @@ namespace pocketerp
 					FileHelper.SetAttributes(f.OutputFile, FileAttributes.Normal);
 					File.Delete(f.OutputFile);
 				}
-				f.Execute();
+				if (f.Execute() == null) throw new Exception(f.message);
 				Process p=new Process();
 				p.StartInfo=new ProcessStartInfo(f.OutputFile, string.Empty);
 				p.Start();
