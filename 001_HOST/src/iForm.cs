@@ -147,9 +147,9 @@ namespace com.bratanix
 				foreach( string k in vars.Keys )
 				{
 					s=(string)k;
-					sb.Append("--" + bndr + "\r\n");
-					sb.Append("Content-Disposition: form-data; name=\"" + s + "\"\r\n\r\n");
-					sb.Append(vars.Get(s) + "\r\n");
+					sb.Append("--" + bndr + "\n");
+					sb.Append("Content-Disposition: form-data; name=\"" + s + "\"\n\n");
+					sb.Append(vars.Get(s) + "\n");
 				}
 			}
 			s=sb.ToString();
@@ -176,18 +176,18 @@ namespace com.bratanix
 				flist.Add(file);
 				i_size+=file.Length;
 
-				sb.Append("--" + bndr + "\r\n");
+				sb.Append("--" + bndr + "\n");
 				sb.Append("Content-Disposition: form-data; name=\"" + s + "\"; ");
 				sb.Append("filename=\"");
 				sb.Append(fn);
-				sb.Append("\"\r\n");
-				sb.Append("Content-Type: application/octet-stream\r\n\r\n");
-				sb.Append("\r\n");
+				sb.Append("\"\n");
+				sb.Append("Content-Type: application/octet-stream\n\n");
+				sb.Append("\n");
 			}
 			s=sb.ToString();
 			byte[] fh = enc1.GetBytes( s );
 			i_size+=fh.Length;
-			byte[] tr = enc1.GetBytes( "--" + bndr + "--\r\n");
+			byte[] tr = enc1.GetBytes( "--" + bndr + "--\n");
 			i_size+=tr.Length;
 
 			webrq.ContentLength = i_size;
@@ -217,12 +217,12 @@ namespace com.bratanix
 				file=(FileStream)flist[j++];
 				fn=files.Get(s);
 				sb.Length=0;
-				sb.Append("--" + bndr + "\r\n");
+				sb.Append("--" + bndr + "\n");
 				sb.Append("Content-Disposition: form-data; name=\"" + s + "\"; ");
 				sb.Append("filename=\"");
 				sb.Append(fn);
-				sb.Append("\"\r\n");
-				sb.Append("Content-Type: application/octet-stream\r\n\r\n");
+				sb.Append("\"\n");
+				sb.Append("Content-Type: application/octet-stream\n\n");
 				s=sb.ToString();
 				hdr = enc1.GetBytes( s );
 				rqStream.Write(hdr,0,hdr.Length);
@@ -231,7 +231,7 @@ namespace com.bratanix
 
 				// Clean up 
 				file.Close();
-				s="\r\n";
+				s="\n";
 				hdr = enc1.GetBytes( s );
 				rqStream.Write(hdr,0,hdr.Length);
 			}	
