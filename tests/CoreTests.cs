@@ -160,8 +160,8 @@ public class CoreTests
 		+ "<records total=\"1\" totalpages=\"1\"><rec><fx0>2008-03-14 10:22:05</fx0><fx1>5</fx1><fx2>2.50</fx2>"
 		+ "<fx3>09:30:15</fx3><fx4>20080314102205</fx4><fx5>Παπαδόπουλος &amp; Σια</fx5></rec></records></query></root>";
 
-	// answers the first request with the answer, on a free port of 127.0.0.1
-	static HttpListener Serve(string answer, out string server)
+	// answers the first request with the answer, on a free port of 127.0.0.1; seen gets its path and body
+	static HttpListener Serve(string answer, out string server, Action<string, string> seen = null)
 	{
 		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
 		free.Start();
@@ -173,8 +173,10 @@ public class CoreTests
 		l.BeginGetContext(delegate (IAsyncResult ar)
 		{
 			HttpListenerContext c = l.EndGetContext(ar);
-			new StreamReader(c.Request.InputStream).ReadToEnd();
+			string body = new StreamReader(c.Request.InputStream, Encoding.UTF8).ReadToEnd();
+			if (seen != null) seen(c.Request.Url.AbsolutePath, body);
 			byte[] b = Encoding.UTF8.GetBytes(answer);
+			c.Response.ContentType = "text/xml";
 			c.Response.OutputStream.Write(b, 0, b.Length);
 			c.Response.Close();
 		}, null);
@@ -257,27 +259,11 @@ public class CoreTests
 	[Fact]
 	public void QueryClientReadsTypedAnswer()
 	{
-		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-		free.Start();
-		int port = ((IPEndPoint)free.LocalEndpoint).Port;
-		free.Stop();
-		HttpListener server = new HttpListener();
-		server.Prefixes.Add("http://127.0.0.1:" + port + "/");
-		server.Start();
-		string body = null, path = null;
-		server.BeginGetContext(delegate (IAsyncResult ar)
-		{
-			HttpListenerContext c = server.EndGetContext(ar);
-			path = c.Request.Url.AbsolutePath;
-			body = new StreamReader(c.Request.InputStream, Encoding.UTF8).ReadToEnd();
-			byte[] b = Encoding.UTF8.GetBytes(Answer);
-			c.Response.ContentType = "text/xml";
-			c.Response.OutputStream.Write(b, 0, b.Length);
-			c.Response.Close();
-		}, null);
+		string body = null, path = null, address;
+		HttpListener server = Serve(Answer, out address, delegate (string p, string b) { path = p; body = b; });
 
 		// as Form1.TryLoginOnServer
-		ServerQueryClient q = new ServerQueryClient("127.0.0.1:" + port, null, false, 10);
+		ServerQueryClient q = new ServerQueryClient(address, null, false, 10);
 		q.AddQuery("SELECT * FROM RESELLER WHERE RESELID=? AND PASSWD=?");
 		q.AddParam(17);
 		q.AddParam("s cret");
@@ -285,11 +271,7 @@ public class CoreTests
 		Form form = new Form();
 		IntPtr h = form.Handle;
 		q.ExecuteAsync(form, null, new EventHandler(delegate { done = true; }));
-		for (int i = 0; !done && i < 2000; i++)
-		{
-			Application.DoEvents();
-			Thread.Sleep(10);
-		}
+		Pump(ref done);
 		server.Close();
 		form.Dispose();
 

@@ -14,18 +14,7 @@ namespace OpenNETCF.Threading
 		private Mutex m_Mutex;
 		private FileStream m_Lock;
 
-		public NamedMutex(bool initiallyOwned, string name)
-		{
-			bool createdNew;
-			Open(name, out createdNew);
-		}
-
 		public NamedMutex(bool initiallyOwned, string name, out bool createdNew)
-		{
-			Open(name, out createdNew);
-		}
-
-		private void Open(string name, out bool createdNew)
 		{
 			Mutex m = new Mutex(true, name, out createdNew);
 			if (!createdNew)
