@@ -1,6 +1,6 @@
 namespace com.bratanix.IncaControls
 {
-	// WARNING: do not add here because of embedded coding (ZaltalinTextBox.cs)
+	// WARNING: do not add here because of embedded coding (IncaTextBox2.cs)
 	public enum IncaTextBoxInputStyle
 	{
 		Normal,
