@@ -149,7 +149,7 @@ namespace com.bratanix {
    else if (b==254) c=(char)0x25a0;
    else if (b==255) c=(char)0xfffc;
    else if (b>=0 && b<=31) c=CtlChar(b);
-   else c=(char)'_';
+   else c='_';
    return c;
   }
  }

@@ -645,7 +645,7 @@ namespace com.bratanix.IncaControls
 
 				sw.Flush();
 				m.Position = 0;
-				sfw = new StreamWriter(outputfile,false,Encoding.GetEncoding((int)1253));
+				sfw = new StreamWriter(outputfile,false,Encoding.GetEncoding(1253));
 				ReplaceCodes(m,sfw);
 				sfw.Close();
 				sw.Close();

@@ -67,7 +67,7 @@ namespace com.bratanix {
             chars.CopyTo( old, 0 );
             try {
                 for( int i = 0; i < byteCount; i++ )
-                    chars[charIndex+i] = (char)ToUnicode(bytes[byteIndex+i]);
+                    chars[charIndex+i] = ToUnicode(bytes[byteIndex+i]);
                 
                 return byteCount;
             }
