@@ -141,8 +141,8 @@ namespace com.bratanix.IncaControls
 
 		private decimal[] accumulators;
 
-		private readonly string aps = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
-		private readonly string ins = CultureInfo.InvariantCulture.NumberFormat.NumberDecimalSeparator;
+		private readonly string localDecimalSep = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
+		private readonly string invariantDecimalSep = CultureInfo.InvariantCulture.NumberFormat.NumberDecimalSeparator;
 
 		public iFlex()
 		{
@@ -669,8 +669,8 @@ namespace com.bratanix.IncaControls
 		private string ReplaceDecimalSign(string num)
 		{
 			string s;
-			if (aps != ins)
-				s = num.Replace(ins,aps);
+			if (localDecimalSep != invariantDecimalSep)
+				s = num.Replace(invariantDecimalSep,localDecimalSep);
 			else
                 s = num;
 			return s;
