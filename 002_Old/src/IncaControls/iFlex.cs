@@ -262,7 +262,7 @@ namespace com.bratanix.IncaControls
 			int max=0;
 			int cnt=1;
 			int lnum=0;
-			int dlmp=0;
+			int linesWritten=0;
 			int rindex=0;
 			int pagesize=66;
 			bool eoa=false;
@@ -314,7 +314,7 @@ namespace com.bratanix.IncaControls
 					#region Flexnode not Exist
 					if (flexnodelist==null || flexnodelist.Count==0)
 					{
-						bool badg=false;
+						bool missing=false;
 						if (!rfooter)
 						{
 							if (line) 
@@ -324,23 +324,23 @@ namespace com.bratanix.IncaControls
 								t=0;
 								cnt++;
 							}
-							badg=true;
+							missing=true;
 						}
 						else
 						{
 							flexnodelist = flexDoc.GetElementsByTagName(flextags[3]);
 							if (flexnodelist==null || flexnodelist.Count==0)
-								badg=true;
+								missing=true;
 						}
-						if (badg)
+						if (missing)
 						{
 							if (!footer && !rfooter)
 								continue;
-							int drm = pagesize - dlmp%pagesize;
+							int drm = pagesize - linesWritten%pagesize;
 							for (j=0;j<drm;j++)
 							{
 								sw.WriteLine();
-								dlmp++;
+								linesWritten++;
 							}
 							continue;
 						}
@@ -446,18 +446,18 @@ namespace com.bratanix.IncaControls
 										continue;
 									if (!ispec.literal)
 									{
-										XmlNode dnli_xn = null;
+										XmlNode dataNode = null;
 										#region Check Accumulator
 										if (IsAccumulator(ispec)==0)
 										{
 											ArrayList dnlist = FilterElements(dataDoc,ispec.field);					
 											if (dnlist==null || dnlist.Count<=g)
 												continue;
-											dnli_xn = dnlist[g] as XmlNode;
-											AccumulatorAdd(ispec,dnli_xn);
+											dataNode = dnlist[g] as XmlNode;
+											AccumulatorAdd(ispec,dataNode);
 										}
 										#endregion
-										ReplaceVar(sfl[sfl.Count-1] as ArrayList,ispec,dnli_xn,8);
+										ReplaceVar(sfl[sfl.Count-1] as ArrayList,ispec,dataNode,8);
 									}
 								}
 								// do literals last cuz they are easier to spot
@@ -474,7 +474,7 @@ namespace com.bratanix.IncaControls
 										ReplaceVar(sfl[sfl.Count-1] as ArrayList,ispec,null,8);
 									}
 								}
-								dlmp+=(sfl[sfl.Count-1] as ArrayList).Count;
+								linesWritten+=(sfl[sfl.Count-1] as ArrayList).Count;
 								#endregion
 							}
 							rindex = ell;
@@ -557,9 +557,9 @@ namespace com.bratanix.IncaControls
 									sfl.Add(new ArrayList(scase));
 								for (h=rindex;h<last;h++)
 								{
-									XmlNode dnli_xn = nodeFilterList[h] as XmlNode;
-									AccumulatorAdd(ispec,dnli_xn);
-									ReplaceVar(sfl[h-rindex] as ArrayList,ispec,dnli_xn,8);
+									XmlNode dataNode = nodeFilterList[h] as XmlNode;
+									AccumulatorAdd(ispec,dataNode);
+									ReplaceVar(sfl[h-rindex] as ArrayList,ispec,dataNode,8);
 								}
 							}
 						}
@@ -589,11 +589,11 @@ namespace com.bratanix.IncaControls
 									ReplaceVar(array,ispec,null,8);
 						}
 						if (!line)
-							dlmp += scase.Count;
+							linesWritten += scase.Count;
 						else
 						{
 							foreach(ArrayList arr in sfl)
-								dlmp += arr.Count;
+								linesWritten += arr.Count;
 							rindex += max;
 						}
 					}
@@ -617,7 +617,7 @@ namespace com.bratanix.IncaControls
 								for (int k=0;k<linecounts;k++)
 								{
 									sw.WriteLine();
-									dlmp++;
+									linesWritten++;
 								}
 						}
 					}
@@ -626,11 +626,11 @@ namespace com.bratanix.IncaControls
 
 					if (footer || rfooter)
 					{
-						int drx = pagesize - dlmp%pagesize;
+						int drx = pagesize - linesWritten%pagesize;
 						for (j=0;j<drx;j++)
 						{
 							sw.WriteLine();
-							dlmp++;
+							linesWritten++;
 						}
 					}
 					#endregion
@@ -676,14 +676,14 @@ namespace com.bratanix.IncaControls
 			return s;
 		}
 
-		private void AccumulatorAdd(iSpec sp,XmlNode dnli_xn)
+		private void AccumulatorAdd(iSpec sp,XmlNode dataNode)
 		{
 			if (sp.num && sp.accIdx>=1 && sp.accIdx <= accumulators.Length)
 			{
 				decimal D=0;
 				try
 				{
-					string s = ReplaceDecimalSign(dnli_xn.InnerText);
+					string s = ReplaceDecimalSign(dataNode.InnerText);
 					D = Convert.ToDecimal(s);
 					if (sp.dec>=0)
 						D = decimal.Round(D,sp.dec);
