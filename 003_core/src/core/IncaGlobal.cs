@@ -103,19 +103,19 @@ namespace com.bratanix
             }
         }
 
-        private class mstruct {
+        private class TableCommands {
             public string table;
             public ArrayList cmds;
             public ArrayList excmds;
             public Hashtable notexccmds;
-            public mstruct() {
-                inner(String.Empty);
+            public TableCommands() {
+                Init(String.Empty);
             }
-            public mstruct( string table ) {
-                inner(table);
+            public TableCommands( string table ) {
+                Init(table);
             }
             
-            private void inner(string s) {
+            private void Init(string s) {
                 table = s;
                 cmds = new ArrayList();
                 excmds = new ArrayList();
@@ -128,7 +128,7 @@ namespace com.bratanix
 
             ArrayList updates = new ArrayList();
             System.Xml.XmlDocument xd;
-            mstruct m;
+            TableCommands m;
 
             try {
                 xd = new System.Xml.XmlDocument();
@@ -141,7 +141,7 @@ namespace com.bratanix
                         string tname = n.Attributes["name"].Value;
                         if( !n.HasChildNodes ) continue;
 
-                        m = new mstruct( tname );
+                        m = new TableCommands( tname );
                         foreach( System.Xml.XmlNode n1 in n.ChildNodes ) {
                             if( n1.NodeType != System.Xml.XmlNodeType.Element ) continue;
                             if( n1.Name == "command" ) m.cmds.Add( n1.InnerText.Trim() );
@@ -160,7 +160,7 @@ namespace com.bratanix
                     }
                     catch {}
                 
-                foreach( mstruct m1 in updates )
+                foreach( TableCommands m1 in updates )
                     if(!CheckTable( con, m1, cmd )) return false;
                 
                 return true;
@@ -171,7 +171,7 @@ namespace com.bratanix
             return false;
         }
         
-        private static bool CheckTable( IDbConnection con, mstruct m, IDbCommand c1 ) {
+        private static bool CheckTable( IDbConnection con, TableCommands m, IDbCommand c1 ) {
             int i, c = 0;
 
             c1.Connection = con;
