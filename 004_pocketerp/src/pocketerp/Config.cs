@@ -245,25 +245,25 @@ namespace pocketerp
 			else if (Case == 4) dv = dt3.DefaultView;
 			else dv = dt4.DefaultView;
 			int n = 0;
-			int encase = 0;
-			string[] sarr = null;
-			string[] sarr2 = null;
+			int group = 0;
+			string[] names = null;
+			string[] captions = null;
 			if (Case == 2)
 			{
-				sarr = Tables;
-				sarr2 = Tables;
+				names = Tables;
+				captions = Tables;
 				n = Tables.Length;
 			}
 			else
 			{
-				sarr = Params;
-				sarr2 = DispPrm;
+				names = Params;
+				captions = DispPrm;
 				n = Params.Length;
 			}
 			for (i = 0; i < n; i++)
 			{
-				Row[0] = sarr2[i];
-				Row[1] = sarr[i];
+				Row[0] = captions[i];
+				Row[1] = names[i];
 				if (Case == 2)
 				{
 					Row[2] = never;
@@ -274,34 +274,34 @@ namespace pocketerp
 				{
 					Row[2] = String.Empty;
 					Row[3] = Types[i];
-					encase = 0;
+					group = 0;
 					for (j = 0; j < Idx2.Length; j++)
 						if (i == Idx2[j])
 						{
-							encase = 1;
+							group = 1;
 							break;
 						}
-					if (encase == 0)
+					if (group == 0)
 					{
 						for (j = 0; j < Idx3.Length; j++)
 							if (i == Idx3[j])
 							{
-								encase = 2;
+								group = 2;
 								break;
 							}
 					}
-					if (encase == 0)
+					if (group == 0)
 					{
 						for (j = 0; j < Idx4.Length; j++)
 							if (i == Idx4[j])
 							{
-								encase = 3;
+								group = 3;
 								break;
 							}
 					}
-					if (encase == 1) dt2.Rows.Add(Row);
-					else if (encase == 2) dt3.Rows.Add(Row);
-					else if (encase == 3) dt4.Rows.Add(Row);
+					if (group == 1) dt2.Rows.Add(Row);
+					else if (group == 2) dt3.Rows.Add(Row);
+					else if (group == 3) dt4.Rows.Add(Row);
 					else dt1.Rows.Add(Row);
 				}
 			}
@@ -329,10 +329,10 @@ namespace pocketerp
 				while ((S2 = sr.ReadLine()) != null)
 				{
 					S2 = S2.Trim();
-					string[] sarr4 = S2.Split("=".ToCharArray(), 2);
-					if (sarr4.Length < 2) continue;
-					string PName = sarr4[0].Trim();
-					string PValue = sarr4[1].Trim();
+					string[] parts = S2.Split("=".ToCharArray(), 2);
+					if (parts.Length < 2) continue;
+					string PName = parts[0].Trim();
+					string PValue = parts[1].Trim();
 					for (i = 0; i < 4; i++)
 					{
 						DataTable dt;
@@ -492,17 +492,17 @@ namespace pocketerp
 		private void Config_Resize(object sender, System.EventArgs e)
 		{
 			if (FormHelper.MainForm == null) return;
-			int num1, num4, num3;
-			num1 = dg1.Left;
-			num4 = FormHelper.MainForm.AbsWidth - num1;
-			num3 = 4;
-			buttonEx1.Left = num4 - buttonEx1.Width;
-			PValue.Width = buttonEx1.Left - num1 - PValue.Left;
-			PValueDate.Width = buttonEx1.Left - num1 - PValueDate.Left;
-			dg1.Width = num4 - dg1.Left;
-			OK.Left = num4 - OK.Width;
-			button1.Top = OK.Top = FormHelper.MainForm.AbsHeight - num3 - button1.Height;
-			dg1.Height = button1.Top - num3 - dg1.Top;
+			int left, right, gap;
+			left = dg1.Left;
+			right = FormHelper.MainForm.AbsWidth - left;
+			gap = 4;
+			buttonEx1.Left = right - buttonEx1.Width;
+			PValue.Width = buttonEx1.Left - left - PValue.Left;
+			PValueDate.Width = buttonEx1.Left - left - PValueDate.Left;
+			dg1.Width = right - dg1.Left;
+			OK.Left = right - OK.Width;
+			button1.Top = OK.Top = FormHelper.MainForm.AbsHeight - gap - button1.Height;
+			dg1.Height = button1.Top - gap - dg1.Top;
 		}
 	}
 }
