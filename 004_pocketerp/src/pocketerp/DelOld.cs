@@ -217,12 +217,12 @@ namespace pocketerp
 		{
             SqlCeTransaction tr = null;
             int i;
-            int num = 1;
+            int confirmations = 1;
             try
             {
                 if (!Sent.Checked)
-                    num++;
-                for (i = 0; i < num; i++)
+                    confirmations++;
+                for (i = 0; i < confirmations; i++)
                 {
                     if (IncaGlobal.Confirm(Header.Text) != DialogResult.Yes)
                         return;
@@ -233,7 +233,7 @@ namespace pocketerp
 
                 string[] tables = { "G1100", "S8000", "D3200", "ORDER_MAIN","ISHOP_CUVISIT","ISHOP_TPLAN" };
                 string[] fldDATE = { "G11DAT", "S80DAT", "D32DAT", "LOGTIME","VISDAYTIME","PLANDATE" };
-                string[] sentTables = { "WEBIO>=1000", "WEBIO>1000", "WEBIO>1000", "PNAME='ORD_SENT'","REASON<1000","UNSENT=0" };
+                string[] sentFilters = { "WEBIO>=1000", "WEBIO>1000", "WEBIO>1000", "PNAME='ORD_SENT'","REASON<1000","UNSENT=0" };
                 CheckBox[] cbox = { g11, s80, d32, Ord, Vis, Plan };
                 int l = tables.Length;
 
@@ -249,7 +249,7 @@ namespace pocketerp
                         cmd.Transaction = tr;
                     }
                     if (Sent.Checked)
-                        wh = String.Format("AND {0}", sentTables[i]);
+                        wh = String.Format("AND {0}", sentFilters[i]);
                     if (Sent.Checked&&tables[i]=="ORDER_MAIN")
                     {
                         cmd.CommandText = String.Format(@"DELETE FROM ORDER_MAIN WHERE ORDERID IN
