@@ -265,15 +265,15 @@ namespace pocketerp {
 		private void InsPlanOrVisit_Resize(object sender, System.EventArgs e) {
 			if(FormHelper.MainForm == null) return;
 			var left = Reason.Left;
-			var width = FormHelper.MainForm.AbsWidth - left;
-			button3.Left = width - button3.Width;
+			var right = FormHelper.MainForm.AbsWidth - left;
+			button3.Left = right - button3.Width;
 			Login.Width = button3.Left - left - Login.Left;
 			Reason.Width = panel1.Width = FormHelper.MainForm.AbsWidth - (left << 1);
-			int width1 = panel1.Width;
-			tm1.Left = width1 - tm1.Width;
+			int panelWidth = panel1.Width;
+			tm1.Left = panelWidth - tm1.Width;
 			dt1.Width = tm1.Left - left - dt1.Left;
-			Comment.Width = width1;
-			Cancel.Left = width1 - Cancel.Width;
+			Comment.Width = panelWidth;
+			Cancel.Left = panelWidth - Cancel.Width;
 		}
 		bool bIsCustomerSelected = false;
 		private string prev_cust;
