@@ -30,12 +30,12 @@ namespace pocketerp {
 		private System.Windows.Forms.MenuItem DropMenuItem;
 
 		private DataSet plands;
-		ArrayList al, calfiles;
+		ArrayList planDates, calfiles;
 		string calendarfile;
 		int calendarmonth, calendaryear;
 
 		SqlCeCommand plancmd;
-		SqlCeParameterCollection pcmd;
+		SqlCeParameterCollection planParams;
 		string CurLogin = null;
 		DateTime CurPlanDateTime;
 		bool unsent = false;
@@ -213,7 +213,7 @@ namespace pocketerp {
 		#endregion
 
 		private void PrepareCalendar() {
-			al = new ArrayList();
+			planDates = new ArrayList();
 			SqlCeCommand cmd = new SqlCeCommand("SELECT PLANDATE FROM ISHOP_TPLAN \r\n" +
 				"\t\t\t\tWHERE AGENTID=? AND RESELID=? GROUP BY PLANDATE", iFunc.DB);
 			SqlCeParameterCollection cmdprm = cmd.Parameters;
@@ -221,7 +221,7 @@ namespace pocketerp {
 			cmdprm.Add("RESELID", SqlDbType.NVarChar).Value = FormHelper.MainForm.ReselID;
 
 			SqlCeDataReader r = cmd.ExecuteReader();
-			while (r.Read()) al.Add((DateTime)r["PLANDATE"]);
+			while (r.Read()) planDates.Add((DateTime)r["PLANDATE"]);
 			r.Close();
 
 			MakeCalendar(calendarmonth > 0 ? calendarmonth : DateTime.Today.Month, calendarmonth > 0 ? calendaryear : DateTime.Today.Year);
@@ -259,14 +259,14 @@ namespace pocketerp {
 		}
 
 		private void MakeCalendar(int m, int y) {
-			TimeSpan d1 = new TimeSpan(1, 0, 0, 0);
+			TimeSpan oneDay = new TimeSpan(1, 0, 0, 0);
 
-			DateTime curdate, first, last = new DateTime(m == 12 ? y + 1 : y, m == 12 ? 1 : m + 1, 1) - d1;
+			DateTime curdate, first, last = new DateTime(m == 12 ? y + 1 : y, m == 12 ? 1 : m + 1, 1) - oneDay;
 			first = new DateTime(y, m, 1);
 			curdate = first;
 			calendarmonth = m;
 			calendaryear = y;
-			while (curdate.DayOfWeek != DayOfWeek.Sunday) curdate -= d1;
+			while (curdate.DayOfWeek != DayOfWeek.Sunday) curdate -= oneDay;
 
 			DateTimeFormatInfo dti = DateTimeFormatInfo.CurrentInfo;
 
@@ -299,14 +299,14 @@ namespace pocketerp {
 					else cs.Write("<TD>");
 					if (curdate.Month == m) { // the day belongs to this month
 						bool istoday = (curdate == DateTime.Today);
-						bool hasapp = (al.IndexOf(curdate) >= 0);
+						bool hasapp = (planDates.IndexOf(curdate) >= 0);
 						string style = istoday ?
 							hasapp ? "TODAY_APP" : "TODAY" :
 							hasapp ? "NOTTODAY_APP" : "NOTTODAY";
 						cs.Write(string.Format("<A HREF=\"{0}{1}\" CLASS=\"{2}\">{3}</A>", !hasapp ? "-" : string.Empty, curdate.Day, style, curdate.Day));
 					} else
 						cs.Write("<A HREF=\"0\" CLASS=\"NOTTODAY\">&nbsp;&nbsp;</A>");
-					curdate += d1;
+					curdate += oneDay;
 					cs.Write("</TD>");
 				}
 
@@ -370,16 +370,16 @@ namespace pocketerp {
 							LEFT JOIN ISHOP_MBR t2 ON (t1.AGENTID=t2.AGENTID AND
 							t1.LOGIN=t2.LOGIN)
  							WHERE t1.AGENTID=? AND t1.RESELID=? AND PLANDATE=?", iFunc.DB);
-						pcmd = plancmd.Parameters;
-						pcmd.Add("AGENTID", SqlDbType.NVarChar);
-						pcmd.Add("RESELID", SqlDbType.NVarChar);
-						pcmd.Add("PLANDATE", SqlDbType.DateTime);
+						planParams = plancmd.Parameters;
+						planParams.Add("AGENTID", SqlDbType.NVarChar);
+						planParams.Add("RESELID", SqlDbType.NVarChar);
+						planParams.Add("PLANDATE", SqlDbType.DateTime);
 					}
 					else if (plancmd.Connection != iFunc.DB) plancmd.Connection = iFunc.DB;
 
-					pcmd["AGENTID"].Value = FormHelper.MainForm.AgentID;
-					pcmd["RESELID"].Value = FormHelper.MainForm.ReselID;
-					pcmd["PLANDATE"].Value = day;
+					planParams["AGENTID"].Value = FormHelper.MainForm.AgentID;
+					planParams["RESELID"].Value = FormHelper.MainForm.ReselID;
+					planParams["PLANDATE"].Value = day;
 					plands = new DataSet();
 					new SqlCeDataAdapter(plancmd).Fill(plands);
 					if (plands.Tables.Count == 0) plands = null;
