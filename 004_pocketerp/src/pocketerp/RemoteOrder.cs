@@ -182,12 +182,12 @@ namespace pocketerp
 			this.lv.Items.Clear();
 			foreach(ItemLine il in ItemLines) {
 				dt.DefaultView.RowFilter = String.Format("CODE='{0}'", il.code == null ? null : il.code.Replace("'", "''"));
-				decimal bank;
+				decimal available;
 				if(dt.DefaultView.Count>0 )
-					bank = (decimal)this.DataSet.Tables[0].DefaultView[0].Row["QUA2"];
+					available = (decimal)this.DataSet.Tables[0].DefaultView[0].Row["QUA2"];
 				else 
-					bank = 0;
-				string[] str = {il.code, il.desc, il.qua.ToString("F03"), bank.ToString("F03")
+					available = 0;
+				string[] str = {il.code, il.desc, il.qua.ToString("F03"), available.ToString("F03")
 				, il.subcode};
 				this.lv.Items.Add(new ListViewItem(str));
 			}
