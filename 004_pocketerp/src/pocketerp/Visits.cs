@@ -101,7 +101,7 @@ namespace pocketerp {
 			this.Controls.Add(this.label2);
 			this.Text = "Επιλογή πελάτη";
 			this.Resize += new System.EventHandler(this.Visits_Resize);
-			this.Closing += new System.ComponentModel.CancelEventHandler(this.SCust_Closing);
+			this.Closing += new System.ComponentModel.CancelEventHandler(this.Visits_Closing);
 		}
 		#endregion
 		public void IncaInit() {
@@ -191,7 +191,7 @@ namespace pocketerp {
 			RefreshList(false);
 		}
 
-		private void SCust_Closing(object sender, System.ComponentModel.CancelEventArgs e) {
+		private void Visits_Closing(object sender, System.ComponentModel.CancelEventArgs e) {
 			iFunc.StoreListViewColumnWidths(lv, "Visits");
 			BTool.PopState();
 		}
@@ -247,9 +247,9 @@ namespace pocketerp {
 			if(FormHelper.MainForm==null) return;
 			int bottommargin = 4;
 			int left = lv.Left;
-			int tr = FormHelper.MainForm.AbsWidth - left;
-			Customer.Width = tr-Customer.Left;
-			lv.Width= tr-lv.Left;
+			int right = FormHelper.MainForm.AbsWidth - left;
+			Customer.Width = right-Customer.Left;
+			lv.Width= right-lv.Left;
 			lv.Height = FormHelper.MainForm.AbsHeight-bottommargin-lv.Top;
 
 		}
