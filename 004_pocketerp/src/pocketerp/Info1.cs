@@ -178,9 +178,9 @@ namespace pocketerp
 		private void Info1_Resize(object sender, System.EventArgs e)
 		{
 			if (FormHelper.MainForm == null) return;
-			int tr = FormHelper.MainForm.AbsWidth - lv.Left;
-			Customer.Width = label2.Width = tr - Customer.Left;
-			lv.Width = tr - lv.Left;
+			int right = FormHelper.MainForm.AbsWidth - lv.Left;
+			Customer.Width = label2.Width = right - Customer.Left;
+			lv.Width = right - lv.Left;
 			lv.Height = FormHelper.MainForm.AbsHeight - 4 - lv.Top;
 		}
 	}
