@@ -32,7 +32,7 @@ namespace pocketerp {
 			fh = new FormHelper(this);
 			init_login = login;
 			dt1.Value = DateTime.Today;
-			const long ticks30minutes = 10000000L * 60 * 30;
+			const long ticks30minutes = TimeSpan.TicksPerMinute * 30;
 			tm1.Value = new DateTime(DateTime.Now.Ticks / ticks30minutes * ticks30minutes);
 			this.Text = Header.Text = plan ? "Εγγραφή στο πλάνο" : "Καταχώριση επίσκεψης";
 		}
