@@ -76,7 +76,7 @@ namespace pocketerp {
 			button3.Image = ((System.Drawing.Image)(resources.GetObject("button3.Image")));
 			button3.Location = new System.Drawing.Point(184, 16);
 			button3.Size = new System.Drawing.Size(24, 24);
-			button3.TextAlign = ((OpenNETCF.Drawing.ContentAlignment2)(OpenNETCF.Drawing.ContentAlignment2.MiddleCenter));
+			button3.TextAlign = OpenNETCF.Drawing.ContentAlignment2.MiddleCenter;
 			button3.Click += new System.EventHandler(button3_Click);
 			Customer.Font = new System.Drawing.Font("Arial", 8F, System.Drawing.FontStyle.Bold);
 			Customer.Location = new System.Drawing.Point(16, 40);
@@ -104,7 +104,7 @@ namespace pocketerp {
 			Cancel.Location = new System.Drawing.Point(136, 80);
 			Cancel.Size = new System.Drawing.Size(72, 24);
 			Cancel.Text = "Άκυρο";
-			Cancel.TextAlign = ((OpenNETCF.Drawing.ContentAlignment2)(OpenNETCF.Drawing.ContentAlignment2.MiddleCenter));
+			Cancel.TextAlign = OpenNETCF.Drawing.ContentAlignment2.MiddleCenter;
 			Cancel.Click += new System.EventHandler(Cancel_Click);
 			OK.BackColor = System.Drawing.SystemColors.Control;
 			OK.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
@@ -112,7 +112,7 @@ namespace pocketerp {
 			OK.Location = new System.Drawing.Point(0, 80);
 			OK.Size = new System.Drawing.Size(72, 24);
 			OK.Text = "Εντάξει";
-			OK.TextAlign = ((OpenNETCF.Drawing.ContentAlignment2)(OpenNETCF.Drawing.ContentAlignment2.MiddleCenter));
+			OK.TextAlign = OpenNETCF.Drawing.ContentAlignment2.MiddleCenter;
 			OK.Click += new System.EventHandler(OK_Click);
 			tm1.CustomFormat = "";
 			tm1.Format = System.Windows.Forms.DateTimePickerFormat.Time;
