@@ -32,7 +32,7 @@ namespace pocketerp {
 			fh = new FormHelper(this);
 			init_login = login;
 			dt1.Value = DateTime.Today;
-			const long ticks30minutes = 10000000L * 60 * 30;
+			const long ticks30minutes = TimeSpan.TicksPerMinute * 30;
 			tm1.Value = new DateTime(DateTime.Now.Ticks / ticks30minutes * ticks30minutes);
 			this.Text = Header.Text = plan ? "Εγγραφή στο πλάνο" : "Καταχώριση επίσκεψης";
 		}
@@ -76,7 +76,7 @@ namespace pocketerp {
 			button3.Image = ((System.Drawing.Image)(resources.GetObject("button3.Image")));
 			button3.Location = new System.Drawing.Point(184, 16);
 			button3.Size = new System.Drawing.Size(24, 24);
-			button3.TextAlign = ((OpenNETCF.Drawing.ContentAlignment2)(OpenNETCF.Drawing.ContentAlignment2.MiddleCenter));
+			button3.TextAlign = OpenNETCF.Drawing.ContentAlignment2.MiddleCenter;
 			button3.Click += new System.EventHandler(button3_Click);
 			Customer.Font = new System.Drawing.Font("Arial", 8F, System.Drawing.FontStyle.Bold);
 			Customer.Location = new System.Drawing.Point(16, 40);
@@ -104,7 +104,7 @@ namespace pocketerp {
 			Cancel.Location = new System.Drawing.Point(136, 80);
 			Cancel.Size = new System.Drawing.Size(72, 24);
 			Cancel.Text = "Άκυρο";
-			Cancel.TextAlign = ((OpenNETCF.Drawing.ContentAlignment2)(OpenNETCF.Drawing.ContentAlignment2.MiddleCenter));
+			Cancel.TextAlign = OpenNETCF.Drawing.ContentAlignment2.MiddleCenter;
 			Cancel.Click += new System.EventHandler(Cancel_Click);
 			OK.BackColor = System.Drawing.SystemColors.Control;
 			OK.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
@@ -112,7 +112,7 @@ namespace pocketerp {
 			OK.Location = new System.Drawing.Point(0, 80);
 			OK.Size = new System.Drawing.Size(72, 24);
 			OK.Text = "Εντάξει";
-			OK.TextAlign = ((OpenNETCF.Drawing.ContentAlignment2)(OpenNETCF.Drawing.ContentAlignment2.MiddleCenter));
+			OK.TextAlign = OpenNETCF.Drawing.ContentAlignment2.MiddleCenter;
 			OK.Click += new System.EventHandler(OK_Click);
 			tm1.CustomFormat = "";
 			tm1.Format = System.Windows.Forms.DateTimePickerFormat.Time;
@@ -265,15 +265,15 @@ namespace pocketerp {
 		private void InsPlanOrVisit_Resize(object sender, System.EventArgs e) {
 			if(FormHelper.MainForm == null) return;
 			var left = Reason.Left;
-			var width = FormHelper.MainForm.AbsWidth - left;
-			button3.Left = width - button3.Width;
+			var right = FormHelper.MainForm.AbsWidth - left;
+			button3.Left = right - button3.Width;
 			Login.Width = button3.Left - left - Login.Left;
 			Reason.Width = panel1.Width = FormHelper.MainForm.AbsWidth - (left << 1);
-			int width1 = panel1.Width;
-			tm1.Left = width1 - tm1.Width;
+			int panelWidth = panel1.Width;
+			tm1.Left = panelWidth - tm1.Width;
 			dt1.Width = tm1.Left - left - dt1.Left;
-			Comment.Width = width1;
-			Cancel.Left = width1 - Cancel.Width;
+			Comment.Width = panelWidth;
+			Cancel.Left = panelWidth - Cancel.Width;
 		}
 		bool bIsCustomerSelected = false;
 		private string prev_cust;
