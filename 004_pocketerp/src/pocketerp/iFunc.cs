@@ -1274,42 +1274,42 @@ namespace com.bratanix
 
             decimal qua2;
 
-            SqlCeCommand cmd_I2 = new SqlCeCommand(@"UPDATE ORDER_LINE SET QUANTITY=? WHERE ORDERID=? AND ICODE=?", iFunc.DB);
-            SqlCeCommand cmd_DOWNTO = new SqlCeCommand(@"DELETE FROM ORDER_LINE WHERE ORDERID=? AND ICODE=?", iFunc.DB);
-            SqlCeCommand cmd_COUNTI2 = new SqlCeCommand(@"SELECT COUNT(*) FROM ORDER_LINE WHERE ORDERID=?", iFunc.DB);
-            SqlCeCommand cmd_MAIDOWN = new SqlCeCommand(@"DELETE FROM ORDER_MAIN WHERE ORDERID=?", iFunc.DB);
+            SqlCeCommand updateLineCmd = new SqlCeCommand(@"UPDATE ORDER_LINE SET QUANTITY=? WHERE ORDERID=? AND ICODE=?", iFunc.DB);
+            SqlCeCommand deleteLineCmd = new SqlCeCommand(@"DELETE FROM ORDER_LINE WHERE ORDERID=? AND ICODE=?", iFunc.DB);
+            SqlCeCommand countLinesCmd = new SqlCeCommand(@"SELECT COUNT(*) FROM ORDER_LINE WHERE ORDERID=?", iFunc.DB);
+            SqlCeCommand deleteOrderCmd = new SqlCeCommand(@"DELETE FROM ORDER_MAIN WHERE ORDERID=?", iFunc.DB);
 
-            cmd_I2.Parameters.Add("QUANTITY", SqlDbType.Decimal);
-            cmd_I2.Parameters.Add("ORDERID", SqlDbType.Int).Value = oID;
-            cmd_I2.Parameters.Add("ICODE", SqlDbType.NVarChar);
+            updateLineCmd.Parameters.Add("QUANTITY", SqlDbType.Decimal);
+            updateLineCmd.Parameters.Add("ORDERID", SqlDbType.Int).Value = oID;
+            updateLineCmd.Parameters.Add("ICODE", SqlDbType.NVarChar);
 
-            cmd_DOWNTO.Parameters.Add("ORDERID", SqlDbType.Int).Value = oID;
-            cmd_DOWNTO.Parameters.Add("ICODE", SqlDbType.NVarChar);
+            deleteLineCmd.Parameters.Add("ORDERID", SqlDbType.Int).Value = oID;
+            deleteLineCmd.Parameters.Add("ICODE", SqlDbType.NVarChar);
 
-            cmd_COUNTI2.Parameters.Add("ORDERID", SqlDbType.Int).Value = oID;
+            countLinesCmd.Parameters.Add("ORDERID", SqlDbType.Int).Value = oID;
 
-            cmd_MAIDOWN.Parameters.Add("ORDERID", SqlDbType.Int).Value = oID;
+            deleteOrderCmd.Parameters.Add("ORDERID", SqlDbType.Int).Value = oID;
 
-            cmd_MAIDOWN.Transaction = cmd_COUNTI2.Transaction = cmd_DOWNTO.Transaction = cmd_I2.Transaction = tx;
+            deleteOrderCmd.Transaction = countLinesCmd.Transaction = deleteLineCmd.Transaction = updateLineCmd.Transaction = tx;
 
-            SqlCeCommand cmd_x;
+            SqlCeCommand lineCmd;
             foreach (DataRow r in dt.Rows)
             {
                 qua2 = (decimal)r["QUA2"];
                 if (qua2 > 0)
                 {
-                    cmd_x = cmd_I2;
-                    cmd_x.Parameters["QUANTITY"].Value = qua2;
+                    lineCmd = updateLineCmd;
+                    lineCmd.Parameters["QUANTITY"].Value = qua2;
                 }
                 else
-                    cmd_x = cmd_DOWNTO;
-                cmd_x.Parameters["ICODE"].Value = (string)r["CODE"];
-                cmd_x.ExecuteNonQuery();
+                    lineCmd = deleteLineCmd;
+                lineCmd.Parameters["ICODE"].Value = (string)r["CODE"];
+                lineCmd.ExecuteNonQuery();
             }
 
-            if ((rescount = (int)cmd_COUNTI2.ExecuteScalar()) == 0)
+            if ((rescount = (int)countLinesCmd.ExecuteScalar()) == 0)
             {
-                cmd_MAIDOWN.ExecuteNonQuery();
+                deleteOrderCmd.ExecuteNonQuery();
             }
             return rescount;
         }
