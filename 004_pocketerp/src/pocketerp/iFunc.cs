@@ -655,22 +655,22 @@ namespace com.bratanix
             e.Handled = true;
         }
 
-        static string ikeydown;
-        static int sstart, slength;
+        static string keyDownText;
+        static int keyDownSelStart, keyDownSelLength;
 
         public static void ReadOnlyKeyDown(object sender, KeyEventArgs e)
         {
             try
             {
-                if (ikeydown == null)
+                if (keyDownText == null)
                 {
                     TextBoxBase tb = sender as TextBoxBase;
                     if (tb != null)
                     {
-                        sstart = tb.SelectionStart;
-                        slength = tb.SelectionLength;
+                        keyDownSelStart = tb.SelectionStart;
+                        keyDownSelLength = tb.SelectionLength;
                     }
-                    ikeydown = (sender as Control).Text;
+                    keyDownText = (sender as Control).Text;
                 }
             }
             catch 
@@ -684,19 +684,19 @@ namespace com.bratanix
 
             try
             {
-                if (ikeydown == null)
+                if (keyDownText == null)
                     return;
-                (sender as Control).Text = ikeydown;
+                (sender as Control).Text = keyDownText;
                 TextBoxBase tb = sender as TextBoxBase;
                 if (tb != null)
                 {
-                    tb.SelectionStart = sstart;
-                    tb.SelectionLength = slength;
+                    tb.SelectionStart = keyDownSelStart;
+                    tb.SelectionLength = keyDownSelLength;
                 }
             }
             catch
             { }
-            ikeydown = null;
+            keyDownText = null;
         }
 
         public static void CapsKeyPress(object sender, KeyPressEventArgs e)
