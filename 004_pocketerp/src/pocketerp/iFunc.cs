@@ -52,7 +52,7 @@ namespace com.bratanix
         static bool FTryImmediateSendPlan = true;
         static bool FTryImmediateSendVisits = true;
 
-        static string nds = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
+        static string decimalSeparator = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
         static int FPriDec = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalDigits;
 
         public static string DiscPercFormat = string.Format("F{0:00}", DISCOUNT_PERC_DEC);
@@ -800,7 +800,7 @@ namespace com.bratanix
 
             try
             {
-                decimal bpv = 0;
+                decimal vatPerc = 0;
                 f1.Customer.Login = FindValue(ds, "MBR_LOGIN");
                 f1.Customer.Company = FindValue(ds, "MBR_COMPANY");
                 f1.Customer.Name = FindValue(ds, "MBR_NAME");
@@ -815,11 +815,11 @@ namespace com.bratanix
                 f1.Customer.VATCode = 2;
                 try { f1.Customer.VATCode = Convert.ToByte(FindValue(ds, "MBR_VATCODE")); }
                 catch { }
-                try { bpv = Convert.ToDecimal(FindValue(ds, "MBR_VATPER")); }
+                try { vatPerc = Convert.ToDecimal(FindValue(ds, "MBR_VATPER")); }
                 catch { }
                 if (f1.Customer.VATCode < 1 || f1.Customer.VATCode > 4)
                     f1.Customer.VATCode = 2;
-                f1.Customer.VATPerc = f1.Customer.VATCode == 4 ? bpv : 0;
+                f1.Customer.VATPerc = f1.Customer.VATCode == 4 ? vatPerc : 0;
 
                 f1.Customer.PriceList = 0;
                 try { f1.Customer.PriceList = Convert.ToInt32(FindValue(ds, "MBR_PRLISTNO")); }
@@ -1361,7 +1361,7 @@ namespace com.bratanix
                     s = Str(r, "PVALUE");
                     try
                     {
-                        s = s.Replace(".", nds);
+                        s = s.Replace(".", decimalSeparator);
                         amt = Convert.ToDecimal(s);
                         switch (IncaGlobal.Gr2Eng((string)r["PNAME"]))
                         {
