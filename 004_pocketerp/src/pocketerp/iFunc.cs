@@ -142,7 +142,7 @@ namespace com.bratanix
             FPocketHTMLPrintLicense = FFlexCodes = FStockReportFlex = 
                 FSalesReportFlex = FReceiptFlex = FInvoiceFlex = FUserPassword = FUserName =
                 FEafdss = FDBPath = FAlternateDB = FRemoteDB = string.Empty;
-            FProposedDocId = 0;
+            FProposedDocId = DEF_PROPOSEDDOCID;
 
             StreamReader sr = null;
             FileStream fs = null;
@@ -431,8 +431,7 @@ namespace com.bratanix
         public static SqlCeConnection InitDB(string FileName)
         {
             string dummy;
-            SqlCeConnection conn = InitDB(FileName, out dummy);
-            return conn;
+            return InitDB(FileName, out dummy);
         }
 
         public static SqlCeDataReader Sql1Int(string cmdstr, int param)
@@ -1336,8 +1335,7 @@ namespace com.bratanix
 
         public static string FormatCustomerData(Form1 mf)
         {
-            CustData mfc = mf.Customer;
-            return FormatCustomerData(mfc);
+            return FormatCustomerData(mf.Customer);
         }
 
         private static string FormatCustomerData(CustData mfc)
