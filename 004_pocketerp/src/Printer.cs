@@ -248,7 +248,7 @@ namespace pocketerp
 
 			decimal OrdDiscountPercGlobal;
 			bool OrdDiscountCalc;
-			vatCollectionList @as=new vatCollectionList();
+			vatCollectionList vatTotals=new vatCollectionList();
 
 			if(prev_order!=ordno || GetOrderDS==null)
 			{
@@ -285,8 +285,8 @@ namespace pocketerp
 
 			if(ord_doc==5)
 			{
-				object ok = iFunc.FindValue(GetOrderDS[1],"ORD_ISSUESEQ");
-				if ((ord_series=(ok as string))==null)
+				object series = iFunc.FindValue(GetOrderDS[1],"ORD_ISSUESEQ");
+				if ((ord_series=(series as string))==null)
 					ord_series=string.Empty;
 				try {ord_iss=Convert.ToInt32(iFunc.FindValue(GetOrderDS[1],"ORD_ISSUENR"));}
 				catch {ord_iss=0;}
@@ -294,8 +294,8 @@ namespace pocketerp
 				try{ord_canceled_doc=Convert.ToInt32(iFunc.FindValue(GetOrderDS[1],"ORD_CANCELED_DOCID"));}
 				catch{ord_canceled_doc=0;}
 
-				ok = iFunc.FindValue(GetOrderDS[1],"ORD_CANCELED_ISSUESEQ");
-				ord_canceled_series=(ok as string);
+				series = iFunc.FindValue(GetOrderDS[1],"ORD_CANCELED_ISSUESEQ");
+				ord_canceled_series=(series as string);
 				if (ord_canceled_series==null)
 					ord_canceled_series=string.Empty;
 
@@ -304,8 +304,8 @@ namespace pocketerp
 			}
 			else
 			{
-				object ok = iFunc.FindValue(GetOrderDS[1],"ORD_ISSUESEQ");
-				ord_series=(ok as string);
+				object series = iFunc.FindValue(GetOrderDS[1],"ORD_ISSUESEQ");
+				ord_series=(series as string);
 				if (ord_series==null)
 					ord_series=string.Empty;
 				try {ord_iss=Convert.ToInt32(iFunc.FindValue(GetOrderDS[1],"ORD_ISSUENR"));}
@@ -353,8 +353,8 @@ namespace pocketerp
 			}
 
 			pname_i=GetOrderDS[1].Tables[0].Columns["PNAME"].Ordinal;
-			addrType atype=new addrType();
-			atype.clear();
+			addrType dlvAddr=new addrType();
+			dlvAddr.clear();
 
 			foreach(DataRow r in GetOrderDS[2].Tables[0].Rows)
 			{
@@ -366,33 +366,33 @@ namespace pocketerp
 					pvalue=iFunc.FindValue(GetOrderDS[2], pname);
 					if(pname=="DLV_ADDR1")
 					{
-						atype.addr1=pvalue;
-						atype.valid=true;
+						dlvAddr.addr1=pvalue;
+						dlvAddr.valid=true;
 					}
 					else if(pname=="DLV_ADDR2")
 					{
-						atype.addr2=pvalue;
-						atype.valid=true;
+						dlvAddr.addr2=pvalue;
+						dlvAddr.valid=true;
 					}
 					else if(pname=="DLV_CITY")
 					{
-						atype.city=pvalue;
-						atype.valid=true;
+						dlvAddr.city=pvalue;
+						dlvAddr.valid=true;
 					}
 					else if(pname=="DLV_ZIP")
 					{
-						atype.zip=pvalue;
-						atype.valid=true;
+						dlvAddr.zip=pvalue;
+						dlvAddr.valid=true;
 					}
 					else if(pname=="DLV_PHONE")
 					{
-						atype.phone=pvalue;
-						atype.valid=true;
+						dlvAddr.phone=pvalue;
+						dlvAddr.valid=true;
 					}
 					else if(pname=="DLV_FAX")
 					{
-						atype.fax=pvalue;
-						atype.valid=true;
+						dlvAddr.fax=pvalue;
+						dlvAddr.valid=true;
 					}
 				}
 				catch
@@ -400,8 +400,8 @@ namespace pocketerp
 				}
 			}
 
-			if(!atype.valid)
-				atype=cdata.addr;
+			if(!dlvAddr.valid)
+				dlvAddr=cdata.addr;
 			
 
 			string tmpFile = String.Format("{0}UnprPrt.xml", Path.GetTempPath());
@@ -459,13 +459,13 @@ namespace pocketerp
 
 			xw.WriteStartElement("delivery");
 
-			xw.WriteTag("address",atype.addr1);
-			if(atype.addr2.Length!=0) xw.WriteTag("address",atype.addr2);
-			xw.WriteTag("city",atype.city);
-			xw.WriteTag("zip",atype.zip);
+			xw.WriteTag("address",dlvAddr.addr1);
+			if(dlvAddr.addr2.Length!=0) xw.WriteTag("address",dlvAddr.addr2);
+			xw.WriteTag("city",dlvAddr.city);
+			xw.WriteTag("zip",dlvAddr.zip);
 			xw.WriteTag("country",string.Empty);
-			if(atype.phone.Length!=0) xw.WriteTag("phone",atype.phone);
-			if(atype.fax.Length!=0) xw.WriteTag("fax",atype.fax);
+			if(dlvAddr.phone.Length!=0) xw.WriteTag("phone",dlvAddr.phone);
+			if(dlvAddr.fax.Length!=0) xw.WriteTag("fax",dlvAddr.fax);
 			
 			xw.WriteEndElement();
 
@@ -508,7 +508,7 @@ namespace pocketerp
 				decimal itemDiscAbs=itemDisc/100M*prq;
 				valueAfterDisc=(1M-(oldiscount/100M))*prq;
 				valueAfterDiscounts=(1M-(itemDisc/100M))*prq;
-				@as[vatper].val+=valueAfterDiscounts;
+				vatTotals[vatper].val+=valueAfterDiscounts;
 
 				xw.WriteTag("Quantity", quantity.ToString("F03"));
 				xw.WriteTag("Unit",r["UNIT"]);
@@ -540,7 +540,7 @@ namespace pocketerp
 			xw.WriteStartElement("VATAnalysis");
 			i=1;
 			decimal[] totals={0M,0M,0M};
-			foreach(vatCollection vc in @as)
+			foreach(vatCollection vc in vatTotals)
 			{
 				xw.WriteTag("Num", i++);
 				xw.WriteTag("Value", vc.val.ToString(iFunc.PriceFormat));
@@ -993,7 +993,7 @@ namespace pocketerp
 
 			string procCode=null;
 			string atab="";
-			decimal []denTotals=new decimal[3];
+			decimal []stockTotals=new decimal[3];
 			DataTable ds2Tab=null,ds1Tab=null;
 			DataView ds1View = null;
 
@@ -1014,20 +1014,20 @@ namespace pocketerp
 					xw.WriteTag("code", procCode);
 					xw.WriteTag("desc", iFunc.Str(row, "NAME"));
 
-					denTotals[0]=denTotals[1]=denTotals[2]=0M;
-					try{denTotals[2]=Convert.ToDecimal(row["SQUA"]);}catch{}
+					stockTotals[0]=stockTotals[1]=stockTotals[2]=0M;
+					try{stockTotals[2]=Convert.ToDecimal(row["SQUA"]);}catch{}
 					if(ds1View.Count>0)
 					{
 						foreach(DataRowView drv in ds1View)
 						{
-							try{denTotals[0]+=Convert.ToDecimal(drv["IMPORTS"]);}catch{}
-							try{denTotals[1]+=Convert.ToDecimal(drv["EXPORTS"]);}catch{}
+							try{stockTotals[0]+=Convert.ToDecimal(drv["IMPORTS"]);}catch{}
+							try{stockTotals[1]+=Convert.ToDecimal(drv["EXPORTS"]);}catch{}
 						}
 					}
 
-					xw.WriteTag("imports", denTotals[0]);
-					xw.WriteTag("exports", denTotals[1]);
-					xw.WriteTag("stock", denTotals[2]);
+					xw.WriteTag("imports", stockTotals[0]);
+					xw.WriteTag("exports", stockTotals[1]);
+					xw.WriteTag("stock", stockTotals[2]);
 
 					xw.WriteEndElement();
 				}
