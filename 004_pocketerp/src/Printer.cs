@@ -322,7 +322,7 @@ namespace pocketerp
 				pname=pvalue=null;
 				try
 				{
-					pname=((object[])r.ItemArray)[pname_i].ToString();
+					pname=r.ItemArray[pname_i].ToString();
 					pvalue=iFunc.FindValue(GetOrderDS[1], pname);
 					if(pname=="MBR_LOGIN")
 						cdata.login=pvalue;
