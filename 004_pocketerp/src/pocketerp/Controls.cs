@@ -36,7 +36,7 @@ namespace com.bratanix
 
 		private class BoxData
 		{
-			public Panel MFPanel, MFPanel1;
+			public Panel MFPanel, BoxPanel;
 			public Form1 main;
 			public Form form;
 			public FormBorderStyle style;
@@ -280,9 +280,9 @@ namespace com.bratanix
 			if(mf == null || f == null || boxdata != null)
 				return;
 
-			Form mff = mf.MainControls.Forms.Peek() as Form;
-			if (mff == null)
-				mff = mf;
+			Form topForm = mf.MainControls.Forms.Peek() as Form;
+			if (topForm == null)
+				topForm = mf;
 
 			boxdata = new BoxData(mf, f);
 			BoxData.boxshown = boxdata;
@@ -293,13 +293,13 @@ namespace com.bratanix
 			
 			if (mf.IsCE)
 			{
-				boxdata.CEForm = mff;
+				boxdata.CEForm = topForm;
 				f.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow; // caption without image
 				f.Size = s;
 				f.Left = (Screen.PrimaryScreen.WorkingArea.Width - f.Width)/2;
 				f.Top = (Screen.PrimaryScreen.WorkingArea.Height - f.Height)/2;
 				f.MaximizeBox = f.MinimizeBox = f.ControlBox = false;
-				mff.Enabled = false;
+				topForm.Enabled = false;
 				f.Show();
 				return;
 			}
@@ -307,9 +307,9 @@ namespace com.bratanix
 			// create formless pseudoform and send everything there
 			Panel MFPanel = new Panel();
 			boxdata.MFPanel = MFPanel;
-			MFPanel.Size = mff.Size;
+			MFPanel.Size = topForm.Size;
 			MFPanel.Location = new System.Drawing.Point(0,0);
-			foreach(Control c in new ArrayList(mff.Controls))
+			foreach(Control c in new ArrayList(topForm.Controls))
 			{
 				if(c.Equals(MFPanel))
 					continue;
@@ -318,39 +318,39 @@ namespace com.bratanix
 
 				c.Parent = MFPanel;		
 			}
-			MFPanel.Parent = mff;
+			MFPanel.Parent = topForm;
 			MFPanel.Show();
 			MFPanel.BringToFront();
 			MFPanel.Update();
 
-			Panel MFPanel1 = new Panel();	// constructed as a new panel with two controls : a label and the former
-			boxdata.MFPanel1 = MFPanel1;
-			MFPanel1.BackColor = SystemColors.ActiveCaption;
-			MFPanel1.Size = s;
+			Panel BoxPanel = new Panel();	// constructed as a new panel with two controls : a label and the former
+			boxdata.BoxPanel = BoxPanel;
+			BoxPanel.BackColor = SystemColors.ActiveCaption;
+			BoxPanel.Size = s;
 			if(location.X <= -10000 && location.Y <= -10000)
-				MFPanel1.Location =
-					new System.Drawing.Point((mff.Size.Width - MFPanel1.Size.Width)/2, (mff.Size.Height - MFPanel1.Size.Height)/2);
+				BoxPanel.Location =
+					new System.Drawing.Point((topForm.Size.Width - BoxPanel.Size.Width)/2, (topForm.Size.Height - BoxPanel.Size.Height)/2);
 			else
-				MFPanel1.Location = location;
-			MFPanel1.Parent = mff;
+				BoxPanel.Location = location;
+			BoxPanel.Parent = topForm;
 			Label l = new Label();
 			l.ForeColor = SystemColors.ActiveCaptionText;
 			l.Location = new System.Drawing.Point(1,1);
 			l.Size = new Size(r.Width+r.Left, 18);
 			l.Font = new Font(l.Font.Name,l.Font.Size, FontStyle.Bold);
 			l.Text = f.Text;
-			l.Parent = MFPanel1;
+			l.Parent = BoxPanel;
 			f.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
 			f.Size = new Size(r.Width+r.Left, r.Height+r.Top);
 			f.Location = new System.Drawing.Point(1,20);
 			Panel p = null;
 			SendControls(f, ref p);
-			p.Parent = MFPanel1;
+			p.Parent = BoxPanel;
 			p.Show();
-			MFPanel1.Show();
-			MFPanel1.BringToFront();
-			MFPanel1.Update();
-			MFPanel1.Focus();
+			BoxPanel.Show();
+			BoxPanel.BringToFront();
+			BoxPanel.Update();
+			BoxPanel.Focus();
 
 			MFPanel.Enabled = false;
 		}
@@ -401,7 +401,7 @@ namespace com.bratanix
 			}
 			else
 			{
-				boxdata.MFPanel1.Dispose();
+				boxdata.BoxPanel.Dispose();
 			
 				boxdata.MFPanel.Enabled = true;
 				foreach(Control c in new ArrayList(boxdata.MFPanel.Controls))
@@ -477,15 +477,15 @@ namespace com.bratanix
 		{
 			DialogResult ret;
 			Form1 mf = MainForm;
-			bool hval = false;
+			bool hideOnDeactivate = false;
 			if(mf != null)
 			{
-				hval = mf.HideOnDeactivate;
-				if(hval)
+				hideOnDeactivate = mf.HideOnDeactivate;
+				if(hideOnDeactivate)
 					mf.HideOnDeactivate = false;
 			}
 			ret = MessageBox.Show(text, caption, buttons, icon, defButton);
-			if(mf != null && hval)
+			if(mf != null && hideOnDeactivate)
 				mf.HideOnDeactivate = true;
 			return ret;
 		}
@@ -506,9 +506,9 @@ namespace com.bratanix
 
 		public static void FixForDisplayOnCe(Form f, bool add)
 		{
-			int how = add ? heightdiff : -heightdiff;
+			int shift = add ? heightdiff : -heightdiff;
 			foreach(Control c in f.Controls)
-				c.Top += how;
+				c.Top += shift;
 		}
 
 		public static void StandardActions(Form1 f1, Form f)
