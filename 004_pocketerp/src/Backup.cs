@@ -42,7 +42,7 @@ namespace pocketerp
 
         public void IncaInit()
         {
-            Form1 bp = com.bratanix.FormHelper.MainForm;
+            Form1 mf = com.bratanix.FormHelper.MainForm;
 
             button1.ImageAlign = OpenNETCF.Drawing.ContentAlignment2.MiddleLeft;
             button1.TextAlign = OpenNETCF.Drawing.ContentAlignment2.MiddleRight;
@@ -64,10 +64,10 @@ namespace pocketerp
 
             BTool.ClearAllHandlers();
 
-            BTool bt = bp[BToolType.Prev];
+            BTool bt = mf[BToolType.Prev];
             bt.Handler = new System.EventHandler(button1_Click);
             bt.Enabled = true;
-            bt = bp[BToolType.OK];
+            bt = mf[BToolType.OK];
             bt.Handler = new System.EventHandler(this.OK_Click);
             bt.Enabled = true;
 
