@@ -797,12 +797,12 @@ namespace pocketerp
 				xw.Formatting=Formatting.Indented;
 				if(sd.id==0)
 				{
-					inner_print_report_0(sd, xw);
+					inner_print_sales_report(sd, xw);
 					flexReport=iFunc.SalesReportFlex;
 				}
 				else if(sd.id==1)
 				{
-					inner_print_report_1(sd, xw);
+					inner_print_stock_report(sd, xw);
 					flexReport=iFunc.StockReportFlex;
 				}
 			}
@@ -835,7 +835,7 @@ namespace pocketerp
 			IsNotPrinting.Set();
 		}
 
-		private static void inner_print_report_0(state_data State, InvoiceXmlWriter xw)
+		private static void inner_print_sales_report(state_data State, InvoiceXmlWriter xw)
 		{
 			DataSet ds1=new DataSet();
 			DataSet ords=new DataSet();
@@ -937,7 +937,7 @@ namespace pocketerp
 			xw.WriteEndDocument();
 		}
 
-		private static void inner_print_report_1(state_data State, InvoiceXmlWriter xw)
+		private static void inner_print_stock_report(state_data State, InvoiceXmlWriter xw)
 		{
 			DataSet ds1=new DataSet();
 
