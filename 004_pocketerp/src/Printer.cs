@@ -941,7 +941,7 @@ namespace pocketerp
 		{
 			DataSet ds1=new DataSet();
 
-			string mysql="SELECT CASE(DOCID) WHEN 3 THEN QUANTITY\r\n"+
+			string movesSql="SELECT CASE(DOCID) WHEN 3 THEN QUANTITY\r\n"+
 				"				WHEN 4 THEN QUANTITY ELSE 0 END AS IMPORTS, CASE(DOCID) WHEN 1 THEN QUANTITY\r\n"+
 				"				WHEN 2 THEN QUANTITY WHEN 7 THEN QUANTITY ELSE 0 END AS EXPORTS,* FROM ORDER_LINE ol\r\n"+
 				"				LEFT JOIN ORDER_MAIN om ON (om.ORDERID=ol.ORDERID AND LOGTIME BETWEEN ? AND ?)\r\n"+
@@ -950,13 +950,13 @@ namespace pocketerp
 				"				op.ORDERID IS NULL AND ICODE IN (SELECT DISTINCT S81COD1 FROM ISHOP_S81 WHERE\r\n"+
 				"				AGENTID=? AND S81WAREHOUSE=? AND S81QUA1<>0) AND AGENTID=?";
 
-			string mysql2="SELECT S81COD1,SUM(S81QUA1) SQUA,NAME FROM ISHOP_S81 s81\r\n"+
+			string stockSql="SELECT S81COD1,SUM(S81QUA1) SQUA,NAME FROM ISHOP_S81 s81\r\n"+
 				"				LEFT JOIN ISHOP_ITEM it ON (it.AGENTID=s81.AGENTID AND CODE=S81COD1)\r\n"+
 				"				WHERE s81.AGENTID=? AND S81WAREHOUSE=? \r\n"+
 				"				GROUP BY s81.AGENTID,S81WAREHOUSE,S81COD1,NAME";
 
-			SqlCeCommand selcmd=new SqlCeCommand(mysql,iFunc.DB);
-			SqlCeCommand selcmd2=new SqlCeCommand(mysql2,iFunc.DB);
+			SqlCeCommand selcmd=new SqlCeCommand(movesSql,iFunc.DB);
+			SqlCeCommand selcmd2=new SqlCeCommand(stockSql,iFunc.DB);
 
 			SqlCeParameterCollection p=selcmd.Parameters;
 			p.Add("FROM", SqlDbType.DateTime).Value=State.from;
