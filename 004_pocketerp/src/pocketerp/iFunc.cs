@@ -52,7 +52,7 @@ namespace com.bratanix
         static bool FTryImmediateSendPlan = true;
         static bool FTryImmediateSendVisits = true;
 
-        static string nds = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
+        static string decimalSeparator = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
         static int FPriDec = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalDigits;
 
         public static string DiscPercFormat = string.Format("F{0:00}", DISCOUNT_PERC_DEC);
@@ -142,7 +142,7 @@ namespace com.bratanix
             FPocketHTMLPrintLicense = FFlexCodes = FStockReportFlex = 
                 FSalesReportFlex = FReceiptFlex = FInvoiceFlex = FUserPassword = FUserName =
                 FEafdss = FDBPath = FAlternateDB = FRemoteDB = string.Empty;
-            FProposedDocId = 0;
+            FProposedDocId = DEF_PROPOSEDDOCID;
 
             StreamReader sr = null;
             FileStream fs = null;
@@ -431,8 +431,7 @@ namespace com.bratanix
         public static SqlCeConnection InitDB(string FileName)
         {
             string dummy;
-            SqlCeConnection conn = InitDB(FileName, out dummy);
-            return conn;
+            return InitDB(FileName, out dummy);
         }
 
         public static SqlCeDataReader Sql1Int(string cmdstr, int param)
@@ -655,22 +654,22 @@ namespace com.bratanix
             e.Handled = true;
         }
 
-        static string ikeydown;
-        static int sstart, slength;
+        static string keyDownText;
+        static int keyDownSelStart, keyDownSelLength;
 
         public static void ReadOnlyKeyDown(object sender, KeyEventArgs e)
         {
             try
             {
-                if (ikeydown == null)
+                if (keyDownText == null)
                 {
                     TextBoxBase tb = sender as TextBoxBase;
                     if (tb != null)
                     {
-                        sstart = tb.SelectionStart;
-                        slength = tb.SelectionLength;
+                        keyDownSelStart = tb.SelectionStart;
+                        keyDownSelLength = tb.SelectionLength;
                     }
-                    ikeydown = (sender as Control).Text;
+                    keyDownText = (sender as Control).Text;
                 }
             }
             catch 
@@ -684,19 +683,19 @@ namespace com.bratanix
 
             try
             {
-                if (ikeydown == null)
+                if (keyDownText == null)
                     return;
-                (sender as Control).Text = ikeydown;
+                (sender as Control).Text = keyDownText;
                 TextBoxBase tb = sender as TextBoxBase;
                 if (tb != null)
                 {
-                    tb.SelectionStart = sstart;
-                    tb.SelectionLength = slength;
+                    tb.SelectionStart = keyDownSelStart;
+                    tb.SelectionLength = keyDownSelLength;
                 }
             }
             catch
             { }
-            ikeydown = null;
+            keyDownText = null;
         }
 
         public static void CapsKeyPress(object sender, KeyPressEventArgs e)
@@ -800,7 +799,7 @@ namespace com.bratanix
 
             try
             {
-                decimal bpv = 0;
+                decimal vatPerc = 0;
                 f1.Customer.Login = FindValue(ds, "MBR_LOGIN");
                 f1.Customer.Company = FindValue(ds, "MBR_COMPANY");
                 f1.Customer.Name = FindValue(ds, "MBR_NAME");
@@ -815,11 +814,11 @@ namespace com.bratanix
                 f1.Customer.VATCode = 2;
                 try { f1.Customer.VATCode = Convert.ToByte(FindValue(ds, "MBR_VATCODE")); }
                 catch { }
-                try { bpv = Convert.ToDecimal(FindValue(ds, "MBR_VATPER")); }
+                try { vatPerc = Convert.ToDecimal(FindValue(ds, "MBR_VATPER")); }
                 catch { }
                 if (f1.Customer.VATCode < 1 || f1.Customer.VATCode > 4)
                     f1.Customer.VATCode = 2;
-                f1.Customer.VATPerc = f1.Customer.VATCode == 4 ? bpv : 0;
+                f1.Customer.VATPerc = f1.Customer.VATCode == 4 ? vatPerc : 0;
 
                 f1.Customer.PriceList = 0;
                 try { f1.Customer.PriceList = Convert.ToInt32(FindValue(ds, "MBR_PRLISTNO")); }
@@ -1274,42 +1273,42 @@ namespace com.bratanix
 
             decimal qua2;
 
-            SqlCeCommand cmd_I2 = new SqlCeCommand(@"UPDATE ORDER_LINE SET QUANTITY=? WHERE ORDERID=? AND ICODE=?", iFunc.DB);
-            SqlCeCommand cmd_DOWNTO = new SqlCeCommand(@"DELETE FROM ORDER_LINE WHERE ORDERID=? AND ICODE=?", iFunc.DB);
-            SqlCeCommand cmd_COUNTI2 = new SqlCeCommand(@"SELECT COUNT(*) FROM ORDER_LINE WHERE ORDERID=?", iFunc.DB);
-            SqlCeCommand cmd_MAIDOWN = new SqlCeCommand(@"DELETE FROM ORDER_MAIN WHERE ORDERID=?", iFunc.DB);
+            SqlCeCommand updateLineCmd = new SqlCeCommand(@"UPDATE ORDER_LINE SET QUANTITY=? WHERE ORDERID=? AND ICODE=?", iFunc.DB);
+            SqlCeCommand deleteLineCmd = new SqlCeCommand(@"DELETE FROM ORDER_LINE WHERE ORDERID=? AND ICODE=?", iFunc.DB);
+            SqlCeCommand countLinesCmd = new SqlCeCommand(@"SELECT COUNT(*) FROM ORDER_LINE WHERE ORDERID=?", iFunc.DB);
+            SqlCeCommand deleteOrderCmd = new SqlCeCommand(@"DELETE FROM ORDER_MAIN WHERE ORDERID=?", iFunc.DB);
 
-            cmd_I2.Parameters.Add("QUANTITY", SqlDbType.Decimal);
-            cmd_I2.Parameters.Add("ORDERID", SqlDbType.Int).Value = oID;
-            cmd_I2.Parameters.Add("ICODE", SqlDbType.NVarChar);
+            updateLineCmd.Parameters.Add("QUANTITY", SqlDbType.Decimal);
+            updateLineCmd.Parameters.Add("ORDERID", SqlDbType.Int).Value = oID;
+            updateLineCmd.Parameters.Add("ICODE", SqlDbType.NVarChar);
 
-            cmd_DOWNTO.Parameters.Add("ORDERID", SqlDbType.Int).Value = oID;
-            cmd_DOWNTO.Parameters.Add("ICODE", SqlDbType.NVarChar);
+            deleteLineCmd.Parameters.Add("ORDERID", SqlDbType.Int).Value = oID;
+            deleteLineCmd.Parameters.Add("ICODE", SqlDbType.NVarChar);
 
-            cmd_COUNTI2.Parameters.Add("ORDERID", SqlDbType.Int).Value = oID;
+            countLinesCmd.Parameters.Add("ORDERID", SqlDbType.Int).Value = oID;
 
-            cmd_MAIDOWN.Parameters.Add("ORDERID", SqlDbType.Int).Value = oID;
+            deleteOrderCmd.Parameters.Add("ORDERID", SqlDbType.Int).Value = oID;
 
-            cmd_MAIDOWN.Transaction = cmd_COUNTI2.Transaction = cmd_DOWNTO.Transaction = cmd_I2.Transaction = tx;
+            deleteOrderCmd.Transaction = countLinesCmd.Transaction = deleteLineCmd.Transaction = updateLineCmd.Transaction = tx;
 
-            SqlCeCommand cmd_x;
+            SqlCeCommand lineCmd;
             foreach (DataRow r in dt.Rows)
             {
                 qua2 = (decimal)r["QUA2"];
                 if (qua2 > 0)
                 {
-                    cmd_x = cmd_I2;
-                    cmd_x.Parameters["QUANTITY"].Value = qua2;
+                    lineCmd = updateLineCmd;
+                    lineCmd.Parameters["QUANTITY"].Value = qua2;
                 }
                 else
-                    cmd_x = cmd_DOWNTO;
-                cmd_x.Parameters["ICODE"].Value = (string)r["CODE"];
-                cmd_x.ExecuteNonQuery();
+                    lineCmd = deleteLineCmd;
+                lineCmd.Parameters["ICODE"].Value = (string)r["CODE"];
+                lineCmd.ExecuteNonQuery();
             }
 
-            if ((rescount = (int)cmd_COUNTI2.ExecuteScalar()) == 0)
+            if ((rescount = (int)countLinesCmd.ExecuteScalar()) == 0)
             {
-                cmd_MAIDOWN.ExecuteNonQuery();
+                deleteOrderCmd.ExecuteNonQuery();
             }
             return rescount;
         }
@@ -1336,8 +1335,7 @@ namespace com.bratanix
 
         public static string FormatCustomerData(Form1 mf)
         {
-            CustData mfc = mf.Customer;
-            return FormatCustomerData(mfc);
+            return FormatCustomerData(mf.Customer);
         }
 
         private static string FormatCustomerData(CustData mfc)
@@ -1361,7 +1359,7 @@ namespace com.bratanix
                     s = Str(r, "PVALUE");
                     try
                     {
-                        s = s.Replace(".", nds);
+                        s = s.Replace(".", decimalSeparator);
                         amt = Convert.ToDecimal(s);
                         switch (IncaGlobal.Gr2Eng((string)r["PNAME"]))
                         {
