@@ -102,7 +102,7 @@ public class BoxTest : System.Windows.Forms.Form, IIncaBox, IIncaForm
 			} catch {
 			}
 		}
-		#region IZaltalinBox Members
+		#region IIncaBox Members
 
 		public void UpdateProgress(double perc)
 		{

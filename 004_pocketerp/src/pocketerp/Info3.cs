@@ -197,7 +197,7 @@ namespace pocketerp
 		}
 		#endregion
 
-		#region IZaltalinForm Members
+		#region IIncaForm Members
 
 		public void IncaInit()
 		{
