@@ -56,7 +56,7 @@ namespace pocketerp {
 		private ColumnHeader columnHeader7;
 		private MenuItem InsPlan;
 		private CheckBox All;
-		private System.ComponentModel.CancelEventArgs e = new CancelEventArgs();
+		private System.ComponentModel.CancelEventArgs closingArgs = new CancelEventArgs();
 		private ColumnHeader columnHeader8;
 		private EventHandler OnSuccessHandler;
 		#endregion
@@ -374,7 +374,7 @@ namespace pocketerp {
 			if (sda == null || bReload)
 			{
 				// φορμαρισμένο φίλτρο
-				string sfi = null;
+				string sqlFilter = null;
 				// μοτίβο αναζήτησης και πλήθος εμφανίσεών του στο φίλτρο
 				string pattern = null;
 				int nPatterns = 0;
@@ -394,23 +394,23 @@ namespace pocketerp {
 						else
 							contextfield = "VATNO";
 
-						sfi = String.Format("({0} LIKE ?)", contextfield);
+						sqlFilter = String.Format("({0} LIKE ?)", contextfield);
 						nPatterns = 1;
 					}
 					else
 					{
-						sfi = "(m.LOGIN LIKE ? OR COMPANY LIKE ? OR VATNO LIKE ?)";
+						sqlFilter = "(m.LOGIN LIKE ? OR COMPANY LIKE ? OR VATNO LIKE ?)";
 						nPatterns = 3;
 					}
 				}
 				if (!All.Checked)
 				{
-					if (sfi != null && sfi.Length != 0)
-						sfi += " AND ";
-					sfi += "(m.RESELID=?)";
+					if (sqlFilter != null && sqlFilter.Length != 0)
+						sqlFilter += " AND ";
+					sqlFilter += "(m.RESELID=?)";
 				}
 
-				string sQuery_1 = String.Format("SELECT COUNT(*) FROM ISHOP_MBR m WHERE AGENTID=?{0}", sfi == null || sfi.Length == 0 ? string.Empty : " AND " + sfi);
+				string sQuery_1 = String.Format("SELECT COUNT(*) FROM ISHOP_MBR m WHERE AGENTID=?{0}", sqlFilter == null || sqlFilter.Length == 0 ? string.Empty : " AND " + sqlFilter);
 				SqlCeCommand cmd = new SqlCeCommand(sQuery_1, iFunc.DB);
 				SqlCeParameterCollection par = cmd.Parameters;
 				par.Add("AGENTID", FormHelper.MainForm.AgentID);
@@ -438,7 +438,7 @@ namespace pocketerp {
 				string sQuery_2 = String.Format(@"SELECT * FROM ISHOP_MBR m LEFT JOIN ISHOP_MBR_PROP p
 					ON (m.AGENTID=p.AGENTID AND m.LOGIN=MBR_LOGIN AND GCAT=1) 
 					LEFT JOIN ISHOP_CUVISIT v ON (m.AGENTID=v.AGENTID AND m.LOGIN=v.LOGIN)
-					WHERE m.AGENTID=?{0} ORDER BY m.LOGIN,VISDAYTIME DESC", (sfi == null || sfi.Length == 0 ? string.Empty : " AND " + sfi));
+					WHERE m.AGENTID=?{0} ORDER BY m.LOGIN,VISDAYTIME DESC", (sqlFilter == null || sqlFilter.Length == 0 ? string.Empty : " AND " + sqlFilter));
 				
 				SqlCeCommand sc = new SqlCeCommand(sQuery_2, iFunc.DB);
 				par = sc.Parameters;
@@ -463,21 +463,21 @@ namespace pocketerp {
 
 			// φτιάχνουμε τον πίνακα από τις γραμμές
 			int nColumnCount = dt.Columns.Count;
-			string[] ff = new String[nColumnCount];
-			Type[] defs = new Type[nColumnCount];
+			string[] colNames = new String[nColumnCount];
+			Type[] colTypes = new Type[nColumnCount];
 			
 			// πάρε τους τύπους των στηλών
 			int icol = 0, ni = 0;
 			foreach (DataColumn dc in dt.Columns)
 			{
-				ff[icol] = dc.ColumnName;
-				defs[icol] = dc.DataType;
+				colNames[icol] = dc.ColumnName;
+				colTypes[icol] = dc.DataType;
 				icol++;
 			}
 
 			// σχημάτισε το ταξινομημένο view με βάση τον δείκτη
 			// με τον οποίο πρέπει να ταξινομηθούν
-			StringBuilder sd = new StringBuilder(ff[sort / 2]);
+			StringBuilder sd = new StringBuilder(colNames[sort / 2]);
 			if (sort % 2 != 0)
 				sd.Append(" DESC");
 			dt.DefaultView.Sort = sd.ToString();
@@ -488,11 +488,11 @@ namespace pocketerp {
 				icol = 0;
 				for (; icol < nColumnCount; icol++)
 				{
-					if (defs[icol] == typeof(string))
+					if (colTypes[icol] == typeof(string))
 						LVarray[icol] = (string) adataRow.Row[icol];
-					else if (defs[icol] == typeof(decimal))
+					else if (colTypes[icol] == typeof(decimal))
 						LVarray[icol] = ((decimal) adataRow.Row[icol]).ToString(iFunc.CurrFormat);
-					else if (defs[icol] == typeof(DateTime))
+					else if (colTypes[icol] == typeof(DateTime))
 						LVarray[icol] = adataRow.Row.IsNull(icol) ? string.Empty : ((DateTime) adataRow.Row[icol]).ToShortDateString();
 					else
 						LVarray[icol] = adataRow.Row[icol].ToString();
@@ -524,11 +524,11 @@ namespace pocketerp {
 			DataTable table = new DataTable("Table");
 			DataColumn dc = null;
 
-			string[] adc = new string[] { "LOGIN", "COMPANY", "JOB", "VISDAYTIME", "COMMENT" };
-			string[] mdc = new string[] { "TRE_XRH_YPOL_A", "TRE_XRH_TZI", "PRO_XRH_TZI" };
+			string[] customerCols = new string[] { "LOGIN", "COMPANY", "JOB", "VISDAYTIME", "COMMENT" };
+			string[] amountCols = new string[] { "TRE_XRH_YPOL_A", "TRE_XRH_TZI", "PRO_XRH_TZI" };
 			
 			// δημιούργησε τις στήλες
-			foreach (string colname in adc)
+			foreach (string colname in customerCols)
 			{
 				bool bDate = colname == "VISDAYTIME"; // ημερομηνία, για χρονολογική ταξινόμηση
 				dc = new DataColumn(colname, bDate ? typeof(DateTime) : typeof(string));
@@ -537,7 +537,7 @@ namespace pocketerp {
 				table.Columns.Add(dc);
 			}
 
-			foreach (string colname in mdc)
+			foreach (string colname in amountCols)
 			{
 				dc = new DataColumn(colname, typeof(decimal));
 				dc.DefaultValue = 0M;
@@ -546,16 +546,16 @@ namespace pocketerp {
 			}
 
 			// παράμετροι για την αναλυτική επεξεργασία
-			string tbrp = null;
+			string prevLogin = null;
 			DataRow dr = null;
 			decimal ctz = 0, ptz = 0, ypol = 0;
 			
 			// βρόχος αποκλειστικής ανάγνωσης
 			foreach (DataRowView drv in dv)
 			{
-				string crp = iFunc.Str(drv, "LOGIN");
+				string login = iFunc.Str(drv, "LOGIN");
 				// αν άλλαξε ο πελάτης
-				if (crp != tbrp)
+				if (login != prevLogin)
 				{
 					// συμπλήρωσε το row και φύλαξέ το
 					if (dr != null)
@@ -565,10 +565,10 @@ namespace pocketerp {
 					}
 					
 					// ξεκίνημα νέου πελάτη
-					tbrp = crp;
+					prevLogin = login;
 					ypol = ctz = ptz = 0;
 					dr = table.NewRow();
-					dr["LOGIN"] = crp;
+					dr["LOGIN"] = login;
 					dr["COMPANY"] = iFunc.Str(drv, "COMPANY");
 					dr["JOB"] = iFunc.Str(drv, "JOB");
 					dr["VISDAYTIME"] = drv["VISDAYTIME"];
@@ -623,9 +623,9 @@ namespace pocketerp {
 		/// </summary>
 		private void PretendClose()
 		{
-			e.Cancel = false;
-			SCust_Closing(this, e);
-			if (!e.Cancel)
+			closingArgs.Cancel = false;
+			SCust_Closing(this, closingArgs);
+			if (!closingArgs.Cancel)
 			{
 				FormHelper.MainForm.Show();
 				this.Hide();
