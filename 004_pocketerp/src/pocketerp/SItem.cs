@@ -61,7 +61,7 @@ namespace pocketerp
 
 		internal bool CurrentOnly = false; // αν είναι πραγματικά (έλεγχος καταχώρησης) θα πάρει μόνο είδη που είναι ενεργά στην κατηγορία τους
 
-		private System.ComponentModel.CancelEventArgs e=new System.ComponentModel.CancelEventArgs();
+		private System.ComponentModel.CancelEventArgs closingArgs=new System.ComponentModel.CancelEventArgs();
 
 
 		public SItem(Control c,int wantqua) : base()
@@ -87,9 +87,9 @@ namespace pocketerp
 
 		private void PretendClose()
 		{
-			e.Cancel=false;
-			SItem_Closing(this,e); // για να σώσει την παρούσα κατάσταση των listviews
-			if(!e.Cancel) {
+			closingArgs.Cancel=false;
+			SItem_Closing(this,closingArgs); // για να σώσει την παρούσα κατάσταση των listviews
+			if(!closingArgs.Cancel) {
 				FormHelper.MainForm.Show();
 				this.Hide();
 				CurrentOnly=false; // αφορά στο έλεγχο με ισοζύγιο
@@ -438,12 +438,12 @@ namespace pocketerp
 				if(filter.Length>0) {
 					iFunc.PrepareMat(ref filter);
 					string pattern=string.Format("{0}{1}%",FieldProperty.SelectedIndex==1?"%":string.Empty,filter);
-					string rowsName;
+					string columnName;
 					if(Field.SelectedIndex<3) {
-						if(Field.SelectedIndex==0) rowsName="CODE";
-						else if(Field.SelectedIndex==1) rowsName="NAME";
-						else rowsName="BARCODE";
-						filterstr=string.Format("{0} LIKE ?",rowsName);
+						if(Field.SelectedIndex==0) columnName="CODE";
+						else if(Field.SelectedIndex==1) columnName="NAME";
+						else columnName="BARCODE";
+						filterstr=string.Format("{0} LIKE ?",columnName);
 						filterValues.Add(pattern);
 					} else {
 						filterstr="(CODE LIKE ? OR NAME LIKE ? OR BARCODE LIKE ?)";
