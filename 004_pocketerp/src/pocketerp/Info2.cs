@@ -13,7 +13,7 @@ namespace pocketerp {
 		private Label label8;
 		private Label Customer;
 		private FormHelper fh;
-		private bool inCC=false;
+		private bool inCustomerChanged=false;
 		private ListView lv;
 		private ColumnHeader columnHeader2;
 		private ColumnHeader columnHeader3;
@@ -504,8 +504,8 @@ namespace pocketerp {
 
 		#endregion
 		private void CustomerChanged(object sender,EventArgs e) {
-			if (inCC) return;
-			inCC=true;
+			if (inCustomerChanged) return;
+			inCustomerChanged=true;
 			TextBox tb=sender as TextBox;
 			string tx=string.Empty;
 			if (tb!=null) {
@@ -525,7 +525,7 @@ namespace pocketerp {
 					Customer.Text=string.Empty;
 				prev_cust=tx;
 			}
-			inCC=false;
+			inCustomerChanged=false;
 		}
 
 		private void button3_Click(object sender,EventArgs e) {
@@ -586,9 +586,9 @@ namespace pocketerp {
 				else dw.Sort=string.Format("{0} {1}",StockonFlds[Math.Abs(StockonSort)-1],StockonSort<0?"DESC":string.Empty).Trim();
 			}
 			if (dw!=null) {
-				string[] pair=null;
+				string[] row=null;
 				foreach(DataRowView drw in dw) {
-					pair=new string[] {
+					row=new string[] {
 						((DateTime)(drw["S80RDA"])).ToShortDateString(),
 						(string)(drw["S80RNU"]),
 						(string)(drw["S80COD1"]),
@@ -598,7 +598,7 @@ namespace pocketerp {
 						((decimal)(drw["S80VAL1"])).ToString(iFunc.CurrFormat),
 						((decimal)(drw["DISCPERC"])).ToString(iFunc.DiscPercFormat)
 					};
-					lv2.Items.Add(new ListViewItem(pair));
+					lv2.Items.Add(new ListViewItem(row));
 				}
 			}
 			lv2.EndUpdate();
@@ -627,15 +627,15 @@ namespace pocketerp {
 				else dw.Sort=string.Format("{0} {1}",StockonGrpFlds[Math.Abs(StockonGrpSort)-1],StockonGrpSort<0?"DESC":string.Empty).Trim();
 			}
 			if (dw!=null) {
-				string[] pair=null;
+				string[] row=null;
 				foreach(DataRowView drw in dw) {
-					pair=new string[] {
+					row=new string[] {
 						(string)(drw["S80COD1"]),
 						(string)(drw["S80NAM"]),
 						((decimal)(drw["TQUA"])).ToString(qds),
 						((DateTime)(drw["MXDAY"])).ToShortDateString()
 					};
-					lv3.Items.Add(new ListViewItem(pair));
+					lv3.Items.Add(new ListViewItem(row));
 				}
 			}
 			lv3.EndUpdate();
@@ -687,12 +687,12 @@ namespace pocketerp {
 				else dw.Sort=string.Format("{0} {1}",StockonCmpFlds[Math.Abs(StockonCmpSort)-1],StockonCmpSort<0?"DESC":string.Empty).Trim();
 			}
 			if (dw!=null) {
-				string[] pair=null;
+				string[] row=null;
 				foreach(DataRowView drw in dw) {
 					tval=new decimal[2];
 					tval[0]=Convert.ToDecimal(drw["TVAL1"]); tval[1]=Convert.ToDecimal(drw["TVAL2"]);
 					tot[0]+=tval[0]; tot[1]+=tval[1];
-					pair=new string[] {
+					row=new string[] {
 						(string)(drw["S80COD1"]),
 						(string)(drw["S80NAM"]),
 						Convert.ToDecimal(drw["TQUA1"]).ToString(qds),
@@ -700,7 +700,7 @@ namespace pocketerp {
 						Convert.ToDecimal(drw["TQUA2"]).ToString(qds),
 						(tval[1]).ToString(iFunc.CurrFormat)
 					};
-					lv4.Items.Add(new ListViewItem(pair));
+					lv4.Items.Add(new ListViewItem(row));
 				}
 			}
 			lv4.EndUpdate();
@@ -734,7 +734,7 @@ namespace pocketerp {
 				else dw.Sort=string.Format("{0} {1}",AccountFlds[Math.Abs(AccountSort)-1],AccountSort<0?"DESC":string.Empty).Trim();
 			}
 			if (dw!=null) {
-				string[] pair=null;
+				string[] row=null;
 				foreach(DataRowView drw in dw) {
 					fdc=(short)(drw["G11FDC"]);
 					val=(decimal)(drw["G11VAL"]);
@@ -742,14 +742,14 @@ namespace pocketerp {
 						total+=val;
 					else if (fdc==1)
 						total-=val;
-					pair=new string[] {
+					row=new string[] {
 						((DateTime)(drw["G11RFD"])).ToShortDateString(),
 						(string)(drw["G11RFN1"]),
 						iFunc.Str(drw.Row,"G11COM"),
 						val.ToString(iFunc.CurrFormat),
 						(string)(drw["SFDC"])
 					};
-					lv.Items.Add(new ListViewItem(pair));
+					lv.Items.Add(new ListViewItem(row));
 				}
 			}
 			lv.EndUpdate();
