@@ -39,7 +39,7 @@ namespace pocketerp
 		private int StockitGrpSort = 0;
 		private string prev_code, qds;
 		private System.Windows.Forms.ColumnHeader columnHeader1;
-		private System.Data.SqlServerCe.SqlCeCommand ccmd;
+		private System.Data.SqlServerCe.SqlCeCommand itemCmd;
 		private w.Button2 Prev;
 		private w.Button2 FindItem;
 		private System.Windows.Forms.ColumnHeader columnHeader2;
@@ -54,7 +54,7 @@ namespace pocketerp
 		{
 			if (disposing)
 			{
-				if (ccmd != null) ccmd.Dispose();
+				if (itemCmd != null) itemCmd.Dispose();
 				if (m_s80rcmd != null) m_s80rcmd.Dispose();
 				if (m_s80grcmd != null) m_s80grcmd.Dispose();
 			}
@@ -215,7 +215,7 @@ namespace pocketerp
 
 			Header.Text = F.level2MenuSelectionDesc;
 			
-			ccmd = iFunc.CreateItemSelectionCommand(F);
+			itemCmd = iFunc.CreateItemSelectionCommand(F);
 
 			ItemButton.Size = KartButton.Size;
 			ItemButton.Location = KartButton.Location;
@@ -265,8 +265,8 @@ namespace pocketerp
 			{
 				IsItemSelected = false;
 
-				ccmd.Parameters["CODE"].Value = cd;
-				SqlCeDataReader dr = ccmd.ExecuteReader(System.Data.CommandBehavior.SingleRow);
+				itemCmd.Parameters["CODE"].Value = cd;
+				SqlCeDataReader dr = itemCmd.ExecuteReader(System.Data.CommandBehavior.SingleRow);
 				if (dr != null)
 				{
 					if (dr.Read())
@@ -406,9 +406,8 @@ namespace pocketerp
 								((decimal) dr["S80QUA1"]).ToString(qds),
 								((decimal) dr["S80VAL1"]).ToString(iFunc.CurrFormat)
 							  };
-					ListViewItem LstItem = new ListViewItem(arr);
 
-					lv2.Items.Add(LstItem);
+					lv2.Items.Add(new ListViewItem(arr));
 				}
 
 			}
