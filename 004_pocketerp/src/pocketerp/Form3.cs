@@ -474,7 +474,7 @@ namespace pocketerp {
             }
         }
 
-        private void CheckState() {
+        private void ShowState() {
             CustomerPanel.Visible = (m_State == Form3State.Customer);
             PersonalPanel1.Visible = (m_State == Form3State.Personal1);
             PersonalPanel2.Visible = (m_State == Form3State.Personal2);
@@ -506,7 +506,7 @@ namespace pocketerp {
             btool = mform[BToolType.PEOPLE_PREV];
             btool.Handler = new System.EventHandler(PrevPage_Click);
 
-            CheckState();
+            ShowState();
             
             int savedIndex = receiptType.SelectedIndex;
             
@@ -568,14 +568,14 @@ namespace pocketerp {
 
         private void NextPage_Click(object sender, System.EventArgs e) {
             m_State = Form3State.Personal2;
-            CheckState();
+            ShowState();
             foreach (System.Windows.Forms.Control c in PersonalPanel2.Controls) // η επιλογή της σελίδας που εμφανίζεται
                 if (c is System.Windows.Forms.RadioButton) SyncRadioChecked((System.Windows.Forms.RadioButton)c);
         }
 
         private void PrevPage_Click(object sender, System.EventArgs e) {
             m_State = Form3State.Personal1;
-            CheckState();
+            ShowState();
             foreach (System.Windows.Forms.Control c in PersonalPanel1.Controls) // η επιλογή της σελίδας που εμφανίζεται
                 if (c is System.Windows.Forms.RadioButton) SyncRadioChecked((System.Windows.Forms.RadioButton)c);
         }
