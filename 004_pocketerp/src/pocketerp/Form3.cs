@@ -517,7 +517,7 @@ namespace pocketerp {
             foreach (Form1.EntypAllowed e in mform.EntypList) {
                 if (e.docid == 11)
                     receiptType.Items.Add(e);
-                if (e.docid == 5)
+                if (e.docid == (int)P_Type.Cancellation)
                     com.bratanix.FormHelper.MainForm.CanIssueCancel = true;
             }
             
