@@ -28,7 +28,6 @@ public class BoxTest : System.Windows.Forms.Form, IIncaBox, IIncaForm
 		#region Incacontrols implementations
 		public void IncaInit()
 		{
-			Form1 mf = FormHelper.MainForm;
 		}
 		#endregion
 		public void ShowBox()
