@@ -28,7 +28,6 @@ public class BoxTest : System.Windows.Forms.Form, IIncaBox, IIncaForm
 		#region Incacontrols implementations
 		public void IncaInit()
 		{
-			Form1 mf = FormHelper.MainForm;
 		}
 		#endregion
 		public void ShowBox()
@@ -102,7 +101,7 @@ public class BoxTest : System.Windows.Forms.Form, IIncaBox, IIncaForm
 			} catch {
 			}
 		}
-		#region IZaltalinBox Members
+		#region IIncaBox Members
 
 		public void UpdateProgress(double perc)
 		{
