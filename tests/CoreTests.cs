@@ -208,7 +208,7 @@ public class CoreTests
 		}, null, 10000, Timeout.Infinite);
 		q.ExecuteAsync(form, new EventHandler(delegate { done = true; }));
 		Thread.Sleep(300);	// the worker waits for the window's thread to show its state
-		Form progress = AppFixture.Field<Form>(q, "xform1");
+		Form progress = AppFixture.Field<Form>(q, "progressForm");
 		typeof(Form).GetMethod("OnDeactivate", AppFixture.Priv).Invoke(progress, new object[] { EventArgs.Empty });
 		Pump(ref done);
 		breaker.Dispose();

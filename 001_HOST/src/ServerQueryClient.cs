@@ -114,9 +114,9 @@ public class ServerQueryClient
 
 	private bool Async; // started through ExecuteAsync
 	protected bool isrunning; // thread running condition
-	private bool thr1;	// condition to stop the thread
-	private bool xinterrupted; // process stopped by the user
-	private UIForm xform1;		// progress bar
+	private bool keepRunning;	// condition to stop the thread
+	private bool interrupted; // process stopped by the user
+	private UIForm progressForm;		// progress bar
 	private Form master; // form notified by this client
 	private Delegate deFinish;	// notifies when execution is finished. A function to be called should be supplied
 	private Delegate deProgress;	// thread progress. A function should be supplied
@@ -159,8 +159,8 @@ public class ServerQueryClient
 		Transact=true;
 		Async=false;
 		isrunning = false;
-		thr1=false;
-		xform1=null;
+		keepRunning=false;
+		progressForm=null;
 		master = null;
 
 		queries = new System.Collections.ArrayList();
@@ -203,7 +203,7 @@ public class ServerQueryClient
 		if (nqueries==0) nqueries=3;
 		isrunning=true;
 		Succeeded=true;
-		xinterrupted=false;
+		interrupted=false;
 		queryret=new iQuery[nqueries];
 	}
 
@@ -280,7 +280,7 @@ public class ServerQueryClient
 
 			while (true) {
 
-				if (thr1==false) {
+				if (keepRunning==false) {
 					mesg = "Interrupted by user";
 					if (query != null) query.parsed = false;
 					break;
@@ -339,9 +339,9 @@ public class ServerQueryClient
 												query.records.Capacity = i2;
 												query.estimRecords = i2;
 												totalEstimRecs+=i2;
-												if (Async && xform1 != null) {
+												if (Async && progressForm != null) {
 													if (deSetProBar1Max == null) deSetProBar1Max = new EventHandler (setProBar1Max);
-													xform1.Invoke (deSetProBar1Max);
+													progressForm.Invoke (deSetProBar1Max);
 												}
 											} else if (xreader.Name=="totalpages"){
 												int i2 = Convert.ToInt32(xreader.Value);
@@ -426,10 +426,10 @@ public class ServerQueryClient
 								query.records.Add(temps);
 								if (Async) {
 									// report the progress of records
-									if (xform1 == null) {
+									if (progressForm == null) {
 										if (deProgress != null) master.Invoke (deProgress);
 									} else {
-										xform1.probar1.Invoke (deProgress);
+										progressForm.probar1.Invoke (deProgress);
 									}
 								}
 								break;
@@ -439,10 +439,10 @@ public class ServerQueryClient
 								current_query++;
 								if (Async) {
 									// report the progress of queries
-									if (xform1 == null) {
+									if (progressForm == null) {
 										if (deProgress != null) master.Invoke (deProgress);
 									} else {
-										xform1.probar2.Invoke (deProgress2);
+										progressForm.probar2.Invoke (deProgress2);
 									}
 								}
 								break;
@@ -556,8 +556,8 @@ public class ServerQueryClient
 
 		Async = false;
 		ResetOnExec();
-		xform1 = null;
-		thr1=true;
+		progressForm = null;
+		keepRunning=true;
 		realexec();
 		return true;
 	}
@@ -576,7 +576,7 @@ public class ServerQueryClient
 		prepare_form();
 
 		Thread th1 = new Thread(new ThreadStart(realexec));
-		thr1=true;
+		keepRunning=true;
 		th1.Start();
 		return true;
 	}
@@ -591,22 +591,22 @@ public class ServerQueryClient
 		deProgress = xprog;
 		deProgress2 = xprog;
 		deFinish=xdeFinish;
-		xform1=null;
+		progressForm=null;
 
 		Thread th1 = new Thread(new ThreadStart(realexec));
-		thr1=true;
+		keepRunning=true;
 		th1.Start();
 		return true;
 	}
 
 	private void updateProBar1(object sender, EventArgs e)
 	{
-		xform1.probar1.Value=Query(current_query).nRecords;
+		progressForm.probar1.Value=Query(current_query).nRecords;
 	}
 
 	private void updateProBar2 (object sender, EventArgs e)
 	{
-		xform1.probar2.Value = current_query;
+		progressForm.probar2.Value = current_query;
 	}
 
 	public virtual void realex_leaving()
@@ -615,8 +615,8 @@ public class ServerQueryClient
 		setProState("Finished");
 		if (RequestedPage == 0) queries.Clear();
 		if (Async){
-			if (xform1 != null) {
-				if (deClose == null) deClose = new EventHandler (closeForm1);
+			if (progressForm != null) {
+				if (deClose == null) deClose = new EventHandler (closeProgressForm);
 				master.Invoke(deClose);
 			}
 			if (deFinish != null) master.Invoke (deFinish);
@@ -683,7 +683,7 @@ public class ServerQueryClient
 		xhttp.ContentLength=bb.Length;
 
 		// set up the connection
-		if (thr1 == false) {
+		if (keepRunning == false) {
 			// stop was requested
 		} else {
 			System.IO.Stream ms;
@@ -712,7 +712,7 @@ public class ServerQueryClient
 
 			// get the server's response
 			WebResponse response = null;
-			if (thr1 == false) {
+			if (keepRunning == false) {
 				return;
 			}
 			string contentEncoding = null;
@@ -727,7 +727,7 @@ public class ServerQueryClient
 				Succeeded=false;
 				return;
 			}
-			if (thr1==false) {
+			if (keepRunning==false) {
 				response.Close();
 			}
 			else{
@@ -815,37 +815,37 @@ public class ServerQueryClient
 
 	private void prepare_form()
 	{
-		xform1=new UIForm();
+		progressForm=new UIForm();
 
-		xform1.probar2.Maximum=queries.Count;
+		progressForm.probar2.Maximum=queries.Count;
 
-		xform1.button1.Click+=new EventHandler(buttonX1_Click);
-		xform1.Deactivate+=new EventHandler(form1_Deactivate);
-		xform1.Show();
+		progressForm.button1.Click+=new EventHandler(progressCancel_Click);
+		progressForm.Deactivate+=new EventHandler(progressForm_Deactivate);
+		progressForm.Show();
 	}
 
 	private void setProBar1Max(object sender, EventArgs e)
 	{
-		xform1.probar1.Maximum=Query(current_query).estimRecords;
+		progressForm.probar1.Maximum=Query(current_query).estimRecords;
 	}
 
 	private void setStatus(object sender, EventArgs e)
 	{
-		xform1.label1.Text=progress_state;
+		progressForm.label1.Text=progress_state;
 	}
 
-	private void closeForm1(object sender, EventArgs e)
+	private void closeProgressForm(object sender, EventArgs e)
 	{
-		xform1.Close();
+		progressForm.Close();
 	}
 
-	private void form1_Deactivate(object sender, EventArgs e)
+	private void progressForm_Deactivate(object sender, EventArgs e)
 	{
-		thr1=false;
+		keepRunning=false;
 		while (isrunning==true) { Application.DoEvents(); Thread.Sleep(10); }
 	}
 
-	private void buttonX1_Click(object sender, EventArgs e)
+	private void progressCancel_Click(object sender, EventArgs e)
 	{
 		Stop();
 	}
@@ -855,29 +855,29 @@ public class ServerQueryClient
 		progress_state=str;
 		if (Async)
 		{
-			if (xform1 == null)
+			if (progressForm == null)
 			{
 			    if (deProgress != null) master.Invoke(deProgress);
 			}
 			else
 			{
 			    if (deSetStatus == null) deSetStatus = new EventHandler (setStatus);
-			    xform1.label1.Invoke(deSetStatus);
+			    progressForm.label1.Invoke(deSetStatus);
 			}
 		}
 	}
 
 	public void Stop()
 	{
-		xinterrupted=true;
+		interrupted=true;
 		mesg="Interrupted";
-		thr1=false;
+		keepRunning=false;
 	}
 
 	public bool Interrupted {
 		get
 		{
-			return xinterrupted;
+			return interrupted;
 		}
 	}
 
