@@ -216,7 +216,7 @@ public class ServerQueryClient
 	{
 		XmlTextReader xreader=null;
 		bool declared=false;
-		bool ongz=false;
+		bool inquery=false;
 		bool infields=false;
 		bool inrecord=false;
 		bool infx=false;
@@ -228,8 +228,8 @@ public class ServerQueryClient
 		bool inerrordesc=false;
 		bool inrecords=false;
 		bool insrvtime=false;
-		int key=-1;
-		string[] temps=new string[0];
+		int fieldNo=-1;
+		string[] values=new string[0];
 		iFieldInfo ffield=null;
 		iQuery query=null;
 
@@ -242,36 +242,36 @@ public class ServerQueryClient
 			else
 			{
 				byte[] buff=new byte[8192];
-				string aa = IncaGlobal.GetTempFileName("xml");
-				s1 = new FileStream(aa, FileMode.Create, FileAccess.ReadWrite);
+				string unzippedXml = IncaGlobal.GetTempFileName("xml");
+				s1 = new FileStream(unzippedXml, FileMode.Create, FileAccess.ReadWrite);
 
-				IntPtr f1 = System.IntPtr.Zero;
+				IntPtr gz = System.IntPtr.Zero;
 				try
 				{
-				    f1 = ZlibNative.gzopen(System.Text.Encoding.ASCII.GetBytes(xmlfile),
+				    gz = ZlibNative.gzopen(System.Text.Encoding.ASCII.GetBytes(xmlfile),
 					        System.Text.Encoding.ASCII.GetBytes("rb"));
 				}
 				catch
 				{
 				    s1.Close();
-				    File.Delete(aa);
+				    File.Delete(unzippedXml);
 				    throw;
 				}
-				if (f1 != System.IntPtr.Zero)
+				if (gz != System.IntPtr.Zero)
 				{
 				    int flen;
 				    do
 				    {
-				        flen = ZlibNative.gzread(f1, buff, buff.Length);
+				        flen = ZlibNative.gzread(gz, buff, buff.Length);
 				        if (flen > 0) s1.Write(buff, 0, flen);
 				    }
 				    while (flen > 0);
-				    ZlibNative.gzclose(f1);
+				    ZlibNative.gzclose(gz);
 				}
 
 				File.Delete(xmlfile);
 
-				StoredXML = aa;
+				StoredXML = unzippedXml;
 				s1.Position = 0;// don't forget to set the position back to 0
 			}
 
@@ -300,7 +300,7 @@ public class ServerQueryClient
 					case XmlNodeType.Element:
 						switch (xreader.Name) {
 							case "fields":
-								if (ongz) {
+								if (inquery) {
 									infields=true;
 									if (xreader.HasAttributes) {
 										int i1;
@@ -320,15 +320,15 @@ public class ServerQueryClient
 								if (inrecords){
 									inrecord=true;
 									int n1=query.fields.Count;
-									temps=new string[n1];
+									values=new string[n1];
 									int i1;
-									for (i1=0;i1<n1;i1++) temps[i1]=string.Empty;
-									key=-1;
+									for (i1=0;i1<n1;i1++) values[i1]=string.Empty;
+									fieldNo=-1;
 								}
 								break;
 
 							case "records":
-								if (ongz) {
+								if (inquery) {
 									inrecords=true;
 									if (xreader.HasAttributes) {
 										int i1;
@@ -359,22 +359,22 @@ public class ServerQueryClient
 
 							case "query":
 								if (declared){
-									ongz=true;
+									inquery=true;
 									query=new iQuery(this);
 									queryret[current_query]=query;
 								}
 								break;
 
 							case "ret":
-								if (ongz) inret=true;
+								if (inquery) inret=true;
 								break;
 
 							case "errordes":
-								if (ongz) inerrordesc=true;
+								if (inquery) inerrordesc=true;
 								break;
 
 							case "srvtime":
-								if (ongz) insrvtime=true;
+								if (inquery) insrvtime=true;
 								break;
 
 
@@ -412,7 +412,7 @@ public class ServerQueryClient
 										infx=true;
 										ffield=new iFieldInfo();
 									} else if (inrecord) {
-										key++;
+										fieldNo++;
 									}
 								}
 								break;
@@ -423,7 +423,7 @@ public class ServerQueryClient
 						switch (xreader.Name) {
 							case "rec":
 								inrecord=false;
-								query.records.Add(temps);
+								query.records.Add(values);
 								if (Async) {
 									// report the progress of records
 									if (progressForm == null) {
@@ -435,7 +435,7 @@ public class ServerQueryClient
 								break;
 
 							case "query":
-								ongz=false;
+								inquery=false;
 								current_query++;
 								if (Async) {
 									// report the progress of queries
@@ -515,8 +515,8 @@ public class ServerQueryClient
 						else if (intype) ffield.type=xreader.Value;
 						else if (inmax_length) ffield.max_length=Convert.ToInt32(xreader.Value);
 						else if (inmeta) ffield.meta=xreader.Value;
-						else if (key>=0 && key < temps.Length) {
-							temps[key] = xreader.Value;
+						else if (fieldNo>=0 && fieldNo < values.Length) {
+							values[fieldNo] = xreader.Value;
 						}
 						break;
 
