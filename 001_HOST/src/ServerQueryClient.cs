@@ -562,7 +562,7 @@ public class ServerQueryClient
 		return true;
 	}
 
-	public bool ExecuteAsync(Form f1, Delegate xdeFinish)
+	public bool ExecuteAsync(Form f1, Delegate onFinish)
 	{
 		if (isrunning) return false;
 
@@ -572,7 +572,7 @@ public class ServerQueryClient
 		deProgress=new EventHandler(updateProBar1);
 		deProgress2=new EventHandler(updateProBar2);
 
-		deFinish=xdeFinish;
+		deFinish=onFinish;
 		prepare_form();
 
 		Thread th1 = new Thread(new ThreadStart(realexec));
@@ -581,16 +581,16 @@ public class ServerQueryClient
 		return true;
 	}
 
-	public bool ExecuteAsync(Form f1, Delegate xprog, Delegate xdeFinish)
+	public bool ExecuteAsync(Form f1, Delegate onProgress, Delegate onFinish)
 	{
 		if (isrunning) return false;
 
 		Async=true;
 		ResetOnExec();
 		master = f1;
-		deProgress = xprog;
-		deProgress2 = xprog;
-		deFinish=xdeFinish;
+		deProgress = onProgress;
+		deProgress2 = onProgress;
+		deFinish=onFinish;
 		progressForm=null;
 
 		Thread th1 = new Thread(new ThreadStart(realexec));
@@ -630,19 +630,19 @@ public class ServerQueryClient
 		int np,
 		    np2;
 		ArrayList list = new ArrayList();
-		System.Text.Encoding xutf = System.Text.Encoding.UTF8;
-		if (useGzip) list.AddRange(xutf.GetBytes("GZ=1"));
+		System.Text.Encoding utf8 = System.Text.Encoding.UTF8;
+		if (useGzip) list.AddRange(utf8.GetBytes("GZ=1"));
 		else
-			list.AddRange(xutf.GetBytes("NULL=0"));
-		list.AddRange(xutf.GetBytes(String.Format("&PAGENO={0}&PGSIZE={1}",
+			list.AddRange(utf8.GetBytes("NULL=0"));
+		list.AddRange(utf8.GetBytes(String.Format("&PAGENO={0}&PGSIZE={1}",
 			RequestedPage, PageSize)));
 		for (i1=0;i1<nquery;i1++){
-			list.AddRange(xutf.GetBytes(String.Format("&QUERY{0}=", i1)));
-			list.AddRange(IncaGlobal.URL_Encode(xutf.GetBytes((String)queries[i1])));
+			list.AddRange(utf8.GetBytes(String.Format("&QUERY{0}=", i1)));
+			list.AddRange(IncaGlobal.URL_Encode(utf8.GetBytes((String)queries[i1])));
 			np=((ArrayList)paramList[i1]).Count;
 			for (np2 = 0; np2 < np; np2++) {
-				list.AddRange(xutf.GetBytes(String.Format("&DATA{0}_{1}=", i1, np2)));
-				list.AddRange(IncaGlobal.URL_Encode(xutf.GetBytes((String)((ArrayList)paramList[i1])[np2])));
+				list.AddRange(utf8.GetBytes(String.Format("&DATA{0}_{1}=", i1, np2)));
+				list.AddRange(IncaGlobal.URL_Encode(utf8.GetBytes((String)((ArrayList)paramList[i1])[np2])));
 			}
 		}
 		return (byte[])list.ToArray(typeof(byte));
@@ -762,9 +762,9 @@ public class ServerQueryClient
 
 			if (ac == null) ac = new AsyncCallback(myReadCallBack);
 
-			DateTime Zero = DateTime.Now;
+			DateTime started = DateTime.Now;
 			TimeSpan diff = new TimeSpan (Timeout*10000000L);	// Ticks
-			while (DateTime.Now <= Zero + diff &&
+			while (DateTime.Now <= started + diff &&
 				stob.netstream.CanRead==false)
 			{
 			    Application.DoEvents();
@@ -956,10 +956,10 @@ public class ServerQueryClient
 		if (current_query >= queryret.Length) return 0;
 		iQuery q = queryret[current_query];
 		if (q == null) return 0;
-		int tt = q.estimRecords;
-		if (tt == 0) return 0;
-		int fl = Query(current_query).nRecords;
-		return (double)fl/(double)tt*100;
+		int estimated = q.estimRecords;
+		if (estimated == 0) return 0;
+		int received = Query(current_query).nRecords;
+		return (double)received/(double)estimated*100;
 	}
 
 	public string ProgressState {
@@ -1028,10 +1028,10 @@ namespace com.bratanix
 
 		private static DateTime dtZero = new DateTime (1900, 1, 1);
 
-		public cISHOP1(string svr, string svr2, int x, bool use_gz, int timeout)
+		public cISHOP1(string svr, string svr2, int scriptNo, bool use_gz, int timeout)
 			:base(svr, svr2, use_gz, timeout)
 		{
-			url_path = String.Format("/pda/cedata{0}.php", x);
+			url_path = String.Format("/pda/cedata{0}.php", scriptNo);
 			trid=0;
 			reselid = 0;
 			whouseid=0;
@@ -1085,7 +1085,7 @@ namespace com.bratanix
 			ServerOrder=ordertocancel;
 		}
 
-		public bool AddDataSet(DataSet xds1)
+		public bool AddDataSet(DataSet ds)
 		{
 			if (isrunning) return false;
 
@@ -1099,7 +1099,7 @@ namespace com.bratanix
 				paramList.Add(new ArrayList ());
 			}
 
-			dataset1=xds1;
+			dataset1=ds;
 
 			return true;
 		}
@@ -1234,9 +1234,9 @@ namespace com.bratanix
 			object[] row;
 			string strvalue;
 			ArrayList list = new ArrayList();
-			System.Text.Encoding xutf = System.Text.Encoding.UTF8;
+			System.Text.Encoding utf8 = System.Text.Encoding.UTF8;
 
-			list.AddRange(xutf.GetBytes(String.Format(
+			list.AddRange(utf8.GetBytes(String.Format(
 				"RESELID={0}&WAREHOUSEID={1}&TODO={2}&PAGENO={3}&PGSIZE={4}",
 				reselid, whouseid, ((object)todo).ToString(), RequestedPage, PageSize)));
 
@@ -1245,31 +1245,31 @@ namespace com.bratanix
 				case OrderHowTo.TestOnly:
 					nitems = (paramList.Count==0? 0:((ArrayList)paramList[0]).Count);
 					for (i1=0;i1<nitems;i1+=3){
-						var header = xutf.GetBytes(String.Format("&ITEM{0}[]=", i1 / 3));
+						var header = utf8.GetBytes(String.Format("&ITEM{0}[]=", i1 / 3));
 						for (i2=0;i2<3;i2++){
 							list.AddRange (header);
 							strvalue=(string)((ArrayList)paramList[0])[i1+i2];
-							list.AddRange(IncaGlobal.URL_Encode(xutf.GetBytes (strvalue)));
+							list.AddRange(IncaGlobal.URL_Encode(utf8.GetBytes (strvalue)));
 						}
 					}
 					break;
 
 				case OrderHowTo.GetSignature:
-					list.AddRange(xutf.GetBytes("&EAFDSS_SRC="));
+					list.AddRange(utf8.GetBytes("&EAFDSS_SRC="));
 					list.AddRange(
 						IncaGlobal.URL_Encode(
-							xutf.GetBytes(GetStringConverted(eafdss_src, new string (' ', 80)))
+							utf8.GetBytes(GetStringConverted(eafdss_src, new string (' ', 80)))
 						)
 					);
 					break;
 
 				case OrderHowTo.CancelOrder:
-					list.AddRange(xutf.GetBytes(String.Format("&TRANSID={0}", ServerOrder)));
+					list.AddRange(utf8.GetBytes(String.Format("&TRANSID={0}", ServerOrder)));
 					break;
 
 				case OrderHowTo.GetGLKartela:
 				case OrderHowTo.GetStockKartela:
-					list.AddRange(xutf.GetBytes(String.Format (
+					list.AddRange(utf8.GetBytes(String.Format (
 						"&RDATE={0}", KartDate.ToString ("yyyyMMdd"))));
 					break;
 
@@ -1284,11 +1284,11 @@ namespace com.bratanix
 					nitems = dataset1.Tables.Count;
 					for (i1=0;i1<nitems;i1++){
 						xtable = dataset1.Tables[i1];
-						list.AddRange(xutf.GetBytes(String.Format("&TABLE[{0}]=",i1)));
-						list.AddRange(IncaGlobal.URL_Encode(xutf.GetBytes(xtable.TableName)));
+						list.AddRange(utf8.GetBytes(String.Format("&TABLE[{0}]=",i1)));
+						list.AddRange(IncaGlobal.URL_Encode(utf8.GetBytes(xtable.TableName)));
 						foreach (DataColumn dcol in xtable.Columns) {
-							list.AddRange(xutf.GetBytes(String.Format("&F{0}[]=", i1)));
-							list.AddRange(IncaGlobal.URL_Encode(xutf.GetBytes(dcol.ColumnName)));
+							list.AddRange(utf8.GetBytes(String.Format("&F{0}[]=", i1)));
+							list.AddRange(IncaGlobal.URL_Encode(utf8.GetBytes(dcol.ColumnName)));
 						}
 
 						rowscount=xtable.Rows.Count;
@@ -1315,8 +1315,8 @@ namespace com.bratanix
 										strvalue=strvalue.Replace(',', '.');
 									}
 								}
-								list.AddRange(xutf.GetBytes(String.Format("&T{0}R{1}[]=", i1, i2)));
-								list.AddRange(IncaGlobal.URL_Encode(xutf.GetBytes(strvalue)));
+								list.AddRange(utf8.GetBytes(String.Format("&T{0}R{1}[]=", i1, i2)));
+								list.AddRange(IncaGlobal.URL_Encode(utf8.GetBytes(strvalue)));
 							}
 						}
 					}
