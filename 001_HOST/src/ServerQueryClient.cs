@@ -1170,28 +1170,28 @@ namespace com.bratanix
 			int ending;
 			int l;
 			int d_len = 0;
-			string s1;
-			string s2;
-			string k=orig_str;
+			string placeholder;
+			string filler;
+			string converted=orig_str;
 
-			while ((i1 = k.IndexOf("$$EAFDSS", i1)) >= 0) {
-				if (k.Length < i1+9) break;
-				if((ending = k.IndexOf("$$", i1+8)) < 0)	break;
+			while ((i1 = converted.IndexOf("$$EAFDSS", i1)) >= 0) {
+				if (converted.Length < i1+9) break;
+				if((ending = converted.IndexOf("$$", i1+8)) < 0)	break;
 
 				l = ending - i1 + 2;
-				s1=k.Substring(i1, l);
+				placeholder=converted.Substring(i1, l);
 
 				if (data_str.Length < d_len + l) data_str = data_str.PadRight(d_len + l, ' ');
-				s2=data_str.Substring(d_len, l);
+				filler=data_str.Substring(d_len, l);
 
-				if (s2.Length < l) s2 = s2.PadRight(l, ' ');
+				if (filler.Length < l) filler = filler.PadRight(l, ' ');
 
-				k=k.Replace(s1, s2);
+				converted=converted.Replace(placeholder, filler);
 				i1=ending+2;
 				d_len+=l;
 			}
 
-			return k;
+			return converted;
 		}
 
 		public string Signature {
