@@ -665,8 +665,7 @@ public class ServerQueryClient
 
 		setProState("Generating WEB request");
 		try {
-			string u1 = String.Format("{0}://{1}{2}", proto, svr, url_path);
-			xhttp = (HttpWebRequest)WebRequest.Create(u1);
+			xhttp = (HttpWebRequest)WebRequest.Create(String.Format("{0}://{1}{2}", proto, svr, url_path));
 		} catch (System.Exception e1) {
 			mesg="WebRequest failed: "+e1.Message;
 			Succeeded=false;
@@ -763,7 +762,7 @@ public class ServerQueryClient
 			if (ac == null) ac = new AsyncCallback(myReadCallBack);
 
 			DateTime started = DateTime.Now;
-			TimeSpan diff = new TimeSpan (Timeout*10000000L);	// Ticks
+			TimeSpan diff = new TimeSpan (Timeout*TimeSpan.TicksPerSecond);	// Ticks
 			while (DateTime.Now <= started + diff &&
 				stob.netstream.CanRead==false)
 			{
@@ -1142,8 +1141,7 @@ namespace com.bratanix
 
 				if (q==null || q.nFields == 0) continue;
 				if (q.GetField (0).Name == "A_O_N" && q.nRecords > 0) {
-					int orno = Convert.ToInt32 (q.GetRecord (0)[0]);
-					done_flag = Convert.ToBoolean (orno);
+					done_flag = Convert.ToBoolean (Convert.ToInt32 (q.GetRecord (0)[0]));
 				} else if (q.GetField (0).Name == "TRANSID" && q.nRecords > 0) {
 					trid = Convert.ToInt32 (q.GetRecord (0)[0]);
 				} else if (q.nFields>=2) {
@@ -1238,7 +1236,7 @@ namespace com.bratanix
 
 			list.AddRange(utf8.GetBytes(String.Format(
 				"RESELID={0}&WAREHOUSEID={1}&TODO={2}&PAGENO={3}&PGSIZE={4}",
-				reselid, whouseid, ((object)todo).ToString(), RequestedPage, PageSize)));
+				reselid, whouseid, todo.ToString(), RequestedPage, PageSize)));
 
 			switch (ToDo)
 			{
