@@ -27,9 +27,9 @@ namespace com.bratanix
 
 		private class iFieldList : System.Collections.ArrayList
 		{
-			public int Add(string s1, string s2)
+			public int Add(string name, string data)
 			{
-				return Add((object)new dataField(s1, s2));
+				return Add(new dataField(name, data));
 			}
 
 			public dataField this[int i]
@@ -48,9 +48,9 @@ namespace com.bratanix
 			fieldlist=new iFieldList();
 		}
 
-		internal void Add(string s1, string s2)
+		internal void Add(string name, string data)
 		{
-			fieldlist.Add(s1, s2);
+			fieldlist.Add(name, data);
 		}
 
 		public int nFields
@@ -76,14 +76,14 @@ namespace com.bratanix
 			}
 		}
 
-		public string this[string s1]
+		public string this[string name]
 		{
 			get
 			{
-				string ss=s1.ToUpper();
+				string upper=name.ToUpper();
 				foreach (dataField f in fieldlist)
 				{
-				    if (f.name == ss)
+				    if (f.name == upper)
 				    {
 				        return f.data;
 				    }
