@@ -52,25 +52,23 @@ namespace com.bratanix
 		private byte[] prepare_query()
 		{
 			System.Collections.ArrayList vals=new System.Collections.ArrayList();
-			Encoding x=Encoding.Unicode;
+			Encoding unicode=Encoding.Unicode;
 			byte[] rr;
 			byte[] rr2;
-			byte[] rr3;
 			byte[] rr4;
 			string s="NULL=0";
-			rr=x.GetBytes(s);
-			rr2=Encoding.Convert(x,enc1,rr);
+			rr=unicode.GetBytes(s);
+			rr2=Encoding.Convert(unicode,enc1,rr);
 			vals.AddRange(rr2);
 			foreach(String key in vars.Keys)
 			{
 				s="&" + key + "=";
-				rr=x.GetBytes(s);
-				rr2=Encoding.Convert(x,enc1,rr);
+				rr=unicode.GetBytes(s);
+				rr2=Encoding.Convert(unicode,enc1,rr);
 				vals.AddRange(rr2);
-				rr=x.GetBytes(vars.Get(key));
-				rr2=Encoding.Convert(x,enc1,rr);
-				rr3=IncaGlobal.URL_Encode(rr2);
-				vals.AddRange(rr3);
+				rr=unicode.GetBytes(vars.Get(key));
+				rr2=Encoding.Convert(unicode,enc1,rr);
+				vals.AddRange(IncaGlobal.URL_Encode(rr2));
 			}
 			rr4=new byte[vals.Count];
 			vals.CopyTo(rr4);
@@ -80,7 +78,7 @@ namespace com.bratanix
 		private bool post_vars_only()
 		{
 			Stream rqStream=null;
-			System.Exception eee=null;
+			System.Exception failure=null;
 
 			byte[] rr=prepare_query();
 			webrq.Method="POST";
@@ -99,10 +97,10 @@ namespace com.bratanix
 				rqStream=webrq.GetRequestStream();
 			}
 			catch(System.Exception e)
-			{eee=e;}
-			if(eee!=null)
+			{failure=e;}
+			if(failure!=null)
 			{
-				message="Connection failed: " + eee.Message;
+				message="Connection failed: " + failure.Message;
 				return false;
 			}
 			try
@@ -111,10 +109,10 @@ namespace com.bratanix
 				rqStream.Close();
 			}
 			catch(System.Exception e)
-			{eee=e;}
-			if(eee!=null)
+			{failure=e;}
+			if(failure!=null)
 			{
-				message="Could not send data: " + eee.Message;
+				message="Could not send data: " + failure.Message;
 				rqStream.Close();
 				return false;
 			}
@@ -146,7 +144,7 @@ namespace com.bratanix
 			{
 				foreach( string k in vars.Keys )
 				{
-					s=(string)k;
+					s=k;
 					sb.Append("--" + bndr + "\n");
 					sb.Append("Content-Disposition: form-data; name=\"" + s + "\"\n\n");
 					sb.Append(vars.Get(s) + "\n");
@@ -161,7 +159,7 @@ namespace com.bratanix
 			string fn;
 			foreach( string k in files.Keys )
 			{
-				s=(string)k;
+				s=k;
 				fn=files.Get(s);
 				try
 				{
@@ -213,7 +211,7 @@ namespace com.bratanix
 			int j = 0;
 			foreach( string k in files.Keys )
 			{
-				s=(string)k;
+				s=k;
 				file=(FileStream)flist[j++];
 				fn=files.Get(s);
 				sb.Length=0;
@@ -323,7 +321,7 @@ namespace com.bratanix
 					// Decompress... the triple shuffle :(
 					byte[] buffer=new byte[8192];
 					string otmp=IncaGlobal.GetTempFileName("tmp");
-					bool go=false;
+					bool decompressed=false;
 					FileStream output2 = new FileStream(otmp,FileMode.Create, FileAccess.ReadWrite);
 					IntPtr gz0=ZlibNative.gzopen(Encoding.ASCII.GetBytes(OutputFile),Encoding.ASCII.GetBytes("rb"));
 					if(gz0!=IntPtr.Zero)
@@ -336,10 +334,10 @@ namespace com.bratanix
 								output2.Write(buffer,0,len);
 						}while(len>0);
 						ZlibNative.gzclose(gz0);
-						go=true;
+						decompressed=true;
 					}
 					output2.Close();
-					if(go)
+					if(decompressed)
 					{
 						File.Delete(OutputFile);
 						File.Move(otmp, OutputFile);
