@@ -880,21 +880,21 @@ public class ServerQueryClient
 		}
 	}
 
-	public bool AddQuery (string s1)
+	public bool AddQuery (string sql)
 	{
 		if (isrunning) return false;
 		if (queries.Count == 0) reset();
-		queries.Add(s1);
+		queries.Add(sql);
 		paramList.Add(new ArrayList ());
 
 		return true;
 	}
 
-	public void AddParam(string s1)
+	public void AddParam(string value)
 	{
 		int count=paramList.Count;
 
-		if (count > 0) ((ArrayList)paramList[count-1]).Add(s1);
+		if (count > 0) ((ArrayList)paramList[count-1]).Add(value);
 	}
 
 	public void AddParam(object o)
@@ -1074,9 +1074,9 @@ namespace com.bratanix
 			}
 		}
 
-		public void AddSigString(string s1)
+		public void AddSigString(string source)
 		{
-			eafdss_src=s1;
+			eafdss_src=source;
 		}
 
 		public void AddOrderToCancel(int ordertocancel)
