@@ -27,9 +27,9 @@ namespace com.bratanix
 
 		private class iFieldList : System.Collections.ArrayList
 		{
-			public int Add(string s1, string s2)
+			public int Add(string name, string data)
 			{
-				return Add((object)new dataField(s1, s2));
+				return Add(new dataField(name, data));
 			}
 
 			public dataField this[int i]
@@ -48,9 +48,9 @@ namespace com.bratanix
 			fieldlist=new iFieldList();
 		}
 
-		internal void Add(string s1, string s2)
+		internal void Add(string name, string data)
 		{
-			fieldlist.Add(s1, s2);
+			fieldlist.Add(name, data);
 		}
 
 		public int nFields
@@ -76,14 +76,14 @@ namespace com.bratanix
 			}
 		}
 
-		public string this[string s1]
+		public string this[string name]
 		{
 			get
 			{
-				string ss=s1.ToUpper();
+				string upper=name.ToUpper();
 				foreach (dataField f in fieldlist)
 				{
-				    if (f.name == ss)
+				    if (f.name == upper)
 				    {
 				        return f.data;
 				    }
@@ -114,9 +114,9 @@ public class ServerQueryClient
 
 	private bool Async; // started through ExecuteAsync
 	protected bool isrunning; // thread running condition
-	private bool thr1;	// condition to stop the thread
-	private bool xinterrupted; // process stopped by the user
-	private UIForm xform1;		// progress bar
+	private bool keepRunning;	// condition to stop the thread
+	private bool interrupted; // process stopped by the user
+	private UIForm progressForm;		// progress bar
 	private Form master; // form notified by this client
 	private Delegate deFinish;	// notifies when execution is finished. A function to be called should be supplied
 	private Delegate deProgress;	// thread progress. A function should be supplied
@@ -159,8 +159,8 @@ public class ServerQueryClient
 		Transact=true;
 		Async=false;
 		isrunning = false;
-		thr1=false;
-		xform1=null;
+		keepRunning=false;
+		progressForm=null;
 		master = null;
 
 		queries = new System.Collections.ArrayList();
@@ -203,7 +203,7 @@ public class ServerQueryClient
 		if (nqueries==0) nqueries=3;
 		isrunning=true;
 		Succeeded=true;
-		xinterrupted=false;
+		interrupted=false;
 		queryret=new iQuery[nqueries];
 	}
 
@@ -216,7 +216,7 @@ public class ServerQueryClient
 	{
 		XmlTextReader xreader=null;
 		bool declared=false;
-		bool ongz=false;
+		bool inquery=false;
 		bool infields=false;
 		bool inrecord=false;
 		bool infx=false;
@@ -228,8 +228,8 @@ public class ServerQueryClient
 		bool inerrordesc=false;
 		bool inrecords=false;
 		bool insrvtime=false;
-		int key=-1;
-		string[] temps=new string[0];
+		int fieldNo=-1;
+		string[] values=new string[0];
 		iFieldInfo ffield=null;
 		iQuery query=null;
 
@@ -242,36 +242,36 @@ public class ServerQueryClient
 			else
 			{
 				byte[] buff=new byte[8192];
-				string aa = IncaGlobal.GetTempFileName("xml");
-				s1 = new FileStream(aa, FileMode.Create, FileAccess.ReadWrite);
+				string unzippedXml = IncaGlobal.GetTempFileName("xml");
+				s1 = new FileStream(unzippedXml, FileMode.Create, FileAccess.ReadWrite);
 
-				IntPtr f1 = System.IntPtr.Zero;
+				IntPtr gz = System.IntPtr.Zero;
 				try
 				{
-				    f1 = ZlibNative.gzopen(System.Text.Encoding.ASCII.GetBytes(xmlfile),
+				    gz = ZlibNative.gzopen(System.Text.Encoding.ASCII.GetBytes(xmlfile),
 					        System.Text.Encoding.ASCII.GetBytes("rb"));
 				}
 				catch
 				{
 				    s1.Close();
-				    File.Delete(aa);
+				    File.Delete(unzippedXml);
 				    throw;
 				}
-				if (f1 != System.IntPtr.Zero)
+				if (gz != System.IntPtr.Zero)
 				{
 				    int flen;
 				    do
 				    {
-				        flen = ZlibNative.gzread(f1, buff, buff.Length);
+				        flen = ZlibNative.gzread(gz, buff, buff.Length);
 				        if (flen > 0) s1.Write(buff, 0, flen);
 				    }
 				    while (flen > 0);
-				    ZlibNative.gzclose(f1);
+				    ZlibNative.gzclose(gz);
 				}
 
 				File.Delete(xmlfile);
 
-				StoredXML = aa;
+				StoredXML = unzippedXml;
 				s1.Position = 0;// don't forget to set the position back to 0
 			}
 
@@ -280,7 +280,7 @@ public class ServerQueryClient
 
 			while (true) {
 
-				if (thr1==false) {
+				if (keepRunning==false) {
 					mesg = "Interrupted by user";
 					if (query != null) query.parsed = false;
 					break;
@@ -300,7 +300,7 @@ public class ServerQueryClient
 					case XmlNodeType.Element:
 						switch (xreader.Name) {
 							case "fields":
-								if (ongz) {
+								if (inquery) {
 									infields=true;
 									if (xreader.HasAttributes) {
 										int i1;
@@ -320,15 +320,15 @@ public class ServerQueryClient
 								if (inrecords){
 									inrecord=true;
 									int n1=query.fields.Count;
-									temps=new string[n1];
+									values=new string[n1];
 									int i1;
-									for (i1=0;i1<n1;i1++) temps[i1]=string.Empty;
-									key=-1;
+									for (i1=0;i1<n1;i1++) values[i1]=string.Empty;
+									fieldNo=-1;
 								}
 								break;
 
 							case "records":
-								if (ongz) {
+								if (inquery) {
 									inrecords=true;
 									if (xreader.HasAttributes) {
 										int i1;
@@ -339,9 +339,9 @@ public class ServerQueryClient
 												query.records.Capacity = i2;
 												query.estimRecords = i2;
 												totalEstimRecs+=i2;
-												if (Async && xform1 != null) {
+												if (Async && progressForm != null) {
 													if (deSetProBar1Max == null) deSetProBar1Max = new EventHandler (setProBar1Max);
-													xform1.Invoke (deSetProBar1Max);
+													progressForm.Invoke (deSetProBar1Max);
 												}
 											} else if (xreader.Name=="totalpages"){
 												int i2 = Convert.ToInt32(xreader.Value);
@@ -359,22 +359,22 @@ public class ServerQueryClient
 
 							case "query":
 								if (declared){
-									ongz=true;
+									inquery=true;
 									query=new iQuery(this);
 									queryret[current_query]=query;
 								}
 								break;
 
 							case "ret":
-								if (ongz) inret=true;
+								if (inquery) inret=true;
 								break;
 
 							case "errordes":
-								if (ongz) inerrordesc=true;
+								if (inquery) inerrordesc=true;
 								break;
 
 							case "srvtime":
-								if (ongz) insrvtime=true;
+								if (inquery) insrvtime=true;
 								break;
 
 
@@ -412,7 +412,7 @@ public class ServerQueryClient
 										infx=true;
 										ffield=new iFieldInfo();
 									} else if (inrecord) {
-										key++;
+										fieldNo++;
 									}
 								}
 								break;
@@ -423,26 +423,26 @@ public class ServerQueryClient
 						switch (xreader.Name) {
 							case "rec":
 								inrecord=false;
-								query.records.Add(temps);
+								query.records.Add(values);
 								if (Async) {
 									// report the progress of records
-									if (xform1 == null) {
+									if (progressForm == null) {
 										if (deProgress != null) master.Invoke (deProgress);
 									} else {
-										xform1.probar1.Invoke (deProgress);
+										progressForm.probar1.Invoke (deProgress);
 									}
 								}
 								break;
 
 							case "query":
-								ongz=false;
+								inquery=false;
 								current_query++;
 								if (Async) {
 									// report the progress of queries
-									if (xform1 == null) {
+									if (progressForm == null) {
 										if (deProgress != null) master.Invoke (deProgress);
 									} else {
-										xform1.probar2.Invoke (deProgress2);
+										progressForm.probar2.Invoke (deProgress2);
 									}
 								}
 								break;
@@ -515,8 +515,8 @@ public class ServerQueryClient
 						else if (intype) ffield.type=xreader.Value;
 						else if (inmax_length) ffield.max_length=Convert.ToInt32(xreader.Value);
 						else if (inmeta) ffield.meta=xreader.Value;
-						else if (key>=0 && key < temps.Length) {
-							temps[key] = xreader.Value;
+						else if (fieldNo>=0 && fieldNo < values.Length) {
+							values[fieldNo] = xreader.Value;
 						}
 						break;
 
@@ -556,13 +556,13 @@ public class ServerQueryClient
 
 		Async = false;
 		ResetOnExec();
-		xform1 = null;
-		thr1=true;
+		progressForm = null;
+		keepRunning=true;
 		realexec();
 		return true;
 	}
 
-	public bool ExecuteAsync(Form f1, Delegate xdeFinish)
+	public bool ExecuteAsync(Form f1, Delegate onFinish)
 	{
 		if (isrunning) return false;
 
@@ -572,41 +572,41 @@ public class ServerQueryClient
 		deProgress=new EventHandler(updateProBar1);
 		deProgress2=new EventHandler(updateProBar2);
 
-		deFinish=xdeFinish;
+		deFinish=onFinish;
 		prepare_form();
 
 		Thread th1 = new Thread(new ThreadStart(realexec));
-		thr1=true;
+		keepRunning=true;
 		th1.Start();
 		return true;
 	}
 
-	public bool ExecuteAsync(Form f1, Delegate xprog, Delegate xdeFinish)
+	public bool ExecuteAsync(Form f1, Delegate onProgress, Delegate onFinish)
 	{
 		if (isrunning) return false;
 
 		Async=true;
 		ResetOnExec();
 		master = f1;
-		deProgress = xprog;
-		deProgress2 = xprog;
-		deFinish=xdeFinish;
-		xform1=null;
+		deProgress = onProgress;
+		deProgress2 = onProgress;
+		deFinish=onFinish;
+		progressForm=null;
 
 		Thread th1 = new Thread(new ThreadStart(realexec));
-		thr1=true;
+		keepRunning=true;
 		th1.Start();
 		return true;
 	}
 
 	private void updateProBar1(object sender, EventArgs e)
 	{
-		xform1.probar1.Value=Query(current_query).nRecords;
+		progressForm.probar1.Value=Query(current_query).nRecords;
 	}
 
 	private void updateProBar2 (object sender, EventArgs e)
 	{
-		xform1.probar2.Value = current_query;
+		progressForm.probar2.Value = current_query;
 	}
 
 	public virtual void realex_leaving()
@@ -615,8 +615,8 @@ public class ServerQueryClient
 		setProState("Finished");
 		if (RequestedPage == 0) queries.Clear();
 		if (Async){
-			if (xform1 != null) {
-				if (deClose == null) deClose = new EventHandler (closeForm1);
+			if (progressForm != null) {
+				if (deClose == null) deClose = new EventHandler (closeProgressForm);
 				master.Invoke(deClose);
 			}
 			if (deFinish != null) master.Invoke (deFinish);
@@ -630,19 +630,19 @@ public class ServerQueryClient
 		int np,
 		    np2;
 		ArrayList list = new ArrayList();
-		System.Text.Encoding xutf = System.Text.Encoding.UTF8;
-		if (useGzip) list.AddRange(xutf.GetBytes("GZ=1"));
+		System.Text.Encoding utf8 = System.Text.Encoding.UTF8;
+		if (useGzip) list.AddRange(utf8.GetBytes("GZ=1"));
 		else
-			list.AddRange(xutf.GetBytes("NULL=0"));
-		list.AddRange(xutf.GetBytes(String.Format("&PAGENO={0}&PGSIZE={1}",
+			list.AddRange(utf8.GetBytes("NULL=0"));
+		list.AddRange(utf8.GetBytes(String.Format("&PAGENO={0}&PGSIZE={1}",
 			RequestedPage, PageSize)));
 		for (i1=0;i1<nquery;i1++){
-			list.AddRange(xutf.GetBytes(String.Format("&QUERY{0}=", i1)));
-			list.AddRange(IncaGlobal.URL_Encode(xutf.GetBytes((String)queries[i1])));
+			list.AddRange(utf8.GetBytes(String.Format("&QUERY{0}=", i1)));
+			list.AddRange(IncaGlobal.URL_Encode(utf8.GetBytes((String)queries[i1])));
 			np=((ArrayList)paramList[i1]).Count;
 			for (np2 = 0; np2 < np; np2++) {
-				list.AddRange(xutf.GetBytes(String.Format("&DATA{0}_{1}=", i1, np2)));
-				list.AddRange(IncaGlobal.URL_Encode(xutf.GetBytes((String)((ArrayList)paramList[i1])[np2])));
+				list.AddRange(utf8.GetBytes(String.Format("&DATA{0}_{1}=", i1, np2)));
+				list.AddRange(IncaGlobal.URL_Encode(utf8.GetBytes((String)((ArrayList)paramList[i1])[np2])));
 			}
 		}
 		return (byte[])list.ToArray(typeof(byte));
@@ -665,8 +665,7 @@ public class ServerQueryClient
 
 		setProState("Generating WEB request");
 		try {
-			string u1 = String.Format("{0}://{1}{2}", proto, svr, url_path);
-			xhttp = (HttpWebRequest)WebRequest.Create(u1);
+			xhttp = (HttpWebRequest)WebRequest.Create(String.Format("{0}://{1}{2}", proto, svr, url_path));
 		} catch (System.Exception e1) {
 			mesg="WebRequest failed: "+e1.Message;
 			Succeeded=false;
@@ -683,7 +682,7 @@ public class ServerQueryClient
 		xhttp.ContentLength=bb.Length;
 
 		// set up the connection
-		if (thr1 == false) {
+		if (keepRunning == false) {
 			// stop was requested
 		} else {
 			System.IO.Stream ms;
@@ -712,7 +711,7 @@ public class ServerQueryClient
 
 			// get the server's response
 			WebResponse response = null;
-			if (thr1 == false) {
+			if (keepRunning == false) {
 				return;
 			}
 			string contentEncoding = null;
@@ -727,7 +726,7 @@ public class ServerQueryClient
 				Succeeded=false;
 				return;
 			}
-			if (thr1==false) {
+			if (keepRunning==false) {
 				response.Close();
 			}
 			else{
@@ -762,9 +761,9 @@ public class ServerQueryClient
 
 			if (ac == null) ac = new AsyncCallback(myReadCallBack);
 
-			DateTime Zero = DateTime.Now;
-			TimeSpan diff = new TimeSpan (Timeout*10000000L);	// Ticks
-			while (DateTime.Now <= Zero + diff &&
+			DateTime started = DateTime.Now;
+			TimeSpan diff = new TimeSpan (Timeout*TimeSpan.TicksPerSecond);	// Ticks
+			while (DateTime.Now <= started + diff &&
 				stob.netstream.CanRead==false)
 			{
 			    Application.DoEvents();
@@ -815,37 +814,37 @@ public class ServerQueryClient
 
 	private void prepare_form()
 	{
-		xform1=new UIForm();
+		progressForm=new UIForm();
 
-		xform1.probar2.Maximum=queries.Count;
+		progressForm.probar2.Maximum=queries.Count;
 
-		xform1.button1.Click+=new EventHandler(buttonX1_Click);
-		xform1.Deactivate+=new EventHandler(form1_Deactivate);
-		xform1.Show();
+		progressForm.button1.Click+=new EventHandler(progressCancel_Click);
+		progressForm.Deactivate+=new EventHandler(progressForm_Deactivate);
+		progressForm.Show();
 	}
 
 	private void setProBar1Max(object sender, EventArgs e)
 	{
-		xform1.probar1.Maximum=Query(current_query).estimRecords;
+		progressForm.probar1.Maximum=Query(current_query).estimRecords;
 	}
 
 	private void setStatus(object sender, EventArgs e)
 	{
-		xform1.label1.Text=progress_state;
+		progressForm.label1.Text=progress_state;
 	}
 
-	private void closeForm1(object sender, EventArgs e)
+	private void closeProgressForm(object sender, EventArgs e)
 	{
-		xform1.Close();
+		progressForm.Close();
 	}
 
-	private void form1_Deactivate(object sender, EventArgs e)
+	private void progressForm_Deactivate(object sender, EventArgs e)
 	{
-		thr1=false;
+		keepRunning=false;
 		while (isrunning==true) { Application.DoEvents(); Thread.Sleep(10); }
 	}
 
-	private void buttonX1_Click(object sender, EventArgs e)
+	private void progressCancel_Click(object sender, EventArgs e)
 	{
 		Stop();
 	}
@@ -855,47 +854,47 @@ public class ServerQueryClient
 		progress_state=str;
 		if (Async)
 		{
-			if (xform1 == null)
+			if (progressForm == null)
 			{
 			    if (deProgress != null) master.Invoke(deProgress);
 			}
 			else
 			{
 			    if (deSetStatus == null) deSetStatus = new EventHandler (setStatus);
-			    xform1.label1.Invoke(deSetStatus);
+			    progressForm.label1.Invoke(deSetStatus);
 			}
 		}
 	}
 
 	public void Stop()
 	{
-		xinterrupted=true;
+		interrupted=true;
 		mesg="Interrupted";
-		thr1=false;
+		keepRunning=false;
 	}
 
 	public bool Interrupted {
 		get
 		{
-			return xinterrupted;
+			return interrupted;
 		}
 	}
 
-	public bool AddQuery (string s1)
+	public bool AddQuery (string sql)
 	{
 		if (isrunning) return false;
 		if (queries.Count == 0) reset();
-		queries.Add(s1);
+		queries.Add(sql);
 		paramList.Add(new ArrayList ());
 
 		return true;
 	}
 
-	public void AddParam(string s1)
+	public void AddParam(string value)
 	{
 		int count=paramList.Count;
 
-		if (count > 0) ((ArrayList)paramList[count-1]).Add(s1);
+		if (count > 0) ((ArrayList)paramList[count-1]).Add(value);
 	}
 
 	public void AddParam(object o)
@@ -956,10 +955,10 @@ public class ServerQueryClient
 		if (current_query >= queryret.Length) return 0;
 		iQuery q = queryret[current_query];
 		if (q == null) return 0;
-		int tt = q.estimRecords;
-		if (tt == 0) return 0;
-		int fl = Query(current_query).nRecords;
-		return (double)fl/(double)tt*100;
+		int estimated = q.estimRecords;
+		if (estimated == 0) return 0;
+		int received = Query(current_query).nRecords;
+		return (double)received/(double)estimated*100;
 	}
 
 	public string ProgressState {
@@ -1028,10 +1027,10 @@ namespace com.bratanix
 
 		private static DateTime dtZero = new DateTime (1900, 1, 1);
 
-		public cISHOP1(string svr, string svr2, int x, bool use_gz, int timeout)
+		public cISHOP1(string svr, string svr2, int scriptNo, bool use_gz, int timeout)
 			:base(svr, svr2, use_gz, timeout)
 		{
-			url_path = String.Format("/pda/cedata{0}.php", x);
+			url_path = String.Format("/pda/cedata{0}.php", scriptNo);
 			trid=0;
 			reselid = 0;
 			whouseid=0;
@@ -1075,9 +1074,9 @@ namespace com.bratanix
 			}
 		}
 
-		public void AddSigString(string s1)
+		public void AddSigString(string source)
 		{
-			eafdss_src=s1;
+			eafdss_src=source;
 		}
 
 		public void AddOrderToCancel(int ordertocancel)
@@ -1085,7 +1084,7 @@ namespace com.bratanix
 			ServerOrder=ordertocancel;
 		}
 
-		public bool AddDataSet(DataSet xds1)
+		public bool AddDataSet(DataSet ds)
 		{
 			if (isrunning) return false;
 
@@ -1099,7 +1098,7 @@ namespace com.bratanix
 				paramList.Add(new ArrayList ());
 			}
 
-			dataset1=xds1;
+			dataset1=ds;
 
 			return true;
 		}
@@ -1142,8 +1141,7 @@ namespace com.bratanix
 
 				if (q==null || q.nFields == 0) continue;
 				if (q.GetField (0).Name == "A_O_N" && q.nRecords > 0) {
-					int orno = Convert.ToInt32 (q.GetRecord (0)[0]);
-					done_flag = Convert.ToBoolean (orno);
+					done_flag = Convert.ToBoolean (Convert.ToInt32 (q.GetRecord (0)[0]));
 				} else if (q.GetField (0).Name == "TRANSID" && q.nRecords > 0) {
 					trid = Convert.ToInt32 (q.GetRecord (0)[0]);
 				} else if (q.nFields>=2) {
@@ -1170,28 +1168,28 @@ namespace com.bratanix
 			int ending;
 			int l;
 			int d_len = 0;
-			string s1;
-			string s2;
-			string k=orig_str;
+			string placeholder;
+			string filler;
+			string converted=orig_str;
 
-			while ((i1 = k.IndexOf("$$EAFDSS", i1)) >= 0) {
-				if (k.Length < i1+9) break;
-				if((ending = k.IndexOf("$$", i1+8)) < 0)	break;
+			while ((i1 = converted.IndexOf("$$EAFDSS", i1)) >= 0) {
+				if (converted.Length < i1+9) break;
+				if((ending = converted.IndexOf("$$", i1+8)) < 0)	break;
 
 				l = ending - i1 + 2;
-				s1=k.Substring(i1, l);
+				placeholder=converted.Substring(i1, l);
 
 				if (data_str.Length < d_len + l) data_str = data_str.PadRight(d_len + l, ' ');
-				s2=data_str.Substring(d_len, l);
+				filler=data_str.Substring(d_len, l);
 
-				if (s2.Length < l) s2 = s2.PadRight(l, ' ');
+				if (filler.Length < l) filler = filler.PadRight(l, ' ');
 
-				k=k.Replace(s1, s2);
+				converted=converted.Replace(placeholder, filler);
 				i1=ending+2;
 				d_len+=l;
 			}
 
-			return k;
+			return converted;
 		}
 
 		public string Signature {
@@ -1234,42 +1232,42 @@ namespace com.bratanix
 			object[] row;
 			string strvalue;
 			ArrayList list = new ArrayList();
-			System.Text.Encoding xutf = System.Text.Encoding.UTF8;
+			System.Text.Encoding utf8 = System.Text.Encoding.UTF8;
 
-			list.AddRange(xutf.GetBytes(String.Format(
+			list.AddRange(utf8.GetBytes(String.Format(
 				"RESELID={0}&WAREHOUSEID={1}&TODO={2}&PAGENO={3}&PGSIZE={4}",
-				reselid, whouseid, ((object)todo).ToString(), RequestedPage, PageSize)));
+				reselid, whouseid, todo.ToString(), RequestedPage, PageSize)));
 
 			switch (ToDo)
 			{
 				case OrderHowTo.TestOnly:
 					nitems = (paramList.Count==0? 0:((ArrayList)paramList[0]).Count);
 					for (i1=0;i1<nitems;i1+=3){
-						var header = xutf.GetBytes(String.Format("&ITEM{0}[]=", i1 / 3));
+						var header = utf8.GetBytes(String.Format("&ITEM{0}[]=", i1 / 3));
 						for (i2=0;i2<3;i2++){
 							list.AddRange (header);
 							strvalue=(string)((ArrayList)paramList[0])[i1+i2];
-							list.AddRange(IncaGlobal.URL_Encode(xutf.GetBytes (strvalue)));
+							list.AddRange(IncaGlobal.URL_Encode(utf8.GetBytes (strvalue)));
 						}
 					}
 					break;
 
 				case OrderHowTo.GetSignature:
-					list.AddRange(xutf.GetBytes("&EAFDSS_SRC="));
+					list.AddRange(utf8.GetBytes("&EAFDSS_SRC="));
 					list.AddRange(
 						IncaGlobal.URL_Encode(
-							xutf.GetBytes(GetStringConverted(eafdss_src, new string (' ', 80)))
+							utf8.GetBytes(GetStringConverted(eafdss_src, new string (' ', 80)))
 						)
 					);
 					break;
 
 				case OrderHowTo.CancelOrder:
-					list.AddRange(xutf.GetBytes(String.Format("&TRANSID={0}", ServerOrder)));
+					list.AddRange(utf8.GetBytes(String.Format("&TRANSID={0}", ServerOrder)));
 					break;
 
 				case OrderHowTo.GetGLKartela:
 				case OrderHowTo.GetStockKartela:
-					list.AddRange(xutf.GetBytes(String.Format (
+					list.AddRange(utf8.GetBytes(String.Format (
 						"&RDATE={0}", KartDate.ToString ("yyyyMMdd"))));
 					break;
 
@@ -1284,11 +1282,11 @@ namespace com.bratanix
 					nitems = dataset1.Tables.Count;
 					for (i1=0;i1<nitems;i1++){
 						xtable = dataset1.Tables[i1];
-						list.AddRange(xutf.GetBytes(String.Format("&TABLE[{0}]=",i1)));
-						list.AddRange(IncaGlobal.URL_Encode(xutf.GetBytes(xtable.TableName)));
+						list.AddRange(utf8.GetBytes(String.Format("&TABLE[{0}]=",i1)));
+						list.AddRange(IncaGlobal.URL_Encode(utf8.GetBytes(xtable.TableName)));
 						foreach (DataColumn dcol in xtable.Columns) {
-							list.AddRange(xutf.GetBytes(String.Format("&F{0}[]=", i1)));
-							list.AddRange(IncaGlobal.URL_Encode(xutf.GetBytes(dcol.ColumnName)));
+							list.AddRange(utf8.GetBytes(String.Format("&F{0}[]=", i1)));
+							list.AddRange(IncaGlobal.URL_Encode(utf8.GetBytes(dcol.ColumnName)));
 						}
 
 						rowscount=xtable.Rows.Count;
@@ -1315,8 +1313,8 @@ namespace com.bratanix
 										strvalue=strvalue.Replace(',', '.');
 									}
 								}
-								list.AddRange(xutf.GetBytes(String.Format("&T{0}R{1}[]=", i1, i2)));
-								list.AddRange(IncaGlobal.URL_Encode(xutf.GetBytes(strvalue)));
+								list.AddRange(utf8.GetBytes(String.Format("&T{0}R{1}[]=", i1, i2)));
+								list.AddRange(IncaGlobal.URL_Encode(utf8.GetBytes(strvalue)));
 							}
 						}
 					}
