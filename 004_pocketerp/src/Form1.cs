@@ -91,12 +91,12 @@ namespace pocketerp
 		private int OrderLastSent;
 		private cISHOP1 rq;
 		private bool CanCloseBox;
-		private static SqlCeCommand suo;
-		private static SqlCeCommand sut;
-		private static SqlCeCommand supdt;
-		private static SqlCeCommand sur;
-		private static SqlCeCommand suv;
-		private SqlCeCommand sup = null;
+		private static SqlCeCommand unsentOrdersCmd;
+		private static SqlCeCommand unsentTransactionsCmd;
+		private static SqlCeCommand markTransactionsSentCmd;
+		private static SqlCeCommand unsentReceiptsCmd;
+		private static SqlCeCommand unsentVisitsCmd;
+		private SqlCeCommand unsentPlanCmd = null;
 		private Thread2 InitThread = null;
 		private string FInitMsg = null;
 		private EventHandler syncf2 = null;
@@ -2308,17 +2308,17 @@ namespace pocketerp
 
 		internal void SendUnsentOrders(int ReselID)
 		{
-			if (suo == null)
+			if (unsentOrdersCmd == null)
 			{
-				suo = new SqlCeCommand(
+				unsentOrdersCmd = new SqlCeCommand(
 					@"SELECT t1.ORDERID,DOCID FROM ORDER_MAIN t1 LEFT JOIN
 					ORDER_PROP t2 ON (t1.ORDERID=t2.ORDERID AND PNAME='ORD_SENT')
 					WHERE t2.ORDERID IS NULL AND STATE<>9999", iFunc.DB);
 			}
 			else
-				if (suo.Connection != iFunc.DB)
-				suo.Connection = iFunc.DB;
-			SqlCeDataReader r = suo.ExecuteReader();
+				if (unsentOrdersCmd.Connection != iFunc.DB)
+				unsentOrdersCmd.Connection = iFunc.DB;
+			SqlCeDataReader r = unsentOrdersCmd.ExecuteReader();
 			while (r.Read())
 			{
 				OrderLastSent = (int)r[0];
@@ -2353,17 +2353,17 @@ namespace pocketerp
 
 		internal void SendUnsentTransactions()
 		{
-			if (sut == null)
+			if (unsentTransactionsCmd == null)
 			{
-				sut = new SqlCeCommand("SELECT * FROM ISHOP_TRANSACT WHERE AGENTID=? AND SENT=0 AND IQUA>0", iFunc.DB);
-				sut.Parameters.Add("AGENTID", SqlDbType.Int);
+				unsentTransactionsCmd = new SqlCeCommand("SELECT * FROM ISHOP_TRANSACT WHERE AGENTID=? AND SENT=0 AND IQUA>0", iFunc.DB);
+				unsentTransactionsCmd.Parameters.Add("AGENTID", SqlDbType.Int);
 			}
 			else
-				if (sut.Connection != iFunc.DB)
-				sut.Connection = iFunc.DB;
-			sut.Parameters["AGENTID"].Value = this.AgentID;
+				if (unsentTransactionsCmd.Connection != iFunc.DB)
+				unsentTransactionsCmd.Connection = iFunc.DB;
+			unsentTransactionsCmd.Parameters["AGENTID"].Value = this.AgentID;
 			DataSet x = new DataSet();
-			SqlCeDataAdapter da = new SqlCeDataAdapter(sut);
+			SqlCeDataAdapter da = new SqlCeDataAdapter(unsentTransactionsCmd);
 
 			da.Fill(x);
 
@@ -2375,16 +2375,16 @@ namespace pocketerp
 
 			if (rq.ret && rq.nQueries > 0 && rq[0].Ret)
 			{
-				if (supdt == null)
+				if (markTransactionsSentCmd == null)
 				{
-					supdt = new SqlCeCommand("UPDATE ISHOP_TRANSACT SET SENT=1 WHERE AGENTID=? AND SENT=0 AND IQUA>0", iFunc.DB);
-					supdt.Parameters.Add("AGENTID", SqlDbType.Int);
+					markTransactionsSentCmd = new SqlCeCommand("UPDATE ISHOP_TRANSACT SET SENT=1 WHERE AGENTID=? AND SENT=0 AND IQUA>0", iFunc.DB);
+					markTransactionsSentCmd.Parameters.Add("AGENTID", SqlDbType.Int);
 				}
 				else
-					if (supdt.Connection != iFunc.DB)
-					supdt.Connection = iFunc.DB;
-				supdt.Parameters["AGENTID"].Value = this.AgentID;
-				if (supdt.ExecuteNonQuery() != x.Tables[0].Rows.Count)
+					if (markTransactionsSentCmd.Connection != iFunc.DB)
+					markTransactionsSentCmd.Connection = iFunc.DB;
+				markTransactionsSentCmd.Parameters["AGENTID"].Value = this.AgentID;
+				if (markTransactionsSentCmd.ExecuteNonQuery() != x.Tables[0].Rows.Count)
 					MessageBox.Show("Δεν ενημερώθηκαν όλες οι εγγραφές ως απεσταλμένες", this.Text);
 			}
 			else
@@ -2393,18 +2393,18 @@ namespace pocketerp
 
 		internal void SendUnsentReceipts(int ReselID)
 		{
-			if (sur == null)
+			if (unsentReceiptsCmd == null)
 			{
-				sur = new SqlCeCommand(
+				unsentReceiptsCmd = new SqlCeCommand(
 					@"SELECT t1.G11ROW FROM G1100 t1 LEFT JOIN D3200 t2
 					ON (t1.G11ROW=t2.G11ROW) WHERE t1.WEBIO=2 AND t1.AGENTID=? GROUP BY t1.G11ROW", iFunc.DB);
-				sur.Parameters.Add("AGENTID", SqlDbType.Int);
+				unsentReceiptsCmd.Parameters.Add("AGENTID", SqlDbType.Int);
 			}
 			else
-				if (sur.Connection != iFunc.DB)
-				sur.Connection = iFunc.DB;
-			sur.Parameters["AGENTID"].Value = this.AgentID;
-			SqlCeDataReader r = sur.ExecuteReader();
+				if (unsentReceiptsCmd.Connection != iFunc.DB)
+				unsentReceiptsCmd.Connection = iFunc.DB;
+			unsentReceiptsCmd.Parameters["AGENTID"].Value = this.AgentID;
+			SqlCeDataReader r = unsentReceiptsCmd.ExecuteReader();
 			while (r.Read())
 			{
 				int rl = (int)r[0];
@@ -2431,18 +2431,18 @@ namespace pocketerp
 		internal void SendUnsentVisits(int ReselID)
 		{
 			SqlCeParameterCollection p;
-			if (suv == null)
+			if (unsentVisitsCmd == null)
 			{
-				suv = new SqlCeCommand(
+				unsentVisitsCmd = new SqlCeCommand(
 					"SELECT * FROM ISHOP_CUVISIT WHERE AGENTID=? AND RESELID=? AND (LASTUPDATE>=? OR REASON>=1000)", iFunc.DB);
-				p = suv.Parameters;
+				p = unsentVisitsCmd.Parameters;
 				p.Add("AGENTID", SqlDbType.Int);
 				p.Add("RESELID", SqlDbType.Int);
 				p.Add("LASTUPDATE", SqlDbType.DateTime);
 			}
 			else
-				if (suv.Connection != iFunc.DB)
-				suv.Connection = iFunc.DB;
+				if (unsentVisitsCmd.Connection != iFunc.DB)
+				unsentVisitsCmd.Connection = iFunc.DB;
 			try
 			{
 				DataSet x = new DataSet();
@@ -2453,12 +2453,12 @@ namespace pocketerp
 				string i_table_name = "ISHOP_CUVISIT";
 				x.Tables.Add(i_table_name);
 
-				p = suv.Parameters;
+				p = unsentVisitsCmd.Parameters;
 				p["AGENTID"].Value = FAgentID;
 				p["RESELID"].Value = ReselID;
 				p["LASTUPDATE"].Value = DateTime.Today - ts;
 
-				SqlCeDataAdapter da = new SqlCeDataAdapter(suv);
+				SqlCeDataAdapter da = new SqlCeDataAdapter(unsentVisitsCmd);
 				da.FillSchema(x, SchemaType.Mapped, i_table_name);
 				da.Fill(x, i_table_name);
 				if (x.Tables.Count > 0)
@@ -2496,18 +2496,18 @@ namespace pocketerp
 		internal void SendUnsentPlan(int ReselID)
 		{
 			SqlCeParameterCollection p;
-			if (sup == null)
+			if (unsentPlanCmd == null)
 			{
-				sup = new SqlCeCommand(
+				unsentPlanCmd = new SqlCeCommand(
 					"SELECT * FROM ISHOP_TPLAN WHERE AGENTID=? AND RESELID=? AND (LASTUPDATE>=? OR UNSENT=1)", iFunc.DB);
-				p = sup.Parameters;
+				p = unsentPlanCmd.Parameters;
 				p.Add("AGENTID", SqlDbType.Int);
 				p.Add("RESELID", SqlDbType.Int);
 				p.Add("LASTUPDATE", SqlDbType.DateTime);
 			}
 			else
-				if (sup.Connection != iFunc.DB)
-				sup.Connection = iFunc.DB;
+				if (unsentPlanCmd.Connection != iFunc.DB)
+				unsentPlanCmd.Connection = iFunc.DB;
 			try
 			{
 				DataSet x = new DataSet();
@@ -2516,12 +2516,12 @@ namespace pocketerp
 				string i_table_name = "ISHOP_TPLAN";
 				x.Tables.Add(i_table_name);
 
-				p = sup.Parameters;
+				p = unsentPlanCmd.Parameters;
 				p["AGENTID"].Value = FAgentID;
 				p["RESELID"].Value = ReselID;
 				p["LASTUPDATE"].Value = DateTime.Today - ts;
 
-				SqlCeDataAdapter da = new SqlCeDataAdapter(sup);
+				SqlCeDataAdapter da = new SqlCeDataAdapter(unsentPlanCmd);
 				da.FillSchema(x, SchemaType.Mapped, i_table_name);
 				da.Fill(x, i_table_name);
 
