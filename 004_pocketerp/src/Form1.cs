@@ -82,7 +82,7 @@ namespace pocketerp
 		private bool plan_updated;
 		private bool visits_updated;
 		private BoxTest bt;
-		private static OpenNETCF.WindowsCE.SystemInfo core_si;
+		private static OpenNETCF.WindowsCE.SystemInfo systemInfo;
 		private iAdoExt iado;
 		private cISHOP1 getq;
 		private SyncEnum se;
@@ -1457,30 +1457,30 @@ namespace pocketerp
 				if (IsCE)
 				{
 					this.Top = -h;
-					int cx1 = System.Windows.Forms.SystemInformation.MenuHeight;
-					int cx2 = AppBar.Height;
-					pOuterTop = cx1 > cx2 ? cx1 : cx2;
+					int menuHeight = System.Windows.Forms.SystemInformation.MenuHeight;
+					int barHeight = AppBar.Height;
+					pOuterTop = menuHeight > barHeight ? menuHeight : barHeight;
 				}
 				else
 					pOuterTop = 0;
-				core_si = OpenNETCF.WindowsCE.DeviceManagement.SystemInformation;
+				systemInfo = OpenNETCF.WindowsCE.DeviceManagement.SystemInformation;
 				this.SetDimensions();
 			}
 			else
 			{
 				this.activeOnResize = false;
-				int an, ai, am, ao;
+				int screenWidth, screenHeight, width, height;
 
 				Rectangle wa = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea;
-				ai = Screen.PrimaryScreen.Bounds.Height;
-				an = Screen.PrimaryScreen.Bounds.Width;
-				am = wa.Width > an ? an : wa.Width - 1;
+				screenHeight = Screen.PrimaryScreen.Bounds.Height;
+				screenWidth = Screen.PrimaryScreen.Bounds.Width;
+				width = wa.Width > screenWidth ? screenWidth : wa.Width - 1;
 
-				this.Width = am;
-				ao = wa.Height > ai ?
-					ai
-					: wa.Height + (this.IsCE ? h + (core_si.ProcessorLevel == 8 ? h : 0) : -1);
-				this.Height = ao;
+				this.Width = width;
+				height = wa.Height > screenHeight ?
+					screenHeight
+					: wa.Height + (this.IsCE ? h + (systemInfo.ProcessorLevel == 8 ? h : 0) : -1);
+				this.Height = height;
 
 				this.activeOnResize = true;
 
