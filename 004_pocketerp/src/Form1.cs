@@ -1688,7 +1688,7 @@ namespace pocketerp
 
 				int i, j, d;
 				object o;
-				string[] zfldarr = {
+				string[] fields = {
 									"WEBIO",
 									"S80COD1",
 									"S80SUBCOD",
@@ -1710,7 +1710,7 @@ namespace pocketerp
 									"S80CAT",
 									"S80ACC",
 								};
-				int[] ztyparr = {
+				int[] types = {
 									1, 3, 3, 2, 4, 4, 4, 4, 4, 1,
 									1, 0, 3, 1, 2, 3, 3, 0, 1, 3
 								};
@@ -1725,7 +1725,7 @@ namespace pocketerp
 				SqlCeParameterCollection prs = cmd.Parameters;
 				SqlCeParameter p;
 
-				d = zfldarr.Length;
+				d = fields.Length;
 				DataTable dt = null;
 
 				iQuery q = (iQuery)getq[0];
@@ -1738,10 +1738,10 @@ namespace pocketerp
 					{
 						GC.Collect();
 						this.getq = this.reset_cISHOP1(j + 1);
-						int g2 = 0;
+						int tries = 0;
 						do
 						{
-							if (g2 > 0)
+							if (tries > 0)
 								Thread.Sleep(400);
 							getq.ExecuteSync();
 							if (getq.nQueries <= 0)
@@ -1750,8 +1750,8 @@ namespace pocketerp
 								break;
 							}
 							q = (iQuery)getq[0];
-							g2++;
-						} while (!q.Ret && g2 < 3);
+							tries++;
+						} while (!q.Ret && tries < 3);
 						if (q == null || !q.Ret)
 							break;
 					}
@@ -1763,9 +1763,9 @@ namespace pocketerp
 						{
 							for (i = 0; i < d; i++)
 							{
-								p = prs[zfldarr[i]];
-								o = r[zfldarr[i]];
-								switch (ztyparr[i])
+								p = prs[fields[i]];
+								o = r[fields[i]];
+								switch (types[i])
 								{
 									case 0:
 										p.Value = Convert.ToInt32(o);
@@ -1824,7 +1824,7 @@ namespace pocketerp
 			total = 0;
 
 			SqlCeTransaction tr = null;
-			DateTime sg = DateTime.Today;
+			DateTime earliest = DateTime.Today;
 
 			try
 			{
@@ -1836,7 +1836,7 @@ namespace pocketerp
 				object o;
 				SqlCeParameter p;
 
-				string[] zfldarr = {
+				string[] fields = {
 									   "G11IDN",
 									   "WEBIO",
 									   "G11DAT",
@@ -1851,7 +1851,7 @@ namespace pocketerp
 									   "G11VAS",
 									   "G11COM",
 								   };
-				int[] ztyparr = {
+				int[] types = {
 									0, 1, 2, 3, 1, 1, 3, 2, 2, 4, 4, 4, 3
 								};
 
@@ -1866,7 +1866,7 @@ namespace pocketerp
 
 				int i, j, d;
 
-				d = zfldarr.Length;
+				d = fields.Length;
 				DataTable dt=null;
 
 				iQuery q = (iQuery)getq[0];
@@ -1878,10 +1878,10 @@ namespace pocketerp
 					{
 						GC.Collect();
 						this.getq = this.reset_cISHOP1(j + 1);
-						int g2 = 0;
+						int tries = 0;
 						do
 						{
-							if (g2 > 0)
+							if (tries > 0)
 								Thread.Sleep(400);
 							getq.ExecuteSync();
 							if (getq.nQueries <= 0)
@@ -1890,8 +1890,8 @@ namespace pocketerp
 								break;
 							}
 							q = (iQuery)getq[0];
-							g2++;
-						} while (!q.Ret && g2 < 3);
+							tries++;
+						} while (!q.Ret && tries < 3);
 						if (q == null || !q.Ret)
 							break;
 					}
@@ -1902,9 +1902,9 @@ namespace pocketerp
 						{
 							for (i = 0; i < d; i++)
 							{
-								p = prs[zfldarr[i]];
-								o = r[zfldarr[i]];
-								switch (ztyparr[i])
+								p = prs[fields[i]];
+								o = r[fields[i]];
+								switch (types[i])
 								{
 									case 0:
 										p.Value = Convert.ToInt32(o);
@@ -1927,8 +1927,8 @@ namespace pocketerp
 								if (i == 2)
 								{
 									DateTime d1 = (DateTime)p.Value;
-									if(d1 < sg)
-										sg = d1;
+									if(d1 < earliest)
+										earliest = d1;
 								}
 							}
 							cmd.ExecuteNonQuery();
