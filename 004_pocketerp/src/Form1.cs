@@ -1728,7 +1728,7 @@ namespace pocketerp
 				d = fields.Length;
 				DataTable dt = null;
 
-				iQuery q = (iQuery)getq[0];
+				iQuery q = getq[0];
 				q.SetChunk(iFunc.RecordChunk);
 				int totalpages = q.Ret ? q.nPages : 0;
 
@@ -1749,7 +1749,7 @@ namespace pocketerp
 								q = null;
 								break;
 							}
-							q = (iQuery)getq[0];
+							q = getq[0];
 							tries++;
 						} while (!q.Ret && tries < 3);
 						if (q == null || !q.Ret)
@@ -1869,7 +1869,7 @@ namespace pocketerp
 				d = fields.Length;
 				DataTable dt=null;
 
-				iQuery q = (iQuery)getq[0];
+				iQuery q = getq[0];
 				q.SetChunk(iFunc.RecordChunk);
 				int totalpages = q.Ret ? q.nPages : 0;
 				for (j = 0; q.Ret && j < totalpages; j++)
@@ -1889,7 +1889,7 @@ namespace pocketerp
 								q = null;
 								break;
 							}
-							q = (iQuery)getq[0];
+							q = getq[0];
 							tries++;
 						} while (!q.Ret && tries < 3);
 						if (q == null || !q.Ret)
@@ -2819,7 +2819,7 @@ namespace pocketerp
 			int total;
 			int f = UpdateG11(out total);
 			if (f > 0 && getq[0] != null)
-				iFunc.UpdateTimes("G1100", this.AgentID, ((iQuery)getq[0]).ServerTime, null);
+				iFunc.UpdateTimes("G1100", this.AgentID, getq[0].ServerTime, null);
 			this.GSyncTotal += total;
 			this.GSyncSucc += f;
 
@@ -2831,7 +2831,7 @@ namespace pocketerp
 			int f,total;
 			f = UpdateS80(out total);
 			if (f > 0 && getq[0] != null)
-				iFunc.UpdateTimes("S8000", this.AgentID, ((iQuery)getq[0]).ServerTime, null);
+				iFunc.UpdateTimes("S8000", this.AgentID, getq[0].ServerTime, null);
 			this.GSyncTotal += total;
 			this.GSyncSucc += f;
 
