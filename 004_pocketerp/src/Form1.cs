@@ -1194,7 +1194,7 @@ namespace pocketerp
 				iFunc.AlternateDB, iFunc.Gzip);
 
 			x.AddTable("ISHOP_TPLAN", this.FAgentID, "RESELID=?", false, "UNSENT=0");
-			x.AddExParam((Object)FReselID);
+			x.AddExParam(FReselID);
 			x.ExecuteSync();
 			x.UpdateAllTables(iFunc.DB, null, out iRows);
 			plan_updated = true;
@@ -1211,7 +1211,7 @@ namespace pocketerp
 				iFunc.AlternateDB, iFunc.Gzip);
 
 			x.AddTable("ISHOP_CUVISIT", this.FAgentID, "RESELID=?", false, "REASON<1000");
-			x.AddExParam((Object)FReselID);
+			x.AddExParam(FReselID);
 			x.ExecuteSync();
 			x.UpdateAllTables(iFunc.DB, null, out iRows);
 			visits_updated = true;
@@ -1619,7 +1619,7 @@ namespace pocketerp
 			iado.AddTable("MENUREP", FAgentID);
 			iado.AddTable("ISSUEDOC", FAgentID);
 			iado.AddTable("RESELDOC", this.FAgentID, "RESELID=?");
-			iado.AddExParam((Object)FReselID);
+			iado.AddExParam(FReselID);
 		}
 
 		private void DeleteOtherResellersCustomers(SqlCeTransaction tr)
@@ -2106,7 +2106,7 @@ namespace pocketerp
 									if (sync_customer)
 									{
 										iado.AddTable("ISHOP_MBR", FAgentID, "RESELID=?");
-										iado.AddExParam((Object)FReselID);
+										iado.AddExParam(FReselID);
 									}
 									else
 									{
@@ -2122,7 +2122,7 @@ namespace pocketerp
 								{
 									iado.AddTable("ISHOP_MBR_PROP", FAgentID, "GCAT=1");
 									iado.AddTable("ISHOP_DELIVERY", FAgentID, "(RESELID IS NULL OR RESELID=0 OR RESELID=?)");
-									iado.AddExParam((Object)FReselID);
+									iado.AddExParam(FReselID);
 								}
 
 								if (se == SyncEnum.GetPlan
@@ -2134,7 +2134,7 @@ namespace pocketerp
 									iado.AddTable("ISHOP_TPLAN", this.FAgentID,
 										"RESELID=? AND PLANDATE>=?", false,
 										"UNSENT=0");
-									iado.AddExParam((Object)FReselID);
+									iado.AddExParam(FReselID);
 									iado.AddExParam(
 										DateTime.Today.ToString("yyyy-MM-dd HH:mm:ss")
 									);
@@ -2159,7 +2159,7 @@ namespace pocketerp
 									iado.AddTable("ISHOP_ITEM", this.FAgentID);
 									iado.AddTable("ISHOP_SUBITEM", FAgentID);
 									iado.AddTable("ISHOP_S81", FAgentID, "(S81WAREHOUSE=? OR S81WAREHOUSE=0)");
-									iado.AddExParam((Object)WarehouseID);
+									iado.AddExParam(WarehouseID);
 									iado.AddTable("ISHOP_PRICING", this.FAgentID);
 								}
 
