@@ -1629,23 +1629,23 @@ namespace pocketerp
 
 			try
 			{
-				string z1 = "FROM ISHOP_MBR WHERE AGENTID=" + this.AgentID.ToString() + " AND (RESELID IS NULL OR RESELID<>" + this.ReselID.ToString() + ")";
-				string z2 = "SELECT LOGIN " + z1;
-				string z = "DELETE FROM ISHOP_DELIVERY WHERE AGENTID=" + this.AgentID.ToString() + " AND MBR_LOGIN IN (" + z2 + ")";
-				cmd = new SqlCeCommand(z, iFunc.DB, ow);
+				string othersFrom = "FROM ISHOP_MBR WHERE AGENTID=" + this.AgentID.ToString() + " AND (RESELID IS NULL OR RESELID<>" + this.ReselID.ToString() + ")";
+				string othersLogins = "SELECT LOGIN " + othersFrom;
+				string sql = "DELETE FROM ISHOP_DELIVERY WHERE AGENTID=" + this.AgentID.ToString() + " AND MBR_LOGIN IN (" + othersLogins + ")";
+				cmd = new SqlCeCommand(sql, iFunc.DB, ow);
 				cmd.ExecuteNonQuery();
 
-				z = "DELETE FROM ISHOP_TPLAN WHERE AGENTID=" + this.AgentID.ToString() + " AND ((RESELID IS NULL OR RESELID<>" + this.ReselID.ToString()
-					+ ") OR LOGIN IN (" + z2 + "))";
-				cmd.CommandText = z;
+				sql = "DELETE FROM ISHOP_TPLAN WHERE AGENTID=" + this.AgentID.ToString() + " AND ((RESELID IS NULL OR RESELID<>" + this.ReselID.ToString()
+					+ ") OR LOGIN IN (" + othersLogins + "))";
+				cmd.CommandText = sql;
 				cmd.ExecuteNonQuery();
 
-				z = "DELETE FROM ISHOP_CPRICE WHERE AGENTID=" + this.AgentID.ToString() + " AND MBR_LOGIN IN (" + z2 + ")";
-				cmd.CommandText = z;
+				sql = "DELETE FROM ISHOP_CPRICE WHERE AGENTID=" + this.AgentID.ToString() + " AND MBR_LOGIN IN (" + othersLogins + ")";
+				cmd.CommandText = sql;
 				cmd.ExecuteNonQuery();
 
-				z = "DELETE " + z1;
-				cmd.CommandText = z;
+				sql = "DELETE " + othersFrom;
+				cmd.CommandText = sql;
 				cmd.ExecuteNonQuery();
 				if(tr == null)
 					ow.Commit();
