@@ -2801,7 +2801,7 @@ namespace pocketerp
 		{
 			int total;
 			
-			int f = iado.UpdateAllTables(iFunc.DB, null, out total);
+			int done = iado.UpdateAllTables(iFunc.DB, null, out total);
 			if (this.se == SyncEnum.GetCustomers || se == SyncEnum.GetAll || se == SyncEnum.GetKartAll)
 			{
 				if(sync_customer)
@@ -2809,7 +2809,7 @@ namespace pocketerp
 			}
 
 			this.GSyncTotal += total;
-			this.GSyncSucc += f;
+			this.GSyncSucc += done;
 
 			this.GSyncWait = false;
 		}
@@ -2817,23 +2817,23 @@ namespace pocketerp
 		private void OnGetSyncFinish2(Object o, System.EventArgs e)
 		{
 			int total;
-			int f = UpdateG11(out total);
-			if (f > 0 && getq[0] != null)
+			int done = UpdateG11(out total);
+			if (done > 0 && getq[0] != null)
 				iFunc.UpdateTimes("G1100", this.AgentID, getq[0].ServerTime, null);
 			this.GSyncTotal += total;
-			this.GSyncSucc += f;
+			this.GSyncSucc += done;
 
 			this.GSyncWait = false;
 		}
 
 		private void OnGetSyncFinish3(Object o, System.EventArgs e)
 		{
-			int f,total;
-			f = UpdateS80(out total);
-			if (f > 0 && getq[0] != null)
+			int done,total;
+			done = UpdateS80(out total);
+			if (done > 0 && getq[0] != null)
 				iFunc.UpdateTimes("S8000", this.AgentID, getq[0].ServerTime, null);
 			this.GSyncTotal += total;
-			this.GSyncSucc += f;
+			this.GSyncSucc += done;
 
 			this.GSyncWait = false;
 		}
