@@ -2736,23 +2736,23 @@ namespace pocketerp
 			Cursor.Current = Cursors.WaitCursor;
 			try
 			{
-				string j=new string(Encoding.UTF8.GetChars(IncaGlobal.URL_Encode("http://updates.example/ftp/pocket.erp/cab/2/PocketERP.CAB")));
+				string cabUrl=new string(Encoding.UTF8.GetChars(IncaGlobal.URL_Encode("http://updates.example/ftp/pocket.erp/cab/2/PocketERP.CAB")));
 				
-				iFormSend f = new iFormSend(
+				iFormSend download = new iFormSend(
 					string.Format(
 						"http://updates.example/ishop/mycab.php?MYCAB={0}",
-						j),
+						cabUrl),
 					null);
-				f.UseCompression = iFunc.Gzip;
-				f.OutputFile = iFunc.AppPath + "PocketERP.CAB";
-				if (File.Exists(f.OutputFile))
+				download.UseCompression = iFunc.Gzip;
+				download.OutputFile = iFunc.AppPath + "PocketERP.CAB";
+				if (File.Exists(download.OutputFile))
 				{
-					FileHelper.SetAttributes(f.OutputFile, FileAttributes.Normal);
-					File.Delete(f.OutputFile);
+					FileHelper.SetAttributes(download.OutputFile, FileAttributes.Normal);
+					File.Delete(download.OutputFile);
 				}
-				if (f.Execute() == null) throw new Exception(f.message);
+				if (download.Execute() == null) throw new Exception(download.message);
 				Process p=new Process();
-				p.StartInfo=new ProcessStartInfo(f.OutputFile, string.Empty);
+				p.StartInfo=new ProcessStartInfo(download.OutputFile, string.Empty);
 				p.Start();
 
 				Application.Exit();
