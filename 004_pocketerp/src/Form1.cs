@@ -1046,7 +1046,7 @@ namespace pocketerp
 				}
 				r.Close();
 			}
-			decimal percx1;
+			decimal perc;
 			int i=0, d;
 			string[] ss = VatData.Split(" \t\r\n".ToCharArray());
 
@@ -1057,15 +1057,15 @@ namespace pocketerp
 				try
 				{
 					if(i < d)
-						percx1 = Decimal.Parse(ss[i]);
+						perc = Decimal.Parse(ss[i]);
 					else
-						percx1 = Decimal.Zero;
+						perc = Decimal.Zero;
 				}
 				catch
 				{
-					percx1 = Decimal.Zero;
+					perc = Decimal.Zero;
 				}
-				PercList.Add(percx1);
+				PercList.Add(perc);
 			}
 			return true;
 		}
@@ -1084,17 +1084,17 @@ namespace pocketerp
 					if (IncaTextBox2.FocusedControl != null)
 					{
 						Control p = IncaTextBox2.FocusedControl;
-						int offset9 = 0;
+						int offset = 0;
 						while (p != null)
 						{
-							offset9 += p.Top;
+							offset += p.Top;
 							p = p.Parent;
 						}
-						int pos = offset9 + IncaTextBox2.FocusedControl.Height;
+						int pos = offset + IncaTextBox2.FocusedControl.Height;
 						Control scr = this.GetScrollingControl();
 						if (scr != null)
 						{
-							if ((d = -scr.Top - offset9) > 0)
+							if ((d = -scr.Top - offset) > 0)
 							{
 								Vsb.Value = (-scr.Top - d - 1)
 									* (Vsb.Maximum - Vsb.LargeChange + 1)
@@ -1380,19 +1380,19 @@ namespace pocketerp
 						r = cmd.ExecuteReader();
 						while (r.Read())
 						{
-							EntypAllowed ez = new EntypAllowed();
+							EntypAllowed entyp = new EntypAllowed();
 							int docid = (int)r["DOCID"];
 							if (docid < 1
 								|| (docid > 5
 									&& docid != 7
 									&& docid != 11))
 								continue;
-							ez.issueid = (int)r["ISSUEID"];
-							ez.docid = docid;
-							ez.desc = iFunc.GetEntypDesc(docid);
-							ez.seq = iFunc.Str(r, "ISSUESEQ");
-							ez.num = GetEntypNum(ez.docid, ez.seq);
-							EntypList.Add(ez);
+							entyp.issueid = (int)r["ISSUEID"];
+							entyp.docid = docid;
+							entyp.desc = iFunc.GetEntypDesc(docid);
+							entyp.seq = iFunc.Str(r, "ISSUESEQ");
+							entyp.num = GetEntypNum(entyp.docid, entyp.seq);
+							EntypList.Add(entyp);
 						}
 						r.Close();
 					}
@@ -2217,20 +2217,20 @@ namespace pocketerp
 			x.ToDo = se == SyncEnum.GetG11 ? OrderHowTo.GetGLKartela : OrderHowTo.GetStockKartela;
 			x.PageSize = iFunc.RecordChunk;
 			x.RequestedPage = reqpage;
-			DateTime kd = iFunc.GetLastUpdDate(se == SyncEnum.GetG11 ? "G1100":"S8000", this.AgentID);
+			DateTime kartDate = iFunc.GetLastUpdDate(se == SyncEnum.GetG11 ? "G1100":"S8000", this.AgentID);
 			if (iFunc.MinKartDays > 0)
 			{
 				TimeSpan ts = new TimeSpan(iFunc.MinKartDays,0,0,0);
-				kd -= ts;
+				kartDate -= ts;
 			}
-			x.SetKartDate(kd);
+			x.SetKartDate(kartDate);
 			return x;
 		}
 		
 		private void SyncMenu_Click(object sender, System.EventArgs e)
 		{
-			bool sab = sender.Equals(GetSendAll);
-			if (sab || sender.Equals(GetAll))
+			bool sendToo = sender.Equals(GetSendAll);
+			if (sendToo || sender.Equals(GetAll))
 			{
 				DialogResult dr;
 				if (!isInventory)
@@ -2244,14 +2244,14 @@ namespace pocketerp
 					dr = DialogResult.Yes;
 				if (dr == DialogResult.Yes)
 				{
-					if (sab)
+					if (sendToo)
 						SyncOption = SyncEnum.GetSendKartAll;
 					else
 						SyncOption = SyncEnum.GetKartAll;
 				}
 				else
 				{
-					if (sab)
+					if (sendToo)
 						SyncOption = SyncEnum.GetSendAll;
 					else
 						SyncOption = SyncEnum.GetAll;
@@ -2407,8 +2407,8 @@ namespace pocketerp
 			SqlCeDataReader r = unsentReceiptsCmd.ExecuteReader();
 			while (r.Read())
 			{
-				int rl = (int)r[0];
-				DataSet x = iFunc.MakeReceiptDataSet(null, rl);
+				int g11Row = (int)r[0];
+				DataSet x = iFunc.MakeReceiptDataSet(null, g11Row);
 				if (x != null)
 				{
 					rq = new cISHOP1(iFunc.RemoteDB, iFunc.AlternateDB, iFunc.Cishop, iFunc.Gzip, iFunc.TimeoutPeriod);
@@ -2417,7 +2417,7 @@ namespace pocketerp
 					rq.ToDo = OrderHowTo.Receipt;
 					rq.ExecuteSync();
 					if (rq.ret && rq.nQueries > 0 && rq[0].Ret)
-						iFunc.MarkReceiptAsSent(null, rl);
+						iFunc.MarkReceiptAsSent(null, g11Row);
 				}
 			}
 			r.Close();
