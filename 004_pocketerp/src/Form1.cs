@@ -85,7 +85,7 @@ namespace pocketerp
 		private static OpenNETCF.WindowsCE.SystemInfo systemInfo;
 		private iAdoExt iado;
 		private cISHOP1 getq;
-		private SyncEnum se;
+		private SyncEnum currentSync;
 		private int GSyncTotal;
 		private int GSyncSucc;
 		private int OrderLastSent;
@@ -1968,7 +1968,7 @@ namespace pocketerp
 			Sync.Enabled = ExitMenuItem.Enabled = true;
 		}
 
-		internal void DoSync(SyncEnum ise)
+		internal void DoSync(SyncEnum requested)
 		{
 			bool any = false;
 
@@ -1988,26 +1988,26 @@ namespace pocketerp
 			{
 				Sync.Enabled = ExitMenuItem.Enabled = false;
 				CanCloseBox = true;
-				if (ise == SyncEnum.GetSendAll)
+				if (requested == SyncEnum.GetSendAll)
 				{
 					if (i == 0)
 					{
-						se = SyncEnum.SendAll;
+						currentSync = SyncEnum.SendAll;
 						this.CanCloseBox = false;
 					}
 					else
 						if (i == 1)
-							se = SyncEnum.GetAll;
+							currentSync = SyncEnum.GetAll;
 						else
 							break;
 				}
-				else if (ise == SyncEnum.GetSendKartAll || ise == SyncEnum.GetKartAll)
+				else if (requested == SyncEnum.GetSendKartAll || requested == SyncEnum.GetKartAll)
 				{
 					if (i == 0)
 					{
-						if (ise != SyncEnum.GetKartAll)
+						if (requested != SyncEnum.GetKartAll)
 						{
-							se = SyncEnum.SendAll;
+							currentSync = SyncEnum.SendAll;
 							this.CanCloseBox = false;
 						}
 						else
@@ -2015,20 +2015,20 @@ namespace pocketerp
 					}
 					else
 						if (i == 1)
-							se = SyncEnum.GetKartAll;
+							currentSync = SyncEnum.GetKartAll;
 						else if (i == 2)
-							se = SyncEnum.GetG11;
+							currentSync = SyncEnum.GetG11;
 						else
-							se = SyncEnum.GetS80;
+							currentSync = SyncEnum.GetS80;
 				}
 				else
 					if (i == 0)
 				{
-					se = ise;
+					currentSync = requested;
 				}
 				else
 					break;
-				switch(this.se)
+				switch(this.currentSync)
 				{
 					case SyncEnum.SendOrders:
 					case SyncEnum.SendReceipts:
@@ -2041,21 +2041,21 @@ namespace pocketerp
 							{
 								if (!this.isInventory)
 								{
-									if (se == SyncEnum.SendOrders
+									if (currentSync == SyncEnum.SendOrders
 										||
-										se == SyncEnum.SendAll)
+										currentSync == SyncEnum.SendAll)
 										this.SendUnsentOrders(this.ReselID);
-									if (se == SyncEnum.SendReceipts
+									if (currentSync == SyncEnum.SendReceipts
 										||
-										se == SyncEnum.SendAll)
+										currentSync == SyncEnum.SendAll)
 										this.SendUnsentReceipts(this.ReselID);
-									if (se == SyncEnum.SendVisits
+									if (currentSync == SyncEnum.SendVisits
 										||
-										se == SyncEnum.SendAll)
+										currentSync == SyncEnum.SendAll)
 										this.SendUnsentVisits(this.ReselID);
-									if (se == SyncEnum.SendPlan
+									if (currentSync == SyncEnum.SendPlan
 										||
-										se == SyncEnum.SendAll)
+										currentSync == SyncEnum.SendAll)
 										this.SendUnsentPlan(this.ReselID);
 								}
 								else
@@ -2087,21 +2087,21 @@ namespace pocketerp
 							iado = new iAdoExt(iFunc.RemoteDB, iFunc.AlternateDB, iFunc.Gzip);
 							if (!isInventory)
 							{
-								if (se == SyncEnum.GetBasicFiles
+								if (currentSync == SyncEnum.GetBasicFiles
 									||
-									se == SyncEnum.GetAll
+									currentSync == SyncEnum.GetAll
 									||
-									se == SyncEnum.GetKartAll)
+									currentSync == SyncEnum.GetKartAll)
 								{
 									this.PrepareAdoExtForBasicFilesUpdate(iado);
 								}
 
 
-								if (se == SyncEnum.GetCustomers
+								if (currentSync == SyncEnum.GetCustomers
 									||
-									se == SyncEnum.GetAll
+									currentSync == SyncEnum.GetAll
 									||
-									se == SyncEnum.GetKartAll)
+									currentSync == SyncEnum.GetKartAll)
 								{
 									if (sync_customer)
 									{
@@ -2114,22 +2114,22 @@ namespace pocketerp
 									}
 								}
 
-								if (se == SyncEnum.GetCustomersExtra
+								if (currentSync == SyncEnum.GetCustomersExtra
 									||
-									se == SyncEnum.GetAll
+									currentSync == SyncEnum.GetAll
 									||
-									se == SyncEnum.GetKartAll)
+									currentSync == SyncEnum.GetKartAll)
 								{
 									iado.AddTable("ISHOP_MBR_PROP", FAgentID, "GCAT=1");
 									iado.AddTable("ISHOP_DELIVERY", FAgentID, "(RESELID IS NULL OR RESELID=0 OR RESELID=?)");
 									iado.AddExParam(FReselID);
 								}
 
-								if (se == SyncEnum.GetPlan
+								if (currentSync == SyncEnum.GetPlan
 									||
-									se == SyncEnum.GetAll
+									currentSync == SyncEnum.GetAll
 									||
-									se == SyncEnum.GetKartAll)
+									currentSync == SyncEnum.GetKartAll)
 								{
 									iado.AddTable("ISHOP_TPLAN", this.FAgentID,
 										"RESELID=? AND PLANDATE>=?", false,
@@ -2141,19 +2141,19 @@ namespace pocketerp
 								}
 
 								if (
-										se == SyncEnum.GetVisits
+										currentSync == SyncEnum.GetVisits
 										||
-										se == SyncEnum.GetAll
+										currentSync == SyncEnum.GetAll
 										||
-										se == SyncEnum.GetKartAll
+										currentSync == SyncEnum.GetKartAll
 									)
 									iado.AddTable("ISHOP_CUVISIT", this.FAgentID, null, false, "REASON<1000");
 
-								if (se == SyncEnum.GetItems
+								if (currentSync == SyncEnum.GetItems
 									||
-									se == SyncEnum.GetAll
+									currentSync == SyncEnum.GetAll
 									||
-									se == SyncEnum.GetKartAll)
+									currentSync == SyncEnum.GetKartAll)
 								{
 									iado.AddTable("ISHOP_CTG", this.FAgentID);
 									iado.AddTable("ISHOP_ITEM", this.FAgentID);
@@ -2163,11 +2163,11 @@ namespace pocketerp
 									iado.AddTable("ISHOP_PRICING", this.FAgentID);
 								}
 
-								if (se == SyncEnum.GetDiscounts
+								if (currentSync == SyncEnum.GetDiscounts
 									||
-									se == SyncEnum.GetAll
+									currentSync == SyncEnum.GetAll
 									||
-									se == SyncEnum.GetKartAll)
+									currentSync == SyncEnum.GetKartAll)
 								{
 									iado.AddTable("ISHOP_CPRICE", this.FAgentID);
 									iado.AddTable("ISHOP_DISCOUNT", this.FAgentID);
@@ -2196,7 +2196,7 @@ namespace pocketerp
 								syncf3 = new EventHandler(OnGetSyncFinish3);
 							this.GSyncWait = true;
 							getq.ExecuteAsync(this, null,
-								se == SyncEnum.GetG11 ? syncf2 : syncf3);
+								currentSync == SyncEnum.GetG11 ? syncf2 : syncf3);
 							break;
 						}
 						#endregion
@@ -2214,10 +2214,10 @@ namespace pocketerp
 				new cISHOP1(iFunc.RemoteDB, iFunc.AlternateDB, iFunc.Cishop, iFunc.Gzip, iFunc.TimeoutPeriod);
 
 			x.ResellerId = this.ReselID;
-			x.ToDo = se == SyncEnum.GetG11 ? OrderHowTo.GetGLKartela : OrderHowTo.GetStockKartela;
+			x.ToDo = currentSync == SyncEnum.GetG11 ? OrderHowTo.GetGLKartela : OrderHowTo.GetStockKartela;
 			x.PageSize = iFunc.RecordChunk;
 			x.RequestedPage = reqpage;
-			DateTime kartDate = iFunc.GetLastUpdDate(se == SyncEnum.GetG11 ? "G1100":"S8000", this.AgentID);
+			DateTime kartDate = iFunc.GetLastUpdDate(currentSync == SyncEnum.GetG11 ? "G1100":"S8000", this.AgentID);
 			if (iFunc.MinKartDays > 0)
 			{
 				TimeSpan ts = new TimeSpan(iFunc.MinKartDays,0,0,0);
@@ -2802,7 +2802,7 @@ namespace pocketerp
 			int total;
 			
 			int done = iado.UpdateAllTables(iFunc.DB, null, out total);
-			if (this.se == SyncEnum.GetCustomers || se == SyncEnum.GetAll || se == SyncEnum.GetKartAll)
+			if (this.currentSync == SyncEnum.GetCustomers || currentSync == SyncEnum.GetAll || currentSync == SyncEnum.GetKartAll)
 			{
 				if(sync_customer)
 					this.DeleteOtherResellersCustomers(null);
