@@ -616,7 +616,7 @@ namespace pocketerp
 			// ExitMenuItem
 			// 
 			this.ExitMenuItem.Text = "Έξοδος";
-			this.ExitMenuItem.Click += new System.EventHandler(this.menuItem1_Click);
+			this.ExitMenuItem.Click += new System.EventHandler(this.ExitMenuItem_Click);
 			// 
 			// AppBar
 			// 
@@ -2553,7 +2553,7 @@ namespace pocketerp
 
 		#endregion
 		#region " Exit handling "
-		private void menuItem1_Click(object sender, System.EventArgs e)
+		private void ExitMenuItem_Click(object sender, System.EventArgs e)
 		{
 			this.Func = 0;
 		}
