@@ -48,7 +48,7 @@ namespace pocketerp
 		private int FFunc = 1;
 		private string FWarehouse;
 
-		internal string ReName;
+		internal string ReselName;
 		internal string Title;
 		internal bool DiscountCalc;
 		internal int EmpPol;
@@ -947,7 +947,7 @@ namespace pocketerp
 				{
 					if (this.FFunc < 2)
 					{
-						string t1 = this.ReName.Trim();
+						string t1 = this.ReselName.Trim();
 						string t2 = this.Title.Trim();
 
 						if (t1.Length != 0 && t2.Length != 0)
@@ -1361,7 +1361,7 @@ namespace pocketerp
 				else
 				{
 					FAgentID = (int)r["AGENTID"];
-					ReName = iFunc.Str(r, "RE_NAME");
+					ReselName = iFunc.Str(r, "RE_NAME");
 					FWarehouseID = (int)r["WAREHOUSEID"];
 					FWarehouse = iFunc.Str(r, "MENUDES");
 				}
