@@ -99,8 +99,8 @@ namespace pocketerp
 		private SqlCeCommand unsentPlanCmd = null;
 		private Thread2 InitThread = null;
 		private string FInitMsg = null;
-		private EventHandler syncf2 = null;
-		private EventHandler syncf3 = null;
+		private EventHandler g11Finished = null;
+		private EventHandler s80Finished = null;
 		private bool GSyncWait = false;
 		private ConnectionManager cman = new ConnectionManager();
 
@@ -2179,7 +2179,7 @@ namespace pocketerp
 								iado.AddTable("ISHOP_ITEM", FAgentID);
 							iado.QueryNo = 0;
 							this.GSyncWait = true;
-							iado.ExecuteAsync(this, null, new EventHandler(OnGetSyncFinish1));
+							iado.ExecuteAsync(this, null, new EventHandler(OnGetTablesFinish));
 							break;
 						}
 						#endregion
@@ -2190,13 +2190,13 @@ namespace pocketerp
 							any = true;
 							getq = reset_cISHOP1(1);
 
-							if (syncf2 == null)
-								syncf2 = new EventHandler(OnGetSyncFinish2);
-							if (syncf3 == null)
-								syncf3 = new EventHandler(OnGetSyncFinish3);
+							if (g11Finished == null)
+								g11Finished = new EventHandler(OnGetG11Finish);
+							if (s80Finished == null)
+								s80Finished = new EventHandler(OnGetS80Finish);
 							this.GSyncWait = true;
 							getq.ExecuteAsync(this, null,
-								currentSync == SyncEnum.GetG11 ? syncf2 : syncf3);
+								currentSync == SyncEnum.GetG11 ? g11Finished : s80Finished);
 							break;
 						}
 						#endregion
@@ -2797,7 +2797,7 @@ namespace pocketerp
 				return (seq + " " + desc).Trim();
 			}
 		}
-		private void OnGetSyncFinish1(Object o, System.EventArgs e)
+		private void OnGetTablesFinish(Object o, System.EventArgs e)
 		{
 			int total;
 			
@@ -2814,7 +2814,7 @@ namespace pocketerp
 			this.GSyncWait = false;
 		}
 
-		private void OnGetSyncFinish2(Object o, System.EventArgs e)
+		private void OnGetG11Finish(Object o, System.EventArgs e)
 		{
 			int total;
 			int done = UpdateG11(out total);
@@ -2826,7 +2826,7 @@ namespace pocketerp
 			this.GSyncWait = false;
 		}
 
-		private void OnGetSyncFinish3(Object o, System.EventArgs e)
+		private void OnGetS80Finish(Object o, System.EventArgs e)
 		{
 			int done,total;
 			done = UpdateS80(out total);
