@@ -1666,9 +1666,9 @@ namespace pocketerp
 			}
 		}
 
-		private void ShowSummary(int a1, int a2)
+		private void ShowSummary(int done, int total)
 		{
-			MessageBox.Show(String.Format("Μεταφέρθηκαν {0} εγγραφές από {1}", a1, a2), this.Text);
+			MessageBox.Show(String.Format("Μεταφέρθηκαν {0} εγγραφές από {1}", done, total), this.Text);
 		}
 
 		private int UpdateS80(out int total)
