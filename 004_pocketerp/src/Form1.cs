@@ -48,7 +48,7 @@ namespace pocketerp
 		private int FFunc = 1;
 		private string FWarehouse;
 
-		internal string ReName;
+		internal string ReselName;
 		internal string Title;
 		internal bool DiscountCalc;
 		internal int EmpPol;
@@ -82,25 +82,25 @@ namespace pocketerp
 		private bool plan_updated;
 		private bool visits_updated;
 		private BoxTest bt;
-		private static OpenNETCF.WindowsCE.SystemInfo core_si;
+		private static OpenNETCF.WindowsCE.SystemInfo systemInfo;
 		private iAdoExt iado;
 		private cISHOP1 getq;
-		private SyncEnum se;
+		private SyncEnum currentSync;
 		private int GSyncTotal;
 		private int GSyncSucc;
 		private int OrderLastSent;
 		private cISHOP1 rq;
 		private bool CanCloseBox;
-		private static SqlCeCommand suo;
-		private static SqlCeCommand sut;
-		private static SqlCeCommand supdt;
-		private static SqlCeCommand sur;
-		private static SqlCeCommand suv;
-		private SqlCeCommand sup = null;
+		private static SqlCeCommand unsentOrdersCmd;
+		private static SqlCeCommand unsentTransactionsCmd;
+		private static SqlCeCommand markTransactionsSentCmd;
+		private static SqlCeCommand unsentReceiptsCmd;
+		private static SqlCeCommand unsentVisitsCmd;
+		private SqlCeCommand unsentPlanCmd = null;
 		private Thread2 InitThread = null;
 		private string FInitMsg = null;
-		private EventHandler syncf2 = null;
-		private EventHandler syncf3 = null;
+		private EventHandler g11Finished = null;
+		private EventHandler s80Finished = null;
 		private bool GSyncWait = false;
 		private ConnectionManager cman = new ConnectionManager();
 
@@ -616,7 +616,7 @@ namespace pocketerp
 			// ExitMenuItem
 			// 
 			this.ExitMenuItem.Text = "Έξοδος";
-			this.ExitMenuItem.Click += new System.EventHandler(this.menuItem1_Click);
+			this.ExitMenuItem.Click += new System.EventHandler(this.ExitMenuItem_Click);
 			// 
 			// AppBar
 			// 
@@ -947,7 +947,7 @@ namespace pocketerp
 				{
 					if (this.FFunc < 2)
 					{
-						string t1 = this.ReName.Trim();
+						string t1 = this.ReselName.Trim();
 						string t2 = this.Title.Trim();
 
 						if (t1.Length != 0 && t2.Length != 0)
@@ -1046,7 +1046,7 @@ namespace pocketerp
 				}
 				r.Close();
 			}
-			decimal percx1;
+			decimal perc;
 			int i=0, d;
 			string[] ss = VatData.Split(" \t\r\n".ToCharArray());
 
@@ -1057,15 +1057,15 @@ namespace pocketerp
 				try
 				{
 					if(i < d)
-						percx1 = Decimal.Parse(ss[i]);
+						perc = Decimal.Parse(ss[i]);
 					else
-						percx1 = Decimal.Zero;
+						perc = Decimal.Zero;
 				}
 				catch
 				{
-					percx1 = Decimal.Zero;
+					perc = Decimal.Zero;
 				}
-				PercList.Add(percx1);
+				PercList.Add(perc);
 			}
 			return true;
 		}
@@ -1084,17 +1084,17 @@ namespace pocketerp
 					if (IncaTextBox2.FocusedControl != null)
 					{
 						Control p = IncaTextBox2.FocusedControl;
-						int offset9 = 0;
+						int offset = 0;
 						while (p != null)
 						{
-							offset9 += p.Top;
+							offset += p.Top;
 							p = p.Parent;
 						}
-						int pos = offset9 + IncaTextBox2.FocusedControl.Height;
+						int pos = offset + IncaTextBox2.FocusedControl.Height;
 						Control scr = this.GetScrollingControl();
 						if (scr != null)
 						{
-							if ((d = -scr.Top - offset9) > 0)
+							if ((d = -scr.Top - offset) > 0)
 							{
 								Vsb.Value = (-scr.Top - d - 1)
 									* (Vsb.Maximum - Vsb.LargeChange + 1)
@@ -1194,7 +1194,7 @@ namespace pocketerp
 				iFunc.AlternateDB, iFunc.Gzip);
 
 			x.AddTable("ISHOP_TPLAN", this.FAgentID, "RESELID=?", false, "UNSENT=0");
-			x.AddExParam((Object)FReselID);
+			x.AddExParam(FReselID);
 			x.ExecuteSync();
 			x.UpdateAllTables(iFunc.DB, null, out iRows);
 			plan_updated = true;
@@ -1211,7 +1211,7 @@ namespace pocketerp
 				iFunc.AlternateDB, iFunc.Gzip);
 
 			x.AddTable("ISHOP_CUVISIT", this.FAgentID, "RESELID=?", false, "REASON<1000");
-			x.AddExParam((Object)FReselID);
+			x.AddExParam(FReselID);
 			x.ExecuteSync();
 			x.UpdateAllTables(iFunc.DB, null, out iRows);
 			visits_updated = true;
@@ -1361,7 +1361,7 @@ namespace pocketerp
 				else
 				{
 					FAgentID = (int)r["AGENTID"];
-					ReName = iFunc.Str(r, "RE_NAME");
+					ReselName = iFunc.Str(r, "RE_NAME");
 					FWarehouseID = (int)r["WAREHOUSEID"];
 					FWarehouse = iFunc.Str(r, "MENUDES");
 				}
@@ -1380,19 +1380,19 @@ namespace pocketerp
 						r = cmd.ExecuteReader();
 						while (r.Read())
 						{
-							EntypAllowed ez = new EntypAllowed();
+							EntypAllowed entyp = new EntypAllowed();
 							int docid = (int)r["DOCID"];
 							if (docid < 1
 								|| (docid > 5
 									&& docid != 7
 									&& docid != 11))
 								continue;
-							ez.issueid = (int)r["ISSUEID"];
-							ez.docid = docid;
-							ez.desc = iFunc.GetEntypDesc(docid);
-							ez.seq = iFunc.Str(r, "ISSUESEQ");
-							ez.num = GetEntypNum(ez.docid, ez.seq);
-							EntypList.Add(ez);
+							entyp.issueid = (int)r["ISSUEID"];
+							entyp.docid = docid;
+							entyp.desc = iFunc.GetEntypDesc(docid);
+							entyp.seq = iFunc.Str(r, "ISSUESEQ");
+							entyp.num = GetEntypNum(entyp.docid, entyp.seq);
+							EntypList.Add(entyp);
 						}
 						r.Close();
 					}
@@ -1457,30 +1457,30 @@ namespace pocketerp
 				if (IsCE)
 				{
 					this.Top = -h;
-					int cx1 = System.Windows.Forms.SystemInformation.MenuHeight;
-					int cx2 = AppBar.Height;
-					pOuterTop = cx1 > cx2 ? cx1 : cx2;
+					int menuHeight = System.Windows.Forms.SystemInformation.MenuHeight;
+					int barHeight = AppBar.Height;
+					pOuterTop = menuHeight > barHeight ? menuHeight : barHeight;
 				}
 				else
 					pOuterTop = 0;
-				core_si = OpenNETCF.WindowsCE.DeviceManagement.SystemInformation;
+				systemInfo = OpenNETCF.WindowsCE.DeviceManagement.SystemInformation;
 				this.SetDimensions();
 			}
 			else
 			{
 				this.activeOnResize = false;
-				int an, ai, am, ao;
+				int screenWidth, screenHeight, width, height;
 
 				Rectangle wa = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea;
-				ai = Screen.PrimaryScreen.Bounds.Height;
-				an = Screen.PrimaryScreen.Bounds.Width;
-				am = wa.Width > an ? an : wa.Width - 1;
+				screenHeight = Screen.PrimaryScreen.Bounds.Height;
+				screenWidth = Screen.PrimaryScreen.Bounds.Width;
+				width = wa.Width > screenWidth ? screenWidth : wa.Width - 1;
 
-				this.Width = am;
-				ao = wa.Height > ai ?
-					ai
-					: wa.Height + (this.IsCE ? h + (core_si.ProcessorLevel == 8 ? h : 0) : -1);
-				this.Height = ao;
+				this.Width = width;
+				height = wa.Height > screenHeight ?
+					screenHeight
+					: wa.Height + (this.IsCE ? h + (systemInfo.ProcessorLevel == 8 ? h : 0) : -1);
+				this.Height = height;
 
 				this.activeOnResize = true;
 
@@ -1619,7 +1619,7 @@ namespace pocketerp
 			iado.AddTable("MENUREP", FAgentID);
 			iado.AddTable("ISSUEDOC", FAgentID);
 			iado.AddTable("RESELDOC", this.FAgentID, "RESELID=?");
-			iado.AddExParam((Object)FReselID);
+			iado.AddExParam(FReselID);
 		}
 
 		private void DeleteOtherResellersCustomers(SqlCeTransaction tr)
@@ -1629,23 +1629,23 @@ namespace pocketerp
 
 			try
 			{
-				string z1 = "FROM ISHOP_MBR WHERE AGENTID=" + this.AgentID.ToString() + " AND (RESELID IS NULL OR RESELID<>" + this.ReselID.ToString() + ")";
-				string z2 = "SELECT LOGIN " + z1;
-				string z = "DELETE FROM ISHOP_DELIVERY WHERE AGENTID=" + this.AgentID.ToString() + " AND MBR_LOGIN IN (" + z2 + ")";
-				cmd = new SqlCeCommand(z, iFunc.DB, ow);
+				string othersFrom = "FROM ISHOP_MBR WHERE AGENTID=" + this.AgentID.ToString() + " AND (RESELID IS NULL OR RESELID<>" + this.ReselID.ToString() + ")";
+				string othersLogins = "SELECT LOGIN " + othersFrom;
+				string sql = "DELETE FROM ISHOP_DELIVERY WHERE AGENTID=" + this.AgentID.ToString() + " AND MBR_LOGIN IN (" + othersLogins + ")";
+				cmd = new SqlCeCommand(sql, iFunc.DB, ow);
 				cmd.ExecuteNonQuery();
 
-				z = "DELETE FROM ISHOP_TPLAN WHERE AGENTID=" + this.AgentID.ToString() + " AND ((RESELID IS NULL OR RESELID<>" + this.ReselID.ToString()
-					+ ") OR LOGIN IN (" + z2 + "))";
-				cmd.CommandText = z;
+				sql = "DELETE FROM ISHOP_TPLAN WHERE AGENTID=" + this.AgentID.ToString() + " AND ((RESELID IS NULL OR RESELID<>" + this.ReselID.ToString()
+					+ ") OR LOGIN IN (" + othersLogins + "))";
+				cmd.CommandText = sql;
 				cmd.ExecuteNonQuery();
 
-				z = "DELETE FROM ISHOP_CPRICE WHERE AGENTID=" + this.AgentID.ToString() + " AND MBR_LOGIN IN (" + z2 + ")";
-				cmd.CommandText = z;
+				sql = "DELETE FROM ISHOP_CPRICE WHERE AGENTID=" + this.AgentID.ToString() + " AND MBR_LOGIN IN (" + othersLogins + ")";
+				cmd.CommandText = sql;
 				cmd.ExecuteNonQuery();
 
-				z = "DELETE " + z1;
-				cmd.CommandText = z;
+				sql = "DELETE " + othersFrom;
+				cmd.CommandText = sql;
 				cmd.ExecuteNonQuery();
 				if(tr == null)
 					ow.Commit();
@@ -1666,9 +1666,9 @@ namespace pocketerp
 			}
 		}
 
-		private void ShowSummary(int a1, int a2)
+		private void ShowSummary(int done, int total)
 		{
-			MessageBox.Show(String.Format("Μεταφέρθηκαν {0} εγγραφές από {1}", a1, a2), this.Text);
+			MessageBox.Show(String.Format("Μεταφέρθηκαν {0} εγγραφές από {1}", done, total), this.Text);
 		}
 
 		private int UpdateS80(out int total)
@@ -1688,7 +1688,7 @@ namespace pocketerp
 
 				int i, j, d;
 				object o;
-				string[] zfldarr = {
+				string[] fields = {
 									"WEBIO",
 									"S80COD1",
 									"S80SUBCOD",
@@ -1710,7 +1710,7 @@ namespace pocketerp
 									"S80CAT",
 									"S80ACC",
 								};
-				int[] ztyparr = {
+				int[] types = {
 									1, 3, 3, 2, 4, 4, 4, 4, 4, 1,
 									1, 0, 3, 1, 2, 3, 3, 0, 1, 3
 								};
@@ -1725,10 +1725,10 @@ namespace pocketerp
 				SqlCeParameterCollection prs = cmd.Parameters;
 				SqlCeParameter p;
 
-				d = zfldarr.Length;
+				d = fields.Length;
 				DataTable dt = null;
 
-				iQuery q = (iQuery)getq[0];
+				iQuery q = getq[0];
 				q.SetChunk(iFunc.RecordChunk);
 				int totalpages = q.Ret ? q.nPages : 0;
 
@@ -1738,10 +1738,10 @@ namespace pocketerp
 					{
 						GC.Collect();
 						this.getq = this.reset_cISHOP1(j + 1);
-						int g2 = 0;
+						int tries = 0;
 						do
 						{
-							if (g2 > 0)
+							if (tries > 0)
 								Thread.Sleep(400);
 							getq.ExecuteSync();
 							if (getq.nQueries <= 0)
@@ -1749,9 +1749,9 @@ namespace pocketerp
 								q = null;
 								break;
 							}
-							q = (iQuery)getq[0];
-							g2++;
-						} while (!q.Ret && g2 < 3);
+							q = getq[0];
+							tries++;
+						} while (!q.Ret && tries < 3);
 						if (q == null || !q.Ret)
 							break;
 					}
@@ -1763,9 +1763,9 @@ namespace pocketerp
 						{
 							for (i = 0; i < d; i++)
 							{
-								p = prs[zfldarr[i]];
-								o = r[zfldarr[i]];
-								switch (ztyparr[i])
+								p = prs[fields[i]];
+								o = r[fields[i]];
+								switch (types[i])
 								{
 									case 0:
 										p.Value = Convert.ToInt32(o);
@@ -1824,7 +1824,7 @@ namespace pocketerp
 			total = 0;
 
 			SqlCeTransaction tr = null;
-			DateTime sg = DateTime.Today;
+			DateTime earliest = DateTime.Today;
 
 			try
 			{
@@ -1836,7 +1836,7 @@ namespace pocketerp
 				object o;
 				SqlCeParameter p;
 
-				string[] zfldarr = {
+				string[] fields = {
 									   "G11IDN",
 									   "WEBIO",
 									   "G11DAT",
@@ -1851,7 +1851,7 @@ namespace pocketerp
 									   "G11VAS",
 									   "G11COM",
 								   };
-				int[] ztyparr = {
+				int[] types = {
 									0, 1, 2, 3, 1, 1, 3, 2, 2, 4, 4, 4, 3
 								};
 
@@ -1866,10 +1866,10 @@ namespace pocketerp
 
 				int i, j, d;
 
-				d = zfldarr.Length;
+				d = fields.Length;
 				DataTable dt=null;
 
-				iQuery q = (iQuery)getq[0];
+				iQuery q = getq[0];
 				q.SetChunk(iFunc.RecordChunk);
 				int totalpages = q.Ret ? q.nPages : 0;
 				for (j = 0; q.Ret && j < totalpages; j++)
@@ -1878,10 +1878,10 @@ namespace pocketerp
 					{
 						GC.Collect();
 						this.getq = this.reset_cISHOP1(j + 1);
-						int g2 = 0;
+						int tries = 0;
 						do
 						{
-							if (g2 > 0)
+							if (tries > 0)
 								Thread.Sleep(400);
 							getq.ExecuteSync();
 							if (getq.nQueries <= 0)
@@ -1889,9 +1889,9 @@ namespace pocketerp
 								q = null;
 								break;
 							}
-							q = (iQuery)getq[0];
-							g2++;
-						} while (!q.Ret && g2 < 3);
+							q = getq[0];
+							tries++;
+						} while (!q.Ret && tries < 3);
 						if (q == null || !q.Ret)
 							break;
 					}
@@ -1902,9 +1902,9 @@ namespace pocketerp
 						{
 							for (i = 0; i < d; i++)
 							{
-								p = prs[zfldarr[i]];
-								o = r[zfldarr[i]];
-								switch (ztyparr[i])
+								p = prs[fields[i]];
+								o = r[fields[i]];
+								switch (types[i])
 								{
 									case 0:
 										p.Value = Convert.ToInt32(o);
@@ -1927,8 +1927,8 @@ namespace pocketerp
 								if (i == 2)
 								{
 									DateTime d1 = (DateTime)p.Value;
-									if(d1 < sg)
-										sg = d1;
+									if(d1 < earliest)
+										earliest = d1;
 								}
 							}
 							cmd.ExecuteNonQuery();
@@ -1968,7 +1968,7 @@ namespace pocketerp
 			Sync.Enabled = ExitMenuItem.Enabled = true;
 		}
 
-		internal void DoSync(SyncEnum ise)
+		internal void DoSync(SyncEnum requested)
 		{
 			bool any = false;
 
@@ -1988,26 +1988,26 @@ namespace pocketerp
 			{
 				Sync.Enabled = ExitMenuItem.Enabled = false;
 				CanCloseBox = true;
-				if (ise == SyncEnum.GetSendAll)
+				if (requested == SyncEnum.GetSendAll)
 				{
 					if (i == 0)
 					{
-						se = SyncEnum.SendAll;
+						currentSync = SyncEnum.SendAll;
 						this.CanCloseBox = false;
 					}
 					else
 						if (i == 1)
-							se = SyncEnum.GetAll;
+							currentSync = SyncEnum.GetAll;
 						else
 							break;
 				}
-				else if (ise == SyncEnum.GetSendKartAll || ise == SyncEnum.GetKartAll)
+				else if (requested == SyncEnum.GetSendKartAll || requested == SyncEnum.GetKartAll)
 				{
 					if (i == 0)
 					{
-						if (ise != SyncEnum.GetKartAll)
+						if (requested != SyncEnum.GetKartAll)
 						{
-							se = SyncEnum.SendAll;
+							currentSync = SyncEnum.SendAll;
 							this.CanCloseBox = false;
 						}
 						else
@@ -2015,20 +2015,20 @@ namespace pocketerp
 					}
 					else
 						if (i == 1)
-							se = SyncEnum.GetKartAll;
+							currentSync = SyncEnum.GetKartAll;
 						else if (i == 2)
-							se = SyncEnum.GetG11;
+							currentSync = SyncEnum.GetG11;
 						else
-							se = SyncEnum.GetS80;
+							currentSync = SyncEnum.GetS80;
 				}
 				else
 					if (i == 0)
 				{
-					se = ise;
+					currentSync = requested;
 				}
 				else
 					break;
-				switch(this.se)
+				switch(this.currentSync)
 				{
 					case SyncEnum.SendOrders:
 					case SyncEnum.SendReceipts:
@@ -2041,21 +2041,21 @@ namespace pocketerp
 							{
 								if (!this.isInventory)
 								{
-									if (se == SyncEnum.SendOrders
+									if (currentSync == SyncEnum.SendOrders
 										||
-										se == SyncEnum.SendAll)
+										currentSync == SyncEnum.SendAll)
 										this.SendUnsentOrders(this.ReselID);
-									if (se == SyncEnum.SendReceipts
+									if (currentSync == SyncEnum.SendReceipts
 										||
-										se == SyncEnum.SendAll)
+										currentSync == SyncEnum.SendAll)
 										this.SendUnsentReceipts(this.ReselID);
-									if (se == SyncEnum.SendVisits
+									if (currentSync == SyncEnum.SendVisits
 										||
-										se == SyncEnum.SendAll)
+										currentSync == SyncEnum.SendAll)
 										this.SendUnsentVisits(this.ReselID);
-									if (se == SyncEnum.SendPlan
+									if (currentSync == SyncEnum.SendPlan
 										||
-										se == SyncEnum.SendAll)
+										currentSync == SyncEnum.SendAll)
 										this.SendUnsentPlan(this.ReselID);
 								}
 								else
@@ -2087,26 +2087,26 @@ namespace pocketerp
 							iado = new iAdoExt(iFunc.RemoteDB, iFunc.AlternateDB, iFunc.Gzip);
 							if (!isInventory)
 							{
-								if (se == SyncEnum.GetBasicFiles
+								if (currentSync == SyncEnum.GetBasicFiles
 									||
-									se == SyncEnum.GetAll
+									currentSync == SyncEnum.GetAll
 									||
-									se == SyncEnum.GetKartAll)
+									currentSync == SyncEnum.GetKartAll)
 								{
 									this.PrepareAdoExtForBasicFilesUpdate(iado);
 								}
 
 
-								if (se == SyncEnum.GetCustomers
+								if (currentSync == SyncEnum.GetCustomers
 									||
-									se == SyncEnum.GetAll
+									currentSync == SyncEnum.GetAll
 									||
-									se == SyncEnum.GetKartAll)
+									currentSync == SyncEnum.GetKartAll)
 								{
 									if (sync_customer)
 									{
 										iado.AddTable("ISHOP_MBR", FAgentID, "RESELID=?");
-										iado.AddExParam((Object)FReselID);
+										iado.AddExParam(FReselID);
 									}
 									else
 									{
@@ -2114,60 +2114,60 @@ namespace pocketerp
 									}
 								}
 
-								if (se == SyncEnum.GetCustomersExtra
+								if (currentSync == SyncEnum.GetCustomersExtra
 									||
-									se == SyncEnum.GetAll
+									currentSync == SyncEnum.GetAll
 									||
-									se == SyncEnum.GetKartAll)
+									currentSync == SyncEnum.GetKartAll)
 								{
 									iado.AddTable("ISHOP_MBR_PROP", FAgentID, "GCAT=1");
 									iado.AddTable("ISHOP_DELIVERY", FAgentID, "(RESELID IS NULL OR RESELID=0 OR RESELID=?)");
-									iado.AddExParam((Object)FReselID);
+									iado.AddExParam(FReselID);
 								}
 
-								if (se == SyncEnum.GetPlan
+								if (currentSync == SyncEnum.GetPlan
 									||
-									se == SyncEnum.GetAll
+									currentSync == SyncEnum.GetAll
 									||
-									se == SyncEnum.GetKartAll)
+									currentSync == SyncEnum.GetKartAll)
 								{
 									iado.AddTable("ISHOP_TPLAN", this.FAgentID,
 										"RESELID=? AND PLANDATE>=?", false,
 										"UNSENT=0");
-									iado.AddExParam((Object)FReselID);
+									iado.AddExParam(FReselID);
 									iado.AddExParam(
 										DateTime.Today.ToString("yyyy-MM-dd HH:mm:ss")
 									);
 								}
 
 								if (
-										se == SyncEnum.GetVisits
+										currentSync == SyncEnum.GetVisits
 										||
-										se == SyncEnum.GetAll
+										currentSync == SyncEnum.GetAll
 										||
-										se == SyncEnum.GetKartAll
+										currentSync == SyncEnum.GetKartAll
 									)
 									iado.AddTable("ISHOP_CUVISIT", this.FAgentID, null, false, "REASON<1000");
 
-								if (se == SyncEnum.GetItems
+								if (currentSync == SyncEnum.GetItems
 									||
-									se == SyncEnum.GetAll
+									currentSync == SyncEnum.GetAll
 									||
-									se == SyncEnum.GetKartAll)
+									currentSync == SyncEnum.GetKartAll)
 								{
 									iado.AddTable("ISHOP_CTG", this.FAgentID);
 									iado.AddTable("ISHOP_ITEM", this.FAgentID);
 									iado.AddTable("ISHOP_SUBITEM", FAgentID);
 									iado.AddTable("ISHOP_S81", FAgentID, "(S81WAREHOUSE=? OR S81WAREHOUSE=0)");
-									iado.AddExParam((Object)WarehouseID);
+									iado.AddExParam(WarehouseID);
 									iado.AddTable("ISHOP_PRICING", this.FAgentID);
 								}
 
-								if (se == SyncEnum.GetDiscounts
+								if (currentSync == SyncEnum.GetDiscounts
 									||
-									se == SyncEnum.GetAll
+									currentSync == SyncEnum.GetAll
 									||
-									se == SyncEnum.GetKartAll)
+									currentSync == SyncEnum.GetKartAll)
 								{
 									iado.AddTable("ISHOP_CPRICE", this.FAgentID);
 									iado.AddTable("ISHOP_DISCOUNT", this.FAgentID);
@@ -2179,7 +2179,7 @@ namespace pocketerp
 								iado.AddTable("ISHOP_ITEM", FAgentID);
 							iado.QueryNo = 0;
 							this.GSyncWait = true;
-							iado.ExecuteAsync(this, null, new EventHandler(OnGetSyncFinish1));
+							iado.ExecuteAsync(this, null, new EventHandler(OnGetTablesFinish));
 							break;
 						}
 						#endregion
@@ -2190,13 +2190,13 @@ namespace pocketerp
 							any = true;
 							getq = reset_cISHOP1(1);
 
-							if (syncf2 == null)
-								syncf2 = new EventHandler(OnGetSyncFinish2);
-							if (syncf3 == null)
-								syncf3 = new EventHandler(OnGetSyncFinish3);
+							if (g11Finished == null)
+								g11Finished = new EventHandler(OnGetG11Finish);
+							if (s80Finished == null)
+								s80Finished = new EventHandler(OnGetS80Finish);
 							this.GSyncWait = true;
 							getq.ExecuteAsync(this, null,
-								se == SyncEnum.GetG11 ? syncf2 : syncf3);
+								currentSync == SyncEnum.GetG11 ? g11Finished : s80Finished);
 							break;
 						}
 						#endregion
@@ -2214,23 +2214,23 @@ namespace pocketerp
 				new cISHOP1(iFunc.RemoteDB, iFunc.AlternateDB, iFunc.Cishop, iFunc.Gzip, iFunc.TimeoutPeriod);
 
 			x.ResellerId = this.ReselID;
-			x.ToDo = se == SyncEnum.GetG11 ? OrderHowTo.GetGLKartela : OrderHowTo.GetStockKartela;
+			x.ToDo = currentSync == SyncEnum.GetG11 ? OrderHowTo.GetGLKartela : OrderHowTo.GetStockKartela;
 			x.PageSize = iFunc.RecordChunk;
 			x.RequestedPage = reqpage;
-			DateTime kd = iFunc.GetLastUpdDate(se == SyncEnum.GetG11 ? "G1100":"S8000", this.AgentID);
+			DateTime kartDate = iFunc.GetLastUpdDate(currentSync == SyncEnum.GetG11 ? "G1100":"S8000", this.AgentID);
 			if (iFunc.MinKartDays > 0)
 			{
 				TimeSpan ts = new TimeSpan(iFunc.MinKartDays,0,0,0);
-				kd -= ts;
+				kartDate -= ts;
 			}
-			x.SetKartDate(kd);
+			x.SetKartDate(kartDate);
 			return x;
 		}
 		
 		private void SyncMenu_Click(object sender, System.EventArgs e)
 		{
-			bool sab = sender.Equals(GetSendAll);
-			if (sab || sender.Equals(GetAll))
+			bool sendToo = sender.Equals(GetSendAll);
+			if (sendToo || sender.Equals(GetAll))
 			{
 				DialogResult dr;
 				if (!isInventory)
@@ -2244,14 +2244,14 @@ namespace pocketerp
 					dr = DialogResult.Yes;
 				if (dr == DialogResult.Yes)
 				{
-					if (sab)
+					if (sendToo)
 						SyncOption = SyncEnum.GetSendKartAll;
 					else
 						SyncOption = SyncEnum.GetKartAll;
 				}
 				else
 				{
-					if (sab)
+					if (sendToo)
 						SyncOption = SyncEnum.GetSendAll;
 					else
 						SyncOption = SyncEnum.GetAll;
@@ -2308,17 +2308,17 @@ namespace pocketerp
 
 		internal void SendUnsentOrders(int ReselID)
 		{
-			if (suo == null)
+			if (unsentOrdersCmd == null)
 			{
-				suo = new SqlCeCommand(
+				unsentOrdersCmd = new SqlCeCommand(
 					@"SELECT t1.ORDERID,DOCID FROM ORDER_MAIN t1 LEFT JOIN
 					ORDER_PROP t2 ON (t1.ORDERID=t2.ORDERID AND PNAME='ORD_SENT')
 					WHERE t2.ORDERID IS NULL AND STATE<>9999", iFunc.DB);
 			}
 			else
-				if (suo.Connection != iFunc.DB)
-				suo.Connection = iFunc.DB;
-			SqlCeDataReader r = suo.ExecuteReader();
+				if (unsentOrdersCmd.Connection != iFunc.DB)
+				unsentOrdersCmd.Connection = iFunc.DB;
+			SqlCeDataReader r = unsentOrdersCmd.ExecuteReader();
 			while (r.Read())
 			{
 				OrderLastSent = (int)r[0];
@@ -2353,17 +2353,17 @@ namespace pocketerp
 
 		internal void SendUnsentTransactions()
 		{
-			if (sut == null)
+			if (unsentTransactionsCmd == null)
 			{
-				sut = new SqlCeCommand("SELECT * FROM ISHOP_TRANSACT WHERE AGENTID=? AND SENT=0 AND IQUA>0", iFunc.DB);
-				sut.Parameters.Add("AGENTID", SqlDbType.Int);
+				unsentTransactionsCmd = new SqlCeCommand("SELECT * FROM ISHOP_TRANSACT WHERE AGENTID=? AND SENT=0 AND IQUA>0", iFunc.DB);
+				unsentTransactionsCmd.Parameters.Add("AGENTID", SqlDbType.Int);
 			}
 			else
-				if (sut.Connection != iFunc.DB)
-				sut.Connection = iFunc.DB;
-			sut.Parameters["AGENTID"].Value = this.AgentID;
+				if (unsentTransactionsCmd.Connection != iFunc.DB)
+				unsentTransactionsCmd.Connection = iFunc.DB;
+			unsentTransactionsCmd.Parameters["AGENTID"].Value = this.AgentID;
 			DataSet x = new DataSet();
-			SqlCeDataAdapter da = new SqlCeDataAdapter(sut);
+			SqlCeDataAdapter da = new SqlCeDataAdapter(unsentTransactionsCmd);
 
 			da.Fill(x);
 
@@ -2375,16 +2375,16 @@ namespace pocketerp
 
 			if (rq.ret && rq.nQueries > 0 && rq[0].Ret)
 			{
-				if (supdt == null)
+				if (markTransactionsSentCmd == null)
 				{
-					supdt = new SqlCeCommand("UPDATE ISHOP_TRANSACT SET SENT=1 WHERE AGENTID=? AND SENT=0 AND IQUA>0", iFunc.DB);
-					supdt.Parameters.Add("AGENTID", SqlDbType.Int);
+					markTransactionsSentCmd = new SqlCeCommand("UPDATE ISHOP_TRANSACT SET SENT=1 WHERE AGENTID=? AND SENT=0 AND IQUA>0", iFunc.DB);
+					markTransactionsSentCmd.Parameters.Add("AGENTID", SqlDbType.Int);
 				}
 				else
-					if (supdt.Connection != iFunc.DB)
-					supdt.Connection = iFunc.DB;
-				supdt.Parameters["AGENTID"].Value = this.AgentID;
-				if (supdt.ExecuteNonQuery() != x.Tables[0].Rows.Count)
+					if (markTransactionsSentCmd.Connection != iFunc.DB)
+					markTransactionsSentCmd.Connection = iFunc.DB;
+				markTransactionsSentCmd.Parameters["AGENTID"].Value = this.AgentID;
+				if (markTransactionsSentCmd.ExecuteNonQuery() != x.Tables[0].Rows.Count)
 					MessageBox.Show("Δεν ενημερώθηκαν όλες οι εγγραφές ως απεσταλμένες", this.Text);
 			}
 			else
@@ -2393,22 +2393,22 @@ namespace pocketerp
 
 		internal void SendUnsentReceipts(int ReselID)
 		{
-			if (sur == null)
+			if (unsentReceiptsCmd == null)
 			{
-				sur = new SqlCeCommand(
+				unsentReceiptsCmd = new SqlCeCommand(
 					@"SELECT t1.G11ROW FROM G1100 t1 LEFT JOIN D3200 t2
 					ON (t1.G11ROW=t2.G11ROW) WHERE t1.WEBIO=2 AND t1.AGENTID=? GROUP BY t1.G11ROW", iFunc.DB);
-				sur.Parameters.Add("AGENTID", SqlDbType.Int);
+				unsentReceiptsCmd.Parameters.Add("AGENTID", SqlDbType.Int);
 			}
 			else
-				if (sur.Connection != iFunc.DB)
-				sur.Connection = iFunc.DB;
-			sur.Parameters["AGENTID"].Value = this.AgentID;
-			SqlCeDataReader r = sur.ExecuteReader();
+				if (unsentReceiptsCmd.Connection != iFunc.DB)
+				unsentReceiptsCmd.Connection = iFunc.DB;
+			unsentReceiptsCmd.Parameters["AGENTID"].Value = this.AgentID;
+			SqlCeDataReader r = unsentReceiptsCmd.ExecuteReader();
 			while (r.Read())
 			{
-				int rl = (int)r[0];
-				DataSet x = iFunc.MakeReceiptDataSet(null, rl);
+				int g11Row = (int)r[0];
+				DataSet x = iFunc.MakeReceiptDataSet(null, g11Row);
 				if (x != null)
 				{
 					rq = new cISHOP1(iFunc.RemoteDB, iFunc.AlternateDB, iFunc.Cishop, iFunc.Gzip, iFunc.TimeoutPeriod);
@@ -2417,7 +2417,7 @@ namespace pocketerp
 					rq.ToDo = OrderHowTo.Receipt;
 					rq.ExecuteSync();
 					if (rq.ret && rq.nQueries > 0 && rq[0].Ret)
-						iFunc.MarkReceiptAsSent(null, rl);
+						iFunc.MarkReceiptAsSent(null, g11Row);
 				}
 			}
 			r.Close();
@@ -2431,18 +2431,18 @@ namespace pocketerp
 		internal void SendUnsentVisits(int ReselID)
 		{
 			SqlCeParameterCollection p;
-			if (suv == null)
+			if (unsentVisitsCmd == null)
 			{
-				suv = new SqlCeCommand(
+				unsentVisitsCmd = new SqlCeCommand(
 					"SELECT * FROM ISHOP_CUVISIT WHERE AGENTID=? AND RESELID=? AND (LASTUPDATE>=? OR REASON>=1000)", iFunc.DB);
-				p = suv.Parameters;
+				p = unsentVisitsCmd.Parameters;
 				p.Add("AGENTID", SqlDbType.Int);
 				p.Add("RESELID", SqlDbType.Int);
 				p.Add("LASTUPDATE", SqlDbType.DateTime);
 			}
 			else
-				if (suv.Connection != iFunc.DB)
-				suv.Connection = iFunc.DB;
+				if (unsentVisitsCmd.Connection != iFunc.DB)
+				unsentVisitsCmd.Connection = iFunc.DB;
 			try
 			{
 				DataSet x = new DataSet();
@@ -2453,12 +2453,12 @@ namespace pocketerp
 				string i_table_name = "ISHOP_CUVISIT";
 				x.Tables.Add(i_table_name);
 
-				p = suv.Parameters;
+				p = unsentVisitsCmd.Parameters;
 				p["AGENTID"].Value = FAgentID;
 				p["RESELID"].Value = ReselID;
 				p["LASTUPDATE"].Value = DateTime.Today - ts;
 
-				SqlCeDataAdapter da = new SqlCeDataAdapter(suv);
+				SqlCeDataAdapter da = new SqlCeDataAdapter(unsentVisitsCmd);
 				da.FillSchema(x, SchemaType.Mapped, i_table_name);
 				da.Fill(x, i_table_name);
 				if (x.Tables.Count > 0)
@@ -2496,18 +2496,18 @@ namespace pocketerp
 		internal void SendUnsentPlan(int ReselID)
 		{
 			SqlCeParameterCollection p;
-			if (sup == null)
+			if (unsentPlanCmd == null)
 			{
-				sup = new SqlCeCommand(
+				unsentPlanCmd = new SqlCeCommand(
 					"SELECT * FROM ISHOP_TPLAN WHERE AGENTID=? AND RESELID=? AND (LASTUPDATE>=? OR UNSENT=1)", iFunc.DB);
-				p = sup.Parameters;
+				p = unsentPlanCmd.Parameters;
 				p.Add("AGENTID", SqlDbType.Int);
 				p.Add("RESELID", SqlDbType.Int);
 				p.Add("LASTUPDATE", SqlDbType.DateTime);
 			}
 			else
-				if (sup.Connection != iFunc.DB)
-				sup.Connection = iFunc.DB;
+				if (unsentPlanCmd.Connection != iFunc.DB)
+				unsentPlanCmd.Connection = iFunc.DB;
 			try
 			{
 				DataSet x = new DataSet();
@@ -2516,12 +2516,12 @@ namespace pocketerp
 				string i_table_name = "ISHOP_TPLAN";
 				x.Tables.Add(i_table_name);
 
-				p = sup.Parameters;
+				p = unsentPlanCmd.Parameters;
 				p["AGENTID"].Value = FAgentID;
 				p["RESELID"].Value = ReselID;
 				p["LASTUPDATE"].Value = DateTime.Today - ts;
 
-				SqlCeDataAdapter da = new SqlCeDataAdapter(sup);
+				SqlCeDataAdapter da = new SqlCeDataAdapter(unsentPlanCmd);
 				da.FillSchema(x, SchemaType.Mapped, i_table_name);
 				da.Fill(x, i_table_name);
 
@@ -2553,7 +2553,7 @@ namespace pocketerp
 
 		#endregion
 		#region " Exit handling "
-		private void menuItem1_Click(object sender, System.EventArgs e)
+		private void ExitMenuItem_Click(object sender, System.EventArgs e)
 		{
 			this.Func = 0;
 		}
@@ -2736,23 +2736,23 @@ namespace pocketerp
 			Cursor.Current = Cursors.WaitCursor;
 			try
 			{
-				string j=new string(Encoding.UTF8.GetChars(IncaGlobal.URL_Encode("http://updates.example/ftp/pocket.erp/cab/2/PocketERP.CAB")));
+				string cabUrl=new string(Encoding.UTF8.GetChars(IncaGlobal.URL_Encode("http://updates.example/ftp/pocket.erp/cab/2/PocketERP.CAB")));
 				
-				iFormSend f = new iFormSend(
+				iFormSend download = new iFormSend(
 					string.Format(
 						"http://updates.example/ishop/mycab.php?MYCAB={0}",
-						j),
+						cabUrl),
 					null);
-				f.UseCompression = iFunc.Gzip;
-				f.OutputFile = iFunc.AppPath + "PocketERP.CAB";
-				if (File.Exists(f.OutputFile))
+				download.UseCompression = iFunc.Gzip;
+				download.OutputFile = iFunc.AppPath + "PocketERP.CAB";
+				if (File.Exists(download.OutputFile))
 				{
-					FileHelper.SetAttributes(f.OutputFile, FileAttributes.Normal);
-					File.Delete(f.OutputFile);
+					FileHelper.SetAttributes(download.OutputFile, FileAttributes.Normal);
+					File.Delete(download.OutputFile);
 				}
-				if (f.Execute() == null) throw new Exception(f.message);
+				if (download.Execute() == null) throw new Exception(download.message);
 				Process p=new Process();
-				p.StartInfo=new ProcessStartInfo(f.OutputFile, string.Empty);
+				p.StartInfo=new ProcessStartInfo(download.OutputFile, string.Empty);
 				p.Start();
 
 				Application.Exit();
@@ -2797,43 +2797,43 @@ namespace pocketerp
 				return (seq + " " + desc).Trim();
 			}
 		}
-		private void OnGetSyncFinish1(Object o, System.EventArgs e)
+		private void OnGetTablesFinish(Object o, System.EventArgs e)
 		{
 			int total;
 			
-			int f = iado.UpdateAllTables(iFunc.DB, null, out total);
-			if (this.se == SyncEnum.GetCustomers || se == SyncEnum.GetAll || se == SyncEnum.GetKartAll)
+			int done = iado.UpdateAllTables(iFunc.DB, null, out total);
+			if (this.currentSync == SyncEnum.GetCustomers || currentSync == SyncEnum.GetAll || currentSync == SyncEnum.GetKartAll)
 			{
 				if(sync_customer)
 					this.DeleteOtherResellersCustomers(null);
 			}
 
 			this.GSyncTotal += total;
-			this.GSyncSucc += f;
+			this.GSyncSucc += done;
 
 			this.GSyncWait = false;
 		}
 
-		private void OnGetSyncFinish2(Object o, System.EventArgs e)
+		private void OnGetG11Finish(Object o, System.EventArgs e)
 		{
 			int total;
-			int f = UpdateG11(out total);
-			if (f > 0 && getq[0] != null)
-				iFunc.UpdateTimes("G1100", this.AgentID, ((iQuery)getq[0]).ServerTime, null);
+			int done = UpdateG11(out total);
+			if (done > 0 && getq[0] != null)
+				iFunc.UpdateTimes("G1100", this.AgentID, getq[0].ServerTime, null);
 			this.GSyncTotal += total;
-			this.GSyncSucc += f;
+			this.GSyncSucc += done;
 
 			this.GSyncWait = false;
 		}
 
-		private void OnGetSyncFinish3(Object o, System.EventArgs e)
+		private void OnGetS80Finish(Object o, System.EventArgs e)
 		{
-			int f,total;
-			f = UpdateS80(out total);
-			if (f > 0 && getq[0] != null)
-				iFunc.UpdateTimes("S8000", this.AgentID, ((iQuery)getq[0]).ServerTime, null);
+			int done,total;
+			done = UpdateS80(out total);
+			if (done > 0 && getq[0] != null)
+				iFunc.UpdateTimes("S8000", this.AgentID, getq[0].ServerTime, null);
 			this.GSyncTotal += total;
-			this.GSyncSucc += f;
+			this.GSyncSucc += done;
 
 			this.GSyncWait = false;
 		}
