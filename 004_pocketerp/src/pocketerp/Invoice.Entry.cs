@@ -38,19 +38,19 @@ namespace pocketerp
 			SetTool(BToolType.Minus, new EventHandler(minus_Click));
 
 			qds = string.Format("F{0:00}", F.QuaDec);
-			xcmd = F.Sql.InvCmd;
-			nxcmd = new SqlCeCommand("SELECT CODE FROM ISHOP_ITEM WHERE AGENTID=? AND BARCODE=?", iFunc.DB);
-			nxcmd.Parameters.Add("AGENTID", F.AgentID);
-			nxcmd.Parameters.Add("BARCODE", SqlDbType.NVarChar);
-			prcmd = new SqlCeCommand("SELECT * FROM ISHOP_SUBITEM WHERE AGENTID=? AND CODE=? ORDER BY SUBCODE", iFunc.DB);
-			prcmd.Parameters.Add("AGENTID", F.AgentID);
-			prcmd.Parameters.Add("CODE", SqlDbType.NVarChar);
-			lacmd = new SqlCeCommand(@"SELECT * FROM ISHOP_S81 WHERE AGENTID=? AND S81WAREHOUSE=?
+			itemcmd = F.Sql.InvCmd;
+			barcodecmd = new SqlCeCommand("SELECT CODE FROM ISHOP_ITEM WHERE AGENTID=? AND BARCODE=?", iFunc.DB);
+			barcodecmd.Parameters.Add("AGENTID", F.AgentID);
+			barcodecmd.Parameters.Add("BARCODE", SqlDbType.NVarChar);
+			subitemcmd = new SqlCeCommand("SELECT * FROM ISHOP_SUBITEM WHERE AGENTID=? AND CODE=? ORDER BY SUBCODE", iFunc.DB);
+			subitemcmd.Parameters.Add("AGENTID", F.AgentID);
+			subitemcmd.Parameters.Add("CODE", SqlDbType.NVarChar);
+			stockcmd = new SqlCeCommand(@"SELECT * FROM ISHOP_S81 WHERE AGENTID=? AND S81WAREHOUSE=?
 				AND S81COD1=? AND S81SUBCOD=?", iFunc.DB);
-			lacmd.Parameters.Add("AGENTID", F.AgentID);
-			lacmd.Parameters.Add("S81WAREHOUSE", SqlDbType.Int);
-			lacmd.Parameters.Add("S81COD1", SqlDbType.NVarChar);
-			lacmd.Parameters.Add("S81SUBCOD", SqlDbType.NVarChar);
+			stockcmd.Parameters.Add("AGENTID", F.AgentID);
+			stockcmd.Parameters.Add("S81WAREHOUSE", SqlDbType.Int);
+			stockcmd.Parameters.Add("S81COD1", SqlDbType.NVarChar);
+			stockcmd.Parameters.Add("S81SUBCOD", SqlDbType.NVarChar);
 
 			int sel = 0;
 			CancelMenu = new ContextMenu();
@@ -88,7 +88,7 @@ namespace pocketerp
 			OnTabEvent();
 			DataSnapshot.Fill(this, ref InitSnapshot);
 			initsnapshotfilled = true;
-			Cursor.Current = c1;
+			Cursor.Current = prev_cursor;
 		}
 
 		private static void SetTool(BToolType t, EventHandler h)
@@ -211,8 +211,8 @@ namespace pocketerp
 					itemDS = new DataSet();
 					if (cd.Length != 0 && bIsCustomerSelected)
 					{
-						xcmd.Parameters["CODE"].Value = xcmd.Parameters["BARCODE"].Value = cd;
-						new SqlCeDataAdapter(xcmd).Fill(itemDS);
+						itemcmd.Parameters["CODE"].Value = itemcmd.Parameters["BARCODE"].Value = cd;
+						new SqlCeDataAdapter(itemcmd).Fill(itemDS);
 						if (itemDS.Tables[0].Rows.Count > 0) SelectItem(itemDS.Tables[0].Rows[0]);
 					}
 				}
@@ -252,9 +252,9 @@ namespace pocketerp
 			EmpPolBtn.Visible = pol.ptables.Count > 0;
 			ItemData.Text = string.Format("{0}\r\n{1} - {2}\r\nΤιμή {3}", cil.code, cil.desc, cil.unit,
 				cil.price.ToString(iFunc.PriceFormat));
-			prcmd.Parameters["CODE"].Value = cil.code;
+			subitemcmd.Parameters["CODE"].Value = cil.code;
 			DataSet ds = new DataSet();
-			new SqlCeDataAdapter(prcmd).Fill(ds);
+			new SqlCeDataAdapter(subitemcmd).Fill(ds);
 			foreach (DataRow s in ds.Tables[0].Rows) Subcode.Items.Add(new subcode(s));
 			if (Subcode.Items.Count > 0) Subcode.SelectedIndex = 0;
 		}
@@ -264,12 +264,12 @@ namespace pocketerp
 		/// </summary>
 		private void ReadStock(ref ItemLine l)
 		{
-			SqlCeParameterCollection p = lacmd.Parameters;
+			SqlCeParameterCollection p = stockcmd.Parameters;
 			p["S81WAREHOUSE"].Value = isEntyp ? FormHelper.MainForm.WarehouseID : 0;
 			p["S81COD1"].Value = l.code;
 			p["S81SUBCOD"].Value = l.subcode;
 			l.itemqua = l.orderedqua = l.supplierqua = 0;
-			SqlCeDataReader r = lacmd.ExecuteReader(CommandBehavior.SingleRow);
+			SqlCeDataReader r = stockcmd.ExecuteReader(CommandBehavior.SingleRow);
 			if (r.Read())
 			{
 				if (!r.IsDBNull(r.GetOrdinal("S81QUA1"))) l.itemqua = Convert.ToDecimal(r["S81QUA1"]);
@@ -389,7 +389,7 @@ namespace pocketerp
 
 		private void UpdateButtons()
 		{
-			if (dispOrder > 0 || lacmd == null) return;
+			if (dispOrder > 0 || stockcmd == null) return;
 			Form1 F = FormHelper.MainForm;
 			bool ok = bIsCustomerSelected && ItemLines.Count > 0;
 			Finish.Enabled = F[BToolType.Ok].Enabled = ok;

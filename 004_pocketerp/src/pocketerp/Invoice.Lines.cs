@@ -190,9 +190,9 @@ namespace pocketerp {
 				string s = Quantity.Text.Trim();
 				bool found = false;
 				object[] codes = ParseCode(s);
-				nxcmd.Parameters["BARCODE"].Value = codes[0];
+				barcodecmd.Parameters["BARCODE"].Value = codes[0];
 				try {
-					SqlCeDataReader r = nxcmd.ExecuteReader(CommandBehavior.SingleRow);
+					SqlCeDataReader r = barcodecmd.ExecuteReader(CommandBehavior.SingleRow);
 					found = r.Read();
 					r.Close();
 				}

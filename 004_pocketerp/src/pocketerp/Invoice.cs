@@ -24,9 +24,9 @@ namespace pocketerp
 		private const string cancelorder_failed = "Η ακύρωση της παραγγελίας δεν μπορεί να γίνει!";
 
 		FormHelper fh;
-		SqlCeCommand xcmd;
-		SqlCeCommand prcmd;
-		SqlCeCommand nxcmd;
+		SqlCeCommand itemcmd;
+		SqlCeCommand subitemcmd;
+		SqlCeCommand barcodecmd;
 		string prev_code; string prev_cust; subcode prev_subcode;
 		private DataSet itemDS;
 
@@ -38,7 +38,7 @@ namespace pocketerp
 		private Form1.EntypAllowed entypon;
 		private object[,] DlvTb;
 
-		private System.Windows.Forms.Cursor c1;
+		private System.Windows.Forms.Cursor prev_cursor;
 		#endregion
 
 		int dispOrder;
@@ -90,7 +90,7 @@ namespace pocketerp
 		private Invoice.DataSnapshot InitSnapshot;
 		private Invoice.DataSnapshot FinishSnapshot;
 		private ContextMenu CancelMenu;
-		private SqlCeCommand lacmd;
+		private SqlCeCommand stockcmd;
 		private static SqlCeCommand fpcmd;
 		OrderHowTo orderflag;
 		private bool bIsCustomerSelected = false;
@@ -116,7 +116,7 @@ namespace pocketerp
 		/// <param name="customer">Code or text of customer, none for no default customer</param>
 		public Invoice(int order, bool allowcancel, string customer)
 		{
-			c1 = Cursor.Current;
+			prev_cursor = Cursor.Current;
 			Cursor.Current = Cursors.WaitCursor;
 			if (order == 0)
 				allowcancel = false;
