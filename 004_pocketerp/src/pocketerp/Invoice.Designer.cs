@@ -718,7 +718,7 @@ namespace pocketerp
             // DelChecked
             // 
             this.DelChecked.Text = "Διαγραφή επιλεγμένων";
-            this.DelChecked.Click += new System.EventHandler(this.menuItem1_Click);
+            this.DelChecked.Click += new System.EventHandler(this.DelChecked_Click);
             // 
             // menuItem4
             // 
@@ -779,7 +779,7 @@ namespace pocketerp
             this.DlvCb.Items.Add("Έδρα πελάτη");
             this.DlvCb.Location = new System.Drawing.Point(8, 16);
             this.DlvCb.Size = new System.Drawing.Size(200, 21);
-            this.DlvCb.SelectedIndexChanged += new System.EventHandler(this.comboBox1_SelectedIndexChanged);
+            this.DlvCb.SelectedIndexChanged += new System.EventHandler(this.DlvCb_SelectedIndexChanged);
             // 
             // DlvFax
             // 
@@ -861,7 +861,7 @@ namespace pocketerp
             this.DlvCost.MaxLength = 7;
             this.DlvCost.Size = new System.Drawing.Size(64, 20);
             this.DlvCost.Text = "";
-            this.DlvCost.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.textBox1_KeyPress);
+            this.DlvCost.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.DlvCost_KeyPress);
             // 
             // label13
             // 

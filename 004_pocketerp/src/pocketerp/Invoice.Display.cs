@@ -378,7 +378,7 @@ namespace pocketerp
 					ItemLines,ish[0].DataSet);
 		}
 
-		private void comboBox1_SelectedIndexChanged(object sender, System.EventArgs e)
+		private void DlvCb_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
 			fh.SetReadOnly(DlvCb.SelectedIndex > 0, DlvAddr1,DlvAddr2,DlvZip,
 				DlvCity,DlvPhone,DlvFax);

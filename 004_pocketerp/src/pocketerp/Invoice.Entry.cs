@@ -297,7 +297,7 @@ namespace pocketerp
 			FormHelper.MainForm.LoadSCust(Login);
 		}
 
-		private void menuItem1_Click(object sender, EventArgs e)
+		private void DelChecked_Click(object sender, EventArgs e)
 		{
 			if (IncaGlobal.Confirm(DelChecked.Text) != DialogResult.Yes) return;
 			for (int i = lv.Items.Count - 1; i >= 0; i--)
@@ -310,7 +310,7 @@ namespace pocketerp
 			AddQuantity(false);
 		}
 
-		private void textBox1_KeyPress(object sender, KeyPressEventArgs e)
+		private void DlvCost_KeyPress(object sender, KeyPressEventArgs e)
 		{
 			iFunc.KeyPressForDecimal(sender, e);
 		}
