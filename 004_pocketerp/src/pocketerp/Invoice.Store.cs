@@ -25,7 +25,7 @@ namespace pocketerp
 			try
 			 {
 				 SqlCeCommand cmd;
-				 SqlCeCommand cmdtmp,cmdtmp2 = null,cmdtmp4 = null;
+				 SqlCeCommand quacmd,s80cmd = null,lasts80cmd = null;
 
 				if (dispOrder < 0)
 					CancelDisplayedOrder(tx,false);
@@ -70,7 +70,7 @@ namespace pocketerp
 				if (cmd.ExecuteNonQuery() != 1)
 					throw excToThrow;
 
-				int warehouse_id,new_order_id,new_g11_row;
+				int webio,new_order_id,new_g11_row;
 
 				ArrayList s80s = new ArrayList();
 
@@ -129,8 +129,8 @@ namespace pocketerp
 								pvalue= (dro as TextBox).Text.Trim();
 							else if (dro is ComboBox)
 							{
-								ComboBox test = dro as ComboBox;
-								object val = (test.SelectedIndex >= 0) ? test.Items[test.SelectedIndex] : null;
+								ComboBox cb = dro as ComboBox;
+								object val = (cb.SelectedIndex >= 0) ? cb.Items[cb.SelectedIndex] : null;
 								if (val == null)
 									pvalue = string.Empty;
 								else if (val is Invoice.MenuRepRec)
@@ -234,22 +234,22 @@ namespace pocketerp
 
 				if (isEntyp)
 				{
-					cmdtmp2 = FormHelper.MainForm.Sql.S80Command;
-					cmdtmp2.Transaction = tx;
-					cmdtmp4 = FormHelper.MainForm.Sql.GetLastS80Command;
-					cmdtmp4.Transaction = tx;
+					s80cmd = FormHelper.MainForm.Sql.S80Command;
+					s80cmd.Transaction = tx;
+					lasts80cmd = FormHelper.MainForm.Sql.GetLastS80Command;
+					lasts80cmd.Transaction = tx;
 				}
 
 				if (isEntyp)
 				{
 					if (entypon.docid == 5)
-						warehouse_id = (dispDocID <= 2) ||
+						webio = (dispDocID <= 2) ||
 							(dispDocID == 7) ? 1 : 2;
 					else
-						warehouse_id = (entypon.docid <= 2) ||
+						webio = (entypon.docid <= 2) ||
 							(entypon.docid == 7) ? 1 : 2;
 				}
-				else warehouse_id = 0;
+				else webio = 0;
 
 				for(int i=0;i<ItemLines.Count;++i)
 				{
@@ -273,34 +273,34 @@ namespace pocketerp
 
 					if (sign_multiplier != 0)
 					{
-						cmdtmp = FormHelper.MainForm.Sql.UpdateQuantitiesCommand;
+						quacmd = FormHelper.MainForm.Sql.UpdateQuantitiesCommand;
 						int ware_id = isEntyp ? FormHelper.MainForm.WarehouseID : 0;
-						parameters1 = cmdtmp.Parameters;
-						cmdtmp.Transaction = tx;
+						parameters1 = quacmd.Parameters;
+						quacmd.Transaction = tx;
 						parameters1["QUA"].Value = il.itemqua + sign_multiplier * il.qua;
 						parameters1["ORDQ1"].Value = il.orderedqua + (isEntyp ? 0 : il.qua);
 						parameters1["S81COD1"].Value = il.code;
 						parameters1["S81SUBCOD"].Value = il.subcode;
 						parameters1["S81WAREHOUSE"].Value = ware_id;
-						if (cmdtmp.ExecuteNonQuery() != 1)
+						if (quacmd.ExecuteNonQuery() != 1)
 						{
-							cmdtmp = FormHelper.MainForm.Sql.InsertQuantitiesCommand;
-							cmdtmp.Transaction = tx;
-							parameters1 = cmdtmp.Parameters;
+							quacmd = FormHelper.MainForm.Sql.InsertQuantitiesCommand;
+							quacmd.Transaction = tx;
+							parameters1 = quacmd.Parameters;
 							parameters1["S81WAREHOUSE"].Value = ware_id;
 							parameters1["S81COD1"].Value = il.code;
 							parameters1["S81SUBCOD"].Value = il.subcode;
 							parameters1["S81QUA1"].Value = sign_multiplier * il.qua;
 							parameters1["S81ORDQ1"].Value = isEntyp ? 0 : il.qua;
-							if (cmdtmp.ExecuteNonQuery() != 1)
+							if (quacmd.ExecuteNonQuery() != 1)
 								throw excToThrow;
 						}
 					}
 
 					if (isEntyp)
 					{
-						parameters1 = cmdtmp2.Parameters;
-						parameters1["WEBIO"].Value = warehouse_id;
+						parameters1 = s80cmd.Parameters;
+						parameters1["WEBIO"].Value = webio;
 						parameters1["S80COD1"].Value = il.code;
 						parameters1["S80SUBCOD"].Value = il.subcode;
 						parameters1["S80DAT"].Value = dt;
@@ -317,10 +317,10 @@ namespace pocketerp
 						parameters1["S80NAM"].Value = il.desc;
 						parameters1["S80CAT"].Value = 1;
 						parameters1["S80ACC"].Value = Login.Text;
-						if (cmdtmp2.ExecuteNonQuery() != 1)
+						if (s80cmd.ExecuteNonQuery() != 1)
 							throw excToThrow;
 
-						s80s.Add(cmdtmp4.ExecuteScalar());
+						s80s.Add(lasts80cmd.ExecuteScalar());
 					}
 				}
 
@@ -345,16 +345,16 @@ namespace pocketerp
 					parameters1 = cmd.Parameters;
 					parameters1["ORDERID"].Value = new_order_id;
 					parameters1["PNAME"].Value = "S80WEBIO";
-					parameters1["PVALUE"].Value = warehouse_id.ToString();
+					parameters1["PVALUE"].Value = webio.ToString();
 					cmd.ExecuteNonQuery();
 
 					if (entypon.docid == 2 || entypon.docid == 4 || entypon.docid == 7 || entypon.docid == 5 && (dispDocID == 2 || dispDocID == 4 || dispDocID == 7))
 					{
-						short w11vl = (short)((entypon.docid == 2 || (entypon.docid == 5 && (dispDocID == 2 || dispDocID == 7))) ? 0 : 1);
+						short g11fdc = (short)((entypon.docid == 2 || (entypon.docid == 5 && (dispDocID == 2 || dispDocID == 7))) ? 0 : 1);
 						DateTime expdate = dt + new TimeSpan(ord_creditdays, 0, 0, 0);
 						string docseq = entypon.seq + (entypon.num + 1).ToString();
 						string[] names = new string[]{"G11FDC","G11RFN1","G11RFD","G11DUD","G11VAL","G11VAT","G11VAS","G11COM"};
-						row = new object[]{w11vl,docseq,dt,expdate,Totals[2],Totals[1],Totals[0],DBNull.Value};
+						row = new object[]{g11fdc,docseq,dt,expdate,Totals[2],Totals[1],Totals[0],DBNull.Value};
 						for(int i=0;i<names.Length && i<row.Length;++i)
 						{
 							parameters1["PNAME"].Value = names[i];
@@ -450,7 +450,7 @@ namespace pocketerp
 					}
 					else
 					{
-						bool test = true;
+						bool marksent = true;
 
 						if (orderflag == OrderHowTo.AllOrNothing)
 						{
@@ -462,10 +462,10 @@ namespace pocketerp
 							needs_fix = true;
 							if (iFunc.UpdateQuantities(tx,new_order_id,rq[0].DataSet) == 0)
 							{
-								test = false;
+								marksent = false;
 							}
 						}
-						if (test)
+						if (marksent)
 							iFunc.MarkOrderAsSent(tx,new_order_id,rq.TransactionId);
 					}
 				}
