@@ -57,7 +57,7 @@ namespace pocketerp
 				iFunc.SetValue(parameters1["GRANDTOTAL"], GrandTotal);
 				iFunc.SetValue(parameters1["DLVCOST"], DlvCost);
 
-				parameters1["DOCID"].Value = isEntyp ? entypon.docid : 0;
+				parameters1["DOCID"].Value = isEntyp ? entypon.docid : (int)P_Type.Order;
 				parameters1["DLVREASON"].Value = DlvReason.Text;
 				parameters1["COMMENT"].Value = Comments.Text;
 				iFunc.SetValue(parameters1["CREDITDAYS"],CreditDays);
@@ -92,7 +92,7 @@ namespace pocketerp
 				parameters1["ORDERID"].Value = new_order_id;
 
 
-				if (entypon == null || entypon.docid != 5)
+				if (entypon == null || entypon.docid != (int)P_Type.Cancellation)
 				{
 					if (FormHelper.CustDS.Tables.Count >= 1)
 					{
@@ -165,7 +165,7 @@ namespace pocketerp
 
 				if (isEntyp)
 				{
-					if (entypon.docid == 5)
+					if (entypon.docid == (int)P_Type.Cancellation)
 					{
 						//Μεταφορά παραμέτρων πελάτη,
 						StringBuilder insert_orderprop = new StringBuilder(@"INSERT ORDER_PROP (ORDERID,PNAME,PVALUE)
@@ -242,7 +242,7 @@ namespace pocketerp
 
 				if (isEntyp)
 				{
-					if (entypon.docid == 5)
+					if (entypon.docid == (int)P_Type.Cancellation)
 						webio = (dispDocID <= 2) ||
 							(dispDocID == 7) ? 1 : 2;
 					else
@@ -348,9 +348,9 @@ namespace pocketerp
 					parameters1["PVALUE"].Value = webio.ToString();
 					cmd.ExecuteNonQuery();
 
-					if (entypon.docid == 2 || entypon.docid == 4 || entypon.docid == 7 || entypon.docid == 5 && (dispDocID == 2 || dispDocID == 4 || dispDocID == 7))
+					if (entypon.docid == 2 || entypon.docid == 4 || entypon.docid == 7 || entypon.docid == (int)P_Type.Cancellation && (dispDocID == 2 || dispDocID == 4 || dispDocID == 7))
 					{
-						short g11fdc = (short)((entypon.docid == 2 || (entypon.docid == 5 && (dispDocID == 2 || dispDocID == 7))) ? 0 : 1);
+						short g11fdc = (short)((entypon.docid == 2 || (entypon.docid == (int)P_Type.Cancellation && (dispDocID == 2 || dispDocID == 7))) ? 0 : 1);
 						DateTime expdate = dt + new TimeSpan(ord_creditdays, 0, 0, 0);
 						string docseq = entypon.seq + (entypon.num + 1).ToString();
 						string[] names = new string[]{"G11FDC","G11RFN1","G11RFD","G11DUD","G11VAL","G11VAT","G11VAS","G11COM"};
