@@ -13,7 +13,7 @@ namespace pocketerp
 		/// <summary>
 		/// Πρόσημο της κίνησης αποθέματος του νέου εντύπου: έξοδος για παραγγελία και εντύπους 1, 2, 7, είσοδος για 3, 4
 		/// </summary>
-		int ShouldUpdateQuantities
+		int StockSign
 		{
 			get
 			{

@@ -221,7 +221,7 @@ namespace pocketerp
 				if (dispOrder == 0)
 				{
 					if (!istemp)
-						sign_multiplier = ShouldUpdateQuantities;
+						sign_multiplier = StockSign;
 				}
 				else
 				{
