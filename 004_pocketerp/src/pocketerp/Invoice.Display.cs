@@ -47,8 +47,8 @@ namespace pocketerp
 				
 				rs = cmd.ExecuteReader();
 				int i = 0;
-				bool pdc = false;
-				decimal pd = 0;
+				bool discountcalc = false;
+				decimal gdiscount = 0;
 				string reason = string.Empty;
 				while (rs.Read())
 				{
@@ -100,20 +100,20 @@ namespace pocketerp
 
 						// check once!
 						try
-						{ if (Convert.IsDBNull(rs["DISCOUNTCALC"])) pdc = false;
-							else pdc = !((short)rs["DISCOUNTCALC"] == 0); }
-						catch {pdc = false;}
+						{ if (Convert.IsDBNull(rs["DISCOUNTCALC"])) discountcalc = false;
+							else discountcalc = !((short)rs["DISCOUNTCALC"] == 0); }
+						catch {discountcalc = false;}
 
 						try 
 						{
-							if (Convert.IsDBNull(rs["DISCOUNT"])) pd = 0;
-							else pd = Convert.ToDecimal(rs["DISCOUNT"]);
+							if (Convert.IsDBNull(rs["DISCOUNT"])) gdiscount = 0;
+							else gdiscount = Convert.ToDecimal(rs["DISCOUNT"]);
 						}
 						catch
 						{
-							pd = 0;
+							gdiscount = 0;
 						}
-						tdiscount.Text = pd.ToString(iFunc.DiscPercFormat);
+						tdiscount.Text = gdiscount.ToString(iFunc.DiscPercFormat);
 
 						Comments.Text = (string)rs["COMMENT"];
 
@@ -200,8 +200,8 @@ namespace pocketerp
 					oli.vatperc = Convert.ToDecimal(rs["VATPER"]);
 					oli.price = Convert.ToDecimal(rs["PRICE"]);
 					oli.discount = Convert.ToDecimal(rs["OL_DISCOUNT"]);
-					oli.Calc = pdc;
-					oli.GDiscount = pd;
+					oli.Calc = discountcalc;
+					oli.GDiscount = gdiscount;
 					oli.qua = Convert.ToDecimal(rs["QUANTITY"]);
 					try
 					{
