@@ -179,8 +179,8 @@ namespace pocketerp {
 			inquachange = true;
 			decimal d = -1M;
 			decimal disc = 0M;
-			decimal d1 = 0;
-			bool flag;
+			decimal totalqua = 0;
+			bool matched;
 			try {
 				string qs = Quantity.Text.Trim();
 				if (qs.Length == 0) d = 0M; else d = Convert.ToDecimal(qs);
@@ -212,20 +212,20 @@ namespace pocketerp {
 			}
 			foreach (ItemLine l in ItemLines) {
 				if (l.code == cil.code && l.subcode == cil.subcode) {
-					d1 = l.qua;
+					totalqua = l.qua;
 					break;
 				}
 			}
-			d1 += d;
+			totalqua += d;
 			if (cil.PricingPolicy != null) {
 				disc = FormHelper.MainForm.Customer.BaseDiscount;
-				flag = false;
+				matched = false;
 				foreach (ArrayList al in cil.PricingPolicy.ptables) {
 					foreach (PricingPolicy.PriceData pd in al) {
-						if (d1 >= pd.qua1 && d1 <= pd.qua2) {
+						if (totalqua >= pd.qua1 && totalqua <= pd.qua2) {
 							if (pd.price > 0) {
 								cil.price = pd.price;
-								flag = true;
+								matched = true;
 							}
 							if (pd.flag) {
 								if (pd.disc1 == 0 && pd.disc2 == 0) continue;
@@ -234,12 +234,12 @@ namespace pocketerp {
 										100 - 100*(1 - pd.disc1/100)*(1 - pd.disc2/100);
 								}
 								else if (pd.disc1 != 0) disc = pd.disc1; else disc = pd.disc2;
-								flag = true;
+								matched = true;
 								break;
 							}
 						}
 					}
-					if (flag) break;
+					if (matched) break;
 				}
 			}
 			Discount.Text = disc.ToString(iFunc.DiscPercFormat);
