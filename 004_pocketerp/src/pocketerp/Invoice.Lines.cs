@@ -227,7 +227,7 @@ namespace pocketerp {
 								cil.price = pd.price;
 								matched = true;
 							}
-							if (pd.flag) {
+							if (pd.hasdisc) {
 								if (pd.disc1 == 0 && pd.disc2 == 0) continue;
 								if (pd.disc1 != 0 && pd.disc2 != 0) {
 									if (pd.add) disc = pd.disc1 + pd.disc2; else disc =

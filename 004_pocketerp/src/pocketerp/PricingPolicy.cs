@@ -22,7 +22,7 @@ namespace pocketerp
 		public class PriceData
 		{
 			public decimal qua1, qua2, price, disc1, disc2;
-			public bool flag, add;
+			public bool hasdisc, add;
 		}
 
 		internal PricingPolicy(Form1 mf, DataRow item)
@@ -65,7 +65,7 @@ namespace pocketerp
 				if (pd.price <= 0) pd.price = price;
 				pd.disc1 = Val(r, "DISC1", 0);
 				pd.disc2 = Val(r, "DISC2", 0);
-				pd.flag = pd.disc1 != 0 || pd.disc2 != 0;
+				pd.hasdisc = pd.disc1 != 0 || pd.disc2 != 0;
 				pd.add = add;
 				al.Add(pd);
 			}
