@@ -129,8 +129,8 @@ namespace pocketerp
 							byte[] b = bitmap as byte[];
 							if (b != null)
 							{
-								signature1.Width = (int) BitConverter.ToInt16(b,0);
-								signature1.Height = (int) BitConverter.ToInt16(b,2);
+								signature1.Width = BitConverter.ToInt16(b,0);
+								signature1.Height = BitConverter.ToInt16(b,2);
 								signature1.LoadSignatureEx(b);
 							}
 						}

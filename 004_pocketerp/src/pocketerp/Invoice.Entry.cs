@@ -321,7 +321,7 @@ namespace pocketerp
 		private void AddQuantity(bool minus)
 		{
 			if (!isItemSelected) return;
-			decimal q = Decimal.Round(Dec(Quantity.Text), (int)FormHelper.MainForm.QuaDec);
+			decimal q = Decimal.Round(Dec(Quantity.Text), FormHelper.MainForm.QuaDec);
 			if (q < 0 || q == 0 && !iFunc.AllowZeroQua) return;
 			int i = ItemLines.Count - 1;
 			for (; i >= 0; i--)

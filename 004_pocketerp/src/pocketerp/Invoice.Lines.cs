@@ -253,7 +253,7 @@ namespace pocketerp {
 
 		private void OnSuccessCurrent(object sender, System.EventArgs e) {
 			try {
-				decimal d = Decimal.Round(chquabox.Result, (int) FormHelper.MainForm.QuaDec);
+				decimal d = Decimal.Round(chquabox.Result, FormHelper.MainForm.QuaDec);
 				if (lv.SelectedIndices.Count > 0) {
 					ItemLine l = (ItemLine) ItemLines[lv.SelectedIndices[0]];
 					l.qua = d;
@@ -266,7 +266,7 @@ namespace pocketerp {
 
 		private void OnSuccessSelected(object sender, System.EventArgs e) {
 			try {
-				decimal d = Decimal.Round(chquabox.Result, (int) FormHelper.MainForm.QuaDec);
+				decimal d = Decimal.Round(chquabox.Result, FormHelper.MainForm.QuaDec);
 				for (int i = lv.Items.Count - 1; i >= 0; i--) {
 					if (lv.Items[i].Checked) {
 						ItemLine l = (ItemLine) ItemLines[i];

@@ -525,7 +525,7 @@ namespace pocketerp
 		private void CreditDays_TextChanged(object sender, System.EventArgs e)
 		{
 			TextBox tb = sender as TextBox;
-			try {ord_creditdays = ((object)tb == null) ? 0 : int.Parse(tb.Text);}
+			try {ord_creditdays = (tb == null) ? 0 : int.Parse(tb.Text);}
 			catch {ord_creditdays = 0;}
 		}
 	}
