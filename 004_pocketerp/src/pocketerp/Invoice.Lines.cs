@@ -286,7 +286,6 @@ namespace pocketerp {
 				OnSuccessCurrentHandler = new EventHandler(OnSuccessCurrent);
 			decimal qua;
 			bool iscurr = sender.Equals(ChQuaCurr);
-			EventHandler ev = iscurr ? OnSuccessCurrentHandler : OnSuccessSelectedHandler;
 			if (iscurr && lv.SelectedIndices.Count > 0)
 				qua = ((ItemLine) ItemLines[lv.SelectedIndices[0]]).qua;
 			else qua = -1M;
