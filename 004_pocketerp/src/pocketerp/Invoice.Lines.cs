@@ -179,8 +179,8 @@ namespace pocketerp {
 			inquachange = true;
 			decimal d = -1M;
 			decimal disc = 0M;
-			decimal d1 = 0;
-			bool flag;
+			decimal totalqua = 0;
+			bool matched;
 			try {
 				string qs = Quantity.Text.Trim();
 				if (qs.Length == 0) d = 0M; else d = Convert.ToDecimal(qs);
@@ -190,9 +190,9 @@ namespace pocketerp {
 				string s = Quantity.Text.Trim();
 				bool found = false;
 				object[] codes = ParseCode(s);
-				nxcmd.Parameters["BARCODE"].Value = codes[0];
+				barcodecmd.Parameters["BARCODE"].Value = codes[0];
 				try {
-					SqlCeDataReader r = nxcmd.ExecuteReader(CommandBehavior.SingleRow);
+					SqlCeDataReader r = barcodecmd.ExecuteReader(CommandBehavior.SingleRow);
 					found = r.Read();
 					r.Close();
 				}
@@ -212,34 +212,34 @@ namespace pocketerp {
 			}
 			foreach (ItemLine l in ItemLines) {
 				if (l.code == cil.code && l.subcode == cil.subcode) {
-					d1 = l.qua;
+					totalqua = l.qua;
 					break;
 				}
 			}
-			d1 += d;
+			totalqua += d;
 			if (cil.PricingPolicy != null) {
 				disc = FormHelper.MainForm.Customer.BaseDiscount;
-				flag = false;
+				matched = false;
 				foreach (ArrayList al in cil.PricingPolicy.ptables) {
 					foreach (PricingPolicy.PriceData pd in al) {
-						if (d1 >= pd.qua1 && d1 <= pd.qua2) {
+						if (totalqua >= pd.qua1 && totalqua <= pd.qua2) {
 							if (pd.price > 0) {
 								cil.price = pd.price;
-								flag = true;
+								matched = true;
 							}
-							if (pd.flag) {
+							if (pd.hasdisc) {
 								if (pd.disc1 == 0 && pd.disc2 == 0) continue;
 								if (pd.disc1 != 0 && pd.disc2 != 0) {
 									if (pd.add) disc = pd.disc1 + pd.disc2; else disc =
 										100 - 100*(1 - pd.disc1/100)*(1 - pd.disc2/100);
 								}
 								else if (pd.disc1 != 0) disc = pd.disc1; else disc = pd.disc2;
-								flag = true;
+								matched = true;
 								break;
 							}
 						}
 					}
-					if (flag) break;
+					if (matched) break;
 				}
 			}
 			Discount.Text = disc.ToString(iFunc.DiscPercFormat);
@@ -253,7 +253,7 @@ namespace pocketerp {
 
 		private void OnSuccessCurrent(object sender, System.EventArgs e) {
 			try {
-				decimal d = Decimal.Round(chquabox.Result, (int) FormHelper.MainForm.QuaDec);
+				decimal d = Decimal.Round(chquabox.Result, FormHelper.MainForm.QuaDec);
 				if (lv.SelectedIndices.Count > 0) {
 					ItemLine l = (ItemLine) ItemLines[lv.SelectedIndices[0]];
 					l.qua = d;
@@ -266,7 +266,7 @@ namespace pocketerp {
 
 		private void OnSuccessSelected(object sender, System.EventArgs e) {
 			try {
-				decimal d = Decimal.Round(chquabox.Result, (int) FormHelper.MainForm.QuaDec);
+				decimal d = Decimal.Round(chquabox.Result, FormHelper.MainForm.QuaDec);
 				for (int i = lv.Items.Count - 1; i >= 0; i--) {
 					if (lv.Items[i].Checked) {
 						ItemLine l = (ItemLine) ItemLines[i];
@@ -286,7 +286,6 @@ namespace pocketerp {
 				OnSuccessCurrentHandler = new EventHandler(OnSuccessCurrent);
 			decimal qua;
 			bool iscurr = sender.Equals(ChQuaCurr);
-			EventHandler ev = iscurr ? OnSuccessCurrentHandler : OnSuccessSelectedHandler;
 			if (iscurr && lv.SelectedIndices.Count > 0)
 				qua = ((ItemLine) ItemLines[lv.SelectedIndices[0]]).qua;
 			else qua = -1M;
