@@ -2331,7 +2331,7 @@ namespace pocketerp
 						rq.ResellerId = ReselID;
 						rq.AddDataSet(x);
 
-						rq.ToDo = (int)r["DOCID"] == 0
+						rq.ToDo = (int)r["DOCID"] == (int)P_Type.Order
 							? OrderHowTo.Backorder : OrderHowTo.Invoicing;
 
 						rq.ExecuteSync();

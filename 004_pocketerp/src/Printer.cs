@@ -283,7 +283,7 @@ namespace pocketerp
 			try{OrdDiscountCalc=(Convert.ToInt16(iFunc.Get(GetOrderDS[0],"DISCOUNTCALC"), CultureInfo.CurrentCulture)==0)?false:true;}
 			catch {OrdDiscountCalc=false;}
 
-			if(ord_doc==5)
+			if(ord_doc==(int)P_Type.Cancellation)
 			{
 				object series = iFunc.FindValue(GetOrderDS[1],"ORD_ISSUESEQ");
 				if ((ord_series=(series as string))==null)
@@ -414,7 +414,7 @@ namespace pocketerp
 			
 			xw.WriteStartElement("invoiceData");
 
-			if(ord_doc==5)
+			if(ord_doc==(int)P_Type.Cancellation)
 			{
 				xw.WriteTag("cancel", iFunc.EntypDesc[ord_doc]);
 				xw.WriteStartElement("cancel_num");
@@ -426,7 +426,7 @@ namespace pocketerp
 				ord_iss=ord_canceled_iss;
 			}
 
-			xw.WriteTag("inv_typ", iFunc.GetEntypDesc(ord_doc==5 ? ord_canceled_doc : ord_doc));
+			xw.WriteTag("inv_typ", iFunc.GetEntypDesc(ord_doc==(int)P_Type.Cancellation ? ord_canceled_doc : ord_doc));
 			xw.WriteStartElement("inv_num");
 			if(ord_series!=null && ord_series.Length!=0)
 				xw.WriteTag("series",ord_series);
@@ -476,7 +476,7 @@ namespace pocketerp
 
 			xw.WriteStartElement("signature");
 			xw.WriteString(signature.Length==0 ? 
-				(ord_doc!=0 && iFunc.Eafdss!=null && iFunc.Eafdss.Length!=0 ? EAFDSS_STR : string.Empty)
+				(ord_doc!=(int)P_Type.Order && iFunc.Eafdss!=null && iFunc.Eafdss.Length!=0 ? EAFDSS_STR : string.Empty)
 				: signature);
 			xw.WriteEndElement();
 			xw.WriteTag("payment", creditdays<=0 ? "ΜΕΤΡΗΤΟΙΣ" : " ΠΙΣΤΩΣΗ "+creditdays+" ΗΜΕΡΩΝ");
@@ -583,7 +583,7 @@ namespace pocketerp
 				if(signature.Length==0)
 				{
 					// do the EAFDSS thingie
-					if(ord_doc!=0 && iFunc.Eafdss!=null && iFunc.Eafdss.Length!=0)
+					if(ord_doc!=(int)P_Type.Order && iFunc.Eafdss!=null && iFunc.Eafdss.Length!=0)
 					{
 						cISHOP1 sign=new cISHOP1(iFunc.Eafdss, null, 1, iFunc.Gzip, iFunc.TimeoutPeriod);
 						sign.ResellerId = mf.ReselID;
